@@ -1,0 +1,4 @@
+public interface Highlightable
+{
+    int GetHighlightMask();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Left and right triggers come through separate callbacks.
+/// </summary>
+public interface IGamepadTriggerHandler {
+    void OnLeftTriggerPressed();
+    void OnRightTriggerPressed();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a property as saved under the local value group.
+/// </summary>
+public class LocalSaveGameValue : SaveGameValueBase
+{
+}

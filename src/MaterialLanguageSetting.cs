@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MaterialLanguageSetting {
+    public string language = "en";
+    public string preset;
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// The shop callback returns an int result.
+/// </summary>
+public delegate int ShopItemSuccess();
