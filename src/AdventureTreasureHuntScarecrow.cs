@@ -1,5 +1,4 @@
 using UnityEngine;
-using galrerel.datetime;
 using DarkTonic.MasterAudio;
 using hg.ApiWebKit.hgObjects;
 

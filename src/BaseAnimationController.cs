@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public interface IAnimationListener {
-	void OnAnimationChanged(string animationName);
-}
-
 public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IPoolable, ISavegameSerializeable {
 	public bool randomizeOnStart;
 	public Material sharedMaterial;

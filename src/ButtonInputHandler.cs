@@ -1,4 +1,3 @@
-using AppCore;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using System.Collections;
@@ -20,7 +19,7 @@ public class ButtonInputHandler : UIInputModule, IObjectHandler<Collider>, Highl
     private bool mUseHitAction = false;
     private Vector2 mPositionOnInputBegin;
     private bool mMovedTooMuch = false;
-    protected Vector3 mDefaultScale = AppCore.Constant.Vector3.zero;
+    protected Vector3 mDefaultScale = Constant.Vector3.zero;
     protected bool mBounceOnTap = true;
     private List<Collider> mCollider = new List<Collider>();
 
@@ -37,7 +36,7 @@ public class ButtonInputHandler : UIInputModule, IObjectHandler<Collider>, Highl
             mHandler.SetPriority(10000.0f);
         }
         // A scale set before Start through SetDefaultScale is kept.
-        if (mDefaultScale == AppCore.Constant.Vector3.zero)
+        if (mDefaultScale == Constant.Vector3.zero)
         {
             mDefaultScale = transform.localScale;
         }
@@ -257,7 +256,7 @@ public class ButtonInputHandler : UIInputModule, IObjectHandler<Collider>, Highl
     {
         float timer = 0.0f;
         float duration = 0.1f;
-        Vector3 targetScale = AppCore.Constant.Vector3.zero;
+        Vector3 targetScale = Constant.Vector3.zero;
         Vector3 currentScale = transform.localScale;
         // A zero default scale would make the bounce shrink the button to nothing.
         if (mDefaultScale.sqrMagnitude == 0.0f)

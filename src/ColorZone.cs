@@ -187,18 +187,3 @@ public abstract class ColorZone : MonoBehaviour
         }
     }
 }
-
-public class ShadowZone : ColorZone
-{
-    protected override void SetColor(ColorizableObject obj, float value)
-    {
-        obj.SetShadow(gameObject, Constant.Color.shadow, value);
-    }
-}
-public class LightZone : ColorZone
-{
-    protected override void SetColor(ColorizableObject obj, float value)
-    {
-        obj.SetLight(gameObject, Constant.Color.light, value);
-    }
-}

@@ -57,7 +57,7 @@ public static class Extensions
         return(sum/vectorArray.Length).normalized;
     }
 
-    public static Vector3 RotateVectorAroundPivot(Vector3 point, Vector3 pivot, Vector3 angles)
+    public static Vector3 RotateVectorAroundPivot(this Vector3 point, Vector3 pivot, Vector3 angles)
     {
         Vector3 dir = point - pivot;
         dir = Quaternion.Euler(angles) * dir;
@@ -226,6 +226,13 @@ public static class Extensions
             ;
 
         return result;
+    }
+
+    public static void SetLocalX(this Transform transform, float x)
+    {
+        Vector3 localPosition = transform.localPosition;
+        localPosition.x = x;
+        transform.localPosition = localPosition;
     }
     #endregion
 

@@ -10,7 +10,7 @@ public class FoodTarget : MonoBehaviour, Highlightable
 {
     [SerializeField]
     private string trigger = string.Empty;
-    [SoundGroup]
+    [DarkTonic.MasterAudio.SoundGroup]
     [SerializeField]
     private string soundGroup = string.Empty;
     [SerializeField]

@@ -64,9 +64,9 @@ public class InterstitialManager : MonoBehaviour {
 	public void ShowInterstitial() {
 		GoogleAnalyticsHandler.LogEvent("INTERSTITIAL", "interstitial watched");
 		
-		if (miberen.InterstitialManager.Instance.IsInterstitialReady("VideoInterstitials")) {
+		if (galrerel.InterstitialManager.Instance.IsInterstitialReady("VideoInterstitials")) {
 			TryToAutosave();
-			miberen.InterstitialManager.Instance.ShowInterstitial("VideoInterstitials");
+			galrerel.InterstitialManager.Instance.ShowInterstitial("VideoInterstitials");
 			GoogleAnalyticsHandler.LogView("INTERSTITIAL");
 		}
 		else {
@@ -123,11 +123,11 @@ public class InterstitialManager : MonoBehaviour {
 		// Cleared before the ready check so OnInterstitialReceived can start the message routine.
 		mCoroutine = null;
 		
-		if (miberen.InterstitialManager.Instance.IsInterstitialReady("VideoInterstitials")) {
+		if (galrerel.InterstitialManager.Instance.IsInterstitialReady("VideoInterstitials")) {
 			OnInterstitialReceived();
 		}
 		else {
-			miberen.InterstitialManager.Instance.RequestInterstitial("VideoInterstitials");
+			galrerel.InterstitialManager.Instance.RequestInterstitial("VideoInterstitials");
 		}
 	}
 	
@@ -190,9 +190,9 @@ public class InterstitialManager : MonoBehaviour {
 	public void ShowRewardedInterstitial() {
 		videoPopup.EnableSpinner(true);
 		
-		if (miberen.InterstitialManager.Instance.IsInterstitialReady("AdColonyRewarded")) {
+		if (galrerel.InterstitialManager.Instance.IsInterstitialReady("AdColonyRewarded")) {
 			TryToAutosave();
-			miberen.InterstitialManager.Instance.ShowInterstitial("AdColonyRewarded");
+			galrerel.InterstitialManager.Instance.ShowInterstitial("AdColonyRewarded");
 			this.showInstantly = false;
 			GoogleAnalyticsHandler.LogView("INTERSTITIAL");
 			GoogleAnalyticsHandler.LogEvent("REWARDED_VIDEO", "REWARDED_VIDEO_WATCHED", mReward);
@@ -215,7 +215,7 @@ public class InterstitialManager : MonoBehaviour {
 	private void RequestNewRewardedInterstitial() {
 		if (TutorialSystem.GetInstance().IsTutorialFinished<TutorialCampfire>()) {
 			
-			miberen.InterstitialManager.Instance.RequestInterstitial("AdColonyRewarded");
+			galrerel.InterstitialManager.Instance.RequestInterstitial("AdColonyRewarded");
 			return;
 		}
 		
@@ -331,7 +331,7 @@ public class InterstitialManager : MonoBehaviour {
 	}
 	
 	public bool IsDoubleDailyInterstitialReady() {
-		return miberen.InterstitialManager.Instance.IsInterstitialReady("AdColonyDoubleDaily");
+		return galrerel.InterstitialManager.Instance.IsInterstitialReady("AdColonyDoubleDaily");
 	}
 	
 	/// <summary>
@@ -339,11 +339,11 @@ public class InterstitialManager : MonoBehaviour {
 	/// the last received ad.
 	/// </summary>
 	public void ShowDoubleDailyInterstitial() {
-		if (miberen.InterstitialManager.Instance.IsInterstitialReady("AdColonyDoubleDaily")) {
+		if (galrerel.InterstitialManager.Instance.IsInterstitialReady("AdColonyDoubleDaily")) {
 			this.showDoubleDailyInstantly = false;
 			TryToAutosave();
 			GlobalGameObjects.DailyRewardManager.DoubleDailyRewardStarted();
-			miberen.InterstitialManager.Instance.ShowInterstitial("AdColonyDoubleDaily");
+			galrerel.InterstitialManager.Instance.ShowInterstitial("AdColonyDoubleDaily");
 			GoogleAnalyticsHandler.LogView("INTERSTITIAL");
 			GoogleAnalyticsHandler.LogEvent("DOUBLE_DAILY_REWARD_VIDEO", "DOUBLE_DAILY_VIDEO_WATCHED", mDoubled);
 		}
@@ -355,7 +355,7 @@ public class InterstitialManager : MonoBehaviour {
 	
 	public void RequestDoubleDailyInterstitial() {
 		
-		miberen.InterstitialManager.Instance.RequestInterstitial("AdColonyDoubleDaily");
+		galrerel.InterstitialManager.Instance.RequestInterstitial("AdColonyDoubleDaily");
 	}
 	
 	/// <summary>
@@ -390,15 +390,15 @@ public class InterstitialManager : MonoBehaviour {
 	}
 	
 	public bool IsXpBoostInterstitialReady() {
-		return miberen.InterstitialManager.Instance.IsInterstitialReady("AdColonyXpBoost");
+		return galrerel.InterstitialManager.Instance.IsInterstitialReady("AdColonyXpBoost");
 	}
 	
 	public void ShowXpBoostInterstitial() {
-		if (miberen.InterstitialManager.Instance.IsInterstitialReady("AdColonyXpBoost")) {
+		if (galrerel.InterstitialManager.Instance.IsInterstitialReady("AdColonyXpBoost")) {
 			this.showXpBoostInstantly = false;
 			TryToAutosave();
 			GlobalGameObjects.XpBoostManager.XpBoostInterstitialStarted();
-			miberen.InterstitialManager.Instance.ShowInterstitial("AdColonyXpBoost");
+			galrerel.InterstitialManager.Instance.ShowInterstitial("AdColonyXpBoost");
 			GoogleAnalyticsHandler.LogView("INTERSTITIAL");
 			GoogleAnalyticsHandler.LogEvent("XP_BOOST_VIDEO", "XP_BOOST_VIDEO_WATCHED", 1);
 		}
@@ -413,7 +413,7 @@ public class InterstitialManager : MonoBehaviour {
 	/// </summary>
 	public void RequestXpBoostInterstitial() {
 		showXpBoostInstantly = true;
-		miberen.InterstitialManager.Instance.RequestInterstitial("AdColonyXpBoost");
+		galrerel.InterstitialManager.Instance.RequestInterstitial("AdColonyXpBoost");
 	}
 	
 	/// <summary>

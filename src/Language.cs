@@ -2,7 +2,7 @@
 /// Locale keys for the language mapping. Most are bare language codes, while zh_TW carries a
 /// country part.
 /// </summary>
-public class Language {
+public class Language : galrerel.Language {
     public const string GERMAN = "de";
     public const string ENGLISH = "en";
     public const string FRENCH = "fr";

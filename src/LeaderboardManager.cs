@@ -15,11 +15,11 @@ public class LeaderboardManager : MonoBehaviour, ISavegameSerializeable {
 	
 	public void ShowLeaderboardPopup() {
 		// Shows the global, all-time view of the level leaderboard.
-		miberen.SocialGamingManager.Instance.ShowLeaderboard(LEADERBOARD_IDENTIFIER, galrerel.SocialGamingManager.LeaderboardContext.GLOBAL, galrerel.SocialGamingManager.LeaderboardTimescope.COMPLETE);
+		galrerel.SocialGamingManager.Instance.ShowLeaderboard(LEADERBOARD_IDENTIFIER, galrerel.SocialGamingManager.LeaderboardContext.GLOBAL, galrerel.SocialGamingManager.LeaderboardTimescope.COMPLETE);
 	}
 	
 	public void UpdateLeaderboard() {
-		miberen.SocialGamingManager.Instance.SendScore(LEADERBOARD_IDENTIFIER, GlobalGameObjects.PlayerStats.Level);
+		galrerel.SocialGamingManager.Instance.SendScore(LEADERBOARD_IDENTIFIER, GlobalGameObjects.PlayerStats.Level);
 	}
 	
 	public void OnLoad (List<Type> attributes) {

@@ -88,20 +88,20 @@ public class LibraryDelegate : MonoBehaviour {
 	}
 	
 	private void SetupAds() {
-		miberen.AdManager.Instance.AddDelegate(mAdDelegate);
-		miberen.AdManager.Instance.Init();
+		galrerel.AdManager.Instance.AddDelegate(mAdDelegate);
+		galrerel.AdManager.Instance.Init();
 	}
 	
 	/// <summary>
 	/// Backend weights are set before the delegate and Init so the first request uses them.
 	/// </summary>
 	private void SetupInterstitials() {
-		miberen.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "AdColonyInterstitials", GlobalGameObjects.Config.configData.interstitialWeightAdColony.ToString());
-		miberen.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "AdmobInterstitials", GlobalGameObjects.Config.configData.interstitialWeightAdMob.ToString());
-		miberen.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "ChartboostInterstitials", GlobalGameObjects.Config.configData.interstitialWeightChartboost.ToString());
+		galrerel.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "AdColonyInterstitials", GlobalGameObjects.Config.configData.interstitialWeightAdColony.ToString());
+		galrerel.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "AdmobInterstitials", GlobalGameObjects.Config.configData.interstitialWeightAdMob.ToString());
+		galrerel.InterstitialManager.Instance.SetBackendData("VideoInterstitials", "ChartboostInterstitials", GlobalGameObjects.Config.configData.interstitialWeightChartboost.ToString());
 		
-		miberen.InterstitialManager.Instance.AddDelegate(mInterstitialDelegate);
-		miberen.InterstitialManager.Instance.Init();
+		galrerel.InterstitialManager.Instance.AddDelegate(mInterstitialDelegate);
+		galrerel.InterstitialManager.Instance.Init();
 	}
 	
 	/// <summary>
@@ -121,12 +121,12 @@ public class LibraryDelegate : MonoBehaviour {
 	}
 	
 	private void SetupSocialGaming() {
-		miberen.SocialGamingManager.Instance.AddDelegate(mSocialGamingDelegate);
-		miberen.SocialGamingManager.Instance.Init();
+		galrerel.SocialGamingManager.Instance.AddDelegate(mSocialGamingDelegate);
+		galrerel.SocialGamingManager.Instance.Init();
 	}
 	
 	private void SetupCloudStorage() {
-		miberen.CloudStorageManager.Instance.AddDelegate(mCloudStorageDelegate);
-		miberen.CloudStorageManager.Instance.Init();
+		galrerel.CloudStorageManager.Instance.AddDelegate(mCloudStorageDelegate);
+		galrerel.CloudStorageManager.Instance.Init();
 	}
 }

@@ -29,7 +29,7 @@ public class PopupDailyReward : Popup {
 		size.y *= 0.8f;
 
 		bool showDoubleDailyInterstitial = !param.doubledReward
-			&& InterstitialManager.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy"
+			&& galrerel.InterstitialManager.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy"
 			&& GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
 
 

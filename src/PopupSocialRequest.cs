@@ -7,7 +7,6 @@ using calrivan.Net;
 using calrivan.Level;
 
 using calrivan.Goal;
-using CCTextInternal;
 
 /// <summary>
 /// Popup for choosing amounts of four resources to request. Each resource has its own entry in

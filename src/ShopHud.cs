@@ -8,7 +8,7 @@ using hg.ApiWebKit.requests.get;
 using galrerel;
 using UnityEngine;
 
-public class ShopHud : MonoBehaviour, IBackButtonReceiver, hg.ApiWebKit.operators.INullableUnityObject {
+public class ShopHud : MonoBehaviour, IBackButtonReceiver, INullableUnityObject {
     // slide duration
     private const float SHOP_SLIDE_DURATION = 0.125f;
 

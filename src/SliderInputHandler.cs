@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using AppCore;
 
 /// <summary>
 /// Drives a slider from touch, mouse and gamepad, bouncing the thumb while held.

@@ -10,8 +10,8 @@ public class SwipeAreaModule : IInputModule
     private float time;
     private bool touchUpdate = false;
     private bool mouseUpdate = false;
-    private Vector3 startPosition = AppCore.Constant.Vector3.zero;
-    private Vector3 currentPosition = AppCore.Constant.Vector3.zero;
+    private Vector3 startPosition = Constant.Vector3.zero;
+    private Vector3 currentPosition = Constant.Vector3.zero;
 
     protected override void Start()
     {

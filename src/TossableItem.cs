@@ -89,7 +89,7 @@ public class TossableItem : DragAndTossable, INullableUnityObject, IHighlightReq
 
             PlanController p = null;
             float bestDist = float.MaxValue;
-            Vector3 targetPosition = AppCore.Constant.Vector3.zero;
+            Vector3 targetPosition = Constant.Vector3.zero;
             foreach (Collider c in hits)
             {
                 PlanController pc = c.GetComponent<PlanController>();
