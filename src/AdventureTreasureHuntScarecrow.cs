@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using hg.ApiWebKit.hgObjects;
 
 
 /// <summary>

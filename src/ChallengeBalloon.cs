@@ -155,8 +155,8 @@ public class ChallengeBalloon : BalloonModule
         }
 
         Resource resource = GlobalGameObjects.ChallengeController.GetRewardType(challenge);
-        Action accept = GlobalGameObjects.ChallengeController.GetChallengeAcceptedCallback(challenge);
-        Action refuse = GlobalGameObjects.ChallengeController.GetChallengeRefusedCallback(challenge);
+        Action accept = GlobalGameObjects.ChallengeController.GetChallengeAcceptedCallback(challenge, null, false);
+        Action refuse = GlobalGameObjects.ChallengeController.GetChallengeRefusedCallback(challenge, null);
 
         InitData(mIdentifier, challenge.GetChallengeDescription(), challenge.GetChallengeIcon().Icon, challenge.GetChallengeIcon().OverlayIcon, challenge.GetChallengeIcon().OverlayColor, resource, challenge.targetAmount, challenge.rewardAmount, challenge.experience, accept, refuse);
         OnProgress(challenge.GetProgress());

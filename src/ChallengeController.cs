@@ -464,15 +464,14 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
             {
                 weight = 1;
             }
-            // The weight grows with the square of the list position, so the entry at index 0 has
-            // weight zero and is never picked here. With three entries of priority 1, 1, 2 the
-            // weights are 0, 1 and 8, the total is 9, and rand falls in 1..9. The last entry then
-            // wins 8 times in 9.
-            totalWeight += i * i * weight;
+            // The weight grows with the square of the list position counted from 1, so every
+            // entry can be picked. With three entries of priority 1, 1, 2 the weights are 1, 4 and
+            // 18, the total is 23, and rand falls in 1..23. The last entry wins 18 times in 23.
+            totalWeight += (i + 1) * (i + 1) * weight;
         }
         // Random.Range with ints excludes the upper bound, so rand lies in 1..totalWeight. If
-        // totalWeight is 0, for example when at most one quest is available, no entry reaches rand
-        // and the method falls through to the warning and returns null.
+        // totalWeight is 0, when no quest is available, no entry reaches rand and the method falls
+        // through to the warning and returns null.
         int rand = 1 + UnityEngine.Random.Range(0, totalWeight);
         int currentWeight = 0;
         for (int i = 0, max = availableQuests.Count; i < max; ++i)
@@ -482,7 +481,7 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
             {
                 weight = 1;
             }
-            currentWeight += i * i * weight;
+            currentWeight += (i + 1) * (i + 1) * weight;
             if (currentWeight >= rand)
             {
                 Type typeToStart = availableQuests[i].Key;

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using ICSharpCode.SharpZipLib.Zip;
 using galrerel;
 
 using UnityEngine;

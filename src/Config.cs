@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.IO;
 using miberen;
 using galrerel;
-using AssetBundles;
 using DarkTonic.MasterAudio;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Assets.Hgutils.Scripts;
 
 public class ConiferRandomizer : MonoBehaviour {
 	[SerializeField]

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using hg.ApiWebKit;
 using System;
 
 public class DecayManager : MonoBehaviour {

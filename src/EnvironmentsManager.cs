@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using galrerel;
-using calrivan.ObjectPool;
-using calrivan.ApiWebKit.core.attributes;
-using calrivan.ApiWebKit.usersinfo;
 
 /// <summary>
 /// Tracks which themed world is active, runs the animated switch between worlds, and persists the

@@ -5,7 +5,7 @@ public class FlyTowardsRessourceDisplay : FlyTowardsScreenPosition {
 	public Resource resourceType = Resource.Gem;
 	
 	[SaveGameValue]
-	Resource 	_resourceType 
+	public Resource _resourceType
 	{
 		get { return resourceType; }
 		set { resourceType = value; }

@@ -11,7 +11,7 @@ public class ItemBuySheep : ItemPlaceable
 		//hacky way to inreasingly icnrease the price
 		for(int i = 0; i < itemPrice.Count; ++i)
 		{
-			if( itemPrice[i].resource == ResourceType.kLeaf )
+			if( itemPrice[i].resource == Resource.Petal )
 			{
 				int numSheep = GlobalGameObjects.FlockManager.GetSheepCount();
 				// The price is the clamp of (sheep - 1) * 5 between the sheep count and the

@@ -1,6 +1,4 @@
 using UnityEngine;
-using hg.ApiWebKit;
-using com.ootii.Messages;
 
 
 /// <summary>

@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using galrerel;
-using calrivan.UI;
-using calrivan.Net;
-using calrivan.Level;
 
-using calrivan.Goal;
 
 /// <summary>
 /// Popup for choosing amounts of four resources to request. Each resource has its own entry in

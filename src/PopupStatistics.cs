@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Boomlagoon.JSON;
 using galrerel;
 
 /// <summary>

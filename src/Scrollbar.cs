@@ -1,5 +1,4 @@
 using System;
-using Serialization;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DarkTonic.MasterAudio;
-using hg.ApiWebKit.core.attributes;
-using hg.ApiWebKit.requests.get;
 using galrerel;
 using UnityEngine;
 

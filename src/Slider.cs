@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Serialization;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using DarkTonic.MasterAudio;

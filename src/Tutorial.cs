@@ -291,40 +291,6 @@ public abstract class Tutorial
 
 	#region helpers for the tutorials
 
-	/// <summary>
-	/// A grown-up sheep of the flock, the one nearest to the screen centre; null without one.
-	/// </summary>
-	protected GameObject FindSheep()
-	{
-		FlockManager flock = GlobalGameObjects.FlockManager;
-		if (flock == null || flock.mSheeps == null)
-		{
-			return null;
-		}
-		GameObject best = null;
-		float bestDistance = float.MaxValue;
-		Camera camera = Camera.main;
-		for (int i = 0; i < flock.mSheeps.Count; i++)
-		{
-			FlockSheep sheep = flock.mSheeps[i];
-			if (sheep == null || sheep.IsBaby())
-			{
-				continue;
-			}
-			float distance = 0f;
-			if (camera != null)
-			{
-				distance = Mathf.Abs(camera.WorldToScreenPoint(sheep.transform.position).x - camera.pixelWidth / 2f);
-			}
-			if (best == null || distance < bestDistance)
-			{
-				best = sheep.gameObject;
-				bestDistance = distance;
-			}
-		}
-		return best;
-	}
-
 	protected void EnqueueSpeechBubbles(params string[] descriptions)
 	{
 		for (int i = 0; i < descriptions.Length; i++)

@@ -41,7 +41,7 @@ public class TutorialBalloon : BalloonModule
 
 	protected override void ShowPopup(Vector3 screenPosition)
 	{
-		TutorialSystem.GetInstance().GetTutorialDisplay().ShowBoardAnimation(mDescription, mAnimation);
+		TutorialSystem.GetInstance().GetTutorialDisplay().ShowBoardAnimation(mDescription, mAnimation, null);
 	}
 	
 	public override void DestroyBallon(bool success)

@@ -50,9 +50,9 @@ public class WorldConstraints : MonoBehaviour {
 	public float GetCloudLayerBase()
 	{
 		float sizeZ = worldMax.y - worldMin.y;
-		// Fraction of the depth from the front edge to z 0; with defaults 0 to 10 it is 0, so the
-		// base equals cloudFrontHeight.
-		float bottomAdjustment = (0 - worldMin.y)/sizeZ;
+		// Depth from the front edge to z 0; with defaults 0 to 10 it is 0, so the base equals
+		// cloudFrontHeight.
+		float bottomAdjustment = (0 - worldMin.y);
 		return cloudFrontHeight + bottomAdjustment * GetCloudLayerGradient();
 	}
 

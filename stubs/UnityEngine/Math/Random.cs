@@ -57,5 +57,16 @@ namespace UnityEngine
 			if (min > max) return (int)((long)min - NextUInt() % (uint)((long)min - max));
 			return min;
 		}
+
+		// A point inside the circle of radius 1, evenly spread over its area.
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float angle = value * 2f * Mathf.PI;
+				float radius = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
+			}
+		}
 	}
 }

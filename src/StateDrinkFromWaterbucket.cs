@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Drinking with the head in a water bucket.
+/// </summary>
+[AddComponentMenu("CloudsAndSheep/Sheep/States/StateDrinkFromWaterbucket")]
+public class StateDrinkFromWaterbucket : StateDrinking
+{
+	protected override AnimationData GetDrinkAnimation()
+	{
+		return Animations.FullWaterBucket;
+	}
+}
