@@ -165,7 +165,7 @@ public class ActivateOnTap : IInputModule
 
 	public override bool TouchEnded(int fingerId, Touch t, bool justCleanUp)
 	{
-		mDelta -= t.position;
+		mDelta -= (Vector3)t.position;
         return OnInputEnded(t.position, justCleanUp, ActivatedByInputMethod.kTouch);
 	}
 

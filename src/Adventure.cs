@@ -129,7 +129,7 @@ public abstract class Adventure : Tutorial
 		// Registers only while the environment is still locked and no other environment is
 		// pending, so a second call is ignored until the first unlocks. Registering restarts the
 		// shared reminder clock.
-		if(manager != null && manager.GetEnvironmentData(environment).GetState() == EnvironmentData.EnvironmentState.kLocked && requiredEnvironment == Environments.kUndefined)
+		if(manager != null && manager.GetEnvironmentData(environment).GetState() == EnvironmentData.State.kStateLocked && requiredEnvironment == Environments.kUndefined)
 		{
 			mAdventureStarted = DateTime.Now;
 			manager.OnEnvironmentUnlocked += OnEnvironmentUnlocked;
@@ -142,7 +142,7 @@ public abstract class Adventure : Tutorial
 		EnvironmentsManager manager = GlobalGameObjects.EnvironmentsManager;
 		// The event fires for any unlock, so the tracked environment's state is checked again. The
 		// handler unsubscribes only once that environment is no longer locked.
-		if(manager != null && manager.GetEnvironmentData(requiredEnvironment).GetState() != EnvironmentData.EnvironmentState.kLocked && requiredEnvironment != Environments.kUndefined)
+		if(manager != null && manager.GetEnvironmentData(requiredEnvironment).GetState() != EnvironmentData.State.kStateLocked && requiredEnvironment != Environments.kUndefined)
 		{
 			manager.OnEnvironmentUnlocked -= OnEnvironmentUnlocked;
 			requiredEnvironment = Environments.kUndefined;

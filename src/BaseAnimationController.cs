@@ -794,7 +794,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 		if(currentState == null || !currentState.GetType().IsSubclassOf(typeof(StateUseToy))) {
 			if(currentState == null || currentState.CanBeAborted(ISheepState.AbortType.kAbortByShopItem)) {
 				mask = isBaby ? HighlightProperties.HIGHLIGHT_SHEEP_BABY : HighlightProperties.HIGHLIGHT_SHEEP_ADULT;
-				if(!isBaby && mFlockSheep.GetWoolSize() != SheepWoolSize.kZero) {
+				if(!isBaby && mFlockSheep.GetWoolSize() != WoolSizeController.WoolSize.kSizeNaked) {
 					mask |= HighlightProperties.HIGHLIGHT_SHEEP_WITH_HAIR;
 				}
 			}
@@ -849,7 +849,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 		if(!mInitialized)
 			return;
 		
-		if(mFlockSheep.gender == Gender.Male)
+		if(mFlockSheep.gender == FlockSheep.SheepGender.Male)
 		{
 			Environments curEnv = GlobalGameObjects.EnvironmentsManager.CurrentEnvironment;
 			

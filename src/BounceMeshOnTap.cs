@@ -76,7 +76,7 @@ public class BounceMeshOnTap : InputHandler
 				if(pC != null && pC.IsAvailable())
 				{
 					float sqrDist = (transform.position - pC.transform.position).sqrMagnitude;
-					if(sqrDist < distance && item.GetTargetPosition(pC, out targetPos))
+					if(sqrDist < distance && item.GetTargetPosition(pC, ref targetPos))
 					{
 						distance = sqrDist;
 						planController = pC;

@@ -895,7 +895,7 @@ public class CloudStorageManager : MonoBehaviour, ISavegameSerializeable
         StopSync( true );
 
         // Save before override, as this might overwrite the progress
-        GlobalGameObjects.SaveGameManager.SaveLocalSavegame (SaveGameManager.SaveEventType.kTriggeredByUser, reloadLevelAfterSaving: true);
+        GlobalGameObjects.SaveGameManager.SaveLocalSavegame (SaveGameManager.SaveEventType.kTriggeredByUser, encrypt: true);
 
         byte[] descLen = new byte[BLOCK_DESCRIPTION_BYTES];
         Buffer.BlockCopy( mRemoteSnapshotData.snapshot.Data, 0, descLen, 0, BLOCK_DESCRIPTION_BYTES );
@@ -928,7 +928,7 @@ public class CloudStorageManager : MonoBehaviour, ISavegameSerializeable
     private void CreateLocalSnapshot()
     {
         // Save savegame first, to not include outdated data
-        GlobalGameObjects.SaveGameManager.Save( SaveGameManager.SaveEventType.kAutoSave, reloadLevelAfterSaving: true );
+        GlobalGameObjects.SaveGameManager.Save( SaveGameManager.SaveEventType.kAutoSave, encrypt: true );
 
         // Create local snapshot, e.g. to compare further versions
         long timestamp = System.DateTime.Now.Ticks;
@@ -1189,7 +1189,7 @@ public class CloudStorageManager : MonoBehaviour, ISavegameSerializeable
     private void OnApplicationPause( bool paused )
     {
         if ( !paused 
-            && GlobalGameObjects.StateHandler.GetState() != StateHandler.State.Initial
+            && GlobalGameObjects.StateHandler.GetState() != StateHandler.State.Loading
             && GlobalGameObjects.StateHandler.GetState() != StateHandler.State.Transition )
         {
             CheckForAutosync();

@@ -249,7 +249,7 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
         mLightColor = Constant.Color.black;
         mLightIntensity = 1.0f;
         // Compares against the shadow frame stamp; light calls never update it.
-        bool alwaysUpdate = mLastShadow == Time.frameCount;
+        bool alwaysUpdate = mLastLight == Time.frameCount;
         bool found = false;
         for (int i = 0; i < mLightSources.Count; i++)
         {
@@ -290,6 +290,7 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
             mLightColor.b = Mathf.Max(mLightColor.b, color.b);
             mLightIntensity = Mathf.Min(mLightIntensity, intensity);
         }
+        mLastLight = Time.frameCount;
     }
     /// <summary>
     /// Evaluated once per frame; repeat calls in the same frame return the cached answer so several

@@ -75,7 +75,9 @@ public class CursorInteractModule : MonoBehaviour {
 			overlayOrigColor = mOverlaySpriteRenderer.color;	
 		}
 
-		SpriteRenderer overlaySpriteRenderer = copy.GetComponentInChildren<SpriteRenderer>();
+		// The copy's overlay is its child "overlayCarrier" (GetComponentInChildren would find the icon's own renderer).
+		Transform overlayCopy = copy.transform.Find("overlayCarrier");
+		SpriteRenderer overlaySpriteRenderer = overlayCopy != null ? overlayCopy.GetComponent<SpriteRenderer>() : null;
 
 		// Over 0.5 s all sprites fade from white to transparent red. Scale grows linearly from 1x
 		// to 3x, e.g. halfway (t = 0.25 s) gives 2x.

@@ -71,7 +71,7 @@ public class Die : MonoBehaviour, IPoolable {
         }
 
         SaveGameObjectPool sgop = GetComponent<SaveGameObjectPool>();
-        if (sgop != null && (int)sgop.type != (int)SaveGameObjectPool.MapItemType.NONE)
+        if (sgop != null && (int)sgop.type != (int)ObjectPool.ObjectType.kNone)
         {
             // A pooled object gets its start scale back so it appears at normal size when reused.
             transform.localScale = mStartScale;

@@ -276,7 +276,7 @@ public class EnvironmentsManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
             if(GlobalGameObjects.SaveGameManager != null){
                 // Progress is saved under the old world before allowSaveGame turns false, so no
                 // save can capture a half-switched world.
-                GlobalGameObjects.SaveGameManager.Save(SaveGameManager.SaveEventType.kEnvironmentChange);
+                GlobalGameObjects.SaveGameManager.Save(SaveGameManager.SaveEventType.kEnvironmentChange, true);
             }
             allowSaveGame = false;
 

@@ -13,8 +13,8 @@ public class FireController : MonoBehaviour, IPoolable, ISavegameSerializeable
 	private LightZone	mLightZone;
 	private LightMeshGenerator mLightMeshGenerator;
 
-	[SaveGameValue()]
 	private bool			_fireIsActive = true;
+	[SaveGameValue()]
 	public bool fireIsActive
 	{
 		get

@@ -88,7 +88,7 @@ public class HappyStarInputHandler : ResourceInputHandler, IResetable{
 		SaveGameObjectPool saveGameObjectPool = GetComponent<SaveGameObjectPool>();
         // Pooled objects go back to their own pool and variation; anything without a valid pool
         // type is destroyed outright.
-        if (saveGameObjectPool != null && saveGameObjectPool.type != ObjectPool.ObjectType.InvalidObject)
+        if (saveGameObjectPool != null && saveGameObjectPool.type != ObjectPool.ObjectType.kNone)
         {
             ObjectPool.GetInstance().PoolObject(gameObject, saveGameObjectPool.type, saveGameObjectPool.variation, true);
         }

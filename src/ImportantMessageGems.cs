@@ -17,6 +17,9 @@ public class ImportantMessageGemsData {
 /// </summary>
 public class ImportantMessageGems : ImportantMessage {
 
+    // Seconds the banner stays on screen before it slides out again, unless it is tapped.
+    const float kTimeVisible = 3.0f;
+
     public ImportantMessageGemsData data;
     public string title = string.Empty;
     public string text = string.Empty;
@@ -53,7 +56,7 @@ public class ImportantMessageGems : ImportantMessage {
         // with the available screen height.
         this.transform.localScale *= Config.GetAvailableScreenHeight();
 
-        StartMessage(startPos, targetPos);
+        StartMessage(startPos, targetPos, kTimeVisible);
 	}
 
     GameObject CreateBackground(Vector2 size) {

@@ -183,11 +183,11 @@ public class InputMaster : MonoBehaviour
 		}
 
 		//Remove all the input handlers that were destroyed.
-		for(int i = 0; i < CurrentlyActiveInputHandlers.Count; ++i)
+		for(int i = CurrentlyActiveInputHandlers.Count - 1; i >= 0; --i)
 		{
 			InputHandler currentIObject = CurrentlyActiveInputHandlers[i];
 			if(currentIObject == null){
-				CurrentlyActiveInputHandlers.Remove(currentIObject);
+				CurrentlyActiveInputHandlers.RemoveAt(i);
 			}
 		}
 		
@@ -647,8 +647,8 @@ public class InputMaster : MonoBehaviour
 			Touch touch = Input.GetTouch(i);
 			if(touch.phase == TouchPhase.Began)
 			{
-				// The window check uses the mouse position rather than the touch position.
-				if(OnScreenWindowManager.instance.InputIsOnWindow(Input.mousePosition)){
+				// Touches on a debug window belong to the window.
+				if(OnScreenWindowManager.instance.InputIsOnWindow(touch.position)){
 					continue;
 				}
 

@@ -70,7 +70,7 @@ public class ItemGoblet : ShopItemSheep
 			System.Type currentPlanType = null;
 			Plan currentPlan = planController.GetCurrentPlan();
 			if(currentPlan != null) {
-				currentPlanType = currentPlan.GetType();
+				currentPlanType = currentPlan is PlanSingleState ? ((PlanSingleState)currentPlan).stateType : currentPlan.GetType();
 			}
 			// Order matters: index 0 is the happy-star plan and index 1 the look-into-camera plan,
 			// and the same array picks the plan to start.
@@ -140,7 +140,7 @@ public class ItemGoblet : ShopItemSheep
 
 					ObjectPool sheepPool = ObjectPool.GetInstance();
 					Vector3? sheepSpawnPosition = sheep.transform.position + Constant.Vector3.up;
-					GameObject sheepParticle = sheepPool.GetObject (ObjectPool.ObjectType.kSheepGobletParticle, spawnPosition: sheepSpawnPosition);
+					GameObject sheepParticle = sheepPool.GetObject (ObjectPool.ObjectType.kSheepGobletParticle, position: sheepSpawnPosition);
 					sheepParticle.transform.SetParent(sheep.transform, true);
 					sheepParticle.GetComponent<SaveGameObjectPool>().save = false;
 					sheepParticle.GetComponent<ParticleSystem>().Play();

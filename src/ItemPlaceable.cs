@@ -31,7 +31,7 @@ public class ItemPlaceable : ShopItem
 		
 				ObjectPool pool = ObjectPool.GetInstance();
 		
-				GameObject item = pool.GetObject(poolType, poolVariation, spawnPosition: position);
+				GameObject item = pool.GetObject(poolType, poolVariation, position: position);
 		
 				DecayHandler decayHandler = item.GetComponent<DecayHandler>();
 				if (decayHandler != null) {

@@ -25,7 +25,7 @@ public class ItemSeedling : ItemPlaceable
 			ShopItemSuccess OnSeeding = delegate() {
 				int placedAmount = 0;
 
-				if(targetType != ObjectPoolEnum.kUndefined) {
+				if(targetType != ObjectPoolEnum.kNone) {
 					PlaceableObjectData other = target.GetComponent<PlaceableObjectData>();
 					// The scatter radius is the larger footprint side of the target, or 1 when it
 					// has none.
@@ -41,7 +41,7 @@ public class ItemSeedling : ItemPlaceable
 						ObjectPool pool = ObjectPool.GetInstance();
 						pool.GetObject(targetType,
 							UnityEngine.Random.Range(0, ObjectPool.GetInstance().GetVariationCount(targetType)),
-							spawnPosition: position);
+							position: position);
 						if (targetType == ObjectPoolEnum.kPropConiferSeedling) {
 							GlobalGameObjects.AchievementManager.AddProgress ("grp.com.hg.cloudsandsheep2.conifers", 1);
 						}
@@ -70,13 +70,13 @@ public class ItemSeedling : ItemPlaceable
 								ObjectPool pool = ObjectPool.GetInstance();
 								GameObject newSeedling = pool.GetObject(targetType,
 									UnityEngine.Random.Range(0, ObjectPool.GetInstance().GetVariationCount(targetType)),
-									spawnPosition: end);
+									position: end);
 
 								if (newSeedling != null) {
 									placedAmount++;
 
 									if(targetType == ObjectPoolEnum.kConsumableFlowerSeedling) {
-										TutorialSystem.GetInstance().FinishTutorial<TutorialPlantFlowers>(spawnPosition: newSeedling.transform.position + Checkmark.OFFSET_PLANT);
+										TutorialSystem.GetInstance().FinishTutorial<TutorialPlantFlowers>(position: newSeedling.transform.position + Checkmark.OFFSET_PLANT);
 									}
 								}
 							}

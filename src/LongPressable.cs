@@ -41,6 +41,9 @@ public class LongPressable : IInputModule
 
     private bool mLongPressFailed;
 
+    // Set when moving too far has already fired the cancel callback of this press.
+    private bool mCancelFired;
+
     public float dragToleranceFactorForNextLongPress = 1f;
 
     /// <summary>
@@ -301,7 +304,7 @@ public class LongPressable : IInputModule
     private void OnInputEnded()
     {
         // Exactly one of cancel or input-end fires, depending on whether the press had triggered.
-        if (this.callbackCancel != null && !this.mTriggered)
+        if (this.callbackCancel != null && !this.mTriggered && !this.mCancelFired)
         {
             this.callbackCancel();
         }
@@ -313,6 +316,7 @@ public class LongPressable : IInputModule
         this.mTimer = 0f;
         this.dragToleranceFactorForNextLongPress = 1f;
         this.mTriggered = false;
+        this.mCancelFired = false;
         this.mLongPressAllowed = true;
         this.mTouchId = -1;
         this.RemoveIndicator();
@@ -340,11 +344,11 @@ public class LongPressable : IInputModule
         }
         else
         {
-            // Cancel can fire here and again from OnInputEnded, since mTriggered is still false at
-            // release.
+            // Cancel fires here once; OnInputEnded then skips it for this press.
             if (this.callbackCancel != null)
             {
                 this.callbackCancel();
+                this.mCancelFired = true;
             }
             this.mLongPressFailed = true;
             this.RemoveIndicator();

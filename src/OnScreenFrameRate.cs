@@ -88,7 +88,7 @@ public class OnScreenFrameRate : OnScreenWindow {
 			// preset highlights are red.
 			Application.targetFrameRate = mTmpUnlimitedFps ? -1 : mTargetFps;
 			rect.width = mTmpUnlimitedFps ? Screen.width / 5f : Screen.height / 2f;
-			rect.height = mTmpUnlimitedFps ? Screen.width / 5f : Screen.height / 3.5f;
+			rect.height = mTmpUnlimitedFps ? Screen.height / 5f : Screen.height / 3.5f;
 			mTargetFps = DEFAULT_TARGET_FPS;
 			mTmpTargetFps = DEFAULT_TARGET_FPS;
 			mUnlimitedFps = mTmpUnlimitedFps;

@@ -66,9 +66,9 @@ public class OnScreenInputModule : GamepadUIBaseInputHandler {
 				if (mGamePadIndexToInitialClaimee.ContainsKey(gamepad.GetIndex()))
 				{
 					// Remembers the handler that owned the pad before this module took it.
-					mGamePadIndexToInitialClaimee[gamepad.GetIndex()] = gamepad.GetClaimee();
+					mGamePadIndexToInitialClaimee[gamepad.GetIndex()] = claimee;
 				} else {
-					mGamePadIndexToInitialClaimee.Add (gamepad.GetIndex(), gamepad.GetClaimee());
+					mGamePadIndexToInitialClaimee.Add (gamepad.GetIndex(), claimee);
 				}
 
 				// Takes the pad from its current owner instead of claiming it directly, because a

@@ -131,6 +131,7 @@ public class OnScreenLog : OnScreenWindow
     protected override void OnDestroy()
     {
         Application.logMessageReceived -= OnLogMessageReceived;
+        base.OnDestroy();
     }
 
     private void OnLogMessageReceived(string message, string stackTrace, LogType type)

@@ -709,7 +709,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         }
 
         if (mScrollCamera)
-            ApplyCameraScrolling(screenPosition, mInputStart, overrideMovement : true, limitCamera : true);
+            ApplyCameraScrolling(screenPosition, mInputStart, scrollUpwards : true, zoomOutAtBottomEdge : true);
 
         mLastScreenPosition = Camera.main.WorldToScreenPoint(transform.position);
         RecalculateColliderSize();
@@ -918,7 +918,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             }
         }
 
-        pos = ClampInScreenBounds(pos, clampLeft : true, clampRight : true);
+        pos = ClampInScreenBounds(pos, clampHorizontal : true);
         return pos;
     }
 

@@ -12,6 +12,7 @@ public class PlaySheepValue : SheepValue {
 	
 	public override void setValue(float newValue)
 	{		
+		float oldValue = _value;
 		// Play never falls below -60.
 		_value = Mathf.Clamp(newValue, -60, 100);
 
@@ -22,7 +23,7 @@ public class PlaySheepValue : SheepValue {
 
 		moodChange = 0;
 		
-		if(_value < newValue && _value < -50) {
+		if(oldValue < newValue && oldValue < -50) {
 			moodChange = MAX_MOOD_CHANGE;
 		}
 	}

@@ -373,7 +373,7 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 			// The bubble aims at a point 20% up the page, centred horizontally, converted to
 			// screen space.
 			Vector3 screenTarget = GlobalGameObjects.UICamera.WorldToScreenPoint(gameObject.transform.position + new Vector3(mPopupSize.x * 0.5f, mPopupSize.y * 0.2f, 0f));
-			PopupSpeechbubble.PlaceOnTarget(gameObject3, size, screenTarget);
+			PopupSpeechbubble.PlaceOnTarget(gameObject3, size, screenTarget, 0.0f, true, true);
 		}
 		SetUILayerForChildren(gameObject);
 		return page;

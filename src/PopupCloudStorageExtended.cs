@@ -229,7 +229,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		}
 		// Outside the menu, the scale also multiplies by the available UI height, so the popup
 		// shrinks when the UI has less room.
-		float popupScale = (popup.isMainmenu ? (densityScale * 0.9f) : (Config.GetAvailableScreenHeight(uiOnly: true) * densityScale * 0.9f));
+		float popupScale = (popup.isMainmenu ? (densityScale * 0.9f) : (Config.GetAvailableScreenHeight(checkAdVisibility: true) * densityScale * 0.9f));
 		Vector2 snapshotBoxSize = new Vector2(popupSize.x * 0.42f, popupSize.y * 0.53f);
 		popup.mSnapshotBoxSize = snapshotBoxSize;
 		popup.mMaxDataScale = float.MaxValue;
@@ -289,7 +289,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		}
 		else
 		{
-			float adHeight = Config.GetAdHeight(uiOnly: true);
+			float adHeight = Config.GetAdHeight(checkAdVisibility: true);
 			// Outside the menu, the ad height is removed before centring, so the popup sits in the
 			// middle of the area left above it.
 			position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, ((float)Screen.height - adHeight) * 0.5f, 1f));
@@ -380,11 +380,11 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		headline.layer = root.gameObject.layer;
 		if (closable)
 		{
-			StretchBox backBox = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundBack(), PopupConfiguration.PopupBackgroundMaterial(), small: false);
+			StretchBox backBox = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundBack(), PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: false);
 			backBox.gameObject.transform.parent = root.transform;
 			backBox.gameObject.layer = root.gameObject.layer;
 			Sprite sprite = PopupConfiguration.SettingsBackgroundFront();
-			StretchBox frontBox = new StretchBox(size.x, size.y, border, sprite, PopupConfiguration.PopupBackgroundMaterial(), small: false);
+			StretchBox frontBox = new StretchBox(size.x, size.y, border, sprite, PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: false);
 			frontBox.gameObject.transform.parent = root.transform;
 			frontBox.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.02f);
 			frontBox.gameObject.layer = root.gameObject.layer;
@@ -392,8 +392,8 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		}
 		else
 		{
-			StretchBox background = new StretchBox(size.x, size.y, border, PopupConfiguration.PopupBackgroundSprite(), PopupConfiguration.PopupBackgroundMaterial(), small: false);
-			StretchBox overlay = new StretchBox(size.x, size.y, border, PopupConfiguration.PopupBackgroundOverlaySprite(), PopupConfiguration.PopupBackgroundMaterial(), small: false);
+			StretchBox background = new StretchBox(size.x, size.y, border, PopupConfiguration.PopupBackgroundSprite(), PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: false);
+			StretchBox overlay = new StretchBox(size.x, size.y, border, PopupConfiguration.PopupBackgroundOverlaySprite(), PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: false);
 			overlay.SetColor(PopupConfiguration.PopupBackgroundOverlayColor());
 			overlay.gameObject.transform.parent = background.gameObject.transform;
 			overlay.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.005f);
@@ -409,7 +409,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 	private static GameObject CreateToggleBox(Vector2 boxSize, Vector2 toggleSize, float border, PopupCloudStorageExtended popup)
 	{
 		GameObject root = new GameObject("ToggleBox");
-		StretchBox background = new StretchBox(boxSize.x, boxSize.y, border, PopupConfiguration.SettingsSliderBackground(), PopupConfiguration.PopupBackgroundMaterial(), small: true);
+		StretchBox background = new StretchBox(boxSize.x, boxSize.y, border, PopupConfiguration.SettingsSliderBackground(), PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: true);
 		background.gameObject.transform.parent = root.transform;
 		background.SetColor(new Color(0.99607843f, 0.99607843f, 0.85490197f, 1f));
 		// Before the popup has been shown once, the switch is drawn as on, matching the default
@@ -424,7 +424,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		string text = Language.Get("T_NOTIFICATION_OFF");
 		popup.textBoxOff.Alignment = CCText.AlignmentMode.Right;
 		popup.textBoxOff.Text = Language.Get(text);
-		BitmapManager.SetupMaterial(popup.textBoxOff, offMaterial, flip: false);
+		BitmapManager.SetupMaterial(popup.textBoxOff, offMaterial, createInstance: false);
 		popup.textBoxOff.Color = Constant.Color.white;
 		// Each text gets the width of half the box minus half the toggle. Both labels fit into the
 		// same space.
@@ -441,7 +441,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		text = Language.Get("T_NOTIFICATION_ON");
 		popup.textBoxOn.Alignment = CCText.AlignmentMode.Left;
 		popup.textBoxOn.Text = Language.Get(text);
-		BitmapManager.SetupMaterial(popup.textBoxOn, onMaterial, flip: false);
+		BitmapManager.SetupMaterial(popup.textBoxOn, onMaterial, createInstance: false);
 		popup.textBoxOn.Color = Constant.Color.white;
 		Popup.FitTextBoxInSpace(popup.textBoxOn, textWidth, height, FONT_SIZE_TEXT);
 		popup.textBoxOn.LineHeight = 1.075f;
@@ -639,11 +639,11 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 	{
 		GameObject root = new GameObject("SnapshotBox");
 		Sprite sprite = PopupConfiguration.SettingsSliderBackground();
-		StretchBox background = new StretchBox(size.x, size.y, border, sprite, PopupConfiguration.PopupBackgroundMaterial(), small: true);
+		StretchBox background = new StretchBox(size.x, size.y, border, sprite, PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: true);
 		background.gameObject.transform.parent = root.transform;
 		background.SetColor(new Color(1f, 1f, 1f, 1f));
 		Sprite overlaySprite = PopupConfiguration.SettingsSliderBackground();
-		StretchBox overlay = new StretchBox(size.x, size.y, border, overlaySprite, PopupConfiguration.PopupBackgroundMaterial(), small: true);
+		StretchBox overlay = new StretchBox(size.x, size.y, border, overlaySprite, PopupConfiguration.PopupBackgroundMaterial(), createNewMaterialInstance: true);
 		overlay.gameObject.transform.parent = root.transform;
 		overlay.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.2f);
 		overlay.SetColor(new Color(1f, 1f, 1f, 0f));
@@ -828,7 +828,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		GameObject root = new GameObject("Button");
 		root.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, 0f);
 		Sprite sprite = PopupConfiguration.SettingsProgressbarThumb();
-		StretchBox buttonBox = new StretchBox(buttonSize.x, buttonSize.y, 0.185f, sprite, material, small: false);
+		StretchBox buttonBox = new StretchBox(buttonSize.x, buttonSize.y, 0.185f, sprite, material, createNewMaterialInstance: false);
 		buttonBox.gameObject.transform.parent = root.transform;
 		buttonBox.gameObject.transform.localPosition = new Vector3(-buttonSize.x * 0.5f, (0f - buttonSize.y) * 0.53f, 0f);
 		GameObject labelObject = new GameObject("Label");
@@ -923,14 +923,14 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		GameObject root = new GameObject("Popup_CloudStorageResolve");
 		float border = PopupConfiguration.StretchBoxBorderSize() * size.x;
 		Sprite sp = PopupConfiguration.SpeechbubbleStretchbox();
-		StretchBox background = new StretchBox(size.x, size.y, border, sp, PopupConfiguration.EnvironmentTitleMaterial(), small: true);
+		StretchBox background = new StretchBox(size.x, size.y, border, sp, PopupConfiguration.EnvironmentTitleMaterial(), createNewMaterialInstance: true);
 		background.gameObject.transform.parent = root.transform;
 		GameObject textCarrier = new GameObject("TextboxCarrier");
 		CCText textBox = textCarrier.AddComponent<CCText>();
 		textBox.transform.parent = root.transform;
 		textBox.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		textBox.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
-		Popup.SetUpTextBox(textBox, text, GlobalGameObjects.PopupProvider.materialText, merge: false);
+		Popup.SetUpTextBox(textBox, text, GlobalGameObjects.PopupProvider.materialText, createMaterialInstance: false);
 		textBox.LineHeight = 1f;
 		Material material = new Material(GlobalGameObjects.PopupProvider.materialSpeechBubble);
 		textBox.GetComponent<Renderer>().material = material;
@@ -1030,14 +1030,14 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 					{
 						GlobalGameObjects.CloudStorageManager.SetManualSynchronizationFlag(CloudStorageManager.ManualSyncFlag.Upload);
 					}
-					GlobalGameObjects.CloudStorageManager.OpenPopup(soundOnAppear: true, skipDownload: false);
+					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: false);
 				},
 				CallbackCancel = delegate
 				{
 					GlobalGameObjects.CloudStorageManager.SetManualSynchronizationFlag(CloudStorageManager.ManualSyncFlag.None);
 					// Cancelling clears the manual flag. In a local conflict, the reopened popup
 					// skips the download.
-					GlobalGameObjects.CloudStorageManager.OpenPopup(soundOnAppear: true, skipDownload: conflictType == CloudStorageManager.ConflictType.Local);
+					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: conflictType == CloudStorageManager.ConflictType.Local);
 				}
 			});
 			Popup.RemovePopup(base.gameObject);
@@ -1066,12 +1066,12 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 					{
 						GlobalGameObjects.CloudStorageManager.SetManualSynchronizationFlag(CloudStorageManager.ManualSyncFlag.Download);
 					}
-					GlobalGameObjects.CloudStorageManager.OpenPopup(soundOnAppear: true, skipDownload: false);
+					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: false);
 				},
 				CallbackCancel = delegate
 				{
 					GlobalGameObjects.CloudStorageManager.SetManualSynchronizationFlag(CloudStorageManager.ManualSyncFlag.None);
-					GlobalGameObjects.CloudStorageManager.OpenPopup(soundOnAppear: true, skipDownload: conflictType == CloudStorageManager.ConflictType.Local);
+					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: conflictType == CloudStorageManager.ConflictType.Local);
 				}
 			});
 			Popup.RemovePopup(base.gameObject);

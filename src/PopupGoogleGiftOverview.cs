@@ -286,7 +286,7 @@ public partial class PopupGoogleGiftOverview : Popup
         var bgBack = new StretchBox(size.x,
         							size.y,
                                     border,
-                                    spriteGUI: PopupConfiguration.SettingsBackgroundBack(),
+                                    stretchBoxSprite: PopupConfiguration.SettingsBackgroundBack(),
                                     material: PopupConfiguration.PopupBackgroundMaterial());
         bgBack.gameObject.transform.parent = root.transform;
         bgBack.gameObject.layer = root.gameObject.layer;
@@ -313,10 +313,10 @@ public partial class PopupGoogleGiftOverview : Popup
         
         Vector4 backgroundColor = new Vector4(196f / 255f, 196f / 255f, 143f / 255f, 1.0f);
         Vector4 foregroundColor = Vector4.one;
-        scrollbar.Init(size, textLength, speed: 12000f, border: border,
-        			   spriteBack: PopupConfiguration.StatisticsScrollbarBack(), colorBack: backgroundColor,
-                       spriteFront: PopupConfiguration.StatisticsScollbarFront(), colorFront: foregroundColor,
-                       material: PopupConfiguration.SettingsProgressbarMaterial(),
+        scrollbar.Init(size, textLength, priority: 12000f, border: border,
+        			   backgroundSprite: PopupConfiguration.StatisticsScrollbarBack(), backColor: backgroundColor,
+                       thumbSprite: PopupConfiguration.StatisticsScollbarFront(), thumbColor: foregroundColor,
+                       mat: PopupConfiguration.SettingsProgressbarMaterial(),
                        callback: popup.ForceScroll);
                        
        return scrollbarGO;

@@ -350,35 +350,27 @@ public static class PopupQueue
 		public Action CallbackRemove;
 	}
 
+	/// <summary>
+	/// Shared by the quest popups: what the quest asks for, what it pays and how long it runs.
+	/// </summary>
 	public class PopupGemChallengeParametersCommon : PopupParameters
 	{
-	}
-
-	public class PopupAdventureParameters : PopupGemChallengeParametersCommon
-	{
+		public string Description;
+		public Sprite TargetIcon;
+		public Sprite OverlayIcon;
+		public Color OverlayColor = Color.white;
+		public int TargetAmount;
+		public int SolvedResourceAmount;
+		public int SolvedExpAmount;
+		public Sprite rewardIcon;
+		public Sprite rewardOverlayIcon;
+		public Color rewardOverlayColor = Color.white;
+		// A total of zero or less means the quest has no time limit.
+		public int secondsLeft;
+		public int secondsTotal;
 	}
 
 	public class PopupChallengeParameters : PopupGemChallengeParametersCommon
-	{
-	}
-
-	public class PopupCloudStorageExtendedParameters : PopupParameters
-	{
-	}
-
-	public class PopupCloudStorageParameters : PopupParameters
-	{
-	}
-
-	public class PopupDailyRewardParameters : PopupParameters
-	{
-	}
-
-	public class PopupEnvironmentSelectionParameters : PopupParameters
-	{
-	}
-
-	public class PopupExperienceParameters : PopupParameters
 	{
 	}
 
@@ -386,36 +378,10 @@ public static class PopupQueue
 	{
 	}
 
-	public class PopupGemsParameters : PopupParameters
+	public class PopupAdventureParameters : PopupGemChallengeParametersCommon
 	{
-	}
-
-	public class PopupGoogleAnalyticsParameters : PopupParameters
-	{
-	}
-
-	public class PopupGoogleGiftOverviewParameters : PopupParameters
-	{
-	}
-
-	public class PopupHelpBoardParameters : PopupParameters
-	{
-	}
-
-	public class PopupIncreasePastureParameters : PopupParameters
-	{
-	}
-
-	public class PopupInfoParameters : PopupParameters
-	{
-	}
-
-	public class PopupMissingResourcesParameters : PopupParameters
-	{
-	}
-
-	public class PopupNotificationsParameters : PopupParameters
-	{
+		public PopupAdventure.ShowType showType = PopupAdventure.ShowType.kShowAll;
+		public int startIndex = -1;
 	}
 
 	public class PopupOKParameters : PopupParameters
@@ -424,57 +390,13 @@ public static class PopupQueue
 
 	public class PopupOKTextParameters : PopupParameters
 	{
-	}
-
-	public class PopupPastureTooSmallParameters : PopupParameters
-	{
-	}
-
-	public class PopupResourceShopParameters : PopupParameters
-	{
-	}
-
-	public class PopupSettingsParameters : PopupParameters
-	{
-	}
-
-	public class PopupSocialRequestParameters : PopupParameters
-	{
-	}
-
-	public class PopupSpeechbubbleParameters : PopupParameters
-	{
-	}
-
-	public class PopupStatisticsParameters : PopupParameters
-	{
-	}
-
-	public class PopupStorageIncreaseParameters : PopupParameters
-	{
-	}
-
-	public class PopupTutorialBoardParameters : PopupParameters
-	{
-	}
-
-	public class PopupUnlockedEnvironmentParameters : PopupParameters
-	{
-	}
-
-	public class PopupVideoBalloonParameters : PopupParameters
-	{
+		public Vector2 size = Popup.DEFAULT_SIZE;
+		public float TextBoxHeight = 0.425f;
+		public CCText.HorizontalAnchorMode anchorHorizontal = CCText.HorizontalAnchorMode.Center;
+		public CCText.AlignmentMode align = CCText.AlignmentMode.Left;
 	}
 
 	public class PopupYesNoParameters : PopupParameters
-	{
-	}
-
-	public class PopupYesNoPriceParameters : PopupParameters
-	{
-	}
-
-	public class PopupYesNoPriceTextParameters : PopupParameters
 	{
 	}
 
@@ -482,7 +404,165 @@ public static class PopupQueue
 	{
 	}
 
+	public class PopupYesNoPriceParameters : PopupParameters
+	{
+		public ShopItem.CurrencyPrices[] Prices;
+	}
+
+	public class PopupYesNoPriceTextParameters : PopupParameters
+	{
+		public ShopItem.CurrencyPrices[] Prices;
+	}
+
+	public class PopupIncreasePastureParameters : PopupParameters
+	{
+		public int FlockSizeIncrease;
+		public ShopItem.CurrencyPrices[] Prices;
+	}
+
+	public class PopupPastureTooSmallParameters : PopupParameters
+	{
+		public int FlockSizeIncrease;
+		public ShopItem.CurrencyPrices[] Prices;
+		public Transform FollowedTransform;
+	}
+
+	public class PopupMissingResourcesParameters : PopupParameters
+	{
+		public int GemCost;
+		public ShopItem.CurrencyPrices[] MissingResources;
+	}
+
+	public class PopupGemsParameters : PopupParameters
+	{
+	}
+
+	public class PopupResourceShopParameters : PopupParameters
+	{
+		public Resource Resource;
+		// Runs when the shop closes.
+		public Action Callback;
+		// Grid cell of the gamepad cursor when the shop opens again.
+		public int cursorPosX;
+		public int cursorPosY;
+		public Dictionary<int, Vector2> cursorScreenPositions;
+	}
+
+	public class PopupStorageIncreaseParameters : PopupParameters
+	{
+		public Resource resourceType;
+		public ResourceInputHandler resourceInputHandler;
+	}
+
+	public class PopupSpeechbubbleParameters : PopupParameters
+	{
+		public string Description;
+		public bool faceLeft = true;
+		public bool arrowDown = true;
+		// Horizontal place of the bubble relative to the target, 0..1.
+		public float offsetPercentageX;
+		public string animationTrigger;
+	}
+
+	public class PopupTutorialBoardParameters : PopupParameters
+	{
+		public string Description;
+		public string AnimationName;
+	}
+
 	public class PoupupPressToContinueParameters : PopupParameters
 	{
+		public bool pauseSoundAndMusic;
+	}
+
+	public class PopupSettingsParameters : PopupParameters
+	{
+		public bool isMainmenu;
+	}
+
+	public class PopupInfoParameters : PopupParameters
+	{
+	}
+
+	public class PopupHelpBoardParameters : PopupParameters
+	{
+		public bool isMainMenu;
+	}
+
+	public class PopupNotificationsParameters : PopupParameters
+	{
+	}
+
+	public class PopupStatisticsParameters : PopupParameters
+	{
+	}
+
+	public class PopupCloudStorageParameters : PopupParameters
+	{
+		public bool firstStart;
+	}
+
+	public class PopupCloudStorageExtendedParameters : PopupParameters
+	{
+		public CloudStorageManager.ConflictType conflictType;
+		public SnapshotData local;
+		public SnapshotData remote;
+		public bool hasUnresolvedConflict;
+	}
+
+	public class PopupGoogleAnalyticsParameters : PopupParameters
+	{
+	}
+
+	public class PopupGoogleGiftOverviewParameters : PopupParameters
+	{
+		public Queue<RequestHandlerQueueItem> Queue;
+	}
+
+	public class PopupSocialRequestParameters : PopupParameters
+	{
+		public int woolAmount;
+		public int woodAmount;
+		public int petalAmount;
+		public int happyStarAmount;
+	}
+
+	public class PopupDailyRewardParameters : PopupParameters
+	{
+		public int maxDays;
+		public int consecutiveDay;
+		public int gemAmount;
+		public bool doubledReward;
+	}
+
+	public class PopupExperienceParameters : PopupParameters
+	{
+		public int lastSeenLevel;
+		public Action Callback;
+	}
+
+	public class PopupUnlockedEnvironmentParameters : PopupParameters
+	{
+		public Sprite environmentIcon;
+		public string environmentName;
+		public ShopItem.CurrencyPrices newPrice;
+		public ShopItem.CurrencyPrices oldPrice;
+		// Change from the base price in percent, e.g. -25.
+		public int percentage;
+		public Action successHandler;
+		public Action failureHandler;
+	}
+
+	public class PopupEnvironmentSelectionParameters : PopupParameters
+	{
+		public Sprite CategoryIcon;
+		public Sprite BackButton;
+		public Sprite ButtonBackground;
+		public Action Callback;
+	}
+
+	public class PopupVideoBalloonParameters : PopupParameters
+	{
+		public Sprite Spinner;
 	}
 }

@@ -98,7 +98,7 @@ public class PopupYesNo : PopupOK
 		}
 		else
 		{
-			buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(),(InputHandler.InputEndDelegate) null, buttonRoot.transform, 12000.0f, true, FONT_SIZE_TEXT);
+			buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(),(ButtonInputHandler.InputEndDelegate) null, buttonRoot.transform, 12000.0f, true, FONT_SIZE_TEXT);
 		}
 		buttonYes.transform.parent = buttonRoot.transform;
 		buttonYes.transform.localScale = Constant.Vector3.one * height / buttonYes.GetComponent<Renderer>().bounds.size.y;

@@ -6,7 +6,7 @@ using DarkTonic.MasterAudio;
 /// Holding the upper left shoulder starts a tail pull on a gamepad, and this registers it for the
 /// hint shown on screen.
 /// </summary>
-[RegisterButtonCombination("T_GAMEPAD_HINT_SHEEP_TAILSHOT", 1, GamePadButton.kButtonLeftShoulderUpper)]
+[RegisterButtonCombination("T_GAMEPAD_HINT_SHEEP_TAILSHOT", 1, (int)GamePadButton.kButtonLeftShoulderUpper)]
 public class PullTail : IInputModule {
 
     /// <summary>

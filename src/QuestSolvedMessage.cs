@@ -196,7 +196,7 @@ public class QuestSolvedMessage : IMessageType, ISaveGameObserver
 	/// </summary>
 	private void OnBalloonTapped()
 	{
-		GlobalGameObjects.ChallengeController.DestroyBalloon(challenge.GetType().ToString());
+		GlobalGameObjects.ChallengeController.DestroyBalloon(challenge.GetType().ToString(), true);
 		mChallengeBalloon.OnBalloonTapped -= OnBalloonTapped;
 		mChallengeBalloon = null;
 	}
@@ -286,7 +286,7 @@ public class QuestSolvedMessage : IMessageType, ISaveGameObserver
 			mChallengeBalloon.OnBalloonTapped -= OnBalloonTapped;
 		}
 		// The balloon is destroyed when fading starts, whether it was tapped or not.
-		GlobalGameObjects.ChallengeController.DestroyBalloon(challenge.GetType().ToString());
+		GlobalGameObjects.ChallengeController.DestroyBalloon(challenge.GetType().ToString(), true);
 
 		float t = 0.0f;
 		float duration = 0.3f;

@@ -35,10 +35,10 @@ public class ResourceManager : MonoBehaviour, ISavegameSerializeable
 
 	public event ResourceChanged OnResourceChanged;
 
-	private Dictionary<Resource, int> mAmounts = new Dictionary<Resource, int>(new ResourceComparer());
-	private Dictionary<Resource, int> mMax = new Dictionary<Resource, int>(new ResourceComparer());
-	private Dictionary<Resource, int> mTemporary = new Dictionary<Resource, int>(new ResourceComparer());
-	private Dictionary<Resource, int> mTiers = new Dictionary<Resource, int>(new ResourceComparer());
+	private Dictionary<Resource, int> mAmounts = new Dictionary<Resource, int>();
+	private Dictionary<Resource, int> mMax = new Dictionary<Resource, int>();
+	private Dictionary<Resource, int> mTemporary = new Dictionary<Resource, int>();
+	private Dictionary<Resource, int> mTiers = new Dictionary<Resource, int>();
 
 	public ResourceManager()
 	{

@@ -6,7 +6,6 @@ public class SheepTargetProp : Prop
 	[SerializeField]
 	public TextAsset UseActionScript;
 	
-	[HideInInspector]
 	public Type UseAction
 	{
 		get

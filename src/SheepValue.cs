@@ -114,10 +114,10 @@ public class SheepValue {
 		
 		//optimiere valueChangeOverTimeTarget
 		if(valueChangeOverTime < valueChangeOverTimeTarget) {
-			valueChangeOverTime = Mathf.Min(valueChangeOverTime + dt * valueChangeOverTimeTarget / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
+			valueChangeOverTime = Mathf.Min(valueChangeOverTime + dt * Mathf.Abs(valueChangeOverTimeTarget) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
 		}
 		else if(valueChangeOverTime > valueChangeOverTimeTarget) {
-			valueChangeOverTime = Mathf.Max(valueChangeOverTime + dt * valueChangeOverTimeTarget / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
+			valueChangeOverTime = Mathf.Max(valueChangeOverTime - dt * Mathf.Abs(valueChangeOverTimeTarget) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
 		}
 	}
 

@@ -587,7 +587,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 			currentItemSelectionInputHandler.GetSubCategory(_mCurrentlySelectedShopItemIndex + currentItemSelectionInputHandler.GetSubCategoryAmount()).AddHighlight();
 			if (currentItemSelectionInputHandler.CategoryShopItems.Length > 0)
 			{
-				currentItemSelectionInputHandler.ShowItem(ItemEnum.PlaceHolder, arrow: false, currentItemSelectionInputHandler.GetSubCategoryAmount() + _mCurrentlySelectedShopItemIndex);
+				currentItemSelectionInputHandler.ShowItem(ItemEnum.PlaceHolder, showHighlight: false, currentItemSelectionInputHandler.GetSubCategoryAmount() + _mCurrentlySelectedShopItemIndex);
 			}
 		}
 		else

@@ -31,6 +31,12 @@ public class StateMove : ISheepState
     public float maxSqrDistanceToTarget = 0.01f;
 
     private SheepMover mSheepMover;
+    private float mWalkSpeed = SheepMover.MOVEMENT_SPEED_DEFAULT;
+
+    public void SetWalkSpeed(float speed)
+    {
+        mWalkSpeed = speed;
+    }
 
     private float xMin = 0f;
     private float xMax = 0f;
@@ -73,9 +79,8 @@ public class StateMove : ISheepState
             result.Normalize();
             if (clamp)
             {
-                // Random.Range with two ints excludes the upper bound, so this always scales by
-                // exactly 1: a short step back toward the bounds.
-                result *= (float)Random.Range(1, 2);
+                // A short step of 1 to 2 units back toward the bounds.
+                result *= Random.Range(1f, 2f);
             }
             else
             {
@@ -95,6 +100,7 @@ public class StateMove : ISheepState
     protected override void BeginState(ISheepState previousState)
     {
         mSheepMover = GetComponent<SheepMover>();
+        mSheepMover.speed = mWalkSpeed;
         mSheepEventController = GetComponent<SheepEventController>();
         mSheepEventController.OnCollisionUpdate += OnCollisionUpdate;
         mLastSecondsCollisions = new List<CollisionHelper>();
@@ -188,6 +194,7 @@ public class StateMove : ISheepState
         SheepMover sheepMover = GetComponent<SheepMover>();
         sheepMover.StopMovement();
         sheepMover.ResetTarget();
+        sheepMover.speed = SheepMover.MOVEMENT_SPEED_DEFAULT;
 
         if (mSheepEventController != null)
         {

@@ -121,7 +121,6 @@ public class StateUseFountainStart : TargetState
         mFlockSheep.water.value += addWater * 10;
         
         mSoundTimer -= Time.deltaTime;
-        // The timer is not reset, so once it hits zero the sound is requested every frame after.
         if (mSoundTimer <= 0.0f)
         {
             if (mFlockSheep.IsBaby())
@@ -132,6 +131,8 @@ public class StateUseFountainStart : TargetState
             {
                 GetComponent<SheepSoundController>().PlaySound(SheepSoundController.SheepSoundType.kFountainShrink, string.Empty);
             }
+            // Played once per visit.
+            mSoundTimer = float.MaxValue;
         }
 
         // spawn new sheep when finished

@@ -31,7 +31,7 @@ public class StateUseSledge : StateUseToy
 		
 		//Show right animation
 		WoolSizeController woolSizeController = GetComponent<WoolSizeController>();
-		if(woolSizeController.GetWoolSize() == WoolSize.kNaked)
+		if(woolSizeController.GetWoolSize() == WoolSizeController.WoolSize.kNaked)
 			mSheepAnimationController.PlayAnimation(Animations.FullSledgeNaked);
 		else
 			mSheepAnimationController.PlayAnimation(Animations.FullSledgeWool);

@@ -7,7 +7,10 @@ using UnityEngine;
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateWakeUp")]
 public class StateWakeUp : ISheepState
 {
-	public delegate void WokeUp();
+	/// <summary>
+	/// Called with the sheep's input handler once it is awake (e.g. to use an item on it).
+	/// </summary>
+	public delegate void WokeUp(InputHandler sheep);
 
 	public WokeUp OnWokeUp;
 
@@ -25,7 +28,7 @@ public class StateWakeUp : ISheepState
 
 		if (OnWokeUp != null)
 		{
-			OnWokeUp();
+			OnWokeUp(GetComponent<InputHandler>());
 		}
 
 		if (mTimer <= 0f)

@@ -153,7 +153,7 @@ public class TossableItem : DragAndTossable, INullableUnityObject, IHighlightReq
             item.UpdateChallenges(1, target);
             SaveGameObjectPool pool = GetComponent<SaveGameObjectPool>();
             // Pooled items go back to their pool instead of being destroyed.
-            if(pool != null && pool.type != ObjectPool.PoolType.kInvalid)
+            if(pool != null && pool.type != ObjectPool.ObjectType.kNone)
             {
                 ObjectPool.GetInstance().PoolObject(this.gameObject, pool.type, pool.variation, true);
             }
@@ -193,7 +193,7 @@ public class TossableItem : DragAndTossable, INullableUnityObject, IHighlightReq
 
     public HighlightProperties GetHighlightProperties()
     {
-        return new HighlightProperties(this.gameObject, highlightProperties, transform.position);
+        return new HighlightProperties(this.gameObject, highlightProperties, transform.position, false);
     }
 
     public void Reset()

@@ -125,7 +125,7 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 		}
 	}
 
-	public void EnqueueTutorial<T>(float delay) where T : Tutorial
+	public void EnqueueTutorial<T>(float delay = 0f) where T : Tutorial
 	{
 		EnqueueTutorial(typeof(T), null, delay);
 	}
