@@ -123,7 +123,7 @@ public class ActivateParticlesByValue : MonoBehaviour, IPoolable
         }
         while (particlesPlaying);
 
-        if (poolType == ObjectPool.ObjectType.kClone)
+        if (poolType == ObjectPool.ObjectType.kNone)
             Destroy(gameObject);
         else
             ObjectPool.GetInstance().PoolObject(gameObject, poolType, 0, true);

@@ -89,7 +89,7 @@ public class ChallengeGemBalloon : ChallengeBalloon
 		Vector2 ellipsis = new Vector2(balloonBounds.size.x * 0.25f, balloonBounds.size.y * 0.25f);
 		for (int i=0; i<amount; i++)
 		{
-			GameObject gemObject = new GameObject("gem" + 0);
+			GameObject gemObject = new GameObject("gem" + i);
 			gemObject.layer = gemLayer;
 			gemObject.transform.parent = mCarrier.transform;
 			gemObject.transform.localScale = Constant.Vector3.one * 0.45f * 1.5f;

@@ -119,9 +119,9 @@ public class DayController : MonoBehaviour, ISavegameSerializeable
                 break;
 
             if (sunRise)
-                nextValue = newValue > 0.25f ? nextValue - nextStepSize : nextValue + nextStepSize;
+                nextValue = newValue > targetValue ? nextValue - nextStepSize : nextValue + nextStepSize;
             else
-                nextValue = newValue > 0.25f ? nextValue + nextStepSize : nextValue - nextStepSize;
+                nextValue = newValue > targetValue ? nextValue + nextStepSize : nextValue - nextStepSize;
 
             nextStepSize *= 0.5f;
         }
@@ -361,8 +361,8 @@ public class DayController : MonoBehaviour, ISavegameSerializeable
 
     void UpdateStars(float value)
     {
-        mStarColor.a = value;
-        starMaterial.color = mStarColor;
+        // mStarColor keeps the material's own colour, which OnDestroy puts back.
+        starMaterial.color = new Color(mStarColor.r, mStarColor.g, mStarColor.b, value);
 
         if (!mStarContainer.activeSelf && value > 0)
         {

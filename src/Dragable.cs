@@ -154,7 +154,7 @@ public class Dragable : IInputModule{
         if (startedDraggingCallback != null) startedDraggingCallback();
 
         var screenPos = Camera.main.WorldToScreenPoint(transform.position);
-        PlaceablePropInputHandler placablePropInputHandler = PlaceablePropInputHandler.CreateObject(gameObject, OnDragAccepted, OnDragCanceled, OnDustBin, startScreenPos: screenPos);
+        PlaceablePropInputHandler placablePropInputHandler = PlaceablePropInputHandler.CreateObject(gameObject, OnDragAccepted, OnDragCanceled, OnDustBin, null, true, screenPosition: screenPos);
         // Positions the placement handler at the object's screen point first, so the saved offset
         // keeps the object from jumping under the finger.
         placablePropInputHandler.transform.position = placablePropInputHandler.GetTargetPosition(screenPos);

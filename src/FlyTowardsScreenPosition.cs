@@ -93,9 +93,8 @@ public class FlyTowardsScreenPosition : MonoBehaviour, ISavegameSerializeable
 		Vector3 motionOffset = new Vector3(Mathf.Cos(direction) * maxOffset, Mathf.Sin(direction) * maxOffset, 0f);
 		
 		transform.position	= Vector3.Lerp(mStartingPosition, mTargetPosition, mTimer) + motionOffset;
-		// This divides the normalised timer by the duration again, so with a duration below 1 the
-		// scale factor passes 1 before arrival.
-		transform.localScale= Vector3.Lerp(mStartScale, isInHud ? mStartScale * 0.05f : Constant.Vector3.one * 0.2f, isInHud ? mTimer / mDuration : (mTimer * mTimer) / (mDuration * mDuration)); 
+		// The timer is already normalised by the duration, so the scale reaches its end on arrival.
+		transform.localScale= Vector3.Lerp(mStartScale, isInHud ? mStartScale * 0.05f : Constant.Vector3.one * 0.2f, isInHud ? mTimer : mTimer * mTimer); 
 
 		if (mShadow != null)
 		{

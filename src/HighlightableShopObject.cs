@@ -195,7 +195,7 @@ public abstract class HighlightableShopObject : MonoBehaviour
 			child.localPosition = child.localPosition / mHighlightEffect.transform.localScale.x;
 			// Keeps corner sprites a fixed world size; skipped when the scale is zero to avoid
 			// dividing by it.
-			if( transform.lossyScale.x > 0f )
+			if( transform.lossyScale.y > 0f )
 			{
 				child.localScale = Constant.Vector3.one * 0.25f / transform.lossyScale.y;
 			}

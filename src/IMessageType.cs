@@ -76,7 +76,7 @@ public abstract class IMessageType : MonoBehaviour {
 
         background.RecalculateMesh();
 
-        Vector3 targetPos = GlobalGameObjects.ExperienceDisplay.GetTargetPosition();
+        Vector3 targetPos = GlobalGameObjects.ExperienceDisplay.GetTargetPosition(false);
         // Places the message just below the experience display: half the background height plus
         // 0.1 further down.
         targetPos.y -= background.gameObject.GetComponent<Renderer>().bounds.extents.y + 0.1f;

@@ -711,7 +711,7 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
         {
             var screenHeight = ScreenHelper.GetScreenWorldHeight();
             var scaleRatio = (Screen.height - Config.GetAdHeight());
-            var categoryHeight = ItemSelectionInputHandler.SHOP_ITEM_EDGE_LENGTH * GlobalGameObjects.ShopHud.GetShopWidth() / screenHeight * scaleRatio;
+            var categoryHeight = ItemSelectionInputHandler.SHOP_ITEM_EDGE_LENGTH * GlobalGameObjects.ShopHud.GetShopWidth() * 0.9f / screenHeight * scaleRatio;
             var categoryOffset = ItemSelectionInputHandler.SHOP_ITEM_OFFSET * GlobalGameObjects.ShopHud.GetShopWidth() / screenHeight*scaleRatio;
             var yPosition = scaleRatio / screenHeight * (itemSelectionWrapper.transform.localPosition.y - mHeightOfShownItems);
             // Same mapping as in GetCurrentShopItem, but categoryOffset is added instead of
@@ -810,7 +810,7 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
         float scrollUpTo = GetHighestScrollPosition()-GetLowestScrollPosition();
         // Spreads the scroll range evenly over the object indices, so the last object maps to the
         // end of the range. This divides by zero when there is exactly one object in total.
-        float scrollUpBy = (scrollUpTo+mMinScrollOffsetBorder)/(GetSubCategoryAmount() + CategoryShopItems.Length-1);
+        float scrollUpBy = (scrollUpTo+mMinScrollOffsetBorder)/Mathf.Max(GetSubCategoryAmount() + CategoryShopItems.Length-1, 1);
 
         float newPosY = shopObjectIndex * scrollUpBy;
         float yOffset = mInputAreaHeight;

@@ -589,7 +589,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
                             ColorizableObject[] colorials = coll.GetComponentsInChildren<ColorizableObject>();
                             for (int i = 0; i < colorials.Length; i++)
                             {
-                                colorials[i].SetShadow(gameObject, Constant.Color.white * 0.5f);
+                                colorials[i].SetShadow(gameObject, Constant.Color.white * 0.5f, 1.0f);
                                 colorials[i].UpdateColor(true);
                             }
                         }
@@ -621,7 +621,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
                     ColorizableObject[] colorials = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
                     for (int j = 0; j < colorials.Length; j++)
                     {
-                        colorials[j].SetShadow(gameObject, Constant.Color.white);
+                        colorials[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
                         colorials[j].UpdateColor(true);
                     }
                 }
@@ -1203,7 +1203,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
                 ColorizableObject[] colorials = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
                 for (int j = 0; j < colorials.Length; j++)
                 {
-                    colorials[j].SetShadow(gameObject, Constant.Color.white);
+                    colorials[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
                     colorials[j].UpdateColor(true);
                 }
                 mConsumablesInRange.RemoveAt(i);

@@ -63,7 +63,7 @@ public class PopupCloudStorage : Popup
 		mPopup.screenPosition = param.Target.transform.position;
 		mPopup.mPauseGame = param.ShouldPause;
 		mPopup.mBlockInputs = true;
-		mPopup.backbuttonCallback += param.CallbackClose;
+		mPopup.mCancelCallback += param.CallbackClose;
 		mPopup.firstStart = param.firstStart;
 		Vector2 boxSize = new Vector2(vector.x * 0.8f, vector.y * 0.225f);
 		GameObject gameObject2 = CreateToggleBox(boxSize, new Vector2(0.5f, boxSize.y * 0.5f), FONT_SIZE_TEXT, mPopup);

@@ -63,6 +63,10 @@ public class PopupGems : Popup {
     }
 
     public override void ClosePopup() {
+        // The cancel callback fires once, on the first close.
+        bool firstClose = !mClosed;
         RemovePopup(gameObject);
+        if (firstClose && mCancelCallback != null)
+            mCancelCallback();
     }
 }

@@ -118,7 +118,7 @@ public class PopupGoogleAnalytics : PopupYesNoText {
         GameObject buttonRight = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttons.transform, 12000f, true, FONT_SIZE_TEXT);
         buttonRight.transform.parent = buttons.transform;
         buttonRight.transform.localScale = Constant.Vector3.one * height / buttonRight.GetComponent<Renderer>().bounds.size.y;
-        buttonRight.transform.localPosition = new Vector3(popupSize.x * 0.5f - buttonLeft.GetComponent<Renderer>().bounds.extents.x - borderWidth, 0, -1);
+        buttonRight.transform.localPosition = new Vector3(popupSize.x * 0.5f - buttonRight.GetComponent<Renderer>().bounds.extents.x - borderWidth, 0, -1);
 
         defaultInputHandler = buttonRight.GetComponent<InputHandler>();
 

@@ -52,7 +52,7 @@ public class PopupNotifications : Popup {
         popupScript.screenPosition = param.Target.transform.position;
         popupScript.mPauseGame = param.ShouldPause;
         popupScript.mBlockInputs = true;
-        popupScript.backbuttonCallback += param.CallbackClose;
+        popupScript.mCancelCallback += param.CallbackClose;
 
         float buttonSize = borderDistance;
 

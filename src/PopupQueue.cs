@@ -508,6 +508,8 @@ public static class PopupQueue
 		public SnapshotData local;
 		public SnapshotData remote;
 		public bool hasUnresolvedConflict;
+		// This popup hands itself to its close callback.
+		public new Action<PopupCloudStorageExtended> CallbackClose;
 	}
 
 	public class PopupGoogleAnalyticsParameters : PopupParameters
@@ -521,10 +523,11 @@ public static class PopupQueue
 
 	public class PopupSocialRequestParameters : PopupParameters
 	{
-		public int woolAmount;
-		public int woodAmount;
-		public int petalAmount;
-		public int happyStarAmount;
+		// Amounts preset in the pickers (the request carries one byte per resource).
+		public byte woolAmount;
+		public byte woodAmount;
+		public byte petalAmount;
+		public byte happyStarAmount;
 	}
 
 	public class PopupDailyRewardParameters : PopupParameters
@@ -537,7 +540,7 @@ public static class PopupQueue
 
 	public class PopupExperienceParameters : PopupParameters
 	{
-		public int lastSeenLevel;
+		public float lastSeenLevel;
 		public Action Callback;
 	}
 

@@ -117,7 +117,7 @@ public class PopupStatistics : Popup
     mPopup.screenPosition = param.Target.transform.position;
     mPopup.mPauseGame = param.ShouldPause;
     mPopup.mBlockInputs = true;
-    mPopup.backbuttonCallback += param.CallbackClose;
+    mPopup.mCancelCallback += param.CallbackClose;
     mPopup.mStatistics = GlobalGameObjects.StatisticsManager.savedStatistics;
     mPopup.mTextMaterialLight = BitmapManager.GetMaterial(PopupConfiguration.StatisticsTextLight());
     mPopup.mTextMaterialDark = BitmapManager.GetMaterial(PopupConfiguration.StatisticsTextDark());
@@ -387,12 +387,12 @@ public class PopupStatistics : Popup
         if(streifen % 2 != 0 && color2 != null)
         {
           goText = CreateText(text, color2);
-          goNumber = CreateText(number, color2);
+          goNumber = CreateText(number, numberColor2 != null ? numberColor2 : color2);
         }
         else
         {
           goText = CreateText(text, color); 
-          goNumber = CreateText(number, color); 
+          goNumber = CreateText(number, numberColor); 
         }
 
         float scale = FONT_SIZE_TEXT;

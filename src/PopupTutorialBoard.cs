@@ -104,7 +104,7 @@ public class PopupTutorialBoard : Popup
 		iBuildingDescription.Width = 20.0f;
 		SetUpTextBox(iBuildingDescription, text, GlobalGameObjects.PopupProvider.materialTutorialBoard, false);	
 		iBuildingDescription.LineHeight = 1.0f;	
-		FitTextBoxInSpace(iBuildingDescription, iBackground.width * 0.85f, iBackground.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
+		FitTextBoxInSpace(iBuildingDescription, iBackground.width * 0.85f, iBackground.height * DEFAULT_CLIPPING_HEIGHT, FONT_SIZE_TEXT);
 
 		// Text longer than one line gets a background 1.5 times taller, 0.2 to 0.3, then the box
 		// is placed again and the text refitted.
@@ -113,7 +113,7 @@ public class PopupTutorialBoard : Popup
 			iBackgroundHeight *= 1.5f;
 			iBackground.SetSize(iBackground.width, iBackgroundHeight);
 			iBackground.gameObject.transform.localPosition = new Vector3(-iHeight, iHeight * 0.645f - iBackgroundHeight * 0.5f, 0.0f);
-			FitTextBoxInSpace(iBuildingDescription, iBackground.width * 0.85f, iBackground.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
+			FitTextBoxInSpace(iBuildingDescription, iBackground.width * 0.85f, iBackground.height * DEFAULT_CLIPPING_HEIGHT, FONT_SIZE_TEXT);
 			iBuildingDescription.transform.localPosition = new Vector3(0.0f, iHeight * 0.645f, -0.15f);
 		}
 

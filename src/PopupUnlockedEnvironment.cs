@@ -130,14 +130,10 @@ public class PopupUnlockedEnvironment : Popup
         CreateDescriptionText(obj.transform, galrerel.Language.Get(param.percentage==0 ? "T_SCENARIO_POPUP_QUESTION" : "T_SCENARIO_POPUP_QUESTION_DISCOUNT") ,
             PopupConfiguration.UnlockedEnvironmentParams().textOffset, PopupConfiguration.UnlockedEnvironmentParams().textSize);
         
-        // The no-discount offset replaces newPriceOffset before CreateNewPrice reads it, so the
-        // single price sits where the pair would otherwise be.
-        if (param.percentage == 0)
-        {
-            PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset =
-                PopupConfiguration.UnlockedEnvironmentParams().newPriceOffsetNoDiscount;
-        }
-        CreateNewPrice(obj.transform, param.newPrice.resource, param.newPrice.amount);
+        // Without a discount the single price sits where the pair would otherwise be; the shared
+        // config keeps both offsets.
+        Vector2 newPriceOffset = param.percentage == 0 ? PopupConfiguration.UnlockedEnvironmentParams().newPriceOffsetNoDiscount : PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset;
+        CreateNewPrice(obj.transform, param.newPrice.resource, param.newPrice.amount, newPriceOffset);
         
         // Any non-zero percentage, including a negative one, adds the struck-out old price and the
         // sale badge.
@@ -181,7 +177,7 @@ public class PopupUnlockedEnvironment : Popup
         return popup;
     }
 
-    private static void CreateNewPrice(Transform parent, Resource resource, int amount)
+    private static void CreateNewPrice(Transform parent, Resource resource, int amount, Vector2 offset)
     {
         // The resource must have an entry in resourceGraphics. FirstOrDefault yields null
         // otherwise, and the accesses below would throw.
@@ -219,7 +215,7 @@ public class PopupUnlockedEnvironment : Popup
         // The group is placed and rotated only after all its children are attached, so everything
         // inside tilts together by pricesRotation.
         newPriceObj.transform.localPosition =
-            new Vector3(PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset.x, PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset.y, -0.1f);
+            new Vector3(offset.x, offset.y, -0.1f);
         newPriceObj.transform.Rotate(new Vector3(0,0,
             PopupConfiguration.UnlockedEnvironmentParams().pricesRotation));
     }

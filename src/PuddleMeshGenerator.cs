@@ -459,7 +459,7 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 		Transform[] seedlings = null;
 		if (mSeedlingCarrier != null)
 		{
-			seedlings = mSeedlingCarrier.GetComponentsInChildren<Transform>().Where(x => x != mSeedlingCarrier).ToArray();
+			seedlings = mSeedlingCarrier.GetComponentsInChildren<Transform>().Where(x => x != mSeedlingCarrier.transform).ToArray();
 		}
 		
 		while (timer < duration)
@@ -610,7 +610,7 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 	{
 		mRemovingSeedlings = true;
 		float timer = 0;
-		Transform[] seedlings = mSeedlingCarrier.GetComponentsInChildren<Transform>().Where(x => x != mSeedlingCarrier).ToArray();
+		Transform[] seedlings = mSeedlingCarrier.GetComponentsInChildren<Transform>().Where(x => x != mSeedlingCarrier.transform).ToArray();
 
 		while (timer < duration)
 		{

@@ -96,7 +96,7 @@ public class RewardedVideoBalloon : BalloonModule
 		Vector2 maxItemOffset = new Vector2(spriteRendererBounds.size.x * 0.25f, spriteRendererBounds.size.y * 0.25f);
 		for (int i = 0; i < amount; ++i) 
 		{
-			GameObject item = new GameObject("gem" + 0);
+			GameObject item = new GameObject("gem" + i);
 			item.layer = layerId;
 			item.transform.parent = mCarrier.transform;
 			item.transform.localScale = Vector3.one * 0.45f * 1.5f;

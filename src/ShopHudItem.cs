@@ -189,12 +189,12 @@ public class ShopHudItem : HighlightableShopObject
 					Vector3 chestScale = GlobalGameObjects.ShopHud.GetChest ().transform.localScale;
 					Material textCurrencyPriceMaterial = mItemSelectionInputHandler.GetPriceTagMaterial (price.resource);
 					CCFont priceFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource (price.resource).priceFont;
-					Sprite backgroundBox = mShopHud.priceTagBackgroundBoxSmall;
+					Sprite priceTagBox = mShopHud.priceTagBackgroundBoxSmall;
 					Sprite backgroundBoxForeground = mShopHud.priceTagBackgroundBoxSmallForeground;
 					// The tile height grows by 0.9 of the scaled tag height, because the tag
 					// partly overlaps the frame. GetHeight reports this total for the layout.
-					mObjectHeight += chestScale.y * backgroundBox.bounds.size.y * 0.9f;
-					mPriceTagContainer = CreatePriceTagSingle (price, chestScale, counterRotation, this.transform, iconMaterial, textCurrencyPriceMaterial, priceFont, backgroundBox, backgroundBoxForeground);
+					mObjectHeight += chestScale.y * priceTagBox.bounds.size.y * 0.9f;
+					mPriceTagContainer = CreatePriceTagSingle (price, chestScale, counterRotation, this.transform, iconMaterial, textCurrencyPriceMaterial, priceFont, priceTagBox, backgroundBoxForeground);
 					break;
 				}
 			case 2: {
@@ -204,11 +204,11 @@ public class ShopHudItem : HighlightableShopObject
 					CCFont priceFont1 = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource (currencyPrices [0].resource).priceFont;
 					CCFont priceFont2 = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource (currencyPrices [1].resource).priceFont;
 
-					Sprite backgroundBox = mShopHud.priceTagBackgroundBoxBig;
+					Sprite priceTagBox = mShopHud.priceTagBackgroundBoxBig;
 					Sprite backgroundBoxFGUp = mShopHud.priceTagBackgroundBoxBigForegroundUpper;
 					Sprite backgroundBoxFGDown = mShopHud.priceTagBackgroundBoxBigForegroundLower;
-					mObjectHeight += chestScale.y * backgroundBox.bounds.size.y * 0.9f;
-					mPriceTagContainer = CreatePriceTagDouble (currencyPrices, chestScale, counterRotation, this.transform, iconMaterial, textCurrencyPriceMaterial1, textCurrencyPriceMaterial2, priceFont1, priceFont2, backgroundBox, backgroundBoxFGUp, backgroundBoxFGDown);
+					mObjectHeight += chestScale.y * priceTagBox.bounds.size.y * 0.9f;
+					mPriceTagContainer = CreatePriceTagDouble (currencyPrices, chestScale, counterRotation, this.transform, iconMaterial, textCurrencyPriceMaterial1, textCurrencyPriceMaterial2, priceFont1, priceFont2, priceTagBox, backgroundBoxFGUp, backgroundBoxFGDown);
 					break;
 				}
 			case 0: {
@@ -374,10 +374,10 @@ public class ShopHudItem : HighlightableShopObject
 			resourceIcon.transform.localPosition = new Vector3 ((counter % 2 == 0 ? 1 : -1) * (resourceIconSpriteRenderer.bounds.size.x / 2) / carrierScale, 0, 0);
 			priceCCText.transform.localPosition = new Vector3 ((counter % 2 == 0 ? -1 : 1) * (textDimensions.x / 2) / carrierScale, 0, -0.001f);
 
-			float scale = Helper.GetGlobalScaleForTransform (carrier.transform).x;
+			float globalScale = Helper.GetGlobalScaleForTransform (carrier.transform).x;
 			// The first entry is moved up by a quarter of the tag height and the second down by a
 			// quarter, so they fill the upper and lower halves.
-			carrier.transform.localPosition = Vector3.right * (totalWidth / 2) * scale * (counter % 2 == 0 ? 1 : -1) + Vector3.up * backgroundSize.y / 4 * (counter % 2 == 0 ? 1 : -1) + Vector3.back * 0.0001f;
+			carrier.transform.localPosition = Vector3.right * (totalWidth / 2) * globalScale * (counter % 2 == 0 ? 1 : -1) + Vector3.up * backgroundSize.y / 4 * (counter % 2 == 0 ? 1 : -1) + Vector3.back * 0.0001f;
 
 			counter++;
 		}

@@ -41,6 +41,7 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 		kUndefined = 0,
 		kTypePlaceableItem = 1,
 		kTypeConsumableItem = 2,
+		kCustomization = 3,
 	}
 
 	public enum ShopItemCategory

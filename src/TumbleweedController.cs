@@ -100,7 +100,7 @@ public class TumbleweedController: EnvironmentSpecificObject
 		maxSpeed = Mathf.Lerp(minSpeedFactor, maxSpeedFactor, 
 			(Mathf.Abs(Mathf.Min(mMaster.windForce, maxSpeedFactor)) - minSpeedFactor)/(maxSpeedFactor-minSpeedFactor));
 
-		minSpeed = minSpeed*polarity;
+		minSpeed = minSpeedFactor/30f*polarity;
 
 		if (spawnTimer <= 0)
 		{
