@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// health effects are applied here every frame.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/FlockSheep")]
-public class FlockSheep : MonoBehaviour, IPoolable
+public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 {
 	public enum Needs
 	{
@@ -108,6 +108,11 @@ public class FlockSheep : MonoBehaviour, IPoolable
 	public float saveLifeTime { get { return mLifeTime; } set { mLifeTime = value; } }
 	[SaveGameValue]
 	public float saveStatisticsLifeTime { get { return statisticsLifeTime; } set { statisticsLifeTime = value; } }
+	public void OnLoad(List<System.Type> attributes)
+	{
+		// The values come back through the properties above; a mood from an older save may lie outside today's range.
+		mood = Mathf.Clamp(mood, MOOD_MIN, MOOD_MAX);
+	}
 	#endregion
 
 	/// <summary>

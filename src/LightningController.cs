@@ -23,7 +23,7 @@ public class LightningController : MonoBehaviour
 
 	void Update()
 	{
-		WeatherController weather = GlobalGameObjects.WeatherController;
+		WeatherController weather = GlobalGameObjects.Weathercontroller;
 		if (weather == null || weather._currentWeatherCondition != WeatherController.WeatherCondition.kStorm
 			|| !TutorialSystem.GetInstance().IsTutorialFinished<TutorialThunderCloud>())
 		{

@@ -131,15 +131,22 @@ public class SheepInputHandler : IInputModule, IPoolable
 
 	public override bool GamePadUpdate(GamePadDevice gamePad, Vector3 movement)
 	{
-		if (!mHolding || movement == Vector3.zero)
+		if (movement == Vector3.zero)
 		{
 			return false;
+		}
+		if (!mHolding)
+		{
+			mGamePadScreenPosition = gamePad.GetCursorScreenPosition(true);
 		}
 
 		// The cursor is moved by the stick and carries the sheep along.
 		mGamePadScreenPosition += new Vector3(movement.x * kGamePadScaleX, movement.y * kGamePadScaleY, 0f);
 		bool moved = InputUpdate(mGamePadScreenPosition);
-		gamePad.SetCursorScreenPosition(mGamePadScreenPosition, true);
+		if (moved)
+		{
+			gamePad.SetCursorScreenPosition(mGamePadScreenPosition, true);
+		}
 		return moved;
 	}
 
@@ -177,6 +184,24 @@ public class SheepInputHandler : IInputModule, IPoolable
 		}
 
 		mInputHandler.inputMode = ModularInputHandler.InputMode.kModeSheepMove;
+		StartHolding(screenPosition, isGamePad);
+
+		ISheepState current = mStateMachine.GetCurrentState();
+		if (current is StateSleeping)
+		{
+			// A sleeping sheep is woken by a touch; it is only lifted if it is dragged.
+			((StateSleeping)current).WakeUpWhenReady(null);
+		}
+		else if (!(current is StateWakeUp))
+		{
+			TakeHold();
+		}
+
+		return false;
+	}
+
+	private void StartHolding(Vector3 screenPosition, bool isGamePad)
+	{
 		inputIsGamePad = isGamePad;
 		mHolding = true;
 		mDragging = false;
@@ -188,32 +213,35 @@ public class SheepInputHandler : IInputModule, IPoolable
 		mGrabOffset = transform.position - touchPosition;
 		mTrackPositions.Clear();
 		mTrackTimes.Clear();
-
-		ISheepState current = mStateMachine.GetCurrentState();
-		if (current is StateSleeping)
-		{
-			// A sleeping sheep is woken by a touch; it is only lifted if it is dragged.
-			((StateSleeping)current).WakeUpWhenReady(null);
-		}
-		else if (!(current is StateWakeUp))
-		{
-			TakeHold(false);
-		}
-
-		return false;
 	}
 
 	private bool InputUpdate(Vector3 screenPosition)
 	{
-		if (!mHolding)
+		if (mInputHandler.inputMode != ModularInputHandler.InputMode.kModeSheepMove)
 		{
+			// Another module (the tail, a toy) has the input; it moves the sheep its own way.
+			if (mHolding)
+			{
+				mMover.useGravity = true;
+			}
 			return false;
 		}
 
-		// Another module (the tail, a toy) has the input now.
-		if (mInputHandler.inputMode != ModularInputHandler.InputMode.kModeSheepMove)
+		if (!mHolding)
 		{
-			return false;
+			// The tail slipped out of the hold or a toy was dragged away: the sheep is handed
+			// over to be carried from where it is.
+			if (!mInputHandler.HasUserInput() || !CanBeHeld())
+			{
+				return false;
+			}
+			StartHolding(screenPosition, mInputHandler.GetClaimedControllerInputs().Count > 0);
+			mDragging = true;
+			if (!TakeHold())
+			{
+				mHolding = false;
+				return false;
+			}
 		}
 
 		touchPosition = ScreenToSheepPlane(screenPosition);
@@ -226,7 +254,7 @@ public class SheepInputHandler : IInputModule, IPoolable
 			}
 			mDragging = true;
 			// Sleeping or waking sheep are taken out of their state only now.
-			if (!TakeHold(true))
+			if (!TakeHold())
 			{
 				return false;
 			}
@@ -262,7 +290,7 @@ public class SheepInputHandler : IInputModule, IPoolable
 		}
 
 		ISheepState current = mStateMachine.GetCurrentState();
-		if (current is StateUserInputMove || (wasDragged && mMover.groundDistance > kCarryHeight))
+		if (current is StateUserInputMove || (current is StateUserInputLook && wasDragged && mMover.groundDistance > kCarryHeight))
 		{
 			StateFalling falling = gameObject.AddComponent<StateFalling>();
 			falling.force = GetThrowVelocity();
@@ -297,7 +325,8 @@ public class SheepInputHandler : IInputModule, IPoolable
 	}
 
 	/// <summary>
-	/// The current state lets the player take the sheep (the held states are the player's own).
+	/// The current state lets the player take the sheep: the held states and the tail pull are
+	/// the player's own, others must allow an abort by input.
 	/// </summary>
 	private bool CanBeHeld()
 	{
@@ -308,23 +337,16 @@ public class SheepInputHandler : IInputModule, IPoolable
 
 		ISheepState current = mStateMachine.GetCurrentState();
 		return current == null || current is StateUserInputLook || current is StateUserInputMove
-			|| current.CanBeAborted(ISheepState.AbortType.kAbortByInput);
+			|| current is StateUserInputRoll || current.CanBeAborted(ISheepState.AbortType.kAbortByInput);
 	}
 
 	/// <summary>
-	/// Stops the sheep and puts it into the held state that fits its height: carried when it is
-	/// up in the air, else looking at the player. Returns false if the sheep may not be held.
+	/// Stops the sheep and puts it into the held state that fits its height. Returns false if
+	/// the sheep may not be held.
 	/// </summary>
-	private bool TakeHold(bool force)
+	private bool TakeHold()
 	{
-		ISheepState current = mStateMachine.GetCurrentState();
-		if (!force && !CanBeHeld())
-		{
-			return false;
-		}
-
-		if (force && current != null && !(current is StateUserInputLook) && !(current is StateUserInputMove)
-			&& !current.CanBeAborted(ISheepState.AbortType.kAbortByInput))
+		if (!CanBeHeld())
 		{
 			return false;
 		}
@@ -332,7 +354,6 @@ public class SheepInputHandler : IInputModule, IPoolable
 		mMover.StopMovement();
 		mMover.ResetTarget();
 		mMover.ResetVelocity();
-		mMover.useGravity = false;
 		UpdateHeldState();
 		return true;
 	}

@@ -63,6 +63,10 @@ namespace UnityEngine
 				case LogType.Warning:
 					Console.Out.WriteLine("Warning: " + text);
 					break;
+				case LogType.Exception:
+					// As the player log does, an exception comes with its stack trace.
+					Console.Error.WriteLine(type + ": " + text + (string.IsNullOrEmpty(stackTrace) ? string.Empty : "\n" + stackTrace));
+					break;
 				default:
 					Console.Error.WriteLine(type + ": " + text);
 					break;

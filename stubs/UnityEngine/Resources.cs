@@ -252,6 +252,8 @@ namespace UnityEngine
 	public partial class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> sLoadedBundles = new List<AssetBundle>();
+		// Assets that every bundle of a name holds (the host's stand-ins for the bundle files' prefabs).
+		static readonly Dictionary<string, Object> sShared = new Dictionary<string, Object>();
 
 		readonly Dictionary<string, Object> mAssets = new Dictionary<string, Object>();
 		readonly Dictionary<string, Object> mPlaceholders = new Dictionary<string, Object>();
@@ -267,6 +269,12 @@ namespace UnityEngine
 		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
 		{
 			return sLoadedBundles.ToArray();
+		}
+
+		/// <summary>Puts an asset into every bundle named bundleName (without a variant suffix), loaded now or later.</summary>
+		public static void Register(string bundleName, string assetName, Object asset)
+		{
+			sShared[bundleName + "/" + assetName] = asset;
 		}
 
 		/// <summary>Puts an asset into the bundle under its name (host and tests).</summary>
@@ -299,6 +307,9 @@ namespace UnityEngine
 		{
 			Object asset;
 			if (mAssets.TryGetValue(name, out asset) && asset != null && type.IsInstanceOfType(asset))
+				return asset;
+			string bundleName = this.name.Split('.')[0];
+			if (sShared.TryGetValue(bundleName + "/" + name, out asset) && asset != null && type.IsInstanceOfType(asset))
 				return asset;
 			if (type == typeof(TextAsset))
 				return null;

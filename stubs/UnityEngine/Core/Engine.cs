@@ -37,6 +37,12 @@ namespace UnityEngine
 		internal static Scene sActiveScene;
 		internal static Scene? sBuildingScene;
 
+		// A template outside every scene, as a prefab asset is: the host makes those that the code instantiates.
+		public static GameObject CreatePrefab(string name)
+		{
+			return GameObject.CreatePrefab(name);
+		}
+
 		// Registers the builder of a scene: the first one registered has build index 0.
 		public static void RegisterScene(string name, Action<Scene> builder)
 		{
@@ -139,6 +145,11 @@ namespace UnityEngine
 		internal static void Unregister(Component c)
 		{
 			sComponents.Remove(c);
+		}
+
+		internal static bool IsBuilding(Scene scene)
+		{
+			return sBuildingScene.HasValue && sBuildingScene.Value.handle == scene.handle;
 		}
 
 		internal static Scene SceneForNewObjects()
@@ -480,6 +491,11 @@ namespace UnityEngine
 			finally
 			{
 				sBuildingScene = null;
+			}
+			// Awake and OnEnable come after the scene is complete, so scripts find each other.
+			foreach (GameObject root in scene.GetRootGameObjects())
+			{
+				root.ActivateTree();
 			}
 			if (mode == LoadSceneMode.Single)
 			{

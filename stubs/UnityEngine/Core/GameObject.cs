@@ -159,8 +159,9 @@ namespace UnityEngine
 		// Brings a component's messages in line with its object's state: Awake once, then OnEnable/OnDisable.
 		internal void RefreshComponent(Component component)
 		{
-			if (component.mDestroyed)
+			if (component.mDestroyed || Engine.IsBuilding(mScene))
 			{
+				// As in the engine, a scene's objects wake only once the whole scene is built.
 				return;
 			}
 			bool active = activeInHierarchy;

@@ -1,0 +1,55 @@
+using System.Collections;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+
+/// <summary>
+/// Takes a picture of what a camera sees at the end of the frame, with a short white flash and the
+/// shutter sound. One picture at a time; the last one is kept.
+/// </summary>
+[AddComponentMenu("CloudsAndSheep/Manager/ScreenshotManager")]
+public class ScreenshotManager : MonoBehaviour
+{
+	[SoundGroup]
+	public string shutterSound = "Screenshot";
+	// Seconds the flash takes to come and to go.
+	public float flashDuration = 0.15f;
+
+	private bool mTakingScreenshot = false;
+	private Texture2D mLastScreenshot;
+
+	public Texture2D lastScreenshot
+	{
+		get { return mLastScreenshot; }
+	}
+
+	public void TakeScreenshot(int width, int height, Camera sourceCamera)
+	{
+		if (mTakingScreenshot || sourceCamera == null || width <= 0 || height <= 0)
+		{
+			return;
+		}
+		StartCoroutine(Capture(width, height, sourceCamera));
+	}
+
+	private IEnumerator Capture(int width, int height, Camera sourceCamera)
+	{
+		mTakingScreenshot = true;
+		// The frame is complete only at its end.
+		yield return new WaitForEndOfFrame();
+		Texture2D picture = new Texture2D(width, height, TextureFormat.RGB24, false);
+		picture.name = "Screenshot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + sourceCamera.name;
+		mLastScreenshot = picture;
+		GoogleAnalyticsHandler.LogEvent("SCREENSHOT", sourceCamera.name, 1);
+
+		MasterAudio.PlaySound(shutterSound);
+		Camera uiCamera = GlobalGameObjects.UICamera;
+		CameraEffect effect = uiCamera != null ? uiCamera.GetComponent<CameraEffect>() : null;
+		if (effect != null)
+		{
+			effect.FadeToColor(Constant.Color.white, flashDuration);
+			yield return StartCoroutine(Helper.WaitForRealSeconds(flashDuration));
+			effect.FadeToNormal(flashDuration);
+		}
+		mTakingScreenshot = false;
+	}
+}
