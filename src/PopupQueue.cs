@@ -247,14 +247,8 @@ public static class PopupQueue
 			throw new InvalidOperationException(popupType.Name + " has no Create(" + parameters.GetType().Name + ")");
 		}
 
-		try
-		{
-			return (Popup)create.Invoke(null, new object[] { parameters });
-		}
-		catch (TargetInvocationException e)
-		{
-			throw e.InnerException;
-		}
+		// Errors of Create come out as they are, with their own stack.
+		return (Popup)create.Invoke(null, BindingFlags.DoNotWrapExceptions, null, new object[] { parameters }, null);
 	}
 
 	private static MethodInfo FindCreate(Type popupType, Type parameterType, BindingFlags extraFlags)

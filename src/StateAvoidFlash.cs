@@ -4,11 +4,8 @@ using UnityEngine;
 /// A baby jumps aside from a lightning flash.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateAvoidFlash")]
-public class StateAvoidFlash : ISheepState
+public class StateAvoidFlash : StatePlayClip
 {
-	private float mTimer;
-	private bool mFinished;
-
 	protected override void BeginState(ISheepState previousState)
 	{
 		GetComponent<SheepMover>().StopMovement();
@@ -18,40 +15,8 @@ public class StateAvoidFlash : ISheepState
 		mover.AddVelocity(new Vector3(mover.IsFlipped() ? -1f : 1f, 3f, 0f));
 	}
 
-	protected override void EndState(ISheepState nextState)
+	protected override void OnClipFinished()
 	{
-		if (mFinished)
-		{
-			mFlockSheep.mood = Mathf.Max(FlockSheep.MOOD_MIN, mFlockSheep.mood - 10f);
-			if (OnStateSucceded != null)
-				OnStateSucceded();
-		}
-		else
-		{
-			if (OnStateFailed != null)
-				OnStateFailed();
-		}
-	}
-
-	/// <summary>
-	/// Plays the clip and ends the state 0.1 s before the clip ends.
-	/// </summary>
-	private void Play(AnimationData anim)
-	{
-		mSheepAnimationController.ForcePlayAnimation(anim);
-		mTimer = mSheepAnimationController.GetAnimationDuration(anim) - 0.1f;
-	}
-
-	private void Update()
-	{
-		if (HasEnded())
-			return;
-
-		mTimer -= Time.deltaTime;
-		if (mTimer <= 0f)
-		{
-			mFinished = true;
-			mSheepStateMachine.EndState();
-		}
+		mFlockSheep.mood = Mathf.Max(FlockSheep.MOOD_MIN, mFlockSheep.mood - 10f);
 	}
 }

@@ -4,51 +4,16 @@ using UnityEngine;
 /// The sheep flirts with its partner (the ram talks, the ewe answers).
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateFlirting")]
-public class StateFlirting : ISheepState
+public class StateFlirting : StatePlayClip
 {
-	private float mTimer;
-	private bool mFinished;
-
 	protected override void BeginState(ISheepState previousState)
 	{
 		GetComponent<SheepMover>().StopMovement();
 		Play(mFlockSheep.gender == FlockSheep.SheepGender.Male ? Animations.HeadLoveTalkMale : Animations.FullBahShort);
 	}
 
-	protected override void EndState(ISheepState nextState)
+	protected override void OnClipFinished()
 	{
-		if (mFinished)
-		{
-			mFlockSheep.mood = Mathf.Min(mFlockSheep.mood + 10f, FlockSheep.MOOD_MAX);
-			if (OnStateSucceded != null)
-				OnStateSucceded();
-		}
-		else
-		{
-			if (OnStateFailed != null)
-				OnStateFailed();
-		}
-	}
-
-	/// <summary>
-	/// Plays the clip and ends the state 0.1 s before the clip ends.
-	/// </summary>
-	private void Play(AnimationData anim)
-	{
-		mSheepAnimationController.ForcePlayAnimation(anim);
-		mTimer = mSheepAnimationController.GetAnimationDuration(anim) - 0.1f;
-	}
-
-	private void Update()
-	{
-		if (HasEnded())
-			return;
-
-		mTimer -= Time.deltaTime;
-		if (mTimer <= 0f)
-		{
-			mFinished = true;
-			mSheepStateMachine.EndState();
-		}
+		mFlockSheep.mood = Mathf.Min(mFlockSheep.mood + 10f, FlockSheep.MOOD_MAX);
 	}
 }

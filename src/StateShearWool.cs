@@ -4,11 +4,8 @@ using UnityEngine;
 /// The sheep is shorn: its wool becomes wool resources, one per size, and it stands naked.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateShearWool")]
-public class StateShearWool : ISheepState
+public class StateShearWool : StatePlayClip
 {
-	private float mTimer;
-	private bool mFinished;
-
 	private int mShornSize;
 
 	protected override void BeginState(ISheepState previousState)
@@ -25,40 +22,8 @@ public class StateShearWool : ISheepState
 		}
 	}
 
-	protected override void EndState(ISheepState nextState)
+	protected override void OnClipFinished()
 	{
-		if (mFinished)
-		{
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeCollectWool>(mShornSize, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
-			if (OnStateSucceded != null)
-				OnStateSucceded();
-		}
-		else
-		{
-			if (OnStateFailed != null)
-				OnStateFailed();
-		}
-	}
-
-	/// <summary>
-	/// Plays the clip and ends the state 0.1 s before the clip ends.
-	/// </summary>
-	private void Play(AnimationData anim)
-	{
-		mSheepAnimationController.ForcePlayAnimation(anim);
-		mTimer = mSheepAnimationController.GetAnimationDuration(anim) - 0.1f;
-	}
-
-	private void Update()
-	{
-		if (HasEnded())
-			return;
-
-		mTimer -= Time.deltaTime;
-		if (mTimer <= 0f)
-		{
-			mFinished = true;
-			mSheepStateMachine.EndState();
-		}
+		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeCollectWool>(mShornSize, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 	}
 }
