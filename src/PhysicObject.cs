@@ -83,22 +83,8 @@ public class PhysicObject : MonoBehaviour
 		mVelocity.y -= gravity * deltaTime;
 		Vector3 position = transform.position + mVelocity * deltaTime;
 
-		WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
-		if (constraints != null)
-		{
-			Vector3 clamped = constraints.ClampToBounds(position);
-			// Bounce back from the world's side walls.
-			if (clamped.x != position.x)
-			{
-				mVelocity.x = -mVelocity.x * bounciness;
-			}
-			if (clamped.z != position.z)
-			{
-				mVelocity.z = -mVelocity.z * bounciness;
-			}
-			position = clamped;
-		}
-
+		// No walls: items keep inside the world by their own targets (clamped where they are thrown),
+		// and tumbleweeds roll in from outside it and out again.
 		float ground = GetGroundHeight(position) + bottomOffset;
 		if (position.y <= ground)
 		{

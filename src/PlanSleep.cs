@@ -21,7 +21,6 @@ public class PlanSleep : Plan
 		mSleeping = gameObject.AddComponent<StateSleeping>();
 		mSleeping.OnStateSucceded += OnSlept;
 		mSleeping.OnStateFailed += OnFailed;
-		mSleeping.WakeUpWhenReady(null);
 		mSheepStateMachine.ForceState(mSleeping);
 	}
 

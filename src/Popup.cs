@@ -52,7 +52,7 @@ public abstract class Popup : UnityEngine.MonoBehaviour, IBackButtonReceiver, IN
       
       System.Type type = popupAttribute.GetModuleType();
       
-      popupInputhandler.module = (PopupGamePadModule)System.Activator.CreateInstance(type,this);
+      popupInputhandler.module = (PopupGamePadModule)System.Activator.CreateInstance(type, new object[] { this });
     }
     else
     {

@@ -64,6 +64,7 @@ public class PopupSettings : Popup
 		// GetPositionForRootObject.
 		settingsPopup.screenPosition = param.Target.transform.position;
 		settingsPopup.mPauseGame = param.ShouldPause;
+		settingsPopup.mCancelCallback += param.CallbackClose;
 		settingsPopup.mBlockInputs = true;
 
 		// GetRightButtons must run before GetLeftButtons. It measures the info button and stores

@@ -74,7 +74,6 @@ public class PopupYesNo : PopupOK
 			t.gameObject.layer = actionLayer;
 		}
 
-		popup.backbuttonCallback += param.CallbackCancel;
 
 		return popup;
 	}

@@ -83,7 +83,6 @@ public class PopupYesNoPrice : PopupYesNo
 			t.gameObject.layer = actionLayer;
 		}
 
-		popup.backbuttonCallback += param.CallbackCancel;
 
 		return popup;
 	}

@@ -79,7 +79,6 @@ public class PopupYesNoPriceText : PopupYesNoPrice
 		{
 			t.gameObject.layer = actionLayer;
 		}
-		popup.backbuttonCallback += param.CallbackCancel;
 
 		return popup;
 	}

@@ -93,7 +93,6 @@ public class PopupYesNoText : PopupYesNo
 			t.gameObject.layer = actionLayer;
 		}
 
-		popup.backbuttonCallback += param.CallbackCancel;
 
 		return popup;
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateDrinkFromWaterbucket")]
 public class StateDrinkFromWaterbucket : StateDrinking
 {
-	protected override AnimationData GetDrinkAnimation()
+	protected override AnimationData GetConsumeAnimation()
 	{
 		return Animations.FullWaterBucket;
 	}

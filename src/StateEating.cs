@@ -5,58 +5,15 @@ using UnityEngine;
 /// factors feed its needs. Emptying the food or finishing the clip succeeds.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateEating")]
-public class StateEating : TargetState
+public class StateEating : StateConsume
 {
-	// How much of a consumable one second of eating takes, times the sheep's consume factor.
-	private const float kConsumePerSecond = 10f;
-
-	private float mTimer;
-	private bool mFinished;
-	private Consumable mConsumable;
-
-	protected override void BeginState(ISheepState previousState)
+	protected override AnimationData GetConsumeAnimation()
 	{
-		mConsumable = target as Consumable;
-		GetComponent<SheepMover>().StopMovement();
-		mSheepAnimationController.PlayAnimation(Animations.FullEating);
-		mTimer = mSheepAnimationController.GetAnimationDuration(Animations.FullEating) - 0.1f;
+		return Animations.FullEating;
 	}
 
-	protected override void EndState(ISheepState nextState)
+	protected override void OnConsumed()
 	{
-		base.EndState(nextState);
-
-		if (mFinished)
-		{
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeSheepEat>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
-			if (OnStateSucceded != null)
-				OnStateSucceded();
-		}
-		else
-		{
-			if (OnStateFailed != null)
-				OnStateFailed();
-		}
-	}
-
-	private void Update()
-	{
-		if (HasEnded())
-			return;
-
-		if (IsTargetLost())
-		{
-			mSheepStateMachine.EndState();
-			return;
-		}
-
-		Consume(mConsumable, kConsumePerSecond * mFlockSheep.animationConsumeFactor * Time.deltaTime);
-
-		mTimer -= Time.deltaTime;
-		if (mTimer <= 0f || mConsumable == null || mConsumable.consumeValue <= 0f)
-		{
-			mFinished = true;
-			mSheepStateMachine.EndState();
-		}
+		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeSheepEat>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 	}
 }

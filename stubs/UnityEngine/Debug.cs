@@ -22,7 +22,13 @@ namespace UnityEngine
 		public static void LogException(Exception exception, Object context)
 		{
 			string text = exception == null ? "null" : exception.GetType().Name + ": " + exception.Message;
-			Emit(LogType.Exception, text, exception == null ? string.Empty : (exception.StackTrace ?? string.Empty));
+			string stack = exception == null ? string.Empty : (exception.StackTrace ?? string.Empty);
+			// As Unity's console does, the inner exceptions follow with their own traces.
+			for (Exception inner = exception == null ? null : exception.InnerException; inner != null; inner = inner.InnerException)
+			{
+				stack += "\n ---> " + inner.GetType().Name + ": " + inner.Message + "\n" + inner.StackTrace;
+			}
+			Emit(LogType.Exception, text, stack);
 		}
 
 		public static void Assert(bool condition)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (engine stub): colliders and Physics queries against the colliders' world bounds (no simulation).
+// Stand-in for UnityEngine (engine stub): colliders and Physics queries against the colliders' world bounds (no simulation; trigger messages where boxes overlap).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -156,6 +156,52 @@ namespace UnityEngine
 				result.Add(c);
 			}
 			return result;
+		}
+
+		// Pairs of a trigger and a collider whose world boxes overlapped at the last physics step.
+		static List<KeyValuePair<Collider, Collider>> sTouching = new List<KeyValuePair<Collider, Collider>>();
+
+		// The physics step's trigger messages: OnTriggerEnter when a collider's box comes to overlap a trigger's box,
+		// OnTriggerExit when it leaves, sent to both objects; as in the engine, one of the two needs a Rigidbody.
+		internal static void SendTriggerMessages()
+		{
+			List<Collider> all = new List<Collider>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (c != null && c.enabled && c.gameObject.activeInHierarchy)
+					all.Add(c);
+			}
+			List<KeyValuePair<Collider, Collider>> touching = new List<KeyValuePair<Collider, Collider>>();
+			foreach (Collider trigger in all)
+			{
+				if (!trigger.isTrigger)
+					continue;
+				foreach (Collider other in all)
+				{
+					if (other.gameObject != trigger.gameObject && (trigger.attachedRigidbody != null || other.attachedRigidbody != null)
+						&& trigger.bounds.Intersects(other.bounds))
+						touching.Add(new KeyValuePair<Collider, Collider>(trigger, other));
+				}
+			}
+			List<KeyValuePair<Collider, Collider>> before = sTouching;
+			sTouching = touching;
+			foreach (KeyValuePair<Collider, Collider> pair in touching)
+			{
+				if (!before.Contains(pair))
+					SendPair(pair, "OnTriggerEnter");
+			}
+			foreach (KeyValuePair<Collider, Collider> pair in before)
+			{
+				if (pair.Key != null && pair.Value != null && !touching.Contains(pair))
+					SendPair(pair, "OnTriggerExit");
+			}
+		}
+
+		static void SendPair(KeyValuePair<Collider, Collider> pair, string message)
+		{
+			pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+			if (pair.Value != null && pair.Key != null)
+				pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Ray against the collider's world box (slab test); a ray that starts inside the box does not hit it.

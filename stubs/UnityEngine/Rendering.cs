@@ -974,6 +974,16 @@ namespace UnityEngine
 		public bool flipX;
 		public bool flipY;
 
+		// As in Unity, a new sprite renderer draws with the shared default sprite material.
+		static Material sDefaultMaterial;
+
+		public SpriteRenderer()
+		{
+			if (sDefaultMaterial == null)
+				sDefaultMaterial = new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" };
+			sharedMaterial = sDefaultMaterial;
+		}
+
 		internal override Bounds? LocalBounds()
 		{
 			if (sprite == null)

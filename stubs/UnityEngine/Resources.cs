@@ -334,7 +334,9 @@ namespace UnityEngine
 
 		public Object[] LoadAllAssets(Type type)
 		{
-			return mAssets.Values.Where(a => a != null && type.IsInstanceOfType(a)).ToArray();
+			string prefix = name.Split('.')[0] + "/";
+			IEnumerable<Object> shared = sShared.Where(pair => pair.Key.StartsWith(prefix, StringComparison.Ordinal) && !mAssets.ContainsKey(pair.Key.Substring(prefix.Length))).Select(pair => pair.Value);
+			return mAssets.Values.Concat(shared).Where(a => a != null && type.IsInstanceOfType(a)).ToArray();
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

@@ -1,9 +1,28 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Linq;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByNameOrderer", "Game.Tests")]
+[assembly: TestCaseOrderer("ByNameOrderer", "Game.Tests")]
+
+// The game keeps state in statics for the whole run, as a Unity player does: the tests run in one fixed order.
+public class ByNameOrderer : ITestCollectionOrderer, ITestCaseOrderer
+{
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+	{
+		return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+	}
+
+	public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : ITestCase
+	{
+		return cases.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+	}
+}
 
 // The jobs that the first commit's ground files carry: saving values, the scene guard, the game state.
 public class GroundTests : IDisposable

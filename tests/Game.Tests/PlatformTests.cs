@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,8 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void LibraryDelegateStartsThePlatformKit()
 	{
+		// Every run of the app starts the kit once: forget a start made by an earlier test.
+		typeof(LibraryDelegate).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		new GameObject("Config").AddComponent<Config>();
 		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
 

@@ -78,6 +78,7 @@ namespace UnityEngine
 				}
 			}
 			CallOnLive("FixedUpdate");
+			Physics.SendTriggerMessages();
 			CallOnLive("Update");
 			RunInvokes();
 			RunCoroutines(false);
@@ -103,7 +104,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Tests start from an empty world: everything goes without messages, time starts again.
+		// Tests start from an empty world with no scenes: everything goes without messages, time and chance start again.
 		public static void Reset()
 		{
 			foreach (GameObject go in sGameObjects.ToArray())
@@ -120,10 +121,12 @@ namespace UnityEngine
 			sDestroys.Clear();
 			sInvokes.Clear();
 			sOperations.Clear();
+			sSceneBuilders.Clear();
 			sActiveScene = default(Scene);
 			sBuildingScene = null;
 			Application.sQuitRequested = false;
 			Input.ResetInputState();
+			Random.InitState(Random.kDefaultSeed);
 			Time.Reset();
 		}
 

@@ -546,7 +546,10 @@ namespace UnityEngine
 			}
 			if (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type))
 			{
-				object copy = Activator.CreateInstance(type, true);
+				// As Unity's serializer, a class without a parameterless constructor is made without one.
+				object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true)
+					: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public static partial class Random
 	{
 		// Fixed start seed so that runs repeat; InitState or seed reseeds.
-		const int kDefaultSeed = 12345;
+		internal const int kDefaultSeed = 12345;
 		static uint sX, sY, sZ, sW;
 		static int sSeed;
 

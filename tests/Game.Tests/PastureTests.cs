@@ -1,0 +1,568 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Cloud;
+using UnityEngine;
+using Xunit;
+
+// The jobs of the pasture (issue 7): day and night, weather and its strikes, puddles, plants and fruit,
+// props and their decay, toys, the camera, the pasture's size and the environment.
+public class PastureTests : IDisposable
+{
+	public PastureTests()
+	{
+		Engine.Reset();
+		ResetPool();
+		UnityEngine.Random.InitState(11);
+	}
+
+	public void Dispose()
+	{
+		ResetPool();
+		PopupQueue.Reset();
+		Engine.Reset();
+	}
+
+	static void ResetPool()
+	{
+		if (ObjectPool.isInitialized)
+		{
+			ObjectPool.GetInstance().Reset();
+		}
+	}
+
+	#region builder
+
+	// The managers that the pasture's jobs call on, with the introduction tutorials done (as a loaded save has them).
+	static TutorialSystem BuildPasture(bool introductionDone = true)
+	{
+		GameObject managers = new GameObject("GlobalManager");
+		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(DecayManager), typeof(DiscountManager), typeof(LookupTextureManager) })
+		{
+			new GameObject(type.Name, type).transform.SetParent(managers.transform, false);
+		}
+		// The menu and the notifications only take registrations here; their own start stays off.
+		GameObject menu = new GameObject("Menu");
+		menu.AddComponent<MainMenuController>().enabled = false;
+		menu.AddComponent<NotificationController>().enabled = false;
+		menu.AddComponent<InputMaster>().enabled = false;
+		new GameObject("Services", typeof(StateHandler), typeof(FlockManager), typeof(PopupManager));
+		new GameObject("WorldConstraints", typeof(WorldConstraints));
+		new GameObject("WorldGenerator", typeof(WorldGenerator));
+		new GameObject("ChallengeController", typeof(ChallengeController)).transform.SetParent(managers.transform, false);
+		DecayManager decay = GlobalGameObjects.DecayManager;
+		decay.decayBarMaterial = new Material(Shader.Find("Standard"));
+		decay.decayBarBack = decay.decayBarFrontA = decay.decayBarFrontB = Sprites("decaybar", 1)[0];
+		GlobalGameObjects.EnvironmentsManager.environments = new[] { Environment(Environments.kFarm), Environment(Environments.kWildWest) };
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		tutorials.enabled = false;
+		if (introductionDone)
+		{
+			tutorials.savedTutorials = "TutorialCampfire=3,0;TutorialThunderCloud=3,0;TutorialFlower=3,0;TutorialPuddlesSmall=3,0;TutorialPuddlesLarge=3,0;TutorialMushroom=3,0;";
+		}
+		return tutorials;
+	}
+
+	static EnvironmentData Environment(Environments type)
+	{
+		return new EnvironmentData(type.ToString()) { environmentType = type, skyGradientTop = new Gradient(), skyGradientBottom = new Gradient() };
+	}
+
+	// A prefab in the "prefabs" bundle, with its components, as the bundle file holds it.
+	static GameObject Prefab(string name, params Type[] components)
+	{
+		GameObject prefab = Engine.CreatePrefab(name);
+		foreach (Type type in components)
+		{
+			prefab.AddComponent(type);
+		}
+		AssetBundle.Register("prefabs", name, prefab);
+		return prefab;
+	}
+
+	// Sets a serialized private field as the prefab file would.
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	static int Count(ObjectPool.ObjectType type)
+	{
+		return ObjectPool.GetInstance().GetObjectCount(type);
+	}
+
+	#endregion
+
+	#region day and night
+
+	static DayController MakeDay(float time)
+	{
+		DayController day = new GameObject("Day").AddComponent<DayController>();
+		// Dark at 0 and 1, full light from 0.4 to 0.6: half light at 0.2 and 0.8.
+		day.sunPosition = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.4f, 1f), new Keyframe(0.6f, 1f), new Keyframe(1f, 0f));
+		day.dayDuration = 6f;
+		day.timeValue = time;
+		day.starsAmount = 5;
+		day.starMaterial = new Material(Shader.Find("Standard")) { color = new Color(1f, 1f, 0.5f, 0.8f) };
+		day.skyMaterial = new Material(Shader.Find("Standard"));
+		return day;
+	}
+
+	[Fact]
+	public void DayTurnsToNightWithStarsAndCountsTheDay()
+	{
+		BuildPasture();
+		DayController day = MakeDay(0.5f);
+		Engine.Step();
+		Assert.False(day.IsNight());
+		Assert.True(day.starMaterial.color.a <= 0f);
+
+		Engine.Run(81);
+		Assert.True(day.IsNight());
+		GameObject stars = GameObject.Find("Stars");
+		Assert.True(stars.activeSelf);
+		Assert.InRange(day.starMaterial.color.a, 0.5f, 1f);
+
+		Engine.Run(15);
+		Assert.InRange(day.timeValue, 0f, 0.1f);
+		Assert.Equal("1", GlobalGameObjects.StatisticsManager.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.GameDays));
+		Engine.Run(90);
+		Assert.False(stars.activeSelf);
+
+		// The star material is a shared asset: its own colour comes back when the day ends.
+		UnityEngine.Object.Destroy(day.gameObject);
+		Engine.Step();
+		Assert.Equal(new Color(1f, 1f, 0.5f, 0.8f), day.starMaterial.color);
+	}
+
+	[Fact]
+	public void SunriseAndSunsetLieAtHalfLightAndDuskWaitsForTheCampfireTutorial()
+	{
+		BuildPasture(introductionDone: false);
+		DayController day = MakeDay(0.7f);
+		Engine.Step();
+
+		Assert.InRange(day.sunRise, 0.19f, 0.21f);
+		Assert.InRange(day.sunSet, 0.79f, 0.81f);
+
+		Engine.Run(60);
+		Assert.Equal(day.maxTutorialDayTime, day.timeValue);
+		Assert.False(DayController.dayTimeUpdated);
+	}
+
+	[Fact]
+	public void CloudLayerRunsFromFrontToBackHeightWhenTheWorldStartsInFrontOfZero()
+	{
+		WorldConstraints constraints = new GameObject("World").AddComponent<WorldConstraints>();
+		constraints.worldMin = new Vector2(-10f, -5f);
+		constraints.worldMax = new Vector2(10f, 5f);
+
+		Assert.Equal(constraints.cloudFrontHeight, constraints.GetCloudLayerHeight(-5f), 4);
+		Assert.Equal(constraints.cloudBackHeight, constraints.GetCloudLayerHeight(5f), 4);
+		Assert.Equal(4f, constraints.GetCloudLayerBase(), 4);
+	}
+
+	#endregion
+
+	#region weather
+
+	static WeatherController MakeWeather()
+	{
+		new GameObject("Sky", typeof(CloudMaster), typeof(CloudDensityController), typeof(ConsumablesSpawnManager));
+		WeatherController weather = new GameObject("Weather").AddComponent<WeatherController>();
+		weather.weatherSettings = new WeatherSettings[5];
+		for (int i = 0; i < 5; i++)
+		{
+			// The storm doubles the clouds and the mushrooms, halves the flowers and blows hard.
+			float storm = i == (int)WeatherController.WeatherCondition.kStorm ? 2f : 1f;
+			weather.weatherSettings[i] = new WeatherSettings { cloudFactor = storm, minWindSpeed = storm - 0.5f, maxWindSpeed = storm + 0.5f, canSpawnConsumables = true, mushroomSpawnRate = storm, flowerSpawnRate = 1f / storm, minDuration = 60f, maxDuration = 120f, probability = 1f };
+		}
+		return weather;
+	}
+
+	[Fact]
+	public void StormBringsCloudsWindAndMushroomsThenTheWeatherMovesOn()
+	{
+		TutorialSystem tutorials = BuildPasture(introductionDone: false);
+		WeatherController weather = MakeWeather();
+		ConsumablesSpawnManager spawns = GlobalGameObjects.ConsumablesSpawnManager;
+		CloudMaster sky = GlobalGameObjects.CloudMaster;
+		sky.windChangeInterval = 1f;
+		sky.windChangeSpeed = 10f;
+		Engine.Step();
+
+		weather.SetWeather(WeatherController.WeatherCondition.kStorm);
+		Assert.Equal(2 * CloudDensityController.DEFAULT_CLOUD_AMOUNT, GlobalGameObjects.CloudDensityController.cloudTargetAmount);
+		Assert.Equal(spawns.GetDefaultSpawnData(ObjectPool.ObjectType.kConsumableMushroom).maxTimeBetweenSpawns / 2f, spawns.mushrooms.maxTimeBetweenSpawns);
+		Assert.Equal(spawns.GetDefaultSpawnData(ObjectPool.ObjectType.kConsumableMushroom).maxObjects * 2, spawns.mushrooms.maxObjects);
+		Assert.Equal(spawns.GetDefaultSpawnData(ObjectPool.ObjectType.kConsumableFlower).maxTimeBetweenSpawns * 2f, spawns.flowers.maxTimeBetweenSpawns);
+
+		// The wind turns to the storm's strength within its next change.
+		Engine.Run(60);
+		Assert.InRange(Mathf.Abs(sky.windForce), 1.5f, 2.5f);
+
+		// Before the thunder cloud tutorial the weather stays, only its timer starts anew.
+		weather._timeToWeatherChange = 0.01f;
+		Engine.Step();
+		Assert.Equal(WeatherController.WeatherCondition.kStorm, weather._currentWeatherCondition);
+		Assert.InRange(weather._timeToWeatherChange, 59f, 120f);
+
+		tutorials.savedTutorials = "TutorialThunderCloud=3,0;";
+		weather._timeToWeatherChange = 0.01f;
+		Engine.Step();
+		Assert.NotEqual(WeatherController.WeatherCondition.kStorm, weather._currentWeatherCondition);
+		Assert.Equal(CloudDensityController.DEFAULT_CLOUD_AMOUNT, GlobalGameObjects.CloudDensityController.cloudTargetAmount);
+	}
+
+	[Fact]
+	public void LightningRemovesTheMushroomItHitsAndChainsFromTargetToTarget()
+	{
+		BuildPasture();
+		Prefab("prefMushroom_01", typeof(BoxCollider), typeof(Consumable), typeof(MushroomThunderTarget));
+		Prefab("prefMushroom_02", typeof(BoxCollider), typeof(Consumable), typeof(MushroomThunderTarget));
+		ObjectPool.GetInstance().Initialize(true);
+		LightningController lightning = new GameObject("Lightning").AddComponent<LightningController>();
+		ObjectPool pool = ObjectPool.GetInstance();
+		pool.GetObject(ObjectPool.ObjectType.kConsumableMushroom, 0, false, true, new Vector3(0f, 0f, 2f));
+		GameObject far = pool.GetObject(ObjectPool.ObjectType.kConsumableMushroom, 0, false, true, new Vector3(3f, 0f, 2f));
+		List<string> struck = new List<string>();
+		foreach (float x in new[] { 6f, 7.4f, 10f })
+		{
+			GameObject target = new GameObject("Target" + x, typeof(BoxCollider));
+			target.transform.position = new Vector3(x, 0f, 2f);
+			EventDispatcherThunderTarget dispatcher = target.AddComponent<EventDispatcherThunderTarget>();
+			dispatcher.startChainLightning = true;
+			dispatcher.OnEvent += () => struck.Add(target.name);
+		}
+		Engine.Step();
+
+		Assert.Equal(1, lightning.Strike(new Vector3(0f, 0f, 2f)));
+		Assert.Equal(new[] { far }, pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom));
+		Assert.Equal(0, lightning.Strike(new Vector3(0f, 0f, 2f)));
+
+		// A strike jumps after a short delay to the targets within reach, once each, and no further.
+		Assert.Equal(1, lightning.Strike(new Vector3(6f, 0f, 2f)));
+		Assert.Equal(new[] { "Target6" }, struck);
+		Engine.Run(10);
+		Assert.Equal(new[] { "Target6", "Target7.4" }, struck);
+	}
+
+	[Fact]
+	public void RainFromACloudMakesASeedlingGrowFasterIntoAFlower()
+	{
+		BuildPasture();
+		foreach (string name in new[] { "prefFlowerSeedling", "prefFlowerSeedlingBig" })
+		{
+			GrowingObject seedling = Prefab(name, typeof(GrowingObject), typeof(PlantRainTarget)).GetComponent<GrowingObject>();
+			seedling.grownPoolType = ObjectPool.ObjectType.kConsumableFlower;
+			Set(seedling, "mDuration", 20f);
+		}
+		Prefab("prefFlower_01", typeof(Consumable));
+		Prefab("prefFlower_02", typeof(Consumable));
+		ObjectPool.GetInstance().Initialize(true);
+		ObjectPool pool = ObjectPool.GetInstance();
+		GameObject wet = pool.GetObject(ObjectPool.ObjectType.kConsumableFlowerSeedling, 0, false, true, new Vector3(0f, 0f, 2f));
+		GameObject dry = pool.GetObject(ObjectPool.ObjectType.kConsumableFlowerSeedling, 0, false, true, new Vector3(6f, 0f, 2f));
+		GameObject cloud = new GameObject("Cloud");
+		cloud.transform.position = new Vector3(0f, 4f, 2f);
+		cloud.AddComponent<RainController>();
+
+		Engine.Run(150);
+		Assert.True(wet.GetComponent<PlantRainTarget>().isDrenched);
+		Assert.True(wet.GetComponent<GrowingObject>().Progress > dry.GetComponent<GrowingObject>().Progress + 0.2f);
+		Assert.True(wet.transform.localScale.y > dry.transform.localScale.y);
+
+		// The watered seedling has turned into a flower, the dry one still grows.
+		Engine.Run(300);
+		Assert.Equal(1, Count(ObjectPool.ObjectType.kConsumableFlower));
+		Assert.Equal(new[] { dry }, pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling));
+	}
+
+	#endregion
+
+	#region puddles
+
+	static void PuddlePrefabs()
+	{
+		GameObject puddle = Prefab("prefPuddle", typeof(BoxCollider), typeof(WaterConsumable), typeof(PuddleMeshGenerator), typeof(PuddleWaterController), typeof(PuddleController));
+		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
+		mesh.shadowMaterial = mesh.seedlingMaterial = new Material(Shader.Find("Standard"));
+		mesh.normalPuddleSprites = Sprites("puddle", 6);
+		mesh.transparentPuddleSprites = Sprites("puddle_transparent", 6);
+		mesh.grassSprites = Sprites("seedling", 2);
+		mesh.minSeedlings = 2;
+		mesh.maxSeedlings = 3;
+		// Grass after 3 s; each puddle starts with 40 of 200 water.
+		puddle.GetComponent<PuddleController>().minTimeToSpawnObject = puddle.GetComponent<PuddleController>().maxTimeToSpawnObject = 3f;
+		puddle.GetComponent<PuddleWaterController>().minStartWater = puddle.GetComponent<PuddleWaterController>().maxStartWater = 40f;
+		puddle.GetComponent<WaterConsumable>().waterFactor = 1f;
+		puddle.GetComponent<WaterConsumable>().maxConsumeValue = 10f;
+		for (int i = 1; i <= 4; i++)
+		{
+			Prefab("prefGrass_0" + i, typeof(Consumable));
+		}
+	}
+
+	static Sprite[] Sprites(string name, int count)
+	{
+		Sprite[] sprites = new Sprite[count];
+		for (int i = 0; i < count; i++)
+		{
+			sprites[i] = AssetBundleManager.instance.GetAssetFromBundle<Sprite>("spritesheets", name + "_" + i);
+		}
+		return sprites;
+	}
+
+	[Fact]
+	public void SmallPuddleGrowsGrassAndDriesAwayWhileARainedOnOneStays()
+	{
+		BuildPasture();
+		PuddlePrefabs();
+		ObjectPool.GetInstance().Initialize(true);
+		WorldGenerator world = GlobalGameObjects.WorldGenerator;
+		GameObject small = world.SpawnPuddle(new Vector3(0f, 0f, 2f));
+		GameObject big = world.SpawnPuddle(new Vector3(5f, 0f, 2f));
+
+		// The puddle opens up to the share of water it holds, its seedlings rising with it.
+		Engine.Run(20);
+		Transform seedlings = small.transform.Find("seedlings");
+		Assert.True(seedlings.childCount >= 2);
+		Assert.InRange(seedlings.GetChild(0).localScale.y, 0.2f, 0.9f);
+		Assert.Equal(Vector3.one, seedlings.localScale);
+		Engine.Run(20);
+		Assert.InRange(small.GetComponent<PuddleMeshGenerator>().shadowSize.x, 0.15f, 0.25f);
+		Assert.Equal(Vector3.one, seedlings.GetChild(0).localScale);
+
+		// Rain fills the other one to a big puddle, which grows no grass.
+		for (int i = 0; i < 6; i++)
+		{
+			big.GetComponent<PuddleWaterController>().HitByRain(25f);
+			Engine.Run(15);
+		}
+		Assert.True(big.GetComponent<PuddleMeshGenerator>().isBigPuddle);
+		Assert.True(big.GetComponent<WaterConsumable>().waterValue > small.GetComponent<WaterConsumable>().waterValue);
+
+		Engine.Run(90);
+		Assert.Equal(1, Count(ObjectPool.ObjectType.kConsumableGrass));
+		Assert.Equal(new[] { big }, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		Assert.Equal(new Vector3(100f, 100f, 100f), small.transform.position);
+	}
+
+	#endregion
+
+	#region fruit, props, toys
+
+	[Fact]
+	public void FruitGrowsOnTheTreeAndATapDropsItIntoThePasture()
+	{
+		BuildPasture();
+		Prefab("prefApple", typeof(BoxCollider), typeof(Consumable), typeof(PhysicObject));
+		ObjectPool.GetInstance().Initialize(true);
+		GameObject tree = new GameObject("AppleTree", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ItemSpawner), typeof(TreeDecayHandler));
+		tree.transform.position = new Vector3(0f, 0f, 4f);
+		FruitTree fruitTree = tree.AddComponent<FruitTree>();
+		fruitTree.poolType = ObjectPool.ObjectType.kFruitApple;
+		fruitTree.timeToGrowFruit = 1f;
+		fruitTree.fruits = new Fruit[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject sprite = new GameObject("Fruit" + i, typeof(SpriteRenderer));
+			sprite.transform.SetParent(tree.transform, false);
+			sprite.transform.localPosition = new Vector3(i - 0.5f, 1.5f, 0f);
+			fruitTree.fruits[i] = new Fruit();
+			Set(fruitTree.fruits[i], "spriteRenderer", sprite.GetComponent<SpriteRenderer>());
+		}
+		Engine.Step();
+		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kGrowing, fruit.GetState()));
+
+		// One fruit ripens per second.
+		Engine.Run(35);
+		Assert.Single(fruitTree.fruits, fruit => fruit.GetState() == Fruit.FruitState.kGrown);
+		Engine.Run(30);
+		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kGrown, fruit.GetState()));
+
+		fruitTree.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch);
+		fruitTree.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch);
+		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kHarvested, fruit.GetState()));
+		Assert.False(tree.GetComponent<ItemSpawner>().paused);
+		List<GameObject> apples = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple);
+		Assert.Equal(2, apples.Count);
+
+		// The apples fall and come to rest on the ground in front of the tree.
+		Engine.Run(150);
+		Assert.All(apples, apple => Assert.True(apple.GetComponent<PhysicObject>().isSleeping));
+		Assert.All(apples, apple => Assert.InRange(apple.transform.position.y, -0.1f, 0.5f));
+		Assert.All(apples, apple => Assert.True(apple.transform.position.z < 4f));
+	}
+
+	// A swing as its prefab carries it: the complete and the broken look, wear, and the input of a tap.
+	static GameObject SwingPrefab()
+	{
+		GameObject swing = Prefab("prefSwingDecay", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(SwingController), typeof(DefaultDecayHandler));
+		GameObject complete = new GameObject("complete");
+		complete.transform.SetParent(swing.transform, false);
+		GameObject broken = new GameObject("broken");
+		broken.transform.SetParent(swing.transform, false);
+		broken.SetActive(false);
+		DefaultDecayHandler decay = swing.GetComponent<DefaultDecayHandler>();
+		decay.completeObject = complete;
+		decay.brokenObject = broken;
+		decay.completeScripts = new MonoBehaviour[0];
+		decay.minutesToBeRemoved = 10f;
+		return swing;
+	}
+
+	// The widest angle of the seat over the frames.
+	static float SwingAmplitude(GameObject swing, int frames)
+	{
+		float widest = 0f;
+		for (int i = 0; i < frames; i++)
+		{
+			Engine.Step();
+			widest = Mathf.Max(widest, Mathf.Abs(Mathf.DeltaAngle(0f, swing.transform.localRotation.eulerAngles.z)));
+		}
+		return widest;
+	}
+
+	[Fact]
+	public void PushedSwingSwingsAndSettlesAndWornOutNobodyCanPlayWithIt()
+	{
+		BuildPasture();
+		MakeCamera();
+		GameObject ui = new GameObject("UICamera", typeof(Camera));
+		ui.tag = "UI_Camera";
+		SwingPrefab();
+		ObjectPool.GetInstance().Initialize(true);
+		GameObject swing = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSwing, 0, false, true, new Vector3(2f, 0f, 3f));
+		SwingController toy = swing.GetComponent<SwingController>();
+		DefaultDecayHandler decay = swing.GetComponent<DefaultDecayHandler>();
+		Engine.Step();
+		Assert.True(toy.CanBeUsed(Vector3.zero));
+
+		toy.OnTapped(true);
+		float early = SwingAmplitude(swing, 60);
+		Engine.Run(900);
+		Assert.True(early > 20f);
+		Assert.True(SwingAmplitude(swing, 60) < early * 0.2f);
+
+		// Every ride wears it; worn out it shows its broken look and nobody can play with it.
+		for (int i = 0; i < 20; i++)
+		{
+			decay.OnObjectUse();
+		}
+		Engine.Run(45);
+		Assert.True(decay.isDecayed);
+		Assert.False(toy.CanBeUsed(Vector3.zero));
+		Assert.True(decay.brokenObject.activeSelf);
+		Assert.False(decay.completeObject.activeSelf);
+	}
+
+	#endregion
+
+	#region camera, pasture size, environment
+
+	static CameraController MakeCamera()
+	{
+		GameObject go = new GameObject("Main Camera");
+		go.tag = "MainCamera";
+		go.AddComponent<Camera>().fieldOfView = 40f;
+		CameraController camera = go.AddComponent<CameraController>();
+		camera.gamePosition = new Vector3(0f, 5f, -12f);
+		camera.UpdateGamePosition();
+		return camera;
+	}
+
+	[Fact]
+	public void CameraScrollsAtTheScreenEdgesWithinThePastureAndZooms()
+	{
+		BuildPasture();
+		CameraController camera = MakeCamera();
+		Camera view = camera.GetComponent<Camera>();
+		Engine.Step();
+
+		// Nothing happens in the middle; at the edge it scrolls, the faster the closer.
+		camera.ApplyCameraScrolling(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f), Vector3.zero);
+		Assert.Equal(0f, camera.transform.position.x);
+		camera.ApplyCameraScrolling(new Vector3(Screen.width * 0.95f, Screen.height * 0.5f, 0f), Vector3.zero);
+		float half = camera.transform.position.x;
+		camera.ApplyCameraScrolling(new Vector3(Screen.width - 1f, Screen.height * 0.5f, 0f), Vector3.zero);
+		Assert.True(half > 0f);
+		Assert.True(camera.transform.position.x - half > half);
+		for (int i = 0; i < 200; i++)
+		{
+			camera.ApplyCameraScrolling(new Vector3(Screen.width - 1f, Screen.height * 0.5f, 0f), Vector3.zero);
+		}
+		Assert.Equal(GlobalGameObjects.WorldConstraints.worldMax.x, camera.transform.position.x);
+		Assert.Equal(camera.transform.position.x, camera.GetGamePosition().x);
+
+		camera.ZoomFieldOfView(0.5f, true);
+		Engine.Run(20);
+		Assert.Equal(40f * camera.zoomInFactor, view.fieldOfView, 3);
+		camera.ZoomFieldOfView(0.5f, false);
+		Engine.Run(20);
+		Assert.Equal(40f, view.fieldOfView, 3);
+	}
+
+	[Fact]
+	public void PastureGrowsStepByStepUntilItsSideIsFull()
+	{
+		BuildPasture();
+		PastureLimitter limitter = new GameObject("Pasture").AddComponent<PastureLimitter>();
+		limitter.maxIncreasesLeft = 1;
+		WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
+		Engine.Step();
+		Assert.Equal(8, GlobalGameObjects.FlockManager.maxSheep);
+
+		limitter.IncreasePasture(PastureLimitter.PastureSide.kLeft);
+		Engine.Run(10);
+		Assert.True(limitter.PastureGetsUpdated());
+		Assert.InRange(constraints.worldMin.x, -13f, -10.1f);
+		Engine.Run(30);
+		Assert.False(limitter.PastureGetsUpdated());
+		Assert.Equal(-13f, constraints.worldMin.x);
+		Assert.Equal(10f, constraints.worldMax.x);
+		Assert.Equal(10, GlobalGameObjects.FlockManager.maxSheep);
+
+		limitter.IncreasePasture(PastureLimitter.PastureSide.kLeft);
+		Engine.Run(40);
+		Assert.Equal(-13f, constraints.worldMin.x);
+		Assert.Equal(1, limitter._increasesLeft);
+	}
+
+	[Fact]
+	public void WildWestBringsItsGroundAndTumbleweedsThatRollInWithTheWind()
+	{
+		BuildPasture();
+		CloudMaster sky = new GameObject("Sky").AddComponent<CloudMaster>();
+		sky.windForce = -1.5f;
+		sky.windChangeInterval = 1000f;
+		GameObject weed = Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed));
+		weed.GetComponent<ShadowMeshGenerator>().shadowMaterial = new Material(Shader.Find("Standard"));
+		EnvironmentsManager environments = GlobalGameObjects.EnvironmentsManager;
+		EnvironmentData west = environments.GetEnvironmentData(Environments.kWildWest);
+		west.environmentSpecificObjects.Add("TumbleweedController");
+		west.materialName = "ground_west";
+		// The save game brings the player back to the Wild West; the pool loads its things.
+		environments.CurrentEnvironment = Environments.kWildWest;
+		ObjectPool.GetInstance().Initialize(true);
+
+		environments.SetEnvironment(Environments.kWildWest, true);
+		Engine.Step();
+		TumbleweedController controller = environments.GetComponent<TumbleweedController>();
+		Assert.NotNull(controller);
+		Assert.Equal("ground_west", GlobalGameObjects.WorldGenerator.GetComponent<MeshRenderer>().sharedMaterial.name);
+		List<GameObject> weeds = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTumbleweed);
+		Assert.Equal(8, weeds.Count);
+		Assert.All(weeds, w => Assert.False(w.activeSelf));
+
+		// After a while one comes in from the side the wind blows from and rolls downwind.
+		Engine.Run(160);
+		GameObject rolling = Assert.Single(weeds, w => w.activeSelf);
+		float start = rolling.transform.position.x;
+		Assert.True(start > GlobalGameObjects.WorldConstraints.worldMax.x);
+		Engine.Run(30);
+		Assert.True(rolling.transform.position.x < start - 0.5f);
+	}
+
+	#endregion
+}

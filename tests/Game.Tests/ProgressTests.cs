@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The jobs of resources, progress and the game's side of the platform services: collecting,
+// spending and storing resources, experience, statistics, achievements, rewards, purchases,
+// notifications, the cloud save and the save game.
+public class ProgressTests : IDisposable
+{
+	readonly string mDataDir;
+
+	public ProgressTests()
+	{
+		Engine.Reset();
+		PopupQueue.Reset();
+		mDataDir = Path.Combine(Path.GetTempPath(), "progress-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mDataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
+		Application.ResetDataPaths();
+		galrerel.Language.Load("Localization");
+	}
+
+	public void Dispose()
+	{
+		galrerel.SocialGamingManager.Instance.SignOut();
+		XpBoostManager.Reset();
+		Engine.Reset();
+		PopupQueue.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		Application.ResetDataPaths();
+		Directory.Delete(mDataDir, true);
+	}
+
+	#region Builders
+
+	// The managers that the jobs find in the scene, under the GlobalManager as the loading scene holds them.
+	static GameObject Managers(params Type[] components)
+	{
+		GameObject managers = new GameObject("GlobalManager");
+		managers.AddComponent<GlobalManager>();
+		foreach (Type type in components)
+		{
+			GameObject go = new GameObject(type.Name);
+			go.transform.SetParent(managers.transform, false);
+			go.AddComponent(type);
+			go.AddComponent<SaveGameObjectManager>();
+		}
+		return managers;
+	}
+
+	static ShopItem.CurrencyPrices Price(Resource resource, int amount)
+	{
+		return new ShopItem.CurrencyPrices(resource, amount);
+	}
+
+	class PurchaseObserver : IPurchaseObserver
+	{
+		public List<string> answers = new List<string>();
+
+		public void OnPurchaseSuccess()
+		{
+			answers.Add("success");
+		}
+
+		public void OnPurchaseFailure()
+		{
+			answers.Add("failure");
+		}
+
+		public void OnItemInformationUpdated()
+		{
+			answers.Add("information");
+		}
+	}
+
+	#endregion
+
+	#region Resources: limits, upgrades, gems for what is missing
+
+	[Fact]
+	public void StorageLimitCountsResourcesOnTheirWayButNeverCutsRewards()
+	{
+		ResourceManager resources = Managers(typeof(ResourceManager)).GetComponentInChildren<ResourceManager>();
+		int limit = resources.ResourceMax[Resource.Wood];
+
+		resources.AddResource(Resource.Wood, limit - 1, false);
+		Assert.False(resources.IsAtResourceLimit(Resource.Wood));
+		resources.AddTemporary(Resource.Wood, 1);
+		Assert.True(resources.IsAtResourceLimit(Resource.Wood));
+
+		// A reward above the limit is kept whole; gems have no limit at all.
+		resources.AddResource(Resource.Wood, 10, false);
+		Assert.Equal(limit + 9, resources.ResourceAmounts[Resource.Wood]);
+		resources.AddResource(Resource.Gem, 100000, false);
+		Assert.False(resources.IsAtResourceLimit(Resource.Gem));
+
+		resources.UseResource(Resource.Wood, limit * 10);
+		Assert.Equal(0, resources.ResourceAmounts[Resource.Wood]);
+	}
+
+	[Fact]
+	public void StorageUpgradesRaiseTheLimitTierByTierUntilMaxed()
+	{
+		ResourceManager resources = Managers(typeof(ResourceManager)).GetComponentInChildren<ResourceManager>();
+		List<Resource> payers = new List<Resource>();
+		int last = resources.ResourceMax[Resource.Wool];
+
+		while (!resources.IsResourceStorageMaxed(Resource.Wool))
+		{
+			int next = resources.GetNextStorageSize(Resource.Wool);
+			Assert.True(resources.GetPriceForStorageUpgrade(Resource.Wool) > 0);
+			payers.Add(resources.GetRelatedResource(Resource.Wool));
+			resources.IncreaseLimit(Resource.Wool);
+			Assert.True(next > last);
+			Assert.Equal(next, resources.ResourceMax[Resource.Wool]);
+			last = next;
+		}
+
+		// Early tiers are paid with wool, the last ones with gems; a maxed storage costs nothing more.
+		Assert.Equal(Resource.Wool, payers[0]);
+		Assert.Equal(Resource.Gem, payers[payers.Count - 1]);
+		Assert.Equal(0, resources.GetPriceForStorageUpgrade(Resource.Wool));
+		resources.IncreaseLimit(Resource.Wool);
+		Assert.Equal(last, resources.ResourceMax[Resource.Wool]);
+		Assert.Equal(last, resources.GetHighestResourceTier());
+		Assert.True(resources.IsResourceStorageMaxed(Resource.Gem));
+	}
+
+	[Fact]
+	public void MissingResourcesCostOneGemEachAndGemsAreNotPaidWithGems()
+	{
+		ResourceManager resources = Managers(typeof(ResourceManager)).GetComponentInChildren<ResourceManager>();
+		resources.AddResource(Resource.Wood, 30, false);
+		resources.AddResource(Resource.Wool, 5, false);
+		List<ShopItem.CurrencyPrices> price = new List<ShopItem.CurrencyPrices>
+		{
+			Price(Resource.Wood, 20), Price(Resource.Wool, 12), Price(Resource.Gem, 3)
+		};
+
+		ShopItem.CurrencyPrices[] missing = ResourceManager.GetMissingResources(price);
+
+		Assert.Equal(7, ResourceManager.GetGemCostForMissingResources(price));
+		Assert.Equal(10, ResourceManager.GetMissingResourcesAsGemCosts(price));
+		Assert.Equal(2, missing.Length);
+		Assert.Equal(Resource.Wool, missing[0].resource);
+		Assert.Equal(7, missing[0].amount);
+		Assert.Equal(Resource.Gem, missing[1].resource);
+	}
+
+	#endregion
+
+	#region Experience and statistics
+
+	[Fact]
+	public void CollectedResourcesCountInTheStatistics()
+	{
+		GameObject managers = Managers(typeof(ResourceManager), typeof(StatisticsManager));
+		ResourceManager resources = managers.GetComponentInChildren<ResourceManager>();
+		StatisticsManager statistics = managers.GetComponentInChildren<StatisticsManager>();
+
+		resources.AddResource(Resource.Petal, 4, true);
+		resources.AddResource(Resource.Petal, 3, true);
+		resources.AddResource(Resource.Petal, 50, false);
+		statistics.UpdateSheepAge("Dolly", 12f);
+		statistics.UpdateSheepAge("Shaun", 5f);
+		statistics.UpdateSheepAge("Shaun", -5f);
+
+		Assert.Equal("7", statistics.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.CollectedFlowerPetals));
+		Assert.Equal("Dolly", statistics.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.OldestSheep));
+		Assert.Equal("12", statistics.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.OldestSheepAge));
+		Assert.Equal("Shaun", statistics.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.OldestLivingSheep));
+	}
+
+	[Fact]
+	public void EachLevelNeedsMoreExperienceThanTheOneBefore()
+	{
+		PlayerStats stats = Managers(typeof(PlayerStats)).GetComponentInChildren<PlayerStats>();
+		List<int> needed = new List<int>();
+		for (int level = 1; level <= 5; level++)
+		{
+			stats.Level = level;
+			needed.Add(stats.GetExperienceLeftForLevelUp());
+		}
+
+		Assert.Equal(new[] { 20, 27, 36, 47, 60 }, needed);
+		stats.Level = 0;
+		Assert.Equal(1, stats.Level);
+	}
+
+	[Fact]
+	public void XpBoostDoublesExperienceOnlyAfterAWatchedVideo()
+	{
+		XpBoostManager boost = Managers(typeof(XpBoostManager)).GetComponentInChildren<XpBoostManager>();
+		int succeeded = 0;
+		XpBoostManager.OnXpBoostSuccess += () => succeeded++;
+
+		boost.XpBoostInterstitialSucceeded();
+		Assert.Equal(10, boost.GetBoostedExperience(10));
+
+		boost.XpBoostInterstitialStarted();
+		boost.XpBoostInterstitialSucceeded();
+		Assert.True(boost.boostActive);
+		Assert.Equal(20, boost.GetBoostedExperience(10));
+		Assert.Equal(1, succeeded);
+	}
+
+	#endregion
+
+	#region Platform services
+
+	[Fact]
+	public void AchievementsReachTheSignedInPlayerAndComeBackOnAnotherDevice()
+	{
+		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
+		GameObject device = Managers(typeof(AchievementManager));
+		string player = Guid.NewGuid().ToString("N");
+		galrerel.SocialGamingManager.Instance.SignInLocalPlayer(player, "Shepherd");
+		Engine.Run(3);
+
+		for (int i = 0; i < 7; i++)
+		{
+			device.GetComponentInChildren<AchievementManager>().AddProgress(Achievements.SHEEP_WEEK);
+		}
+		Engine.Run(2);
+		UnityEngine.Object.DestroyImmediate(device);
+
+		// A fresh installation: its progress comes from the service once it asked for it.
+		AchievementManager other = Managers(typeof(AchievementManager)).GetComponentInChildren<AchievementManager>();
+		Engine.Run(2);
+
+		Assert.True(other.savedAchievements.Find(a => a.identifier == Achievements.SHEEP_WEEK).IsDone());
+		Assert.False(other.savedAchievements.Find(a => a.identifier == Achievements.SHEEP_COUNTER).IsDone());
+		Assert.Equal(player, other.savedPlayerIdentifier);
+	}
+
+	[Fact]
+	public void SigningInSendsTheLevelToTheLeaderboard()
+	{
+		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
+		Managers(typeof(PlayerStats), typeof(LeaderboardManager)).GetComponentInChildren<PlayerStats>().Level = 6;
+
+		galrerel.SocialGamingManager.Instance.SignInLocalPlayer(Guid.NewGuid().ToString("N"), "Shepherd");
+		Engine.Run(2);
+
+		Assert.Equal(6, galrerel.SocialGamingManager.Instance.GetScore("grp.com.hg.cloudsandsheep2.lb.level"));
+	}
+
+	[Fact]
+	public void GemPurchaseAnsweredNotPaidGivesNoGems()
+	{
+		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
+		GameObject managers = Managers(typeof(ResourceManager));
+		InAppPurchaseManager purchases = new GameObject("Services").AddComponent<InAppPurchaseManager>();
+		PurchaseObserver observer = new PurchaseObserver();
+		purchases.AddObserver(observer);
+
+		purchases.RequestPurchase(InAppPurchaseData.Identifier.kGemPackage01);
+		Assert.True(purchases.HasPendingPurchaseRequest());
+		Engine.Run(2);
+
+		Assert.Equal(new[] { "failure" }, observer.answers);
+		Assert.False(purchases.HasPendingPurchaseRequest());
+		Assert.Equal(0, managers.GetComponentInChildren<ResourceManager>().ResourceAmounts[Resource.Gem]);
+	}
+
+	[Fact]
+	public void PausingTheGameSchedulesTheDailyRewardNotification()
+	{
+		new GameObject("Config").AddComponent<Config>();
+		Managers(typeof(NotificationController), typeof(EnvironmentsManager));
+		Engine.Run(2);
+		Assert.Empty(galrerel.Framework.ScheduledNotifications);
+
+		Engine.SendApplicationPause(true);
+
+		galrerel.Framework.Notification notification = Assert.Single(galrerel.Framework.ScheduledNotifications);
+		Assert.Equal(galrerel.Language.Get("T_DAILY_REWARD"), notification.Title);
+		Assert.True(notification.FireTime >= DateTime.Now.AddHours(11.9));
+		Engine.SendApplicationPause(false);
+		Assert.Empty(galrerel.Framework.ScheduledNotifications);
+	}
+
+	#endregion
+
+	#region Save game and cloud save
+
+	// Writes the managers' saved values as the save game does, into the manager file.
+	static string SaveManagers(bool encrypt)
+	{
+		string path = SaveGameManager.GetFilePath(SaveGameManager.FILENAME_MANAGER, true);
+		SaveGameManager.CreateSaveFile(new SaveGameSerializer(), path, new[] { typeof(SaveGameObjectManager) }, encrypt, typeof(SaveGameValue));
+		return path;
+	}
+
+	// A save game manager that only knows its folders: the loading it would start is not part of these jobs.
+	static void SaveGameFolders()
+	{
+		new GameObject("SaveGameManager").AddComponent<SaveGameManager>().enabled = false;
+	}
+
+	[Fact]
+	public void TheSaveGameIsWrittenEncryptedAndReadBack()
+	{
+		SaveGameFolders();
+		GameObject managers = Managers(typeof(ResourceManager), typeof(StatisticsManager), typeof(DailyRewardManager));
+		ResourceManager resources = managers.GetComponentInChildren<ResourceManager>();
+		resources.AddResource(Resource.Wool, 42, true);
+		resources.IncreaseLimit(Resource.Wool);
+		managers.GetComponentInChildren<DailyRewardManager>().consecutiveDays = 5;
+
+		string path = SaveManagers(true);
+		string raw = File.ReadAllText(path);
+		Assert.DoesNotContain("ResourceManager", raw);
+
+		resources.UseResource(Resource.Wool, 42);
+		resources.ResourceMax[Resource.Wool] = 1;
+		managers.GetComponentInChildren<DailyRewardManager>().consecutiveDays = 0;
+		managers.GetComponentInChildren<StatisticsManager>().UpdateStatisticsToken(StatisticsManager.StatisticsTokenIdentifier.CollectedBallsOfWool, 0, false);
+		new SaveGameDeserializer().LoadGame(path);
+
+		Assert.Equal(42, resources.ResourceAmounts[Resource.Wool]);
+		Assert.Equal(resources.GetNextStorageSize(Resource.Wood), resources.ResourceMax[Resource.Wool]);
+		Assert.Equal(5, managers.GetComponentInChildren<DailyRewardManager>().consecutiveDays);
+		Assert.Equal("42", managers.GetComponentInChildren<StatisticsManager>().GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.CollectedBallsOfWool));
+	}
+
+	[Fact]
+	public void TheCloudPackageCarriesTheSaveFilesBackIntoTheFolder()
+	{
+		SaveGameFolders();
+		GameObject managers = Managers(typeof(ResourceManager), typeof(CloudStorageManager));
+		managers.GetComponentInChildren<ResourceManager>().AddResource(Resource.Gem, 9, false);
+		string path = SaveManagers(true);
+		byte[] saved = File.ReadAllBytes(path);
+		CloudStorageManager cloud = managers.GetComponentInChildren<CloudStorageManager>();
+
+		byte[] package = cloud.CompressSavegame();
+		File.Delete(path);
+		string stray = SaveGameManager.GetFilePath(SaveGameManager.GetFileNameForSpecificObject(Environments.kWinter), true);
+		File.WriteAllText(stray, "<old/>");
+		cloud.UncompressSavegame(package);
+
+		Assert.Equal(saved, File.ReadAllBytes(path));
+		Assert.False(File.Exists(stray));
+	}
+
+	#endregion
+}

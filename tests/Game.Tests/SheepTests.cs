@@ -1,0 +1,546 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The jobs of the sheep (issue 6): it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies.
+public class SheepTests : IDisposable
+{
+	public SheepTests()
+	{
+		Engine.Reset();
+		GlobalGameObjects.ResetAllGameObjects();
+		ResetPool();
+		UnityEngine.Random.InitState(7);
+	}
+
+	public void Dispose()
+	{
+		ResetPool();
+		Engine.Reset();
+	}
+
+	// The pool is a singleton that outlives the engine's reset.
+	static void ResetPool()
+	{
+		if (ObjectPool.isInitialized)
+		{
+			ObjectPool.GetInstance().Reset();
+		}
+	}
+
+	#region builder
+
+	// What the loading scene and the pasture hold that a sheep calls on, then the pool loaded as the loading screen does.
+	static void BuildPasture()
+	{
+		GameObject managers = new GameObject("GlobalManager");
+		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(AchievementManager), typeof(ChallengeController), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(LookupTextureManager) })
+		{
+			new GameObject(type.Name, type).transform.SetParent(managers.transform, false);
+		}
+		EnvironmentData farm = new EnvironmentData("kFarm");
+		farm.environmentType = Environments.kFarm;
+		managers.GetComponentInChildren<EnvironmentsManager>().environments = new[] { farm };
+		new GameObject("Services", typeof(StateHandler), typeof(PauseHandler), typeof(FlockManager), typeof(SheepSpawner), typeof(SheepNeedManager));
+		new GameObject("WorldConstraints", typeof(WorldConstraints));
+		new GameObject("WorldGenerator", typeof(WorldGenerator));
+
+		GameObject fire = Engine.CreatePrefab("prefFireDecay");
+		fire.AddComponent<Item>();
+		fire.AddComponent<LightZone>().heat = 5f;
+		SphereCollider warmth = fire.AddComponent<SphereCollider>();
+		warmth.isTrigger = true;
+		warmth.radius = 2f;
+		AssetBundle.Register("prefabs", "prefFireDecay", fire);
+		AssetBundle.Register("prefabs", "prefab_sheep_man", SheepPrefab("prefab_sheep_man", false));
+		AssetBundle.Register("prefabs", "prefab_sheep_baby", SheepPrefab("prefab_sheep_baby", true));
+		ObjectPool.GetInstance().Initialize(true);
+	}
+
+	// A sheep as its prefab carries it: body parts, thought bubble, wool and hat sprites, and the components of its jobs.
+	static GameObject SheepPrefab(string name, bool baby)
+	{
+		GameObject sheep = Engine.CreatePrefab(name);
+		sheep.layer = LayerMask.NameToLayer("RaycastOnly");
+		GameObject head = Part("Head", sheep, typeof(SheepPartHead));
+		Part("HeadSprite", head, typeof(SpriteRenderer), typeof(SheepSprite));
+		Part("Body", sheep, typeof(SpriteRenderer), typeof(SheepSprite), typeof(SheepPartBody));
+		Part("Wool", sheep, typeof(SpriteRenderer), typeof(SheepWoolSprite), typeof(SheepWoolPart));
+		Part("Tail", sheep, typeof(SpriteRenderer), typeof(SheepPartTail));
+		Part("TailCollider", sheep, typeof(SheepPartTailCollider)).transform.localPosition = new Vector3(0.7f, 0.5f, 0f);
+		Part("EyesMale", head, typeof(SpriteRenderer), typeof(SheepPartEyesMale));
+		Part("EyesFemale", head, typeof(SpriteRenderer), typeof(SheepPartEyesFemale));
+		Part("LegLeftBack", sheep, typeof(SheepPartLegLeftBack));
+		Part("SpeechBubbleAnchor", sheep, typeof(SpeechBubbleAnchor));
+		GameObject bubble = Part("ThoughtBubble", sheep, typeof(Animator), typeof(ThoughtBubble));
+		bubble.GetComponent<ThoughtBubble>().thoughtObject = Part("Thought", bubble, typeof(SpriteRenderer));
+
+		BoxCollider body = sheep.AddComponent<BoxCollider>();
+		body.center = new Vector3(0f, 0.5f, 0f);
+		body.size = new Vector3(1.6f, 1f, 0.5f);
+		sheep.AddComponent<Rigidbody>().isKinematic = true;
+		sheep.AddComponent<Animator>();
+		sheep.AddComponent<ShadowMeshGenerator>().shadowMaterial = new Material(Shader.Find("Sprites/Default"));
+		sheep.AddComponent<FlockSheep>();
+		sheep.AddComponent<SheepStateMachine>();
+		sheep.AddComponent<SheepMover>();
+		sheep.AddComponent<SheepEventController>();
+		sheep.AddComponent<SheepSoundController>();
+		sheep.AddComponent<WoolSizeController>();
+		sheep.AddComponent<ColorizableSheep>();
+		sheep.AddComponent<SheepNeedHandler>();
+		sheep.AddComponent<PoisonHandler>();
+		sheep.AddComponent<ItemEffectController>();
+		sheep.AddComponent<ModularInputHandler>();
+		sheep.AddComponent<SheepInputHandler>();
+		sheep.AddComponent<PullTail>();
+		sheep.AddComponent<SheepToyModule>();
+		sheep.AddComponent<SheepChallengeHandler>();
+		sheep.AddComponent<PlanController>();
+
+		// The adult's own animation controller is not in the first commit: both bodies use the one that is.
+		BabyAnimationController animation = sheep.AddComponent<BabyAnimationController>();
+		animation.isBaby = baby;
+		animation.earFront = Part("EarFront", head, typeof(SheepPartEarLeft));
+		animation.earBack = Part("EarBack", head, typeof(SheepPartEarRight));
+		foreach (AnimatedSprite.HatType type in new[] { AnimatedSprite.HatType.kHat, AnimatedSprite.HatType.kHelmet })
+		{
+			foreach (HatSpriteAnimationData.HatOrientation orientation in new[] { HatSpriteAnimationData.HatOrientation.kDown, HatSpriteAnimationData.HatOrientation.kFront })
+			{
+				foreach (AnimatedSprite.HatLayout layout in new[] { AnimatedSprite.HatLayout.kFront, AnimatedSprite.HatLayout.kBack })
+				{
+					AnimatedBabySprite hat = Part("Hat", head, typeof(SpriteRenderer), typeof(AnimatedBabySprite)).GetComponent<AnimatedBabySprite>();
+					hat.type = type;
+					hat.orientation = orientation;
+					hat.layout = layout;
+				}
+			}
+		}
+		return sheep;
+	}
+
+	static GameObject Part(string name, GameObject parent, params Type[] components)
+	{
+		GameObject part = new GameObject(name, components);
+		part.transform.SetParent(parent.transform, false);
+		return part;
+	}
+
+	static FlockSheep Spawn(float x, float z, bool baby = false)
+	{
+		Vector3 position = new Vector3(x, 0f, z);
+		GameObject sheep = baby ? GlobalGameObjects.SheepSpawner.SpawnBabySheep(position, true) : GlobalGameObjects.SheepSpawner.SpawnSheep(position, true);
+		return sheep.GetComponent<FlockSheep>();
+	}
+
+	#endregion
+
+
+	// The world camera over the pasture, the HUD camera beside it, and the input master with its fallback handler.
+	static void BuildInput()
+	{
+		Camera world = new GameObject("CameraController", typeof(Camera)).GetComponent<Camera>();
+		world.tag = "MainCamera";
+		world.orthographic = true;
+		world.orthographicSize = 3f;
+		world.transform.position = new Vector3(0f, 1f, -10f);
+		Camera hud = new GameObject("UI_Camera", typeof(Camera)).GetComponent<Camera>();
+		hud.tag = "UI_Camera";
+		hud.orthographic = true;
+		hud.transform.position = new Vector3(1000f, 1000f, -10f);
+		new GameObject("OnScreenWindowManager", typeof(OnScreenWindowManager));
+		GameObject background = new GameObject("Background", typeof(ModularInputHandler));
+		new GameObject("InputMaster", typeof(InputMaster)).GetComponent<InputMaster>().defaultGameObject = background;
+	}
+
+	static Vector3 ScreenPoint(FlockSheep sheep, float x, float y)
+	{
+		return Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(x, y, 0f));
+	}
+
+	// The pointer goes to each screen point in turn, one frame each.
+	static void Drag(Vector3 from, Vector3 to, int frames)
+	{
+		for (int i = 1; i <= frames; i++)
+		{
+			Input.SetMousePosition(Vector3.Lerp(from, to, i / (float)frames));
+			Engine.Step();
+		}
+	}
+
+	static ISheepState State(FlockSheep sheep)
+	{
+		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
+	}
+
+	static T Place<T>(string name, float x, float z) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, GlobalGameObjects.WorldGenerator.GetGroundHeight(new Vector3(x, 0f, z)), z);
+		return go.AddComponent<T>();
+	}
+
+	// Runs frames and gives the kinds of state that the sheep went through.
+	static List<Type> Watch(FlockSheep sheep, int frames)
+	{
+		List<Type> seen = new List<Type>();
+		SheepStateMachine machine = sheep.GetComponent<SheepStateMachine>();
+		for (int i = 0; i < frames; i++)
+		{
+			Engine.Step();
+			ISheepState state = machine.GetCurrentState();
+			if (state != null && !seen.Contains(state.GetType()))
+			{
+				seen.Add(state.GetType());
+			}
+		}
+		return seen;
+	}
+
+	#region a sheep lives
+
+	[Fact]
+	public void NeedsFallAsTheSheepLivesAndItIdlesMeanwhile()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Assert.Equal(1, GlobalGameObjects.FlockManager.GetSheepCount());
+
+		List<Type> states = Watch(sheep, 60);
+
+		Assert.Contains(typeof(StateIdle), states);
+		Engine.Run(240);
+		Assert.True(sheep.water.value < sheep.food.value && sheep.food.value < sheep.energy.value && sheep.energy.value < 0f);
+		Assert.InRange(sheep.GetLifeTime(), 9.9f, 10.1f);
+		Assert.True(sheep.wool > 0f);
+	}
+
+	[Fact]
+	public void HungrySheepWalksToFoodAndEatsIt()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Consumable grass = Place<Consumable>("Grass", 2f, 5f);
+		grass.foodFactor = 0.5f;
+		sheep.food.value = -40f;
+
+		List<Type> states = Watch(sheep, 600);
+
+		Assert.True(states.IndexOf(typeof(StateMove)) < states.IndexOf(typeof(StateEating)));
+		Assert.True(sheep.food.value > -30f);
+		Assert.True(grass.consumeValue < 100f);
+	}
+
+	[Fact]
+	public void ThirstySheepWalksToWaterAndDrinks()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Consumable puddle = Place<Consumable>("Puddle", -2f, 5f);
+		puddle.waterFactor = 0.5f;
+		sheep.water.value = -70f;
+
+		List<Type> states = Watch(sheep, 600);
+
+		Assert.Contains(typeof(StateDrinking), states);
+		Assert.True(sheep.water.value > -60f);
+	}
+
+	[Fact]
+	public void ColdSheepWarmsUpAtTheFire()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire, 0, false, true, new Vector3(2f, 0f, 5f));
+		sheep.heat.value = -70f;
+
+		List<Type> states = Watch(sheep, 900);
+
+		Assert.Contains(typeof(StateWarmUp), states);
+		Assert.True(sheep.heat.value > -70f);
+	}
+
+	[Fact]
+	public void TiredSheepSleepsAndWakesUpRested()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		sheep.energy.value = -70f;
+
+		List<Type> states = Watch(sheep, 2400);
+
+		Assert.True(states.IndexOf(typeof(StateSleeping)) < states.IndexOf(typeof(StateWakeUp)));
+		Assert.True(sheep.energy.value > 0f);
+	}
+
+	[Fact]
+	public void BoredSheepPlaysOnTheSwing()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		SwingController swing = Place<SwingController>("Swing", 2f, 5f);
+		swing.UseActionScript = new TextAsset(string.Empty) { name = "StateUseSwing" };
+		sheep.playValue.value = -55f;
+
+		List<Type> states = Watch(sheep, 900);
+
+		Assert.Contains(typeof(StateUseSwing), states);
+		Assert.True(sheep.playValue.value > -30f);
+	}
+
+	[Fact]
+	public void TwoSheepMeetAndTalk()
+	{
+		BuildPasture();
+		FlockSheep a = Spawn(0f, 5f);
+		FlockSheep b = Spawn(2f, 5f);
+
+		Assert.True(a.GetComponent<PlanController>().StartNewInteractionPlan<PlanTalkToSheep, TalkToSheepConnector>());
+		List<Type> states = Watch(a, 600);
+
+		Assert.Contains(typeof(StateTalk), states);
+		Assert.InRange(Mathf.Abs(a.transform.position.x - b.transform.position.x), 0.5f, 2f);
+	}
+
+	[Fact]
+	public void LonelySheepOfBothGendersMakeLoveAndALambArrives()
+	{
+		BuildPasture();
+		FlockSheep a = Spawn(0f, 5f);
+		FlockSheep b = Spawn(2f, 5f);
+		a.gender = FlockSheep.SheepGender.Male;
+		b.gender = FlockSheep.SheepGender.Female;
+		a.love.value = -70f;
+		b.love.value = -70f;
+
+		List<Type> states = Watch(a, 1200);
+
+		Assert.Contains(typeof(StateCuddling), states);
+		Assert.Equal(3, GlobalGameObjects.FlockManager.GetSheepCount());
+		Assert.True(GlobalGameObjects.FlockManager.mSheeps[2].IsBaby());
+	}
+
+	[Fact]
+	public void CuriousSheepInvestigatesAProp()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Place<Prop>("Stone", 2f, 5f);
+
+		sheep.GetComponent<PlanController>().StartNewPlan<PlanInvestigateObject>();
+		List<Type> states = Watch(sheep, 600);
+
+		Assert.Contains(typeof(StateInvestigateObject), states);
+	}
+
+	#endregion
+
+	#region the player handles it
+
+	[Fact]
+	public void PlayerPicksUpCarriesAndDropsTheSheep()
+	{
+		BuildPasture();
+		BuildInput();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Engine.Run(2);
+		Vector3 grab = ScreenPoint(sheep, -0.3f, 0.5f);
+
+		Input.SetMousePosition(grab);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Assert.IsType<StateUserInputLook>(State(sheep));
+
+		Drag(grab, grab + new Vector3(120f, 240f, 0f), 6);
+		Assert.IsType<StateUserInputMove>(State(sheep));
+		Assert.True(sheep.GetComponent<SheepMover>().groundDistance > 1.5f);
+		Assert.InRange(sheep.transform.position.x, 0.8f, 1.2f);
+
+		Input.SetMouseButton(0, false);
+		Engine.Step();
+		Assert.IsType<StateFalling>(State(sheep));
+		List<Type> states = Watch(sheep, 90);
+
+		Assert.Contains(typeof(StateLanding), states);
+		Assert.True(sheep.GetComponent<SheepMover>().isGrounded);
+	}
+
+	[Fact]
+	public void PulledByTheTailTheSheepRollsAway()
+	{
+		BuildPasture();
+		BuildInput();
+		FlockSheep sheep = Spawn(0f, 5f);
+		Engine.Run(2);
+		Vector3 tail = ScreenPoint(sheep, 0.7f, 0.5f);
+
+		Input.SetMousePosition(tail);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Assert.IsType<StateUserInputRoll>(State(sheep));
+		Drag(tail, tail + new Vector3(150f, 0f, 0f), 6);
+		Input.SetMouseButton(0, false);
+		Engine.Step();
+
+		Assert.IsType<StateRoll>(State(sheep));
+		Engine.Run(60);
+		Assert.True(sheep.transform.position.x < -0.5f);
+	}
+
+	#endregion
+
+	#region it grows and dies
+
+	[Fact]
+	public void BabyGrowsUpIntoAnAdultOfTheSameName()
+	{
+		BuildPasture();
+		FlockSheep baby = Spawn(0f, 5f, true);
+		string name = baby.Name;
+		baby.SetLifeTime(FlockSheep.kGrowUpLifeTime);
+
+		Watch(baby, 300);
+
+		Assert.Equal(1, GlobalGameObjects.FlockManager.GetSheepCount());
+		FlockSheep adult = GlobalGameObjects.FlockManager.mSheeps[0];
+		Assert.False(adult.IsBaby());
+		Assert.Equal(name, adult.Name);
+	}
+
+	[Fact]
+	public void WoolGrowsUntilItIsShornIntoWoolResources()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		WoolSizeController woolSize = sheep.GetComponent<WoolSizeController>();
+		WoolSizeController.WoolSize start = woolSize.GetWoolSize();
+		sheep.wool = 15f;
+		// Wool grows once the player has learnt to split clouds (as a save game tells).
+		TutorialSystem.GetInstance().savedTutorials = "TutorialSplitClouds=" + (int)Tutorial.TutorialState.kStateDone + ",0;";
+
+		List<Type> states = Watch(sheep, 300);
+		Assert.Contains(typeof(StateGrowWool), states);
+		Assert.Equal(start + 1, woolSize.GetWoolSize());
+		Assert.True(sheep.wool < 15f);
+
+		new GameObject("Scissor").AddComponent<ItemScissor>().ActivateItem(sheep.GetComponent<InputHandler>(), true);
+		Assert.IsType<StateShearWool>(State(sheep));
+		Assert.Equal(WoolSizeController.WoolSize.kSizeNaked, woolSize.GetWoolSize());
+		Assert.Equal((int)start + 1, ObjectPool.GetInstance().GetObjectCount(ObjectPool.ObjectType.kDefaultResourceWool));
+	}
+
+	[Fact]
+	public void SheepDiesWhenItsHealthRunsOut()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		sheep.health.value = -95f;
+		sheep.food.value = -90f;
+		sheep.water.value = -90f;
+
+		Engine.Run(150);
+
+		Assert.True(sheep.isDying);
+		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
+		Assert.Equal(1, ObjectPool.GetInstance().GetObjectCount(ObjectPool.ObjectType.kSheepDying));
+	}
+
+	#endregion
+
+	#region the rules beneath
+
+	[Fact]
+	public void ValueChangeRampsTowardsItsTargetFromEitherSide()
+	{
+		SheepValue falling = new SheepValue();
+		falling.valueChangeOverTimeTarget = -10f;
+		falling.Update(2.5f);
+		Assert.Equal(-5f, falling.valueChangeOverTime, 3);
+		falling.Update(5f);
+		Assert.Equal(-10f, falling.valueChangeOverTime, 3);
+		Assert.True(falling.value < 0f);
+
+		// Above a negative target the ramp steps down to it, not away from it.
+		SheepValue easing = new SheepValue();
+		easing.valueChangeOverTime = -20f;
+		easing.valueChangeOverTimeTarget = -10f;
+		easing.Update(2.5f);
+		Assert.Equal(-15f, easing.valueChangeOverTime, 3);
+		easing.valueChangeOverTime = 4f;
+		easing.Update(1f);
+		Assert.Equal(2f, easing.valueChangeOverTime, 3);
+	}
+
+	[Fact]
+	public void PlayLiftedFromBoredomGivesAMoodBonus()
+	{
+		PlaySheepValue play = new PlaySheepValue();
+		play.value = -55f;
+		play.value += 10f;
+		Assert.Equal(PlaySheepValue.MAX_MOOD_CHANGE, play.moodChange);
+
+		play.value += 10f;
+		Assert.Equal(0f, play.moodChange);
+		play.value = -70f;
+		Assert.Equal(-60f, play.value);
+		Assert.Equal(0f, play.moodChange);
+	}
+
+	[Fact]
+	public void StateMachineFallsBackToIdleUnlessACallbackGoesOn()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		SheepStateMachine machine = sheep.GetComponent<SheepStateMachine>();
+		StateIdleForSeconds wait = sheep.gameObject.AddComponent<StateIdleForSeconds>();
+		machine.ForceState(wait);
+
+		machine.EndState();
+		Assert.IsType<StateIdle>(machine.GetCurrentState());
+		Assert.True(wait.HasEnded());
+
+		StateWaiting next = null;
+		StateIdleForSeconds chained = sheep.gameObject.AddComponent<StateIdleForSeconds>();
+		chained.OnStateSucceded += () => machine.ForceState(next = sheep.gameObject.AddComponent<StateWaiting>());
+		chained.OnStateFailed += () => machine.ForceState(next = sheep.gameObject.AddComponent<StateWaiting>());
+		machine.ForceState(chained);
+		machine.EndState();
+		Assert.Same(next, machine.GetCurrentState());
+	}
+
+	[Fact]
+	public void MoveWalksAtThePlansSpeedAndStepsBackIntoThePasture()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		SheepMover mover = sheep.GetComponent<SheepMover>();
+		Engine.Run(2);
+		StateMove move = sheep.gameObject.AddComponent<StateMove>();
+		move.target = new Vector3(-8f, 0f, 5f);
+		move.SetWalkSpeed(SheepMover.MOVEMENT_SPEED_FAST);
+		sheep.GetComponent<SheepStateMachine>().ForceState(move);
+
+		Assert.Equal(SheepMover.MOVEMENT_SPEED_FAST, mover.speed);
+		float x = sheep.transform.position.x;
+		Engine.Run(30);
+		Assert.InRange(x - sheep.transform.position.x, 0.9f * SheepMover.MOVEMENT_SPEED_FAST, 1.01f * SheepMover.MOVEMENT_SPEED_FAST);
+		sheep.GetComponent<SheepStateMachine>().EndState();
+		Assert.Equal(SheepMover.MOVEMENT_SPEED_DEFAULT, mover.speed);
+
+		// A target outside the pasture is replaced by a step of one to two units back in.
+		HashSet<float> steps = new HashSet<float>();
+		for (int i = 0; i < 8; i++)
+		{
+			StateMove outside = sheep.gameObject.AddComponent<StateMove>();
+			outside.target = new Vector3(30f, 0f, 5f);
+			Assert.True(outside.ClampTarget(3f));
+			float step = (outside.target - sheep.transform.position).magnitude;
+			Assert.InRange(step, 1f, 2f);
+			steps.Add((float)Math.Round(step, 3));
+		}
+		Assert.True(steps.Count > 1);
+	}
+
+	#endregion
+}
