@@ -1098,7 +1098,7 @@ public class ObjectPool
 	{
 		// Counts objects handed out with intoPasture, plus scene objects added by
 		// ProcessStartObjects. Pooled objects are removed from the count.
-		return mObjectsInPasture[type].Count;
+		return mObjectsInPasture != null ? mObjectsInPasture[type].Count : 0; // none before the pool is loaded
 	}
 
 	public List<GameObject> GetObjectsInPasture(ObjectType type)

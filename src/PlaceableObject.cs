@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +8,7 @@ using UnityEngine;
 /// once it has been put down elsewhere.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Items/PlaceableObject")]
-public class PlaceableObject : MonoBehaviour
+public class PlaceableObject : MonoBehaviour, ISavegameSerializeable
 {
 	// Height of the pivot above the ground.
 	public float heightOffset = 0f;
@@ -15,6 +17,20 @@ public class PlaceableObject : MonoBehaviour
 
 	private Vector3 mStoredPosition;
 	private bool mHasStoredPosition = false;
+
+	/// <summary>
+	/// Where it stands, kept in the save: a pooled object comes back from the save to its spot.
+	/// </summary>
+	[SaveGameValue]
+	public Vector3 position
+	{
+		get { return transform.position; }
+		set { transform.position = value; }
+	}
+
+	public void OnLoad(List<Type> attributes)
+	{
+	}
 
 	/// <summary>
 	/// Puts the object onto the ground where it stands.

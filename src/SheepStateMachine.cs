@@ -76,13 +76,17 @@ public class SheepStateMachine : MonoBehaviour, IPoolable
 	public void EndState()
 	{
 		ISheepState oldState = mCurrentState;
-		if (oldState == null)
+		if (oldState == null || oldState.HasEnded())
 		{
 			return;
 		}
 
-		mCurrentState = null;
+		// The state stays current while it ends: the plan it ends looks it up (and asks to end it again).
 		oldState.End(null);
+		if (mCurrentState == oldState)
+		{
+			mCurrentState = null;
+		}
 		RemoveState(oldState);
 
 		if (mCurrentState == null && mActive && !IsSheepDying() && gameObject.activeInHierarchy)

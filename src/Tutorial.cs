@@ -134,7 +134,8 @@ public abstract class Tutorial
 
 	/// <summary>
 	/// Called by TutorialSystem: finds the target, lets the subclass fill its queue and shows the
-	/// first element. Returns false (and stays available) when the subclass refuses to start.
+	/// first element. Returns false (and stays available) without a target or when the subclass
+	/// refuses to start.
 	/// </summary>
 	public bool Begin(GameObject target)
 	{
@@ -142,7 +143,8 @@ public abstract class Tutorial
 		mCurrentElement = null;
 		mElementProgress = 0;
 		mTarget = target != null ? target : FindTarget();
-		if (!OnStart())
+		// Every tutorial shows on a target: without one (not in this pasture yet) it waits.
+		if (mTarget == null || !OnStart())
 		{
 			mTutorialElements.Clear();
 			mTarget = null;

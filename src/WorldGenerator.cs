@@ -151,6 +151,14 @@ public class WorldGenerator : MonoBehaviour
 			filter = gameObject.AddComponent<MeshFilter>();
 		}
 		filter.sharedMesh = mesh;
+		// The ground takes the rays that look for it on the Terrain layer (placing props, screen to ground).
+		gameObject.layer = LayerID.Terrain;
+		MeshCollider ground = GetComponent<MeshCollider>();
+		if (ground == null)
+		{
+			ground = gameObject.AddComponent<MeshCollider>();
+		}
+		ground.sharedMesh = mesh;
 		mRenderer = GetComponent<MeshRenderer>();
 		if (mRenderer == null)
 		{

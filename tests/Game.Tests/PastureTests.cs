@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Cloud;
 using UnityEngine;
 using Xunit;
 
 // The jobs of the pasture (issue 7): day and night, weather and its strikes, puddles, plants and fruit,
-// props and their decay, toys, the camera, the pasture's size and the environment.
+// props bought, placed, moved, stored, worn out and rebuilt, toys, the camera, the pasture's size and the environment.
 public class PastureTests : IDisposable
 {
 	public PastureTests()
@@ -21,6 +22,19 @@ public class PastureTests : IDisposable
 		ResetPool();
 		PopupQueue.Reset();
 		Engine.Reset();
+		GlobalGameObjects.ResetAllGameObjects();
+		foreach (string[] asset in sRegistered)
+		{
+			AssetBundle.Register(asset[0], asset[1], null);
+		}
+		sRegistered.Clear();
+		Config.ShowShop = false;
+		if (mDataDir != null)
+		{
+			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Application.ResetDataPaths();
+			Directory.Delete(mDataDir, true);
+		}
 	}
 
 	static void ResetPool()
@@ -53,7 +67,7 @@ public class PastureTests : IDisposable
 		DecayManager decay = GlobalGameObjects.DecayManager;
 		decay.decayBarMaterial = new Material(Shader.Find("Standard"));
 		decay.decayBarBack = decay.decayBarFrontA = decay.decayBarFrontB = Sprites("decaybar", 1)[0];
-		GlobalGameObjects.EnvironmentsManager.environments = new[] { Environment(Environments.kFarm), Environment(Environments.kWildWest) };
+		GlobalGameObjects.EnvironmentsManager.environments = new[] { new EnvironmentData("kFarm") { environmentType = Environments.kFarm, skyGradientTop = new Gradient(), skyGradientBottom = new Gradient() } };
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.enabled = false;
 		if (introductionDone)
@@ -61,11 +75,6 @@ public class PastureTests : IDisposable
 			tutorials.savedTutorials = "TutorialCampfire=3,0;TutorialThunderCloud=3,0;TutorialFlower=3,0;TutorialPuddlesSmall=3,0;TutorialPuddlesLarge=3,0;TutorialMushroom=3,0;";
 		}
 		return tutorials;
-	}
-
-	static EnvironmentData Environment(Environments type)
-	{
-		return new EnvironmentData(type.ToString()) { environmentType = type, skyGradientTop = new Gradient(), skyGradientBottom = new Gradient() };
 	}
 
 	// A prefab in the "prefabs" bundle, with its components, as the bundle file holds it.
@@ -78,12 +87,6 @@ public class PastureTests : IDisposable
 		}
 		AssetBundle.Register("prefabs", name, prefab);
 		return prefab;
-	}
-
-	// Sets a serialized private field as the prefab file would.
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	static int Count(ObjectPool.ObjectType type)
@@ -255,7 +258,7 @@ public class PastureTests : IDisposable
 		{
 			GrowingObject seedling = Prefab(name, typeof(GrowingObject), typeof(PlantRainTarget)).GetComponent<GrowingObject>();
 			seedling.grownPoolType = ObjectPool.ObjectType.kConsumableFlower;
-			Set(seedling, "mDuration", 20f);
+			Program.Set(seedling, "mDuration", 20f);
 		}
 		Prefab("prefFlower_01", typeof(Consumable));
 		Prefab("prefFlower_02", typeof(Consumable));
@@ -370,7 +373,7 @@ public class PastureTests : IDisposable
 			sprite.transform.SetParent(tree.transform, false);
 			sprite.transform.localPosition = new Vector3(i - 0.5f, 1.5f, 0f);
 			fruitTree.fruits[i] = new Fruit();
-			Set(fruitTree.fruits[i], "spriteRenderer", sprite.GetComponent<SpriteRenderer>());
+			Program.Set(fruitTree.fruits[i], "spriteRenderer", sprite.GetComponent<SpriteRenderer>());
 		}
 		Engine.Step();
 		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kGrowing, fruit.GetState()));
@@ -459,7 +462,7 @@ public class PastureTests : IDisposable
 
 	#endregion
 
-	#region camera, pasture size, environment
+	#region camera, pasture size
 
 	static CameraController MakeCamera()
 	{
@@ -528,40 +531,261 @@ public class PastureTests : IDisposable
 		Assert.Equal(-13f, constraints.worldMin.x);
 		Assert.Equal(1, limitter._increasesLeft);
 	}
+	#endregion
+
+	#region the started game: props bought, moved, stored and rebuilt; the environment switched
+
+	static readonly List<string[]> sRegistered = new List<string[]>();
+	string mDataDir;
+
+	// Starts the game from the splash as the host does, for a player who has done the introduction
+	// (the shop is shown then) and holds 25 wool. The shop sells a fence for 10 wool.
+	void StartGame()
+	{
+		mDataDir = Path.Combine(Path.GetTempPath(), "pasturetests_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mDataDir);
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
+		Application.ResetDataPaths();
+		GlobalGameObjects.ResetAllGameObjects();
+		Program.RegisterScenes();
+		ItemPlaceable item = Program.Prefab("ItemFence001", typeof(ItemPlaceable)).GetComponent<ItemPlaceable>();
+		item.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		item.category = ShopItem.ShopItemCategory.kBuilding;
+		item.poolType = ObjectPool.ObjectType.kPropFence;
+		item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10) };
+		Register("shopitems", item.gameObject);
+		// The fence can be moved, keeps its spot in the save, wears out and then shows its broken look.
+		GameObject fence = Program.Prefab("prefFenceComplete", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Dragable), typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(DefaultDecayHandler));
+		fence.layer = LayerMask.NameToLayer("RaycastOnly");
+		fence.GetComponent<PlaceableObjectData>().item = ItemEnum.ItemFence001;
+		DefaultDecayHandler decay = fence.GetComponent<DefaultDecayHandler>();
+		decay.completeObject = Program.Make("complete", fence.transform);
+		decay.brokenObject = Program.Make("broken", fence.transform);
+		decay.brokenObject.SetActive(false);
+		Register("prefabs", fence);
+		// The tools that rebuild a broken prop.
+		GameObject tools = Program.Prefab("prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter));
+		Program.Make("saw_transform", Program.Make("tools", tools.transform).transform);
+		Program.Make("hammer_transform", tools.transform.GetChild(0));
+		Register("prefabs", tools);
+		Register("particles", Program.Prefab("prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter)));
+
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		Assert.True(Program.Play(1));
+		string introduction = "";
+		foreach (Type tutorial in (Type[])typeof(TutorialSystem).GetField("kIntroduction", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+		{
+			introduction += tutorial.Name + "=3,0;";
+		}
+		TutorialSystem.GetInstance().savedTutorials = introduction;
+		GlobalGameObjects.ShopHud.EnableShop();
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 25, false);
+		Engine.Run(30);
+	}
+
+	static void Register(string bundle, GameObject asset)
+	{
+		AssetBundle.Register(bundle, asset.name, asset);
+		sRegistered.Add(new[] { bundle, asset.name });
+	}
+
+	static Vector2 OnScreen(GameObject go, Camera camera)
+	{
+		return camera.WorldToScreenPoint(go.transform.position);
+	}
+
+	static void Tap(Vector2 at)
+	{
+		Input.BeginTouch(0, at);
+		Engine.Step();
+		Input.EndTouch(0);
+		Engine.Run(15);
+	}
+
+	// A tap on a button of the HUD, of a popup or of a prop being placed, once it has come up.
+	static void TapButton(string name)
+	{
+		Engine.Run(15);
+		Tap(OnScreen(GameObject.Find(name), GlobalGameObjects.UICamera));
+	}
+
+	// Opens the shop with a tap on the chest and chooses a tab.
+	static void TapShopTab(ShopItem.ShopItemCategory tab)
+	{
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (!shop.IsShopOnScreen())
+		{
+			Tap(OnScreen(shop.GetChest().GetComponentInChildren<BoxCollider>().gameObject, GlobalGameObjects.UICamera));
+		}
+		TapButton(tab.ToString());
+	}
+
+	// The finger goes down on a screen point, stays there for the given seconds, moves in steps to
+	// another point and lifts.
+	static void Drag(Vector2 from, float hold, Vector2 to)
+	{
+		Input.BeginTouch(0, from);
+		Engine.Run(1 + (int)(hold * 30f));
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, to, i / 10f));
+			Engine.Step();
+		}
+		Input.EndTouch(0);
+		Engine.Run(5);
+	}
+
+	static int Wool()
+	{
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+	}
+
+	static List<GameObject> Fences()
+	{
+		return ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropFence);
+	}
+
+	// A fence on the pasture, as a loaded save puts it there.
+	static GameObject PlaceFence(float x, float z)
+	{
+		GameObject fence = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropFence, position: new Vector3(x, GlobalGameObjects.WorldGenerator.GetGroundHeight(x, z), z));
+		Engine.Run(5);
+		return fence;
+	}
 
 	[Fact]
-	public void WildWestBringsItsGroundAndTumbleweedsThatRollInWithTheWind()
+	public void PropDraggedOutOfTheShopIsBoughtWhereTheFingerLeavesItAndCancelledCostsNothing()
 	{
-		BuildPasture();
-		CloudMaster sky = new GameObject("Sky").AddComponent<CloudMaster>();
+		StartGame();
+		TapShopTab(ShopItem.ShopItemCategory.kBuilding);
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		Assert.Equal(ShopItem.ShopItemCategory.kBuilding, shop.GetCurrentlyShownCategory());
+		Vector2 item = OnScreen(shop.GetCurrentItemSelectionInputHandler().GetComponentInChildren<ShopHudItem>().gameObject, GlobalGameObjects.UICamera);
+		Vector2 spot = new Vector2(700f, 150f);
+
+		// Out of the shop the fence follows the finger, the shop moves away; cancelled, it goes back unpaid.
+		Drag(item, 0f, spot);
+		Assert.True(shop.IsShopMovedOutOfScreen());
+		Assert.NotNull(PlaceablePropInputHandler.currentlyPlaced);
+		TapButton("Button_Cancel");
+		Assert.Null(PlaceablePropInputHandler.currentlyPlaced);
+		Assert.Empty(Fences());
+		Assert.Equal(25, Wool());
+		Assert.True(shop.IsShopOnScreen());
+
+		// Accepted, it is paid and stands on the ground where the finger left it.
+		Drag(item, 0f, spot);
+		TapButton("Button_Accept");
+		Assert.Equal(15, Wool());
+		GameObject fence = Assert.Single(Fences());
+		Vector3 position = fence.transform.position;
+		Assert.Equal(GlobalGameObjects.WorldGenerator.GetGroundHeight(position), position.y, 3);
+		Assert.InRange(Vector2.Distance(OnScreen(fence, Camera.main), spot), 0f, 10f);
+		Assert.True(shop.IsShopOnScreen());
+	}
+
+	[Fact]
+	public void PlacedPropIsMovedByALongPressPutBackByCancelAndThrownAwayThroughTheDustBin()
+	{
+		StartGame();
+		GameObject fence = PlaceFence(0f, 2f);
+		Vector2 start = OnScreen(fence, Camera.main);
+
+		// Held, it comes up with accept, cancel and dust bin and follows the finger; accepted, it stays there.
+		Drag(start, Config.LongPressDuration + 0.2f, start + new Vector2(200f, -40f));
+		Assert.NotNull(fence.GetComponent<PlaceablePropInputHandler>());
+		Assert.NotNull(GameObject.Find("Button_DustBin"));
+		TapButton("Button_Accept");
+		Vector3 moved = fence.transform.position;
+		Assert.True(moved.x > 1f && moved.z < 2f);
+		Assert.Null(fence.GetComponent<PlaceablePropInputHandler>());
+		Assert.Equal(new[] { fence }, Fences());
+
+		// Moved again and cancelled, it goes back to where it stood.
+		Drag(OnScreen(fence, Camera.main), Config.LongPressDuration + 0.2f, start);
+		TapButton("Button_Cancel");
+		Assert.InRange(Vector3.Distance(moved, fence.transform.position), 0f, 0.001f);
+
+		// The dust bin asks first; yes takes it off the pasture.
+		Drag(OnScreen(fence, Camera.main), Config.LongPressDuration + 0.2f, start);
+		TapButton("Button_DustBin");
+		Assert.IsType<PopupYesNo>(PopupQueue.GetCurrentPopup());
+		TapButton("ButtonYes");
+		Assert.Empty(Fences());
+		Assert.Null(PlaceablePropInputHandler.currentlyPlaced);
+	}
+
+	[Fact]
+	public void WornOutPropIsRebuiltForItsPriceWithATap()
+	{
+		StartGame();
+		// The save brings the fence back worn out: it shows its broken look.
+		DefaultDecayHandler decay = PlaceFence(0f, 2f).GetComponent<DefaultDecayHandler>();
+		decay.decayValue = 0f;
+		Engine.Run(45);
+		Assert.True(decay.brokenObject.activeSelf);
+
+		// A tap asks for the fence's price; yes pays it and the tools put it back together.
+		Tap(OnScreen(decay.gameObject, Camera.main));
+		Assert.IsType<PopupYesNoPrice>(PopupQueue.GetCurrentPopup());
+		TapButton("ButtonYes");
+		Assert.Equal(15, Wool());
+		Engine.Run(100);
+		Assert.False(decay.isDecayed);
+		Assert.True(decay.completeObject.activeSelf);
+		Assert.False(decay.brokenObject.activeSelf);
+	}
+
+	[Fact]
+	public void PlayerBuysTheWildWestInTheShopWhereTumbleweedsRollWithTheWindAndFindsTheFarmsPropsOnReturn()
+	{
+		StartGame();
+		PlaceFence(-4f, 2f);
+		Register("prefabs", Program.Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed)));
+		EnvironmentsManager environments = GlobalGameObjects.EnvironmentsManager;
+		environments.GetEnvironmentData(Environments.kWildWest).environmentSpecificObjects.Add("TumbleweedController");
+		GlobalGameObjects.ResourceManager.AddResource(Resource.HappyStars, 400, false);
+		// Level 11 makes the Wild West buyable.
+		GlobalGameObjects.PlayerStats.Level = 11;
+		environments.CheckUnlocks();
+
+		// The background tab lists the worlds; bought for its stars, the Wild West brings its ground and its things.
+		TapShopTab(ShopItem.ShopItemCategory.kBackground);
+		Assert.IsType<PopupEnvironmentSelection>(PopupQueue.GetCurrentPopup());
+		TapButton("kWildWest");
+		Assert.IsType<PopupYesNoPrice>(PopupQueue.GetCurrentPopup());
+		TapButton("ButtonYes");
+		Engine.Run(300);
+		Assert.Equal(Environments.kWildWest, environments.CurrentEnvironment);
+		Assert.Equal(400 - environments.GetEnvironmentData(Environments.kWildWest).GetFinalPrice(), GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars]);
+		Assert.Equal("kWildWest", GlobalGameObjects.WorldGenerator.GetComponent<MeshRenderer>().sharedMaterial.name);
+		Assert.Empty(Fences());
+		Assert.NotNull(environments.GetComponent<TumbleweedController>());
+		Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
+		// The first switch explains itself.
+		Assert.IsType<PopupOKText>(PopupQueue.GetCurrentPopup());
+		TapButton("ButtonYes");
+
+		// A tumbleweed comes in from the side the wind blows from and rolls downwind.
+		CloudMaster sky = GlobalGameObjects.CloudMaster;
 		sky.windForce = -1.5f;
 		sky.windChangeInterval = 1000f;
-		GameObject weed = Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed));
-		weed.GetComponent<ShadowMeshGenerator>().shadowMaterial = new Material(Shader.Find("Standard"));
-		EnvironmentsManager environments = GlobalGameObjects.EnvironmentsManager;
-		EnvironmentData west = environments.GetEnvironmentData(Environments.kWildWest);
-		west.environmentSpecificObjects.Add("TumbleweedController");
-		west.materialName = "ground_west";
-		// The save game brings the player back to the Wild West; the pool loads its things.
-		environments.CurrentEnvironment = Environments.kWildWest;
-		ObjectPool.GetInstance().Initialize(true);
-
-		environments.SetEnvironment(Environments.kWildWest, true);
-		Engine.Step();
-		TumbleweedController controller = environments.GetComponent<TumbleweedController>();
-		Assert.NotNull(controller);
-		Assert.Equal("ground_west", GlobalGameObjects.WorldGenerator.GetComponent<MeshRenderer>().sharedMaterial.name);
 		List<GameObject> weeds = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTumbleweed);
-		Assert.Equal(8, weeds.Count);
-		Assert.All(weeds, w => Assert.False(w.activeSelf));
-
-		// After a while one comes in from the side the wind blows from and rolls downwind.
 		Engine.Run(160);
 		GameObject rolling = Assert.Single(weeds, w => w.activeSelf);
 		float start = rolling.transform.position.x;
 		Assert.True(start > GlobalGameObjects.WorldConstraints.worldMax.x);
-		Engine.Run(30);
+		Engine.Run(90);
 		Assert.True(rolling.transform.position.x < start - 0.5f);
+
+		// Back on the farm, free now, the tumbleweeds are gone and the fence stands where it stood.
+		TapShopTab(ShopItem.ShopItemCategory.kBackground);
+		TapButton("kFarm");
+		Engine.Run(300);
+		Assert.Equal(Environments.kFarm, environments.CurrentEnvironment);
+		Assert.Null(environments.GetComponent<TumbleweedController>());
+		Vector3 back = Assert.Single(Fences()).transform.position;
+		Assert.Equal(new Vector2(-4f, 2f), new Vector2(back.x, back.z));
 	}
 
 	#endregion

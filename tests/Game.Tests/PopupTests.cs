@@ -1,158 +1,212 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the popups: a popup opens through the queue, is tapped or backed out of and closes, its
-// callbacks fire once; queued popups follow one another by priority.
+// The jobs of the popups, shop and messages in the started game: a popup opens through the queue, is tapped or backed out of
+// and closes, its callbacks fire once; queued popups follow one another by priority; the settings lead to statistics,
+// notifications and help; the shops sell, upgrade and answer the billing; messages come and go.
 public class PopupTests : IDisposable
 {
+	readonly string mDataDir;
+	readonly List<string> mErrors = new List<string>();
+	static readonly string[][] kAssets =
+	{
+		new[] { "shopitems", "ItemCoffee" }, new[] { "shopitems", "ItemMilkBottle" }, new[] { "shopitems", "ItemPerfume" },
+		new[] { "shopitems", "ItemHotWaterBottle" }, new[] { "shopitems", "ItemInjection" }, new[] { "shopitems", "ItemNormelia" },
+		new[] { "prefabs", "GemShop" }, new[] { "prefabs", "ResourceShop" }
+	};
+
 	public PopupTests()
 	{
-		Engine.Reset();
-		PopupQueue.Reset();
-		BuildScene();
+		mDataDir = Path.Combine(Path.GetTempPath(), "popuptests_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mDataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
+		Application.ResetDataPaths();
+		Reset();
+		RegisterAssets();
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		Assert.True(Program.Play(1), "the player never got into the game");
+		FinishTutorials();
+		Assert.True(Program.Play(30));
+		FillMaterialMap();
+		Application.logMessageReceived += OnLog;
 	}
 
+	// Every test also fails when the game logged an error or an exception on the way.
 	public void Dispose()
 	{
-		PopupQueue.Reset();
+		Application.logMessageReceived -= OnLog;
+		foreach (string[] asset in kAssets)
+		{
+			AssetBundle.Register(asset[0], asset[1], null);
+		}
 		Input.ResetInputState();
+		Config.ShowShop = false;
+		Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		Application.ResetDataPaths();
+		Directory.Delete(mDataDir, true);
+		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
+	}
+
+	void OnLog(string text, string trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error)
+		{
+			mErrors.Add(text + "\n" + trace);
+		}
+	}
+
+	// What a new start of the program begins with: an empty engine, pool and queue, a platform kit not yet started.
+	static void Reset()
+	{
+		if (ObjectPool.isInitialized)
+		{
+			ObjectPool.GetInstance().Reset();
+		}
+		miberen.BillingManager.Instance.Dispose();
+		typeof(LibraryDelegate).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		PopupQueue.Reset();
 		Engine.Reset();
+		GlobalGameObjects.ResetAllGameObjects();
+		UnityEngine.Random.InitState(11);
 	}
 
-	#region Scene
+	#region Assets the scene files would hold
 
-	// The few objects that popups find in the loading scene: cameras, input, managers and the HUD.
-	static void BuildScene()
+	// A player who has been through the introduction: no tutorial talks in between.
+	static void FinishTutorials()
 	{
-		Make("Config", null, typeof(Config));
-		Make("WorldConstraints", null, typeof(WorldConstraints));
-		Make("PopupConfiguration", null, typeof(PopupConfiguration));
-		Make("Services", null, typeof(PopupManager), typeof(PopupProvider), typeof(MessageSystem), typeof(StateHandler),
-			typeof(PauseHandler), typeof(Cheats), typeof(FlockManager));
-		GlobalGameObjects.MessageSystem.displayDuration = 2f;
-		GlobalGameObjects.MessageSystem.fadeDuration = 0.2f;
-		Make("CameraController", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
-		// The HUD camera sees the popups that sit behind its plane, as in the scene.
-		Camera uiCamera = Make("UI_Camera", null, typeof(Camera)).GetComponent<Camera>();
-		uiCamera.tag = "UI_Camera";
-		uiCamera.orthographic = true;
-		uiCamera.orthographicSize = 1f;
-		uiCamera.nearClipPlane = -10f;
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
-		GameObject background = Make("Background", null, typeof(ModularInputHandler));
-		Make("InputMaster", null, typeof(InputMaster)).GetComponent<InputMaster>().defaultGameObject = background;
-		Make("OnScreenWindowManager", null, typeof(OnScreenWindowManager), typeof(OnScreenInputModule));
-		Transform hud = Make("Hud", uiCamera.transform).transform;
-		ResourceDisplay resources = Make("ResourceDisplay", hud).AddComponent<ResourceDisplay>();
-		resources.resourceGraphics = new ResourceDisplay.ResourceGraphics[5];
-		for (int i = 0; i < resources.resourceGraphics.Length; i++)
-		{
-			resources.resourceGraphics[i] = (ResourceDisplay.ResourceGraphics)Fill(new ResourceDisplay.ResourceGraphics { type = (Resource)i });
-		}
-		Fill(resources);
-		foreach (Type type in new[] { typeof(ShopHud), typeof(ExperienceDisplay), typeof(FlockSizeDisplay),
-			typeof(PauseButtonController), typeof(ScreenshotDisplay), typeof(AdventureDisplay) })
-		{
-			Make(type.Name, hud, type);
-		}
-		Engine.Run(2);
+		TutorialSystem.GetInstance().savedTutorials = string.Concat(typeof(Tutorial).Assembly.GetTypes()
+			.Where(t => t.IsSubclassOf(typeof(Tutorial)) && !t.IsAbstract).Select(t => t.Name + "=" + (int)Tutorial.TutorialState.kStateDone + ",0;"));
 	}
 
-	static GameObject Make(string name, Transform parent, params Type[] components)
+	// The data bundle's material map lists every text material of the game: here the materials that the scene's components name.
+	static void FillMaterialMap()
 	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
+		MaterialMap map = AssetBundleManager.instance.GetAssetFromBundle<MaterialMap>("data", "MaterialMap");
+		foreach (object holder in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Cast<object>()
+			.Concat(GlobalGameObjects.ResourceDisplay.resourceGraphics).Append(GlobalGameObjects.MessageSystem.iapSuccessMessageData))
 		{
-			go.transform.SetParent(parent, false);
-		}
-		foreach (Type type in components)
-		{
-			Fill(go.AddComponent(type));
-		}
-		return go;
-	}
-
-	// Gives the art fields that the scene file sets a blank placeholder, nested settings included.
-	static object Fill(object target)
-	{
-		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-		{
-			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			foreach (System.Reflection.FieldInfo field in holder.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 			{
-				Type type = field.FieldType;
-				if (field.GetValue(target) != null || (!field.IsPublic && !field.IsDefined(typeof(SerializeField))))
+				Material material = field.FieldType == typeof(Material) ? (Material)field.GetValue(holder) : null;
+				if (material != null && !map.Infos.Any(info => info.Material.name == material.name))
 				{
-					continue;
-				}
-				if (type == typeof(Sprite))
-				{
-					field.SetValue(target, Resources.Load<Sprite>("Art/" + field.Name));
-				}
-				else if (type == typeof(Material))
-				{
-					field.SetValue(target, new Material(Shader.Find("Sprites/Default")) { name = field.Name });
-				}
-				else if (type == typeof(GameObject))
-				{
-					field.SetValue(target, Engine.CreatePrefab(field.Name));
-				}
-				else if (type == typeof(Sprite[]))
-				{
-					Sprite[] sprites = new Sprite[4];
-					for (int i = 0; i < sprites.Length; i++)
-					{
-						sprites[i] = Resources.Load<Sprite>("Art/" + field.Name + i);
-					}
-					field.SetValue(target, sprites);
-				}
-				else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(type)
-					&& type.GetConstructor(Type.EmptyTypes) != null)
-				{
-					field.SetValue(target, Fill(Activator.CreateInstance(type)));
+					map.Infos.Add(new MaterialInformation { Material = material });
 				}
 			}
 		}
-		return target;
+	}
+
+	// Shop items (sheep items, free of requirements) and the gem and resource shops with their modules.
+	static void RegisterAssets()
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			string name = kAssets[i][1];
+			Type type = typeof(ShopItem).Assembly.GetType(name);
+			ShopItem item = (ShopItem)Program.Prefab(name, type).GetComponent(type);
+			item.category = ShopItem.ShopItemCategory.kSheepItem;
+			item.itemType = ShopItem.ShopItemType.kTypeConsumableItem;
+			item.sortingOrder = i;
+			item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10 + i) };
+			AssetBundle.Register("shopitems", name, item.gameObject);
+		}
+		GameObject gems = Program.Prefab("BuyGems", typeof(BuyGemsModule));
+		AssetBundle.Register("prefabs", "GemShop", ShopPrefab("GemShop", gems, gems));
+		GameObject storage = Program.Prefab("UpgradeStorage", typeof(UpgradeResourceStorageModule));
+		UpgradeResourceStorageModule module = storage.GetComponent<UpgradeResourceStorageModule>();
+		module.size = new Vector2(0.8f, 0.8f);
+		module.buttonSize = new Vector2(0.6f, 0.2f);
+		module.barSize = new Vector2(0.6f, 0.1f);
+		module.iconSize = 0.2f;
+		AssetBundle.Register("prefabs", "ResourceShop", ShopPrefab("ResourceShop", storage));
+	}
+
+	static GameObject ShopPrefab(string name, params GameObject[] modules)
+	{
+		GameObject shop = Program.Prefab(name, typeof(ResourceShopLayout));
+		shop.layer = LayerID.UI;
+		ResourceShopLayout layout = shop.GetComponent<ResourceShopLayout>();
+		layout.Rows = 1;
+		layout.Columns = modules.Length;
+		layout.HeightPercentage = 0.6f;
+		layout.maxTextHeight = 0.1f;
+		layout.Modules = modules.Select((m, i) => new FlexGridLayout.ModulePosition { X = i, Y = 0, ModulePrefab = m }).ToArray();
+		foreach (GameObject m in modules)
+		{
+			m.GetComponent<FlexGridModule>().GridWidth = 1f;
+			m.GetComponent<FlexGridModule>().GridHeight = 1f;
+		}
+		return shop;
 	}
 
 	#endregion
 
 	#region The player
 
-	// Opens a popup the way the game does and waits until it has faded in.
 	static T Open<T>(PopupQueue.PopupParameters parameters) where T : Popup
 	{
 		PopupQueue.CreatePopup<T>(parameters);
-		Engine.Run(15);
-		T popup = (T)PopupQueue.GetCurrentPopup();
+		return WaitFor<T>();
+	}
+
+	// Waits until a popup of the type has faded in.
+	static T WaitFor<T>() where T : Popup
+	{
+		for (int i = 0; i < 60 && !(PopupQueue.GetCurrentPopup() is T && PopupQueue.GetCurrentPopup().CanProcessInputs()); i++)
+		{
+			Engine.Run(1);
+		}
+		T popup = Assert.IsType<T>(PopupQueue.GetCurrentPopup());
 		Assert.True(popup.CanProcessInputs());
 		return popup;
 	}
 
-	// Taps a part of the open popup (found by name) with the mouse, then lets it fade out.
-	static void Tap(string name)
+	// Taps a point of the HUD with the mouse, then lets the frames run.
+	static void TapAt(Vector3 world, int frames = 20)
 	{
-		GameObject button = FindInPopup(name);
-		Input.SetMousePosition(GlobalGameObjects.UICamera.WorldToScreenPoint(button.transform.position));
+		Input.SetMousePosition(GlobalGameObjects.UICamera.WorldToScreenPoint(world));
 		Input.SetMouseButton(0, true);
 		Engine.Run(1);
 		Input.SetMouseButton(0, false);
+		Engine.Run(frames);
+	}
+
+	// Taps a part of the open popup (found by name).
+	static void Tap(string name)
+	{
+		TapAt(FindInPopup(name).transform.position);
+	}
+
+	// Buttons of a lower priority than the popup's input preventer, which covers the camera's plane in the host's HUD: the
+	// player lifts a finger off them as the host's player does, through the button's own input end.
+	static void Press(string name)
+	{
+		FindInPopup(name).GetComponent<ButtonInputHandler>().OnInputEnd();
 		Engine.Run(20);
 	}
 
 	static GameObject FindInPopup(string name)
 	{
-		foreach (Transform t in PopupQueue.GetCurrentPopup().transform.root.GetComponentsInChildren<Transform>())
-		{
-			if (t.name == name)
-			{
-				return t.gameObject;
-			}
-		}
-		throw new ArgumentException("The popup has no " + name);
+		return Find(PopupQueue.GetCurrentPopup().transform.root, name);
+	}
+
+	static GameObject Find(Transform root, string name)
+	{
+		Transform found = root.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name);
+		Assert.True(found != null, root.name + " has no " + name);
+		return found.gameObject;
+	}
+
+	static string[] Texts(Component root)
+	{
+		return root.GetComponentsInChildren<CCText>().Select(t => t.Text).ToArray();
 	}
 
 	static void PressBack()
@@ -167,6 +221,11 @@ public class PopupTests : IDisposable
 	{
 		Assert.Null(PopupQueue.GetCurrentPopup());
 		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
+	}
+
+	static int Amount(Resource resource)
+	{
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
 	}
 
 	#endregion
@@ -200,6 +259,27 @@ public class PopupTests : IDisposable
 		PressBack();
 		Assert.Equal(2, cancelled);
 		Assert.Equal(0, confirmed);
+		AssertNoPopupOpen();
+	}
+
+	// One price or two (resources and gems) stand on a tag between the buttons.
+	[Fact]
+	public void YesNoPriceShowsItsPricesAndConfirms()
+	{
+		int confirmed = 0;
+		PopupYesNoPrice popup = Open<PopupYesNoPrice>(new PopupQueue.PopupYesNoPriceParameters { Title = "T_REBUILD", AddBackgroundPlane = true,
+			Prices = new[] { new ShopItem.CurrencyPrices(Resource.Wood, 35) }, CallbackConfirm = () => confirmed++ });
+		Assert.Contains("35", Texts(popup));
+		Tap("ButtonYes");
+		Assert.Equal(1, confirmed);
+		AssertNoPopupOpen();
+
+		popup = Open<PopupYesNoPrice>(new PopupQueue.PopupYesNoPriceParameters { Title = "T_UNLOCK",
+			Prices = new[] { new ShopItem.CurrencyPrices(Resource.Wool, 120), new ShopItem.CurrencyPrices(Resource.Gem, 7) }, CallbackConfirm = () => confirmed++ });
+		Assert.Contains("120", Texts(popup));
+		Assert.Contains("7", Texts(popup));
+		Tap("ButtonYes");
+		Assert.Equal(2, confirmed);
 		AssertNoPopupOpen();
 	}
 
@@ -255,8 +335,9 @@ public class PopupTests : IDisposable
 		Assert.False(manager.IsPopupOpen());
 	}
 
+	// The settings close with their callback; they open statistics, notifications, help and info, each of which goes back to them.
 	[Fact]
-	public void SettingsAndInfoFireTheirCloseCallbackOnce()
+	public void SettingsLeadToStatisticsNotificationsAndHelpAndBack()
 	{
 		int closed = 0;
 		GameObject pauseButton = GlobalGameObjects.PauseButtonController.gameObject;
@@ -265,10 +346,193 @@ public class PopupTests : IDisposable
 		Assert.Equal(1, closed);
 		AssertNoPopupOpen();
 
-		Open<PopupInfo>(new PopupQueue.PopupInfoParameters { Target = pauseButton, Headline = "T_INFO_TITLE", Text = "T_INFO", CallbackClose = () => closed++ });
+		Open<PopupSettings>(new PopupQueue.PopupSettingsParameters { Target = pauseButton });
+		Press("button_stats");
+		PopupStatistics statistics = WaitFor<PopupStatistics>();
+		Assert.Contains("T_STATISTICS_COLLECTED_GEMS", Texts(statistics));
+		Tap("Back-Button");
+		WaitFor<PopupSettings>();
+
+		Press("button_notify");
+		WaitFor<PopupNotifications>();
 		PressBack();
+		WaitFor<PopupSettings>();
+
+		Press("button_help");
+		WaitFor<PopupHelpBoard>();
+		Press("ButtonConfirm");
+		WaitFor<PopupSettings>();
+
+		Press("button_info");
+		WaitFor<PopupInfo>();
 		PressBack();
-		Assert.Equal(2, closed);
+		WaitFor<PopupSettings>();
+		PressBack();
 		AssertNoPopupOpen();
+	}
+
+	[Fact]
+	public void ExperienceBarOpensTheExperiencePopupAndBackClosesIt()
+	{
+		TapAt(GlobalGameObjects.ExperienceDisplay.transform.position);
+		WaitFor<PopupExperience>();
+		PressBack();
+		AssertNoPopupOpen();
+	}
+
+	// Yesterday's reward continues the streak: the fourth day pays four gems once the popup is taken.
+	[Fact]
+	public void DailyRewardOfTheNextDayPaysTheStreakAndCloses()
+	{
+		DailyRewardManager rewards = GlobalGameObjects.DailyRewardManager;
+		rewards.lastRewardDay -= 1;
+		rewards.consecutiveDays = 3;
+		int gems = Amount(Resource.Gem);
+		rewards.CheckDailyReward();
+		WaitFor<PopupDailyReward>();
+
+		Press("ButtonYes");
+		Engine.Run(60);
+
+		Assert.Equal(gems + 4, Amount(Resource.Gem));
+		Assert.Equal(4, rewards.consecutiveDays);
+		AssertNoPopupOpen();
+		rewards.CheckDailyReward();
+		Engine.Run(15);
+		AssertNoPopupOpen();
+	}
+
+	// Hears the purchase answers as the shop popups do.
+	class PurchaseCounter : IPurchaseObserver
+	{
+		public int count;
+		public void OnPurchaseSuccess() { }
+		public void OnPurchaseFailure() { count++; }
+		public void OnItemInformationUpdated() { }
+	}
+
+	// The billing stand-in answers every purchase "not paid": no gems come, the tile waits no more, the shop stays open.
+	[Fact]
+	public void GemShopLeavesTheGemsAsTheyWereWhenThePurchaseIsNotPaid()
+	{
+		int cancelled = 0;
+		int gems = Amount(Resource.Gem);
+		PurchaseCounter failures = new PurchaseCounter();
+		GlobalGameObjects.InAppPurchaseManager.AddObserver(failures);
+		PopupGems shop = Open<PopupGems>(new PopupQueue.PopupGemsParameters { AddBackgroundPlane = true, CallbackCancel = () => cancelled++,
+			ResourceDisplayVisibility = PopupQueue.Visibility.kOpen });
+		BuyGemsModule tile = shop.GetComponentInChildren<BuyGemsModule>();
+		TapAt(tile.GetComponent<Collider>().bounds.center);
+
+		Assert.Equal(1, failures.count);
+		Assert.False(GlobalGameObjects.InAppPurchaseManager.HasPendingPurchaseRequest());
+		Assert.False(Find(tile.transform, "Spinner").activeSelf);
+		Assert.Equal(gems, Amount(Resource.Gem));
+		Assert.Same(shop, PopupQueue.GetCurrentPopup());
+
+		PressBack();
+		Assert.Equal(1, cancelled);
+		AssertNoPopupOpen();
+	}
+
+	// The first upgrade is paid in wool when there is enough; without, the missing wool is paid in gems.
+	[Fact]
+	public void ResourceShopUpgradesStoragePaidInResourcesOrInGems()
+	{
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		int storage = resources.ResourceMax[Resource.Wool];
+		int price = resources.GetPriceForStorageUpgrade(Resource.Wool);
+		resources.AddResource(Resource.Wool, price + 3, false);
+		resources.RequestStorageIncrease(Resource.Wool, true);
+		PopupResourceShop shop = WaitFor<PopupResourceShop>();
+		TapAt(shop.GetComponentInChildren<UpgradeResourceStorageModule>().GetComponentInChildren<ButtonInputHandler>().GetComponent<Collider>().bounds.center);
+
+		Assert.Equal(3, Amount(Resource.Wool));
+		Assert.True(resources.ResourceMax[Resource.Wool] > storage);
+		storage = resources.ResourceMax[Resource.Wool];
+
+		price = resources.GetPriceForStorageUpgrade(Resource.Wool);
+		resources.AddResource(Resource.Gem, price, false);
+		int gems = Amount(Resource.Gem);
+		TapAt(shop.GetComponentInChildren<UpgradeResourceStorageModule>().GetComponentInChildren<ButtonInputHandler>().GetComponent<Collider>().bounds.center);
+		WaitFor<PopupMissingResources>();
+		Tap("ButtonYes");
+		Engine.Run(20);
+
+		Assert.Equal(gems - (price - 3), Amount(Resource.Gem));
+		Assert.Equal(0, Amount(Resource.Wool));
+		Assert.True(resources.ResourceMax[Resource.Wool] > storage);
+		// The resource shop comes back for the next upgrade.
+		WaitFor<PopupResourceShop>();
+		PressBack();
+		AssertNoPopupOpen();
+	}
+
+	// The chest opens the shop on the sheep items; a tab switches the category, a drag scrolls, a tap selects an item
+	// whose price tag shows its price.
+	[Fact]
+	public void ShopChoosesACategoryScrollsAndSelectsAnItemShowingItsPrice()
+	{
+		ShopHud hud = GlobalGameObjects.ShopHud;
+		// The introduction's shop tutorial brings the shop in.
+		hud.EnableShop();
+		Engine.Run(15);
+		TapAt(Find(hud.GetChest().transform, "chest_big_lid").transform.position, 40);
+		Assert.True(hud.shopVisible);
+		Assert.Equal(ShopItem.ShopItemCategory.kSheepItem, hud.GetCurrentlyShownCategory());
+
+		CategorySelectionInputHandler tabs = hud.GetCategoryInputHandler();
+		TapAt(tabs.GetCategoryTabForCategory(ShopItem.ShopItemCategory.kPlant).transform.position);
+		Assert.Equal(ShopItem.ShopItemCategory.kPlant, hud.GetCurrentlyShownCategory());
+		TapAt(tabs.GetCategoryTabForCategory(ShopItem.ShopItemCategory.kSheepItem).transform.position);
+		Assert.Equal(ShopItem.ShopItemCategory.kSheepItem, hud.GetCurrentlyShownCategory());
+
+		// The items lie below the sheep's subcategories: a finger drags the list up until the first one is well on screen.
+		ItemSelectionInputHandler items = hud.GetCurrentItemSelectionInputHandler();
+		ShopItem item = items.CategoryShopItems[0];
+		ShopHudItem tile = items.GetShopHudItemForShopItem(item);
+		float top = items.itemSelectionWrapper.transform.localPosition.y;
+		Camera camera = GlobalGameObjects.UICamera;
+		// Left of the tabs, over the items' column.
+		float x = ScreenHelper.GetScreenLowerLeftCorner().x + 0.1f;
+		Vector3 finger = camera.WorldToScreenPoint(new Vector3(x, items.GetComponent<Collider>().bounds.min.y + 0.1f, 0f));
+		Input.SetMousePosition(finger);
+		Input.SetMouseButton(0, true);
+		for (int i = 0; i < 60 && camera.WorldToScreenPoint(tile.transform.position).y < Screen.height * 0.4f; i++)
+		{
+			Engine.Run(1);
+			finger.y += 10f;
+			Input.SetMousePosition(finger);
+		}
+		Engine.Run(1);
+		Input.SetMouseButton(0, false);
+		Engine.Run(30);
+		Assert.True(items.itemSelectionWrapper.transform.localPosition.y > top, "the list did not scroll");
+
+		TapAt(new Vector3(x, tile.transform.position.y, 0f));
+		Assert.Same(tile, hud.GetSelectedShopItem());
+		Assert.Contains(item.itemPrice[0].amount.ToString(), Texts(tile));
+	}
+
+	// A message shows under the xp bar and goes after its time; an important message goes when tapped.
+	[Fact]
+	public void MessagesShowAndGoAndImportantMessagesGoWhenTapped()
+	{
+		GlobalGameObjects.MessageSystem.displayDuration = 1f;
+		GlobalGameObjects.MessageSystem.fadeDuration = 0.2f;
+		TextOnlyMessage message = MessageSystem.ShowMessage<TextOnlyMessage>("T_HELLO");
+		Assert.Null(MessageSystem.ShowMessage<TextOnlyMessage>("T_HELLO"));
+		Engine.Run(2);
+		Assert.True(message.gameObject.activeInHierarchy);
+		Assert.Contains("T_HELLO", Texts(message));
+		Engine.Run(45);
+		Assert.True(message == null, "the message did not go");
+
+		ImportantMessageGems important = MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, 5, "T_THANKS");
+		Engine.Run(20);
+		Assert.Contains("T_THANKS", Texts(important));
+		TapAt(important.transform.position);
+		Engine.Run(20);
+		Assert.True(important == null, "the important message did not go");
 	}
 }

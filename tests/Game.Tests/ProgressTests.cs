@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +14,15 @@ public class ProgressTests : IDisposable
 
 	public ProgressTests()
 	{
+		if (ObjectPool.isInitialized)
+		{
+			ObjectPool.GetInstance().Reset();
+		}
+		// A new run of the app starts the platform kit anew: forget a start made by an earlier test.
+		miberen.BillingManager.Instance.Dispose();
+		typeof(LibraryDelegate).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Engine.Reset();
+		GlobalGameObjects.ResetAllGameObjects();
 		PopupQueue.Reset();
 		mDataDir = Path.Combine(Path.GetTempPath(), "progress-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mDataDir);
@@ -26,7 +35,18 @@ public class ProgressTests : IDisposable
 	{
 		galrerel.SocialGamingManager.Instance.SignOut();
 		XpBoostManager.Reset();
+		foreach (string[] asset in kPrefabs)
+		{
+			AssetBundle.Register(asset[0], asset[1], null);
+		}
+		Config.AllowCloudStorage = false;
+		Config.CloudStoragePopupShown = false;
+		if (ObjectPool.isInitialized)
+		{
+			ObjectPool.GetInstance().Reset();
+		}
 		Engine.Reset();
+		GlobalGameObjects.ResetAllGameObjects();
 		PopupQueue.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 		Application.ResetDataPaths();
@@ -344,6 +364,114 @@ public class ProgressTests : IDisposable
 
 		Assert.Equal(saved, File.ReadAllBytes(path));
 		Assert.False(File.Exists(stray));
+	}
+
+	#endregion
+
+	#region The started game
+
+	// The prefabs these jobs need that the host does not build: the collectables as their prefabs carry them (the star that
+	// rises from a sheep, and the plain star it turns into when tapped).
+	static readonly string[][] kPrefabs =
+	{
+		new[] { "prefabs", "prefabHappyStar" }, new[] { "prefabs", "StarResource" }, new[] { "prefabs", "WoolResource" },
+		new[] { "prefabs", "WoodResource" }, new[] { "prefabs", "PetalResource" }
+	};
+
+	// Starts the program as StartTests does and plays until the given frames ran on the pasture.
+	static void StartGame(int frames)
+	{
+		Type[] types = { typeof(HappyStarInputHandler), typeof(ResourceInputHandler), typeof(WoolInputHandler), typeof(WoodInputHandler), typeof(PetalInputHandler) };
+		for (int i = 0; i < types.Length; i++)
+		{
+			GameObject collectable = Program.Prefab(kPrefabs[i][1], typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider),
+				typeof(ModularInputHandler), typeof(ActivateOnTap), types[i]);
+			collectable.GetComponent<ResourceInputHandler>().resourceType = Resource.HappyStars;
+			collectable.layer = LayerMask.NameToLayer("RaycastOnly");
+			AssetBundle.Register(kPrefabs[i][0], kPrefabs[i][1], collectable);
+		}
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		Assert.True(Program.Play(frames), "the player never got from the menu into the game");
+	}
+
+	// A finger on the object for a tenth of a second, as the input layer reads it from the screen.
+	static void Tap(GameObject go)
+	{
+		Input.BeginTouch(0, Camera.main.WorldToScreenPoint(go.transform.position));
+		Engine.Run(3);
+		Input.EndTouch(0);
+		Engine.Run(2);
+	}
+
+	static string Displayed(Resource resource)
+	{
+		return GameObject.Find("ResourceAmountDisplay_" + resource).GetComponentInChildren<CCText>().Text;
+	}
+
+	[Fact]
+	public void TappedCollectablesFlyIntoTheResourceDisplay()
+	{
+		StartGame(30);
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		// The star that rises from a happy sheep; wool, wood and petals drop as rewards do.
+		ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kDefaultResourceStarFlying, 0, false, true, new Vector3(-1f, 1.5f, 0f));
+		Resource[] kinds = { Resource.Wool, Resource.Wood, Resource.Petal };
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			ResourceManager.SpawnResources(kinds[i], 1, new Vector3(-5.5f + 1.5f * i, 0.5f, 0f), 1000f);
+		}
+		Engine.Run(90);
+		foreach (ResourceInputHandler collectable in UnityEngine.Object.FindObjectsOfType<ResourceInputHandler>())
+		{
+			Tap(collectable.gameObject);
+		}
+		Engine.Run(90);
+
+		kinds = new[] { Resource.HappyStars, Resource.Wool, Resource.Wood, Resource.Petal };
+		Assert.Equal(new[] { 1, 1, 1, 1 }, Array.ConvertAll(kinds, kind => resources.ResourceAmounts[kind]));
+		Assert.Equal(new[] { "1", "1", "1", "1" }, Array.ConvertAll(kinds, Displayed));
+	}
+
+	// The player comes back to the pasture (from a pause) the given days after the last reward and takes what the popup offers.
+	static void ComeBackAfterDays(int days)
+	{
+		GlobalGameObjects.DailyRewardManager.lastRewardDay -= days;
+		GlobalGameObjects.StateHandler.SetState(StateHandler.State.Pause);
+		GlobalGameObjects.StateHandler.SetState(StateHandler.State.Game);
+		Engine.Run(30);
+		// It waits behind what the sheep of the introduction say; the player reads that first.
+		for (int i = 0; i < 10 && PopupQueue.GetCurrentPopup() is PopupSpeechbubble; i++)
+		{
+			PopupQueue.GetCurrentPopup().ClosePopup();
+			Engine.Run(30);
+		}
+		Assert.IsType<PopupDailyReward>(PopupQueue.GetCurrentPopup());
+		GameObject.Find("ButtonYes").GetComponent<ButtonInputHandler>().OnInputEnd();
+		Engine.Run(90);
+	}
+
+	// (The next day's reward continuing the streak is PopupTests' case.)
+	[Fact]
+	public void DailyStreakStartsOverAfterAMissedDayAndAfterAFullWeek()
+	{
+		StartGame(30);
+		DailyRewardManager daily = GlobalGameObjects.DailyRewardManager;
+		Dictionary<Resource, int> amounts = GlobalGameObjects.ResourceManager.ResourceAmounts;
+		// The first start took day 1.
+		Assert.Equal(1, daily.consecutiveDays);
+		Assert.Equal(1, amounts[Resource.Gem]);
+
+		daily.consecutiveDays = 5;
+		ComeBackAfterDays(2);
+		Assert.Equal(1, daily.consecutiveDays);
+		Assert.Equal(2, amounts[Resource.Gem]);
+
+		daily.consecutiveDays = 7;
+		ComeBackAfterDays(1);
+		Assert.Equal(1, daily.consecutiveDays);
+		Assert.Equal(3, amounts[Resource.Gem]);
+		Assert.Equal("3", Displayed(Resource.Gem));
 	}
 
 	#endregion

@@ -1,39 +1,51 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The jobs of quests, tutorials and adventures: a quest on a sheep from its balloon to its reward, gem and item
-// quests, the introduction, the adventure book's start, and the rules they rest on.
+// The jobs of quests, tutorials and adventures in the game that the host starts: a quest on a sheep of the flock
+// from its balloon to its reward, gem and item quests, the introduction told by the sheep, the adventure book's
+// chain and its treasure hunt, and the rules they rest on.
 public class QuestTests : IDisposable
 {
+	readonly string mDataDir;
 	readonly List<string> mErrors = new List<string>();
-	static readonly List<string[]> sRegistered = new List<string[]>();
+	readonly List<string[]> mRegistered = new List<string[]>();
 
 	public QuestTests()
 	{
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		Application.logMessageReceived += OnLog;
+		mDataDir = Path.Combine(Path.GetTempPath(), "questtests_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mDataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
+		Application.ResetDataPaths();
+		Reset();
 	}
 
-	// Every test also fails when the game logged an error or an exception on the way.
+	// Every test also fails when the game logged an error or an exception once it ran on the pasture.
 	public void Dispose()
 	{
 		Application.logMessageReceived -= OnLog;
-		foreach (string[] asset in sRegistered)
+		foreach (string[] asset in mRegistered)
 		{
 			AssetBundle.Register(asset[0], asset[1], null);
 		}
-		sRegistered.Clear();
+		Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		Application.ResetDataPaths();
+		Directory.Delete(mDataDir, true);
+		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
+	}
+
+	static void Reset()
+	{
 		if (ObjectPool.isInitialized)
 		{
 			ObjectPool.GetInstance().Reset();
 		}
 		Engine.Reset();
 		GlobalGameObjects.ResetAllGameObjects();
-		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
+		UnityEngine.Random.InitState(11);
 	}
 
 	void OnLog(string text, string trace, LogType type)
@@ -44,233 +56,79 @@ public class QuestTests : IDisposable
 		}
 	}
 
-	static GameObject Make(string name, Transform parent, params Type[] components)
+	// A new game through the host's scenes, played until it runs on the pasture; past the introduction if asked.
+	void Start(bool pastIntroduction)
 	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
+		RegisterLacking();
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		Assert.True(Program.Play(1), "the player never got from the menu into the game");
+		if (pastIntroduction)
 		{
-			go.transform.SetParent(parent, false);
+			string[] done = { "TutorialFirstHappyStar", "TutorialHappyStars", "TutorialSplitClouds", "TutorialWool", "TutorialShop", "TutorialMoreSheep",
+				"TutorialRollSheep", "TutorialCampfire", "TutorialThunderCloud", "TutorialFlower", "TutorialMushroom", "TutorialPlantFlowers", "TutorialMoveObjects",
+				"TutorialLongpressItem", "TutorialLove", "TutorialHeart", "TutorialPuddlesSmall", "TutorialPuddlesLarge", "TutorialPoison", "TutorialHeat",
+				"AdventureChestStart", "TutorialReadBalloon", "TutorialSpeechbubble" };
+			TutorialSystem.GetInstance().savedTutorials = string.Join(";", Array.ConvertAll(done, name => name + "=3,0"));
 		}
-		foreach (Type type in components)
-		{
-			go.AddComponent(type);
-		}
-		return go;
-	}
-
-	// The managers, cameras and HUD that quests and tutorials use, set up as the scene file would before they wake.
-	static void BuildPasture()
-	{
-		GameObject root = new GameObject("Scene");
-		root.SetActive(false);
-		Transform scene = root.transform;
-		Config config = Make("Config", scene).AddComponent<Config>();
-		Set(config, "maxResourceInstancesAtOnce", 10);
-		Set(config, "tapDuration", 0.3f);
-		Set(config, "longPressDuration", 0.5f);
-		// The menu is there but idle: the game has been entered.
-		Make("MainMenu", scene, typeof(MainMenuController)).GetComponent<MainMenuController>().enabled = false;
-		Make("Managers", scene, typeof(PlayerStats), typeof(AchievementManager), typeof(NotificationController), typeof(XpBoostManager), typeof(StateHandler), typeof(PauseHandler), typeof(Cheats), typeof(LookupTextureManager), typeof(StatisticsManager));
-		EnvironmentsManager environments = Make("EnvironmentsManager", scene).AddComponent<EnvironmentsManager>();
-		EnvironmentData farm = Dress(new EnvironmentData("kFarm"));
-		farm.environmentType = Environments.kFarm;
-		farm.unlockedFromStart = true;
-		environments.environments = new[] { farm };
-		GameObject background = Make("Background", scene, typeof(ModularInputHandler));
-		Make("InputMaster", scene, typeof(InputMaster)).GetComponent<InputMaster>().defaultGameObject = background;
-		Make("OnScreenWindowManager", scene, typeof(OnScreenWindowManager), typeof(OnScreenInputModule));
-		GameObject services = Make("Services", scene, typeof(PopupManager), typeof(MessageSystem), typeof(CheckmarkController), typeof(DiscountManager));
-		Dress(services.AddComponent<PopupProvider>());
-		Set(Dress(services.AddComponent<PopupConfiguration>()), "adventureBookBlobs", Prefab("Blobs"));
-		ChallengeController challenges = Dress(Make("ChallengeController", scene).AddComponent<ChallengeController>());
-		challenges.Rewards = new[]
+		// The player takes the day's reward.
+		Program.Play(30);
+		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
+		Application.logMessageReceived += OnLog;
+		// The reward table as the scene would hold it for the quests met here.
+		ChallengeController controller = GlobalGameObjects.ChallengeController;
+		controller.Rewards = new[]
 		{
 			new ChallengeController.ChallengeRewardType { typeName = "ChallengeCollectHappystars", resource = Resource.Wool },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 }
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindShip" }
 		};
-		challenges.ChallengeIcons = new ChallengeController.ChallengeIcon[0];
-		Make("TutorialSystem", scene, typeof(TutorialSystem));
-		ShopItemHolder shopItems = Prefab("prefabShopItemHolder").AddComponent<ShopItemHolder>();
-		Register("prefabs", "prefabShopItemHolder", shopItems.gameObject);
-		shopItems.categoryIcons = new List<ShopItemHolder.CategoryIcon>();
-		foreach (ShopItem.ShopItemCategory category in Enum.GetValues(typeof(ShopItem.ShopItemCategory)))
-		{
-			shopItems.categoryIcons.Add(new ShopItemHolder.CategoryIcon(category, Art("category"), Art("category_back"), "T_SHOP_" + category, "T_SHOP_" + category + "_TEXT", Environments.kUndefined));
-		}
-		GameObject worldCamera = Make("CameraController", scene, typeof(Camera), typeof(CameraController));
-		worldCamera.tag = "MainCamera";
-		Camera uiCamera = Make("UI_Camera", scene, typeof(Camera)).GetComponent<Camera>();
-		uiCamera.tag = "UI_Camera";
-		uiCamera.orthographic = true;
-		uiCamera.orthographicSize = 1f;
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
-		Transform hud = Make("Hud", uiCamera.transform).transform;
-		GameObject resources = Make("Resources", hud, typeof(ResourceManager));
-		ResourceDisplay display = resources.AddComponent<ResourceDisplay>();
-		display.resourceGraphics = Array.ConvertAll(new[] { Resource.Gem, Resource.HappyStars, Resource.Wool, Resource.Wood, Resource.Petal },
-			resource => Dress(new ResourceDisplay.ResourceGraphics { type = resource, resourceDisplayPrefab = Prefab("display", typeof(Animator)) }));
-		ExperienceDisplay experience = Dress(Make("ExperienceDisplay", hud).AddComponent<ExperienceDisplay>());
-		experience.bubblePrefab = ExperienceBubblePrefab();
-		Dress(Make("TutorialDisplay", hud).AddComponent<TutorialDisplay>());
-		GameObject book = Prefab("Book", typeof(Animator), typeof(BoxCollider), typeof(ModularInputHandler), typeof(ButtonInputHandler));
-		Part("Cover", book.transform);
-		Dress(Make("AdventureDisplay", hud).AddComponent<AdventureDisplay>()).displayPrefab = book;
-		Dress(Make("FlockSizeDisplay", hud).AddComponent<FlockSizeDisplay>());
-		Dress(Make("PauseButtonController", hud).AddComponent<PauseButtonController>());
-		Dress(Make("ScreenshotDisplay", hud).AddComponent<ScreenshotDisplay>());
-		GameObject highlights = Make("ObjectHighlightHandler", scene);
-		Dress(highlights.AddComponent<ObjectHighlightHandler>());
-		GamePadHints hints = Dress(highlights.AddComponent<GamePadHints>());
-		hints.spriteDatabase = new List<GamePadHints.DeviceTypesToInputSprites>();
-		foreach (GamePadHints.deviceTypesGamePad device in Enum.GetValues(typeof(GamePadHints.deviceTypesGamePad)))
-		{
-			hints.spriteDatabase.Add(new GamePadHints.DeviceTypesToInputSprites { deviceType = device, inputSprites = new List<GamePadHints.InputToSprite>(
-				Array.ConvertAll((GamePadHints.inputTypesGamePad[])Enum.GetValues(typeof(GamePadHints.inputTypesGamePad)), input => new GamePadHints.InputToSprite { inputType = input, sprite = Art("pad") })) });
-		}
-		Make("GamePadHintCarrier", uiCamera.transform);
-		ShopHud shopHud = Dress(Make("ShopHud", hud).AddComponent<ShopHud>());
-		shopHud.chestPrefab = ChestPrefab();
-		Make("WorldConstraints", scene, typeof(WorldConstraints));
-		Dress(Make("WorldGenerator", scene).AddComponent<WorldGenerator>());
-		Make("Flock", scene, typeof(FlockManager), typeof(SheepSpawner), typeof(SheepNeedManager));
-		Register("prefabs", "Challenge_Balloon_01", BalloonPrefab("Challenge_Balloon_01", typeof(ChallengeBalloon)));
-		Register("prefabs", "Gem_Challenge_Balloon", BalloonPrefab("Gem_Challenge_Balloon", typeof(ChallengeGemBalloon)));
-		Register("prefabs", "Item_Challenge_Balloon", BalloonPrefab("Item_Challenge_Balloon", typeof(ChallengeItemBalloon)));
-		Register("shopitems", "ItemCoffee", Prefab("ItemCoffee", typeof(ItemCoffee)));
-		Register("prefabs", "prefExpBubble", Prefab("prefExpBubble", typeof(ExpBubbles)));
+		controller.RewardMap = null;
+	}
+
+	// Prefabs that these jobs instantiate and the host does not register yet: the balloons, two shop items, the
+	// collectables and the experience bubble. Registered for this test only.
+	void RegisterLacking()
+	{
+		Register("prefabs", Balloon("Tutorial_Balloon", typeof(TutorialBalloon)));
+		Register("prefabs", Balloon("Challenge_Balloon_01", typeof(ChallengeBalloon)));
+		Register("prefabs", Balloon("Gem_Challenge_Balloon", typeof(ChallengeGemBalloon)));
+		Register("prefabs", Balloon("Item_Challenge_Balloon", typeof(ChallengeItemBalloon)));
+		Register("prefabs", Program.Prefab("prefExpBubble", typeof(ExpBubbles)));
 		foreach (string resource in new[] { "StarResource", "WoolResource", "GemResource", "PetalResource", "WoodResource" })
 		{
-			Register("prefabs", resource, Prefab(resource, typeof(ModularInputHandler), typeof(ResourceInputHandler)));
+			Register("prefabs", Program.Prefab(resource, typeof(ModularInputHandler), typeof(ResourceInputHandler)));
 		}
-		root.SetActive(true);
-		ObjectPool.GetInstance().Initialize(true);
-		GlobalGameObjects.StateHandler.SetState(StateHandler.State.Game);
-		Engine.Run(2);
+		Register("shopitems", Program.Prefab("ItemScissors", typeof(ItemScissor)));
+		Register("shopitems", Program.Prefab("ItemCoffee", typeof(ItemCoffee)));
 	}
 
-	static GameObject ChestPrefab()
+	void Register(string bundle, GameObject prefab)
 	{
-		GameObject chest = Prefab("Chest", typeof(Animator));
-		Transform big = Part("chest_big_transform", chest.transform);
-		big.gameObject.AddComponent<BoxCollider>();
-		Part("chest_front_transform", big).gameObject.AddComponent<BoxCollider>();
-		Transform band = Part("band_big", big);
-		Part("band_front_sprite", band);
-		Part("band_back_sprite", band).gameObject.AddComponent<ShopPartBandBack>();
-		Part("newitem_sprite", big);
-		return chest;
+		AssetBundle.Register(bundle, prefab.name, prefab);
+		mRegistered.Add(new[] { bundle, prefab.name });
 	}
 
-	// Puts a prefab into a bundle for this test only.
-	static void Register(string bundle, string name, GameObject prefab)
+	static GameObject Balloon(string name, Type balloon)
 	{
-		AssetBundle.Register(bundle, name, prefab);
-		sRegistered.Add(new[] { bundle, name });
-	}
-
-	static Transform Part(string name, Transform parent)
-	{
-		GameObject part = new GameObject(name);
-		part.AddComponent<SpriteRenderer>().sprite = Art(name);
-		part.transform.SetParent(parent, false);
-		return part.transform;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		FieldInfo info = null;
-		for (Type t = target.GetType(); info == null; t = t.BaseType)
-		{
-			info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-		}
-		info.SetValue(target, value);
-	}
-
-	static Sprite Art(string name)
-	{
-		return Resources.Load<Sprite>("Art/" + name);
-	}
-
-	static GameObject Prefab(string name, params Type[] components)
-	{
-		GameObject go = Engine.CreatePrefab(name);
-		foreach (Type type in components)
-		{
-			go.AddComponent(type);
-		}
-		return go;
-	}
-
-	// Gives the art fields of a component (and of its nested settings) blank art, as its scene file would.
-	static T Dress<T>(T target) where T : class
-	{
-		DressObject(target, 0);
-		return target;
-	}
-
-	static void DressObject(object target, int depth)
-	{
-		for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-		{
-			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				Type type = field.FieldType;
-				object value = field.GetValue(target);
-				if (value == null && type == typeof(Sprite))
-					field.SetValue(target, Art(field.Name));
-				else if (value == null && type == typeof(Material))
-					field.SetValue(target, new Material(Shader.Find("Sprites/Default")));
-				else if (value == null && type == typeof(GameObject) && field.Name.ToLower().Contains("prefab"))
-					field.SetValue(target, Prefab(field.Name, typeof(Animator)));
-				else if (type == typeof(Sprite[]) && (value == null || ((Sprite[])value).Length == 0))
-					field.SetValue(target, new[] { Art("a"), Art("b"), Art("c"), Art("d") });
-				else if (type.IsClass && type.IsSerializable && type.Assembly == typeof(Config).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(type) && depth < 2 && type.GetConstructor(Type.EmptyTypes) != null)
-				{
-					value = value ?? Activator.CreateInstance(type);
-					field.SetValue(target, value);
-					DressObject(value, depth + 1);
-				}
-			}
-		}
-	}
-
-	static GameObject ExperienceBubblePrefab()
-	{
-		GameObject bubble = Prefab("ExpBubble", typeof(Animator));
-		ExperienceDisplayAnimation animation = bubble.AddComponent<ExperienceDisplayAnimation>();
-		animation.bubbleFront = Part("ExpBubbleFront", bubble.transform);
-		animation.bubbleBack = Part("ExpBubbleBack", bubble.transform);
-		animation.boostBubbles = Part("BoostBubbles", bubble.transform).gameObject;
-		Part("Level", animation.bubbleFront).gameObject.AddComponent<CCText>();
-		return bubble;
-	}
-
-	static GameObject BalloonPrefab(string name, Type balloon)
-	{
-		GameObject go = Prefab(name, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Animator), typeof(BoxCollider));
-		Dress(go.AddComponent<ShadowMeshGenerator>());
-		Transform anchor = Part("Anchor", go.transform);
+		GameObject go = Program.Prefab(name, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Animator), typeof(BoxCollider), typeof(ShadowMeshGenerator));
+		Transform anchor = Program.Make("Anchor", go.transform).transform;
 		anchor.tag = "AnimatedObject";
-		Part("Progress", anchor).gameObject.AddComponent<CCText>();
-		GameObject sprite = Part("BalloonSprite", anchor).gameObject;
-		GameObject check = Part("CheckMark", anchor).gameObject;
+		Program.Make("Progress", anchor, typeof(CCText));
+		GameObject sprite = Program.Make("BalloonSprite", anchor, typeof(SpriteRenderer));
+		GameObject check = Program.Make("CheckMark", anchor, typeof(SpriteRenderer));
 		check.SetActive(false);
-		ChallengeBalloon module = (ChallengeBalloon)go.AddComponent(balloon);
-		module.checkMark = check;
+		Component module = go.AddComponent(balloon);
+		Program.Dress(module);
+		if (module is ChallengeBalloon)
+		{
+			((ChallengeBalloon)module).checkMark = check;
+		}
 		if (module is ChallengeItemBalloon)
 		{
-			Set(module, "mBalloon", sprite);
+			Program.Set(module, "mBalloon", sprite);
 		}
 		return go;
-	}
-
-	// A player past the introduction, as the save holds it.
-	static void LoadFinishedIntroduction()
-	{
-		string[] done = { "TutorialFirstHappyStar", "TutorialHappyStars", "TutorialSplitClouds", "TutorialWool", "TutorialShop", "TutorialMoreSheep",
-			"TutorialRollSheep", "TutorialCampfire", "TutorialThunderCloud", "TutorialFlower", "TutorialMushroom", "TutorialPlantFlowers", "TutorialMoveObjects",
-			"TutorialLongpressItem", "TutorialLove", "TutorialHeart", "TutorialPuddlesSmall", "TutorialPuddlesLarge", "TutorialPoison", "TutorialHeat", "AdventureChestStart", "TutorialReadBalloon" };
-		TutorialSystem.GetInstance().savedTutorials = string.Join(";", Array.ConvertAll(done, name => name + "=3,0"));
 	}
 
 	// The player answers the open popup with the back button, which accepts a quest and reads on a speech bubble.
@@ -284,33 +142,89 @@ public class QuestTests : IDisposable
 		Engine.Run(30);
 	}
 
-	static GameObject Sheep()
+	// The player reads on (answering every popup) until the condition holds.
+	static void ReadUntil(Func<bool> condition)
 	{
-		GameObject sheep = new GameObject("Sheep");
-		sheep.AddComponent<ModularInputHandler>();
-		sheep.AddComponent<SheepChallengeHandler>();
-		return sheep;
+		for (int i = 0; i < 20 && !condition(); i++)
+		{
+			if (PopupQueue.GetCurrentPopup() != null)
+			{
+				AnswerPopup();
+			}
+			else
+			{
+				Engine.Run(30);
+			}
+		}
+		Assert.True(condition());
+	}
+
+	static void Tap(GameObject target)
+	{
+		target.GetComponent<ActivateOnTap>().InvokeActivation(Vector3.zero, ActivateOnTap.ActivatedByInputMethod.kGamePad);
+	}
+
+	static List<FlockSheep> Flock()
+	{
+		return GlobalGameObjects.FlockManager.mSheeps;
+	}
+
+	[Fact]
+	public void IntroductionLeadsANewPlayerThroughTheSheepToldTutorials()
+	{
+		Start(false);
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		ShopItem scissors = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors);
+		Assert.True(scissors.IsLocked());
+		Type[] steps = { typeof(TutorialFirstHappyStar), typeof(TutorialHappyStars), typeof(TutorialSplitClouds), typeof(TutorialWool) };
+		for (int step = 0; step < steps.Length; step++)
+		{
+			// Each starts once the one before is done (the player reads what else the sheep say), told by a grown sheep of the flock.
+			ReadUntil(() => tutorials.GetTutorialState(steps[step]) != Tutorial.TutorialState.kStateAvailable);
+			Assert.All(steps, later => Assert.True(Array.IndexOf(steps, later) <= step || tutorials.GetTutorialState(later) == Tutorial.TutorialState.kStateAvailable));
+			Assert.Contains(Flock(), sheep => !sheep.IsBaby() && tutorials.IsTutorialTarget(sheep.gameObject));
+			// Its bubbles and boards are read one after the other.
+			for (int i = 0; i < 6 && !tutorials.IsTutorialFinished(steps[step]) && PopupQueue.GetCurrentPopup() != null; i++)
+			{
+				AnswerPopup();
+			}
+		}
+		Assert.True(tutorials.IsTutorialFinished<TutorialSplitClouds>());
+
+		// The wool tutorial handed out the scissors and waits until the player shears its sheep.
+		FlockSheep teller = Flock().Find(sheep => tutorials.IsTutorialTarget(sheep.gameObject));
+		Assert.True(tutorials.IsTutorialActive<TutorialWool>());
+		Assert.False(scissors.IsLocked());
+		scissors.ActivateItem(teller.GetComponent<ModularInputHandler>(), true);
+		Assert.True(tutorials.IsTutorialFinished<TutorialWool>());
+
+		// Then an arrow points at the shop's chest.
+		Engine.Run(90);
+		Assert.True(tutorials.IsTutorialActive<TutorialShop>());
+		Assert.True(tutorials.IsTutorialTarget(GlobalGameObjects.ShopHud.GetChest()));
 	}
 
 	[Fact]
 	public void QuestAppearsOnASheepIsAcceptedCountsStarsAndPaysItsReward()
 	{
-		BuildPasture();
-		LoadFinishedIntroduction();
+		Start(true);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		controller.testChallenge = new TextAsset(string.Empty) { name = "ChallengeCollectHappystars" };
-		SheepChallengeHandler sheep = Sheep().GetComponent<SheepChallengeHandler>();
 		controller.timeToNextChallenge = 0f;
-		Engine.Run(3);
-		Assert.True(sheep.hasChallenge);
+		SheepChallengeHandler sheep = null;
+		for (int i = 0; i < 300 && sheep == null; i++)
+		{
+			Engine.Step();
+			sheep = Flock().ConvertAll(s => s.GetComponent<SheepChallengeHandler>()).Find(s => s.hasChallenge);
+		}
+		Assert.NotNull(sheep);
 
 		sheep.MouseBegin(0);
 		sheep.MouseEnded(0, false);
 		Assert.False(sheep.hasChallenge);
 		AnswerPopup();
 		Challenge quest = controller.GetChallenge(typeof(ChallengeCollectHappystars));
-		ChallengeBalloon balloon = controller.GetBalloon<ChallengeBalloon>("ChallengeCollectHappystars");
-		Assert.NotNull(balloon);
+		Assert.NotNull(controller.GetBalloon<ChallengeBalloon>("ChallengeCollectHappystars"));
 		Assert.Equal(6, quest.targetAmount);
 
 		ResourceManager.SpawnResources(Resource.HappyStars, 3, Vector3.zero, 0.1f);
@@ -329,13 +243,13 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void LoneAvailableQuestIsPicked()
 	{
-		BuildPasture();
+		Start(false);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		// Four of the five quests open to a new player run already; the fifth is the only one left to pick.
 		controller.saveCurrentChallenges = "ChallengeCollectHappystarSingle,0,5,5,10,0,0,,0,0,0||ChallengeCollectHappystars,0,6,10,15,0,0,,0,0,0||"
 			+ "ChallengeSheepDrink,0,1,10,15,0,0,,0,0,0||ChallengeSheepEat,0,1,10,15,0,0,,0,0,0||";
 
-		controller.ActivateChallengeForSheep(Sheep());
+		controller.ActivateChallengeForSheep(Flock()[0].gameObject);
 		Engine.Run(30);
 
 		Assert.NotNull(controller.GetChallenge(typeof(ChallengeWaterFlowers)));
@@ -345,10 +259,10 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void GemQuestComesWithTheDayAndPaysGems()
 	{
-		BuildPasture();
-		LoadFinishedIntroduction();
+		Start(true);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		controller.AllowGemQuests();
+		// The camera shot into the game ends: the day's gem quest is offered.
 		GlobalGameObjects.MainMenuController.onCamerashotEnded(false);
 		Assert.True(PopupQueue.GetCurrentPopup() is PopupGemChallenge);
 		AnswerPopup();
@@ -366,11 +280,10 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void ItemQuestPaysTheItemOfItsBalloon()
 	{
-		BuildPasture();
-		LoadFinishedIntroduction();
+		Start(true);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		controller.currentItemQuestReward = ItemEnum.ItemCoffee;
-		controller.StartChallenge(typeof(ItemChallengeCollectHappystars), Sheep());
+		controller.StartChallenge(typeof(ItemChallengeCollectHappystars), Flock()[0].gameObject);
 		AnswerPopup();
 		Assert.NotNull(controller.GetBalloon<ChallengeItemBalloon>("ItemChallengeCollectHappystars"));
 		ShopItem coffee = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemCoffee);
@@ -386,66 +299,72 @@ public class QuestTests : IDisposable
 	}
 
 	[Fact]
-	public void IntroductionPointsAtTheShopFirst()
+	public void AdventureBookLeadsFromTheChestPastTheHousesToItsFirstPage()
 	{
-		BuildPasture();
-		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		Engine.Run(90);
-
-		Assert.True(tutorials.IsTutorialActive<TutorialShop>());
-		Assert.True(tutorials.IsTutorialTarget(GlobalGameObjects.ShopHud.GetChest()));
-		Assert.False(tutorials.IsTutorialActive<TutorialCampfire>());
-		// Buying the first sheep finishes it; the next step of the introduction waits for a sheep.
-		tutorials.FinishTutorial<TutorialShop>(0, false, Vector3.zero);
-		Assert.True(tutorials.IsTutorialFinished<TutorialShop>());
-		Engine.Run(90);
-		Assert.False(tutorials.IsTutorialActive<TutorialMoreSheep>());
-	}
-
-	[Fact]
-	public void AdventureBookStartsAtTheChestAndItsFirstQuestPaysItsItem()
-	{
-		BuildPasture();
-		LoadFinishedIntroduction();
-		GlobalGameObjects.PlayerStats.Level = 5;
+		Start(true);
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.savedTutorials = "AdventureChestStart=0,0";
+		GlobalGameObjects.PlayerStats.Level = 5;
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 5, false);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		GameObject chest = GlobalGameObjects.ShopHud.GetChest();
+		// The three houses at the pasture's edge.
+		Dictionary<string, GameObject> houses = new Dictionary<string, GameObject>();
 		foreach (string house in new[] { "Winter_House", "Winter_House2", "Winter_House3" })
 		{
-			GameObject building = new GameObject(house);
-			building.AddComponent<ModularInputHandler>();
-			building.AddComponent<ActivateOnTap>();
-			building.AddComponent<TutorialObject>().tutorialName = house;
+			houses[house] = Program.Make(house, null, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject));
+			houses[house].GetComponent<TutorialObject>().tutorialName = house;
 		}
 		Engine.Run(1);
 
+		// At the chest a sheep tells of the book (three bubbles), and the quest to find it is accepted.
 		tutorials.ShowTutorial<AdventureChestStart>();
-		Assert.True(tutorials.IsTutorialTarget(chest));
-		chest.GetComponent<ActivateOnTap>().InvokeActivation(Vector3.zero, ActivateOnTap.ActivatedByInputMethod.kGamePad);
-		AnswerPopup();
-		AnswerPopup();
-		AnswerPopup();
+		Tap(GlobalGameObjects.ShopHud.GetChest());
+		for (int i = 0; i < 4; i++)
+		{
+			AnswerPopup();
+		}
 		Assert.True(controller.currentAdventure is ChallengeAdventureFindBook);
-		AnswerPopup();
 
+		// Two wrong houses, then the right one, each tapped and its two bubbles read.
+		foreach (string house in new[] { "Winter_House3", "Winter_House2", "Winter_House" })
+		{
+			Assert.True(tutorials.IsTutorialTarget(houses[house]), house);
+			Tap(houses[house]);
+			AnswerPopup();
+			AnswerPopup();
+		}
+		// The book costs five wood; two more bubbles, and the quest pays two coffees.
 		ShopItem coffee = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemCoffee);
 		int charges = coffee.charges;
-		tutorials.ShowTutorial<AdventureBookPurchaseSuccess>();
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupYesNoPriceText);
+		Engine.Run(30);
+		GameObject.Find("ButtonYes").GetComponent<ButtonInputHandler>().OnInputEnd();
+		Engine.Run(30);
+		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
 		AnswerPopup();
 		AnswerPopup();
-
-		Assert.Null(controller.currentAdventure);
+		Assert.True(tutorials.IsTutorialFinished<AdventureBookPurchaseSuccess>());
 		Assert.Equal(charges + 2, coffee.charges);
-		Assert.True(tutorials.IsTutorialFinished<AdventureChestStart>());
-		Assert.True(tutorials.IsTutorialActive<AdventureHouseWrong1>());
+		Assert.Null(controller.currentAdventure);
+
+		// The book comes to the HUD; tapped, it tells of itself and opens its first page, then sends the player to
+		// find the pirates' ship.
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureBookIntroduction>());
+		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
+		Assert.True(tutorials.IsTutorialTarget(book));
+		Tap(book);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindShip);
+		Assert.True(tutorials.IsTutorialFinished<AdventureBookIntroduction>());
+		Assert.Equal(1, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		// The next step waits for the ship, which lies in the pirates' pasture.
+		Assert.Equal(Tutorial.TutorialState.kStateAvailable, tutorials.GetTutorialState<AdventurePiratesHat>());
+		Assert.Contains("?AdventurePiratesHat;", tutorials.savedTutorials);
 	}
 
 	[Fact]
 	public void TutorialStatesAreSavedAndLoaded()
 	{
-		BuildPasture();
+		Start(false);
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.savedTutorials = "TutorialCampfire=3,2;TutorialShop=1,1;?TutorialHeat;NoSuchTutorial=3,0";
 
@@ -466,8 +385,7 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void FinishAndFailTutorialFollowTheirBranches()
 	{
-		BuildPasture();
-		LoadFinishedIntroduction();
+		Start(true);
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.savedTutorials = "TutorialShop=0,0;AdventureChestStart=0,0";
 		GameObject chest = GlobalGameObjects.ShopHud.GetChest();

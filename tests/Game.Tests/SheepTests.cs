@@ -1,9 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the sheep (issue 6): it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies.
+// The jobs of the sheep (issue 6): it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies; fountain, goblet, fires and clouds act on it.
 public class SheepTests : IDisposable
 {
 	public SheepTests()
@@ -12,10 +15,19 @@ public class SheepTests : IDisposable
 		GlobalGameObjects.ResetAllGameObjects();
 		ResetPool();
 		UnityEngine.Random.InitState(7);
+		// The pasture's day starts at noon (DayController.Start); a game played before may have left it at night.
+		typeof(DayController).GetProperty("dayTimeValue").SetValue(null, 0.5f);
 	}
+
+	// A clip whose length a test set; it gets the default length back.
+	string mLongClip;
 
 	public void Dispose()
 	{
+		if (mLongClip != null)
+		{
+			AnimationLoader.SetAnimationDuration(mLongClip, AnimationLoader.kDefaultDuration);
+		}
 		ResetPool();
 		Engine.Reset();
 	}
@@ -53,78 +65,9 @@ public class SheepTests : IDisposable
 		warmth.isTrigger = true;
 		warmth.radius = 2f;
 		AssetBundle.Register("prefabs", "prefFireDecay", fire);
-		AssetBundle.Register("prefabs", "prefab_sheep_man", SheepPrefab("prefab_sheep_man", false));
-		AssetBundle.Register("prefabs", "prefab_sheep_baby", SheepPrefab("prefab_sheep_baby", true));
+		// The sheep prefabs as the host registers them.
+		Program.RegisterScenes();
 		ObjectPool.GetInstance().Initialize(true);
-	}
-
-	// A sheep as its prefab carries it: body parts, thought bubble, wool and hat sprites, and the components of its jobs.
-	static GameObject SheepPrefab(string name, bool baby)
-	{
-		GameObject sheep = Engine.CreatePrefab(name);
-		sheep.layer = LayerMask.NameToLayer("RaycastOnly");
-		GameObject head = Part("Head", sheep, typeof(SheepPartHead));
-		Part("HeadSprite", head, typeof(SpriteRenderer), typeof(SheepSprite));
-		Part("Body", sheep, typeof(SpriteRenderer), typeof(SheepSprite), typeof(SheepPartBody));
-		Part("Wool", sheep, typeof(SpriteRenderer), typeof(SheepWoolSprite), typeof(SheepWoolPart));
-		Part("Tail", sheep, typeof(SpriteRenderer), typeof(SheepPartTail));
-		Part("TailCollider", sheep, typeof(SheepPartTailCollider)).transform.localPosition = new Vector3(0.7f, 0.5f, 0f);
-		Part("EyesMale", head, typeof(SpriteRenderer), typeof(SheepPartEyesMale));
-		Part("EyesFemale", head, typeof(SpriteRenderer), typeof(SheepPartEyesFemale));
-		Part("LegLeftBack", sheep, typeof(SheepPartLegLeftBack));
-		Part("SpeechBubbleAnchor", sheep, typeof(SpeechBubbleAnchor));
-		GameObject bubble = Part("ThoughtBubble", sheep, typeof(Animator), typeof(ThoughtBubble));
-		bubble.GetComponent<ThoughtBubble>().thoughtObject = Part("Thought", bubble, typeof(SpriteRenderer));
-
-		BoxCollider body = sheep.AddComponent<BoxCollider>();
-		body.center = new Vector3(0f, 0.5f, 0f);
-		body.size = new Vector3(1.6f, 1f, 0.5f);
-		sheep.AddComponent<Rigidbody>().isKinematic = true;
-		sheep.AddComponent<Animator>();
-		sheep.AddComponent<ShadowMeshGenerator>().shadowMaterial = new Material(Shader.Find("Sprites/Default"));
-		sheep.AddComponent<FlockSheep>();
-		sheep.AddComponent<SheepStateMachine>();
-		sheep.AddComponent<SheepMover>();
-		sheep.AddComponent<SheepEventController>();
-		sheep.AddComponent<SheepSoundController>();
-		sheep.AddComponent<WoolSizeController>();
-		sheep.AddComponent<ColorizableSheep>();
-		sheep.AddComponent<SheepNeedHandler>();
-		sheep.AddComponent<PoisonHandler>();
-		sheep.AddComponent<ItemEffectController>();
-		sheep.AddComponent<ModularInputHandler>();
-		sheep.AddComponent<SheepInputHandler>();
-		sheep.AddComponent<PullTail>();
-		sheep.AddComponent<SheepToyModule>();
-		sheep.AddComponent<SheepChallengeHandler>();
-		sheep.AddComponent<PlanController>();
-
-		// The adult's own animation controller is not in the first commit: both bodies use the one that is.
-		BabyAnimationController animation = sheep.AddComponent<BabyAnimationController>();
-		animation.isBaby = baby;
-		animation.earFront = Part("EarFront", head, typeof(SheepPartEarLeft));
-		animation.earBack = Part("EarBack", head, typeof(SheepPartEarRight));
-		foreach (AnimatedSprite.HatType type in new[] { AnimatedSprite.HatType.kHat, AnimatedSprite.HatType.kHelmet })
-		{
-			foreach (HatSpriteAnimationData.HatOrientation orientation in new[] { HatSpriteAnimationData.HatOrientation.kDown, HatSpriteAnimationData.HatOrientation.kFront })
-			{
-				foreach (AnimatedSprite.HatLayout layout in new[] { AnimatedSprite.HatLayout.kFront, AnimatedSprite.HatLayout.kBack })
-				{
-					AnimatedBabySprite hat = Part("Hat", head, typeof(SpriteRenderer), typeof(AnimatedBabySprite)).GetComponent<AnimatedBabySprite>();
-					hat.type = type;
-					hat.orientation = orientation;
-					hat.layout = layout;
-				}
-			}
-		}
-		return sheep;
-	}
-
-	static GameObject Part(string name, GameObject parent, params Type[] components)
-	{
-		GameObject part = new GameObject(name, components);
-		part.transform.SetParent(parent.transform, false);
-		return part;
 	}
 
 	static FlockSheep Spawn(float x, float z, bool baby = false)
@@ -444,6 +387,131 @@ public class SheepTests : IDisposable
 		Assert.True(sheep.isDying);
 		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
 		Assert.Equal(1, ObjectPool.GetInstance().GetObjectCount(ObjectPool.ObjectType.kSheepDying));
+	}
+
+	#endregion
+
+	#region what the pasture and the shop do to it
+
+	// The sounds of a group that the MasterAudio stand-in keeps while they play.
+	static List<object> Playing(string group)
+	{
+		FieldInfo name = typeof(PlaySoundResult).GetField("groupName", BindingFlags.NonPublic | BindingFlags.Instance);
+		List<object> sounds = new List<object>();
+		foreach (object sound in (IList)typeof(MasterAudio).GetField("mPlaying", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+		{
+			if ((string)name.GetValue(sound) == group)
+			{
+				sounds.Add(sound);
+			}
+		}
+		return sounds;
+	}
+
+	[Fact]
+	public void TappedFountainOfYouthTurnsTheSheepIntoALambWithOneFountainSound()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		sheep.Name = "Dolly";
+		sheep.mood = 0f;
+		FountainProp fountain = Place<FountainProp>("Fountain", 1.5f, 5f);
+		fountain.defaultState = new TextAsset(string.Empty) { name = "StateUseFountainStart" };
+		// The clip runs on past the sound that comes 3.1 s into it.
+		mLongClip = Animations.FullSheepFountainRejuvenate.GetName(sheep.mood);
+		AnimationLoader.SetAnimationDuration(mLongClip, 5f);
+		Engine.Run(2);
+
+		// The player taps the fountain: the closest sheep goes to use it.
+		fountain.gameObject.AddComponent<BounceOnTap>().TriggerBounce(true);
+		HashSet<object> sounds = new HashSet<object>();
+		for (int i = 0; i < 600 && !GlobalGameObjects.FlockManager.mSheeps[0].IsBaby(); i++)
+		{
+			Engine.Step();
+			sounds.UnionWith(Playing(SheepSoundController.GetSoundGroup(SheepSoundController.SheepSoundType.kFountainShrink)));
+		}
+
+		Assert.Single(sounds);
+		Assert.Equal(1, GlobalGameObjects.FlockManager.GetSheepCount());
+		FlockSheep lamb = GlobalGameObjects.FlockManager.mSheeps[0];
+		Assert.True(lamb.IsBaby());
+		Assert.Equal("Dolly", lamb.Name);
+		Assert.IsType<StateUseFountainFinish>(State(lamb));
+	}
+
+	[Fact]
+	public void GobletLiftsTheFlocksNeedsAndSparesASheepGivingAHappyStar()
+	{
+		BuildPasture();
+		BuildInput();
+		FlockSheep giver = Spawn(0f, 5f);
+		FlockSheep other = Spawn(3f, 5f);
+		foreach (FlockSheep sheep in new[] { giver, other })
+		{
+			sheep.food.value = -80f;
+			sheep.mood = 0f;
+		}
+		Engine.Run(2);
+
+		new GameObject("ItemGoblet").AddComponent<ItemGoblet>().ActivateItem(other.GetComponent<InputHandler>(), true);
+		// The goblet heals after 0.5 s and stirs each sheep within another 0.5 s: the star is under way by then.
+		Engine.Run(12);
+		giver.GetComponent<PlanController>().InterruptPlan(typeof(StateHappyStarGain));
+		List<Type> giverStates = new List<Type>();
+		List<Type> otherStates = new List<Type>();
+		for (int i = 0; i < 45; i++)
+		{
+			Engine.Step();
+			giverStates.Add(State(giver)?.GetType());
+			otherStates.Add(State(other)?.GetType());
+		}
+
+		// Lifted to the default, then falling again as needs do.
+		Assert.True(giver.food.value > giver.food.defaultValue - 1f && other.food.value > other.food.defaultValue - 1f);
+		Assert.Contains(typeof(StateLookIntoCamera), otherStates);
+		// The star runs its whole clip (27 frames) and no look follows it.
+		Assert.True(giverStates.LastIndexOf(typeof(StateHappyStarGain)) > 20);
+		Assert.DoesNotContain(typeof(StateLookIntoCamera), giverStates);
+	}
+
+	// A sphere that tints what comes into it, with the kinematic body that trigger zones carry.
+	static T Zone<T>(string name, float x) where T : ColorZone
+	{
+		GameObject zone = new GameObject(name, typeof(Rigidbody));
+		zone.transform.position = new Vector3(x, 0.5f, 5f);
+		SphereCollider sphere = zone.AddComponent<SphereCollider>();
+		sphere.isTrigger = true;
+		sphere.radius = 3f;
+		return zone.AddComponent<T>();
+	}
+
+	[Fact]
+	public void UnderADriftingCloudTheSheepKeepsTheGlowOfTheFireStillBurning()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		// The sheep stands still, so only a zone that changes recolours it; the cloud's zone, made first, tints first each frame.
+		StateIdleForSeconds still = sheep.gameObject.AddComponent<StateIdleForSeconds>();
+		still.duration = 60f;
+		sheep.GetComponent<SheepStateMachine>().ForceState(still);
+		ShadowZone cloud = Zone<ShadowZone>("CloudShadow", -1f);
+		cloud.shadowColor = Color.gray;
+		LightZone blueFire = Zone<LightZone>("BlueFire", 0.5f);
+		blueFire.lightColor = Color.blue;
+		Zone<LightZone>("RedFire", -0.5f).lightColor = Color.red;
+		SpriteRenderer body = sheep.transform.Find("Body").GetComponent<SpriteRenderer>();
+
+		Engine.Run(5);
+		Assert.True(body.color.r > body.color.g && body.color.b > body.color.g && body.color.a < 0.5f);
+
+		// One fire goes out (as FireController does it) while the cloud's shadow moves on.
+		blueFire.SetEnabled(false);
+		for (int i = 0; i < 10; i++)
+		{
+			cloud.transform.position += new Vector3(0.02f, 0f, 0f);
+			Engine.Step();
+		}
+		Assert.True(body.color.r > body.color.b && body.color.a < 0.5f);
 	}
 
 	#endregion
