@@ -178,7 +178,7 @@ public class CloudStorageManager : MonoBehaviour, ISavegameSerializeable
         cloudStorageText.mesh.RecalculateBounds();
 
         float scaleX = cloudStorageText.transform.localScale.x;
-        cloudStorageRenderer.transform.localScale *= scaleX;
+        cloudStorageRenderer.transform.localScale = Constant.Vector3.one * 1.5f * scaleX;
         float lenText = cloudStorageText.mesh.bounds.size.x * scaleX;
         float lenSprite = cloudStorageRenderer.sprite.bounds.size.x * scaleX;
 

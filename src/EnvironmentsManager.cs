@@ -670,6 +670,12 @@ public class EnvironmentsManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
     /// </summary>
     public void OnLoad(List<Type> attributes)
     {
+        // A new game has no saved world states: its start world is unlocked to be made active below.
+        if (!SaveGameManager.loadedFromSavegame)
+        {
+            CurrentEnvironment = startEnvironment;
+            GetEnvironmentData(startEnvironment).Unlock();
+        }
         SetEnvironment(CurrentEnvironment, true);
         Resources.UnloadUnusedAssets();
     }

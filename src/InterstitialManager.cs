@@ -272,10 +272,10 @@ public class InterstitialManager : MonoBehaviour {
 		}
 		else {
 			// The names are swapped: distanceMax is to worldMin. The balloon goes half that
-			// distance toward whichever world edge is farther; e.g. camera x 10, distances 8 and 4
-			// give x 6.
-			float distanceMax = Vector3.Distance(GlobalGameObjects.CameraController.transform.position, (Vector3)GlobalGameObjects.WorldConstraints.worldMin);
-			float distanceMin = Vector3.Distance(GlobalGameObjects.CameraController.transform.position, (Vector3)GlobalGameObjects.WorldConstraints.worldMax);
+			// distance toward whichever world edge is farther, measured along x; e.g. camera x 10,
+			// distances 8 and 4 give x 6.
+			float distanceMax = GlobalGameObjects.CameraController.transform.position.x - GlobalGameObjects.WorldConstraints.worldMin.x;
+			float distanceMin = GlobalGameObjects.WorldConstraints.worldMax.x - GlobalGameObjects.CameraController.transform.position.x;
 			
 			float xPos = distanceMax > distanceMin ? GlobalGameObjects.CameraController.transform.position.x - .5f * distanceMax : GlobalGameObjects.CameraController.transform.position.x + .5f * distanceMin;
 				

@@ -748,18 +748,18 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
 
 			float shopWidth = GlobalGameObjects.ShopHud.GetCurrentWidth();
 
-			if (leftScreen.x < shopWidth)
+			if (leftScreen.x < shopWidth && movement.x < 0f)
+			{
+				// Reuses the last accepted screen position, so the object stays put on screen
+				// instead of following the camera.
+				InputUpdate(mLastScreenPosition);
+			}
+			else if (leftScreen.x < shopWidth)
 			{
 				float dif = rightScreen.x - screenPosition.x;
 				// Pushes the object right so that its left extent lines up with the shop width;
 				// dif is its half width on screen.
 				mLastScreenPosition.x = shopWidth + dif;
-				InputUpdate(mLastScreenPosition);
-			}
-			else if (leftScreen.x < shopWidth && movement.x < 0f)
-			{
-				// Reuses the last accepted screen position, so the object stays put on screen
-				// instead of following the camera.
 				InputUpdate(mLastScreenPosition);
 			}
 			else if (rightScreen.x > Screen.width && movement.x > 0)

@@ -169,10 +169,12 @@ public static class PopupQueue
 	}
 
 	/// <summary>
-	/// Forgets all queued and open popups (the scene they lived in is gone).
+	/// Forgets all queued and open popups and who listened to them (the scene they lived in is gone).
 	/// </summary>
 	public static void Reset()
 	{
+		OnPopupOpened = null;
+		OnPopupClosed = null;
 		mQueue.Clear();
 		mCurrentPopup = null;
 		currentlyOpenPopupParameters = null;

@@ -14,7 +14,8 @@ public class StateHappyStarGain : StatePlayClip
 
 	protected override void OnClipFinished()
 	{
-		ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kDefaultResourceStar, 0, false, true, transform.position + Vector3.up * 1.5f);
+		// The star that rises from the sheep (HappyStarInputHandler); tapped, it hands over to the plain collectable star.
+		ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kDefaultResourceStarFlying, 0, false, true, transform.position + Vector3.up * 1.5f);
 		// Giving the star spends some of the joy.
 		mFlockSheep.mood = Mathf.Max(0f, mFlockSheep.mood - FlockSheep.kHappyStarMood);
 	}

@@ -29,12 +29,12 @@ public class GroundTests : IDisposable
 {
 	public GroundTests()
 	{
-		Engine.Reset();
+		GameStart.Fresh();
 	}
 
 	public void Dispose()
 	{
-		Engine.Reset();
+		GameStart.End();
 	}
 
 	class SavedCounter : MonoBehaviour, ISavegameSerializeable

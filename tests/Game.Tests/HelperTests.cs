@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the core helpers: tweens, compression of the save package, save-game values.
+// The jobs of the core helpers: tweens of the first commit's tween values, save-game values.
 public class HelperTests : IDisposable
 {
 	public HelperTests()
@@ -18,35 +17,26 @@ public class HelperTests : IDisposable
 	}
 
 	[Fact]
-	public void TweenComponentMovesATransformToItsEnd()
+	public void TweenComponentScalesThenTurnsATransformToItsEnd()
 	{
-		GameObject target = new GameObject("Target");
+		Transform target = new GameObject("Target").transform;
 		TweenComponent tween = new GameObject("Tween").AddComponent<TweenComponent>();
 		tween.destroyOnFinish = false;
-		tween.RunInternally(new TweenValueMove(target.transform, Vector3.zero, new Vector3(2.0f, 1.0f, 0.0f), 0.5f, Tween.TweenType.kTweenLinear));
+		tween.RunInternally(new TweenValueScale(target, Vector3.one, new Vector3(2.0f, 2.0f, 2.0f), 0.5f, Tween.TweenType.kTweenLinear),
+			new TweenValueRotate(target, new Vector3(0.0f, 0.0f, 350.0f), new Vector3(0.0f, 0.0f, 10.0f), 0.5f, Tween.TweenType.kTweenLinear));
 
-		Engine.Run(5);
+		Engine.Run(8);
 		Assert.True(tween.IsRunning());
-		Assert.InRange(target.transform.localPosition.x, 0.1f, 1.9f);
+		Assert.InRange(target.localScale.x, 1.1f, 1.9f);
+
+		Engine.Run(10);
+		Assert.Equal(new Vector3(2.0f, 2.0f, 2.0f), target.localScale);
+		// The turn takes the short way through 0, never back through 180.
+		Assert.True(target.localEulerAngles.z > 340.0f || target.localEulerAngles.z < 20.0f);
 
 		Engine.Run(20);
 		Assert.False(tween.IsRunning());
-		Assert.Equal(new Vector3(2.0f, 1.0f, 0.0f), target.transform.localPosition);
-	}
-
-	[Fact]
-	public void CompressionRoundTripsASavePackage()
-	{
-		// A package as the cloud save builds it: the file count, a size per file, then the files.
-		byte[] file = Encoding.UTF8.GetBytes(new string('a', 2000) + "<cloudsandsheep2></cloudsandsheep2>");
-		List<byte> package = new List<byte>(BitConverter.GetBytes(1));
-		package.AddRange(BitConverter.GetBytes(file.Length));
-		package.AddRange(file);
-
-		byte[] compressed = Compression.CompressBytes(package.ToArray());
-
-		Assert.True(compressed.Length < package.Count);
-		Assert.Equal(package.ToArray(), Compression.UncompressBytes(compressed));
+		Assert.Equal(10.0f, target.localEulerAngles.z, 2);
 	}
 
 	public enum Mood

@@ -12,37 +12,12 @@ public class PastureTests : IDisposable
 {
 	public PastureTests()
 	{
-		Engine.Reset();
-		ResetPool();
-		UnityEngine.Random.InitState(11);
+		GameStart.Fresh();
 	}
 
 	public void Dispose()
 	{
-		ResetPool();
-		PopupQueue.Reset();
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		foreach (string[] asset in sRegistered)
-		{
-			AssetBundle.Register(asset[0], asset[1], null);
-		}
-		sRegistered.Clear();
-		Config.ShowShop = false;
-		if (mDataDir != null)
-		{
-			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Application.ResetDataPaths();
-			Directory.Delete(mDataDir, true);
-		}
-	}
-
-	static void ResetPool()
-	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
+		GameStart.End();
 	}
 
 	#region builder
@@ -535,43 +510,11 @@ public class PastureTests : IDisposable
 
 	#region the started game: props bought, moved, stored and rebuilt; the environment switched
 
-	static readonly List<string[]> sRegistered = new List<string[]>();
-	string mDataDir;
-
 	// Starts the game from the splash as the host does, for a player who has done the introduction
 	// (the shop is shown then) and holds 25 wool. The shop sells a fence for 10 wool.
-	void StartGame()
+	static void StartGame()
 	{
-		mDataDir = Path.Combine(Path.GetTempPath(), "pasturetests_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mDataDir);
-		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
-		Application.ResetDataPaths();
-		GlobalGameObjects.ResetAllGameObjects();
-		Program.RegisterScenes();
-		ItemPlaceable item = Program.Prefab("ItemFence001", typeof(ItemPlaceable)).GetComponent<ItemPlaceable>();
-		item.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
-		item.category = ShopItem.ShopItemCategory.kBuilding;
-		item.poolType = ObjectPool.ObjectType.kPropFence;
-		item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10) };
-		Register("shopitems", item.gameObject);
-		// The fence can be moved, keeps its spot in the save, wears out and then shows its broken look.
-		GameObject fence = Program.Prefab("prefFenceComplete", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Dragable), typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(DefaultDecayHandler));
-		fence.layer = LayerMask.NameToLayer("RaycastOnly");
-		fence.GetComponent<PlaceableObjectData>().item = ItemEnum.ItemFence001;
-		DefaultDecayHandler decay = fence.GetComponent<DefaultDecayHandler>();
-		decay.completeObject = Program.Make("complete", fence.transform);
-		decay.brokenObject = Program.Make("broken", fence.transform);
-		decay.brokenObject.SetActive(false);
-		Register("prefabs", fence);
-		// The tools that rebuild a broken prop.
-		GameObject tools = Program.Prefab("prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter));
-		Program.Make("saw_transform", Program.Make("tools", tools.transform).transform);
-		Program.Make("hammer_transform", tools.transform.GetChild(0));
-		Register("prefabs", tools);
-		Register("particles", Program.Prefab("prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter)));
-
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		Assert.True(Program.Play(1));
+		GameStart.Start(1);
 		string introduction = "";
 		foreach (Type tutorial in (Type[])typeof(TutorialSystem).GetField("kIntroduction", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
 		{
@@ -581,12 +524,6 @@ public class PastureTests : IDisposable
 		GlobalGameObjects.ShopHud.EnableShop();
 		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 25, false);
 		Engine.Run(30);
-	}
-
-	static void Register(string bundle, GameObject asset)
-	{
-		AssetBundle.Register(bundle, asset.name, asset);
-		sRegistered.Add(new[] { bundle, asset.name });
 	}
 
 	static Vector2 OnScreen(GameObject go, Camera camera)
@@ -741,9 +678,7 @@ public class PastureTests : IDisposable
 	{
 		StartGame();
 		PlaceFence(-4f, 2f);
-		Register("prefabs", Program.Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed)));
 		EnvironmentsManager environments = GlobalGameObjects.EnvironmentsManager;
-		environments.GetEnvironmentData(Environments.kWildWest).environmentSpecificObjects.Add("TumbleweedController");
 		GlobalGameObjects.ResourceManager.AddResource(Resource.HappyStars, 400, false);
 		// Level 11 makes the Wild West buyable.
 		GlobalGameObjects.PlayerStats.Level = 11;

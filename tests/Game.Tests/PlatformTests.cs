@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,13 +7,13 @@ public class PlatformTests : IDisposable
 {
 	public PlatformTests()
 	{
-		Engine.Reset();
+		GameStart.Fresh();
 		galrerel.Language.Load("Localization");
 	}
 
 	public void Dispose()
 	{
-		Engine.Reset();
+		GameStart.End();
 	}
 
 	[Fact]
@@ -51,8 +50,6 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void LibraryDelegateStartsThePlatformKit()
 	{
-		// Every run of the app starts the kit once: forget a start made by an earlier test.
-		typeof(LibraryDelegate).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		new GameObject("Config").AddComponent<Config>();
 		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
 

@@ -10,29 +10,14 @@ using Xunit;
 // notifications and help; the shops sell, upgrade and answer the billing; messages come and go.
 public class PopupTests : IDisposable
 {
-	readonly string mDataDir;
 	readonly List<string> mErrors = new List<string>();
-	static readonly string[][] kAssets =
-	{
-		new[] { "shopitems", "ItemCoffee" }, new[] { "shopitems", "ItemMilkBottle" }, new[] { "shopitems", "ItemPerfume" },
-		new[] { "shopitems", "ItemHotWaterBottle" }, new[] { "shopitems", "ItemInjection" }, new[] { "shopitems", "ItemNormelia" },
-		new[] { "prefabs", "GemShop" }, new[] { "prefabs", "ResourceShop" }
-	};
 
 	public PopupTests()
 	{
-		mDataDir = Path.Combine(Path.GetTempPath(), "popuptests_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mDataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
-		Application.ResetDataPaths();
-		Reset();
-		RegisterAssets();
-		Program.RegisterScenes();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		Assert.True(Program.Play(1), "the player never got into the game");
+		GameStart.Fresh();
+		GameStart.Start(1);
 		FinishTutorials();
 		Assert.True(Program.Play(30));
-		FillMaterialMap();
 		Application.logMessageReceived += OnLog;
 	}
 
@@ -40,16 +25,7 @@ public class PopupTests : IDisposable
 	public void Dispose()
 	{
 		Application.logMessageReceived -= OnLog;
-		foreach (string[] asset in kAssets)
-		{
-			AssetBundle.Register(asset[0], asset[1], null);
-		}
-		Input.ResetInputState();
-		Config.ShowShop = false;
-		Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		Application.ResetDataPaths();
-		Directory.Delete(mDataDir, true);
+		GameStart.End();
 		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
 	}
 
@@ -61,92 +37,12 @@ public class PopupTests : IDisposable
 		}
 	}
 
-	// What a new start of the program begins with: an empty engine, pool and queue, a platform kit not yet started.
-	static void Reset()
-	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
-		miberen.BillingManager.Instance.Dispose();
-		typeof(LibraryDelegate).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-		PopupQueue.Reset();
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		UnityEngine.Random.InitState(11);
-	}
-
-	#region Assets the scene files would hold
-
 	// A player who has been through the introduction: no tutorial talks in between.
 	static void FinishTutorials()
 	{
 		TutorialSystem.GetInstance().savedTutorials = string.Concat(typeof(Tutorial).Assembly.GetTypes()
 			.Where(t => t.IsSubclassOf(typeof(Tutorial)) && !t.IsAbstract).Select(t => t.Name + "=" + (int)Tutorial.TutorialState.kStateDone + ",0;"));
 	}
-
-	// The data bundle's material map lists every text material of the game: here the materials that the scene's components name.
-	static void FillMaterialMap()
-	{
-		MaterialMap map = AssetBundleManager.instance.GetAssetFromBundle<MaterialMap>("data", "MaterialMap");
-		foreach (object holder in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Cast<object>()
-			.Concat(GlobalGameObjects.ResourceDisplay.resourceGraphics).Append(GlobalGameObjects.MessageSystem.iapSuccessMessageData))
-		{
-			foreach (System.Reflection.FieldInfo field in holder.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-			{
-				Material material = field.FieldType == typeof(Material) ? (Material)field.GetValue(holder) : null;
-				if (material != null && !map.Infos.Any(info => info.Material.name == material.name))
-				{
-					map.Infos.Add(new MaterialInformation { Material = material });
-				}
-			}
-		}
-	}
-
-	// Shop items (sheep items, free of requirements) and the gem and resource shops with their modules.
-	static void RegisterAssets()
-	{
-		for (int i = 0; i < 6; i++)
-		{
-			string name = kAssets[i][1];
-			Type type = typeof(ShopItem).Assembly.GetType(name);
-			ShopItem item = (ShopItem)Program.Prefab(name, type).GetComponent(type);
-			item.category = ShopItem.ShopItemCategory.kSheepItem;
-			item.itemType = ShopItem.ShopItemType.kTypeConsumableItem;
-			item.sortingOrder = i;
-			item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10 + i) };
-			AssetBundle.Register("shopitems", name, item.gameObject);
-		}
-		GameObject gems = Program.Prefab("BuyGems", typeof(BuyGemsModule));
-		AssetBundle.Register("prefabs", "GemShop", ShopPrefab("GemShop", gems, gems));
-		GameObject storage = Program.Prefab("UpgradeStorage", typeof(UpgradeResourceStorageModule));
-		UpgradeResourceStorageModule module = storage.GetComponent<UpgradeResourceStorageModule>();
-		module.size = new Vector2(0.8f, 0.8f);
-		module.buttonSize = new Vector2(0.6f, 0.2f);
-		module.barSize = new Vector2(0.6f, 0.1f);
-		module.iconSize = 0.2f;
-		AssetBundle.Register("prefabs", "ResourceShop", ShopPrefab("ResourceShop", storage));
-	}
-
-	static GameObject ShopPrefab(string name, params GameObject[] modules)
-	{
-		GameObject shop = Program.Prefab(name, typeof(ResourceShopLayout));
-		shop.layer = LayerID.UI;
-		ResourceShopLayout layout = shop.GetComponent<ResourceShopLayout>();
-		layout.Rows = 1;
-		layout.Columns = modules.Length;
-		layout.HeightPercentage = 0.6f;
-		layout.maxTextHeight = 0.1f;
-		layout.Modules = modules.Select((m, i) => new FlexGridLayout.ModulePosition { X = i, Y = 0, ModulePrefab = m }).ToArray();
-		foreach (GameObject m in modules)
-		{
-			m.GetComponent<FlexGridModule>().GridWidth = 1f;
-			m.GetComponent<FlexGridModule>().GridHeight = 1f;
-		}
-		return shop;
-	}
-
-	#endregion
 
 	#region The player
 

@@ -10,47 +10,15 @@ using Xunit;
 // notifications, the cloud save and the save game.
 public class ProgressTests : IDisposable
 {
-	readonly string mDataDir;
-
 	public ProgressTests()
 	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
-		// A new run of the app starts the platform kit anew: forget a start made by an earlier test.
-		miberen.BillingManager.Instance.Dispose();
-		typeof(LibraryDelegate).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		PopupQueue.Reset();
-		mDataDir = Path.Combine(Path.GetTempPath(), "progress-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mDataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
-		Application.ResetDataPaths();
+		GameStart.Fresh();
 		galrerel.Language.Load("Localization");
 	}
 
 	public void Dispose()
 	{
-		galrerel.SocialGamingManager.Instance.SignOut();
-		XpBoostManager.Reset();
-		foreach (string[] asset in kPrefabs)
-		{
-			AssetBundle.Register(asset[0], asset[1], null);
-		}
-		Config.AllowCloudStorage = false;
-		Config.CloudStoragePopupShown = false;
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		PopupQueue.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		Application.ResetDataPaths();
-		Directory.Delete(mDataDir, true);
+		GameStart.End();
 	}
 
 	#region Builders
@@ -370,31 +338,6 @@ public class ProgressTests : IDisposable
 
 	#region The started game
 
-	// The prefabs these jobs need that the host does not build: the collectables as their prefabs carry them (the star that
-	// rises from a sheep, and the plain star it turns into when tapped).
-	static readonly string[][] kPrefabs =
-	{
-		new[] { "prefabs", "prefabHappyStar" }, new[] { "prefabs", "StarResource" }, new[] { "prefabs", "WoolResource" },
-		new[] { "prefabs", "WoodResource" }, new[] { "prefabs", "PetalResource" }
-	};
-
-	// Starts the program as StartTests does and plays until the given frames ran on the pasture.
-	static void StartGame(int frames)
-	{
-		Type[] types = { typeof(HappyStarInputHandler), typeof(ResourceInputHandler), typeof(WoolInputHandler), typeof(WoodInputHandler), typeof(PetalInputHandler) };
-		for (int i = 0; i < types.Length; i++)
-		{
-			GameObject collectable = Program.Prefab(kPrefabs[i][1], typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider),
-				typeof(ModularInputHandler), typeof(ActivateOnTap), types[i]);
-			collectable.GetComponent<ResourceInputHandler>().resourceType = Resource.HappyStars;
-			collectable.layer = LayerMask.NameToLayer("RaycastOnly");
-			AssetBundle.Register(kPrefabs[i][0], kPrefabs[i][1], collectable);
-		}
-		Program.RegisterScenes();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		Assert.True(Program.Play(frames), "the player never got from the menu into the game");
-	}
-
 	// A finger on the object for a tenth of a second, as the input layer reads it from the screen.
 	static void Tap(GameObject go)
 	{
@@ -412,7 +355,7 @@ public class ProgressTests : IDisposable
 	[Fact]
 	public void TappedCollectablesFlyIntoTheResourceDisplay()
 	{
-		StartGame(30);
+		GameStart.Start(30);
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
 		// The star that rises from a happy sheep; wool, wood and petals drop as rewards do.
 		ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kDefaultResourceStarFlying, 0, false, true, new Vector3(-1f, 1.5f, 0f));
@@ -455,7 +398,7 @@ public class ProgressTests : IDisposable
 	[Fact]
 	public void DailyStreakStartsOverAfterAMissedDayAndAfterAFullWeek()
 	{
-		StartGame(30);
+		GameStart.Start(30);
 		DailyRewardManager daily = GlobalGameObjects.DailyRewardManager;
 		Dictionary<Resource, int> amounts = GlobalGameObjects.ResourceManager.ResourceAmounts;
 		// The first start took day 1.

@@ -9,43 +9,19 @@ using Xunit;
 // chain and its treasure hunt, and the rules they rest on.
 public class QuestTests : IDisposable
 {
-	readonly string mDataDir;
 	readonly List<string> mErrors = new List<string>();
-	readonly List<string[]> mRegistered = new List<string[]>();
 
 	public QuestTests()
 	{
-		mDataDir = Path.Combine(Path.GetTempPath(), "questtests_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mDataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
-		Application.ResetDataPaths();
-		Reset();
+		GameStart.Fresh();
 	}
 
 	// Every test also fails when the game logged an error or an exception once it ran on the pasture.
 	public void Dispose()
 	{
 		Application.logMessageReceived -= OnLog;
-		foreach (string[] asset in mRegistered)
-		{
-			AssetBundle.Register(asset[0], asset[1], null);
-		}
-		Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		Application.ResetDataPaths();
-		Directory.Delete(mDataDir, true);
+		GameStart.End();
 		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
-	}
-
-	static void Reset()
-	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		UnityEngine.Random.InitState(11);
 	}
 
 	void OnLog(string text, string trace, LogType type)
@@ -59,10 +35,7 @@ public class QuestTests : IDisposable
 	// A new game through the host's scenes, played until it runs on the pasture; past the introduction if asked.
 	void Start(bool pastIntroduction)
 	{
-		RegisterLacking();
-		Program.RegisterScenes();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		Assert.True(Program.Play(1), "the player never got from the menu into the game");
+		GameStart.Start(1);
 		if (pastIntroduction)
 		{
 			string[] done = { "TutorialFirstHappyStar", "TutorialHappyStars", "TutorialSplitClouds", "TutorialWool", "TutorialShop", "TutorialMoreSheep",
@@ -75,60 +48,6 @@ public class QuestTests : IDisposable
 		Program.Play(30);
 		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
 		Application.logMessageReceived += OnLog;
-		// The reward table as the scene would hold it for the quests met here.
-		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		controller.Rewards = new[]
-		{
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeCollectHappystars", resource = Resource.Wool },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindShip" }
-		};
-		controller.RewardMap = null;
-	}
-
-	// Prefabs that these jobs instantiate and the host does not register yet: the balloons, two shop items, the
-	// collectables and the experience bubble. Registered for this test only.
-	void RegisterLacking()
-	{
-		Register("prefabs", Balloon("Tutorial_Balloon", typeof(TutorialBalloon)));
-		Register("prefabs", Balloon("Challenge_Balloon_01", typeof(ChallengeBalloon)));
-		Register("prefabs", Balloon("Gem_Challenge_Balloon", typeof(ChallengeGemBalloon)));
-		Register("prefabs", Balloon("Item_Challenge_Balloon", typeof(ChallengeItemBalloon)));
-		Register("prefabs", Program.Prefab("prefExpBubble", typeof(ExpBubbles)));
-		foreach (string resource in new[] { "StarResource", "WoolResource", "GemResource", "PetalResource", "WoodResource" })
-		{
-			Register("prefabs", Program.Prefab(resource, typeof(ModularInputHandler), typeof(ResourceInputHandler)));
-		}
-		Register("shopitems", Program.Prefab("ItemScissors", typeof(ItemScissor)));
-		Register("shopitems", Program.Prefab("ItemCoffee", typeof(ItemCoffee)));
-	}
-
-	void Register(string bundle, GameObject prefab)
-	{
-		AssetBundle.Register(bundle, prefab.name, prefab);
-		mRegistered.Add(new[] { bundle, prefab.name });
-	}
-
-	static GameObject Balloon(string name, Type balloon)
-	{
-		GameObject go = Program.Prefab(name, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Animator), typeof(BoxCollider), typeof(ShadowMeshGenerator));
-		Transform anchor = Program.Make("Anchor", go.transform).transform;
-		anchor.tag = "AnimatedObject";
-		Program.Make("Progress", anchor, typeof(CCText));
-		GameObject sprite = Program.Make("BalloonSprite", anchor, typeof(SpriteRenderer));
-		GameObject check = Program.Make("CheckMark", anchor, typeof(SpriteRenderer));
-		check.SetActive(false);
-		Component module = go.AddComponent(balloon);
-		Program.Dress(module);
-		if (module is ChallengeBalloon)
-		{
-			((ChallengeBalloon)module).checkMark = check;
-		}
-		if (module is ChallengeItemBalloon)
-		{
-			Program.Set(module, "mBalloon", sprite);
-		}
-		return go;
 	}
 
 	// The player answers the open popup with the back button, which accepts a quest and reads on a speech bubble.
@@ -299,7 +218,7 @@ public class QuestTests : IDisposable
 	}
 
 	[Fact]
-	public void AdventureBookLeadsFromTheChestPastTheHousesToItsFirstPage()
+	public void AdventureBookLeadsFromTheChestPastTheHousesAndTheShipThroughTheParrotsTreasureHunt()
 	{
 		Start(true);
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
@@ -311,10 +230,8 @@ public class QuestTests : IDisposable
 		Dictionary<string, GameObject> houses = new Dictionary<string, GameObject>();
 		foreach (string house in new[] { "Winter_House", "Winter_House2", "Winter_House3" })
 		{
-			houses[house] = Program.Make(house, null, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject));
-			houses[house].GetComponent<TutorialObject>().tutorialName = house;
+			houses[house] = tutorials.GetTutorialObject(house).gameObject;
 		}
-		Engine.Run(1);
 
 		// At the chest a sheep tells of the book (three bubbles), and the quest to find it is accepted.
 		tutorials.ShowTutorial<AdventureChestStart>();
@@ -359,6 +276,94 @@ public class QuestTests : IDisposable
 		// The next step waits for the ship, which lies in the pirates' pasture.
 		Assert.Equal(Tutorial.TutorialState.kStateAvailable, tutorials.GetTutorialState<AdventurePiratesHat>());
 		Assert.Contains("?AdventurePiratesHat;", tutorials.savedTutorials);
+
+		// The player buys the pirates' pasture and goes there (as its popup does), taking in the first change's popup.
+		EnvironmentData pirates = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kPirate);
+		pirates.Unlock();
+		pirates.Buy();
+		GlobalGameObjects.EnvironmentsManager.SetEnvironment(Environments.kPirate);
+		Engine.Run(300);
+		AnswerPopup();
+		// An arrow on the ship: tapped, the ship is found; the parrot talks (the book's second page) and asks for a hat.
+		GameObject ship = tutorials.GetTutorialObject("Pirate_Ship").gameObject;
+		ReadUntil(() => tutorials.IsTutorialTarget(ship));
+		Tap(ship);
+		Assert.False(controller.currentAdventure is ChallengeAdventureFindShip);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventurePirateHat && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		// The hat items' class is not in the first commit: the count that a hat put on a sheep makes (ShopItem.UpdateChallenges).
+		controller.OnChallengeProgress(typeof(ChallengeAdventurePirateHat), 1, true, ItemEnum.ItemHatPirate, Flock()[0].transform.position);
+		Assert.True(tutorials.IsTutorialFinished<AdventurePiratesHat>());
+
+		// Tapped again, the ship's parrot gives the first map piece, which flies to the book; then it asks for a parrot.
+		ReadUntil(() => tutorials.IsTutorialTarget(ship));
+		Tap(ship);
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventurePiratesMap>());
+		Assert.Equal(1, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		ReadUntil(() => tutorials.IsTutorialActive<AdventurePiratesParrot>() && tutorials.IsTutorialTarget(ship));
+		Tap(ship);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindParrot && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(3, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+
+		// A parrot placed on the pasture (as the shop's parrot places it) is found with a tap, then fed a blackberry.
+		GameObject parrot = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropParrot, 0, false, true, new Vector3(0f, 0f, 3f));
+		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
+		Tap(parrot);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFeedParrot && PopupQueue.GetCurrentPopup() == null);
+		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBlackberry).ActivateItem(parrot.GetComponent<ModularInputHandler>(), true);
+		Assert.True(tutorials.IsTutorialFinished<AdventureFeedParrot>());
+
+		// Tapped, the parrot tells of the treasure hunt; its compass points to where the treasure lies.
+		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
+		Tap(parrot);
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(parrot.GetComponentInChildren<Compass>() != null);
+		Vector2 hidden = (Vector2)typeof(AdventureTreasureHuntParrot).GetField("treasurePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Vector3 spot = new Vector3(hidden.x, 0f, hidden.y);
+		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
+		// Dragged without a long press and put down, the parrot tells how far off it is, until it stands on the spot.
+		Camera camera = Camera.main;
+		Vector2 aim = camera.WorldToScreenPoint(spot);
+		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>(); i++)
+		{
+			ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
+			Drag(camera.WorldToScreenPoint(parrot.transform.position), aim);
+			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
+			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(parrot.transform.position));
+		}
+		// Found, the second map piece flies to the book.
+		Assert.True(tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>());
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotStart>());
+		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		// The parrot is glad (the fourth page), and the book tells of the scarecrow, which waits for level 10.
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrotSuccess>());
+		Assert.Equal(4, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		Tap(book);
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotSuccess>());
+		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// A finger drags from one screen point to another without waiting, and lifts.
+	static void Drag(Vector2 from, Vector2 to)
+	{
+		Input.BeginTouch(0, from);
+		Engine.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, to, i / 10f));
+			Engine.Step();
+		}
+		Input.EndTouch(0);
+		Engine.Run(5);
+	}
+
+	static void TapOnScreen(GameObject target, Camera camera)
+	{
+		Engine.Run(15);
+		Input.BeginTouch(0, camera.WorldToScreenPoint(target.transform.position));
+		Engine.Step();
+		Input.EndTouch(0);
+		Engine.Run(15);
 	}
 
 	[Fact]

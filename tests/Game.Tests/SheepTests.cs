@@ -11,34 +11,12 @@ public class SheepTests : IDisposable
 {
 	public SheepTests()
 	{
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		ResetPool();
-		UnityEngine.Random.InitState(7);
-		// The pasture's day starts at noon (DayController.Start); a game played before may have left it at night.
-		typeof(DayController).GetProperty("dayTimeValue").SetValue(null, 0.5f);
+		GameStart.Fresh(7);
 	}
-
-	// A clip whose length a test set; it gets the default length back.
-	string mLongClip;
 
 	public void Dispose()
 	{
-		if (mLongClip != null)
-		{
-			AnimationLoader.SetAnimationDuration(mLongClip, AnimationLoader.kDefaultDuration);
-		}
-		ResetPool();
-		Engine.Reset();
-	}
-
-	// The pool is a singleton that outlives the engine's reset.
-	static void ResetPool()
-	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
+		GameStart.End();
 	}
 
 	#region builder
@@ -47,25 +25,19 @@ public class SheepTests : IDisposable
 	static void BuildPasture()
 	{
 		GameObject managers = new GameObject("GlobalManager");
-		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(AchievementManager), typeof(ChallengeController), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(LookupTextureManager) })
+		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(AchievementManager), typeof(ChallengeController), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(LookupTextureManager), typeof(DecayManager) })
 		{
 			new GameObject(type.Name, type).transform.SetParent(managers.transform, false);
 		}
+		// The wear bars of the pool's props, with the art that the scene gives them.
+		Program.Dress(GlobalGameObjects.DecayManager);
 		EnvironmentData farm = new EnvironmentData("kFarm");
 		farm.environmentType = Environments.kFarm;
 		managers.GetComponentInChildren<EnvironmentsManager>().environments = new[] { farm };
 		new GameObject("Services", typeof(StateHandler), typeof(PauseHandler), typeof(FlockManager), typeof(SheepSpawner), typeof(SheepNeedManager));
 		new GameObject("WorldConstraints", typeof(WorldConstraints));
 		new GameObject("WorldGenerator", typeof(WorldGenerator));
-
-		GameObject fire = Engine.CreatePrefab("prefFireDecay");
-		fire.AddComponent<Item>();
-		fire.AddComponent<LightZone>().heat = 5f;
-		SphereCollider warmth = fire.AddComponent<SphereCollider>();
-		warmth.isTrigger = true;
-		warmth.radius = 2f;
-		AssetBundle.Register("prefabs", "prefFireDecay", fire);
-		// The sheep prefabs as the host registers them.
+		// The sheep and prop prefabs as the host registers them.
 		Program.RegisterScenes();
 		ObjectPool.GetInstance().Initialize(true);
 	}
@@ -418,8 +390,7 @@ public class SheepTests : IDisposable
 		FountainProp fountain = Place<FountainProp>("Fountain", 1.5f, 5f);
 		fountain.defaultState = new TextAsset(string.Empty) { name = "StateUseFountainStart" };
 		// The clip runs on past the sound that comes 3.1 s into it.
-		mLongClip = Animations.FullSheepFountainRejuvenate.GetName(sheep.mood);
-		AnimationLoader.SetAnimationDuration(mLongClip, 5f);
+		AnimationLoader.SetAnimationDuration(Animations.FullSheepFountainRejuvenate.GetName(sheep.mood), 5f);
 		Engine.Run(2);
 
 		// The player taps the fountain: the closest sheep goes to use it.

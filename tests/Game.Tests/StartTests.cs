@@ -7,43 +7,14 @@ using Xunit;
 // The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save.
 public class StartTests : IDisposable
 {
-	readonly string mDataDir;
-
 	public StartTests()
 	{
-		mDataDir = Path.Combine(Path.GetTempPath(), "starttests_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mDataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", mDataDir);
-		Application.ResetDataPaths();
-		Reset();
+		GameStart.Fresh();
 	}
 
 	public void Dispose()
 	{
-		Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		Application.ResetDataPaths();
-		Directory.Delete(mDataDir, true);
-	}
-
-	// What a new start of the program begins with: an empty engine and a pool that holds nothing.
-	static void Reset()
-	{
-		if (ObjectPool.isInitialized)
-		{
-			ObjectPool.GetInstance().Reset();
-		}
-		Engine.Reset();
-		GlobalGameObjects.ResetAllGameObjects();
-		UnityEngine.Random.InitState(11);
-	}
-
-	// Builds the scenes with the host's builders, loads the first and plays until the given frames ran on the pasture.
-	static void Start(int frames)
-	{
-		Program.RegisterScenes();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-		Assert.True(Program.Play(frames), "the player never got from the menu into the game");
+		GameStart.End();
 	}
 
 	static List<FlockSheep> Flock()
@@ -54,8 +25,10 @@ public class StartTests : IDisposable
 	[Fact]
 	public void NewGameRunsThePastureWithItsFlockAndTheSaveIsReadBack()
 	{
-		Start(30);
+		GameStart.Start(30);
 		Assert.False(SaveGameManager.loadedFromSavegame);
+		// The new game's world is the farm, active from the start.
+		Assert.Equal(EnvironmentData.State.kStateActive, GlobalGameObjects.EnvironmentsManager.GetCurrentEnvironmentData().GetState());
 		Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
 		Assert.NotNull(GlobalGameObjects.WorldGenerator);
 
@@ -88,12 +61,12 @@ public class StartTests : IDisposable
 		Engine.SendApplicationQuit();
 		foreach (string file in new[] { "Manager", "GlobalObjects", "SpecificObjects_kFarm", "Local" })
 		{
-			Assert.True(File.Exists(Path.Combine(mDataDir, "cns2_" + file + ".xml")), file);
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "cns2_" + file + ".xml")), file);
 		}
 
 		// A second start finds the save and brings the same flock back.
-		Reset();
-		Start(30);
+		GameStart.Restart();
+		GameStart.Start(30);
 		Assert.True(SaveGameManager.loadedFromSavegame);
 		Assert.Equal(3, Flock().Count);
 		Assert.Equal(new HashSet<string>(names), new HashSet<string>(Flock().ConvertAll(sheep => sheep.Name)));

@@ -1,0 +1,175 @@
+// The host, continued: the prefabs, shop items and tables that the game instantiates or reads once it is played, as the bundle files and the scene hold them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Program
+{
+	// The sheep items of the shop in their order; each costs 10 wool and one more than the one before.
+	static readonly Type[] kSheepItems = { typeof(ItemCoffee), typeof(ItemMilkBottle), typeof(ItemPerfume), typeof(ItemHotWaterBottle), typeof(ItemInjection), typeof(ItemNormelia) };
+
+	// The collectables: the star that rises from a happy sheep, and what drops as rewards.
+	static readonly (string name, Type handler, Resource resource)[] kCollectables =
+	{
+		("prefabHappyStar", typeof(HappyStarInputHandler), Resource.HappyStars), ("StarResource", typeof(ResourceInputHandler), Resource.HappyStars),
+		("GemResource", typeof(ResourceInputHandler), Resource.Gem), ("WoolResource", typeof(WoolInputHandler), Resource.Wool),
+		("WoodResource", typeof(WoodInputHandler), Resource.Wood), ("PetalResource", typeof(PetalInputHandler), Resource.Petal)
+	};
+
+	// The text materials that popups, messages, the shop and the HUD name besides those of the start, by the field that
+	// holds them (their letters' size left to the text).
+	static readonly string[] kPlayTextMaterials =
+	{
+		"materialText", "materialStretchbox", "materialBackground", "materialShadow", "materialTutorialBoard", "materialChallengeAmount", "materialChallengeReward", "materialUpgradePasture", "buttonMaterial",
+		"textMaterial", "defaultStretchboxMaterial", "loadingTextMaterial", "textShadowMaterial",
+		"lockedTextMaterial", "textShadowSmall", "levelTextMaterialLocked", "levelItemMaterialLocked", "levelPictureNumber", "levelTitle", "pageCounterMaterial",
+		"adventureMaterial", "adventureDescriptionTextMaterial", "adventurePageNumberMaterial", "adventureRewardNumberMaterial", "rewardTextMaterial", "rewardTitleMaterial",
+		"environmentTitleMaterial", "environmentIconTitleMaterial", "notificationTextToggled", "notificationTextUntoggled", "notificationTextDescription",
+		"statisticsTextLight", "statisticsTextDark", "statisticsNumberLight", "statisticsNumberDark", "infoText", "pressToContinueTextMaterial",
+		"shopPriceTagMaterial", "shopPriceMaterial", "shopPriceNumberMaterial", "cloudStorageButtonMaterial", "cloudStorageToggleMaterial", "cloudStorageMaterial",
+		"cloudStorageButtonTextMaterial", "cloudStorageNotificationMaterial", "chargesTextMaterial", "shopDescriptionMaterial", "materialChestUnlockedItems",
+		"materialGrayscaleText", "materialButtonTitle", "textMaterialBig", "amountMaterial", "priceMaterial", "gemsTextMaterial", "stateTextMaterial", "defaultMaterial", "Material"
+	};
+
+	static void RegisterPlayPrefabs()
+	{
+		for (int i = 0; i < kSheepItems.Length; i++)
+		{
+			ShopItem item = (ShopItem)Prefab(kSheepItems[i].Name, kSheepItems[i]).GetComponent(kSheepItems[i]);
+			item.category = ShopItem.ShopItemCategory.kSheepItem;
+			item.itemType = ShopItem.ShopItemType.kTypeConsumableItem;
+			item.sortingOrder = i;
+			item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10 + i) };
+			AssetBundle.Register("shopitems", item.name, item.gameObject);
+		}
+		// The scissors that the wool tutorial hands out.
+		AssetBundle.Register("shopitems", "ItemScissors", Prefab("ItemScissors", typeof(ItemScissor)));
+		// The fence of the building tab, 10 wool: it can be moved, keeps its spot in the save, wears out and then shows its broken look.
+		ItemPlaceable fenceItem = Prefab("ItemFence001", typeof(ItemPlaceable)).GetComponent<ItemPlaceable>();
+		fenceItem.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		fenceItem.category = ShopItem.ShopItemCategory.kBuilding;
+		fenceItem.poolType = ObjectPool.ObjectType.kPropFence;
+		fenceItem.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10) };
+		AssetBundle.Register("shopitems", fenceItem.name, fenceItem.gameObject);
+		GameObject fence = Prefab("prefFenceComplete", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Dragable), typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(DefaultDecayHandler));
+		fence.layer = LayerMask.NameToLayer("RaycastOnly");
+		fence.GetComponent<PlaceableObjectData>().item = ItemEnum.ItemFence001;
+		DecayLooks(fence.GetComponent<DefaultDecayHandler>());
+		AssetBundle.Register("prefabs", fence.name, fence);
+
+		// The campfire (its warmth), the tumbleweed of the Wild West, and the tools and sparkle that rebuild a worn-out prop.
+		GameObject fire = Prefab("prefFireDecay", typeof(Item), typeof(LightZone));
+		fire.GetComponent<LightZone>().heat = 5f;
+		SphereCollider warmth = fire.AddComponent<SphereCollider>();
+		warmth.isTrigger = true;
+		warmth.radius = 2f;
+		AssetBundle.Register("prefabs", fire.name, fire);
+		AssetBundle.Register("prefabs", "pref_tumbleweed", Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed)));
+		GameObject tools = Prefab("prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter));
+		Make("saw_transform", Make("tools", tools.transform).transform);
+		Make("hammer_transform", tools.transform.GetChild(0));
+		AssetBundle.Register("prefabs", tools.name, tools);
+		AssetBundle.Register("particles", "prefBuildFXBling", Prefab("prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter)));
+
+		foreach (var collectable in kCollectables)
+		{
+			GameObject go = Prefab(collectable.name, typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), collectable.handler);
+			go.GetComponent<ResourceInputHandler>().resourceType = collectable.resource;
+			go.layer = LayerMask.NameToLayer("RaycastOnly");
+			AssetBundle.Register("prefabs", go.name, go);
+		}
+		AssetBundle.Register("prefabs", "prefExpBubble", Prefab("prefExpBubble", typeof(ExpBubbles)));
+		AssetBundle.Register("prefabs", "Tutorial_Balloon", Balloon("Tutorial_Balloon", typeof(TutorialBalloon)));
+		AssetBundle.Register("prefabs", "Challenge_Balloon_01", Balloon("Challenge_Balloon_01", typeof(ChallengeBalloon)));
+		AssetBundle.Register("prefabs", "Gem_Challenge_Balloon", Balloon("Gem_Challenge_Balloon", typeof(ChallengeGemBalloon)));
+		AssetBundle.Register("prefabs", "Item_Challenge_Balloon", Balloon("Item_Challenge_Balloon", typeof(ChallengeItemBalloon)));
+
+		// The gem shop (a tile per gem package) and the resource shops (the storage upgrade), with and without gifts and for gems.
+		GameObject gems = Prefab("BuyGems", typeof(BuyGemsModule));
+		AssetBundle.Register("prefabs", "GemShop", ShopPrefab("GemShop", gems, gems));
+		foreach (string name in new[] { "ResourceShop", "ResourceShop_NoGifts", "ResourceShopGem" })
+		{
+			GameObject storage = Prefab("UpgradeStorage", typeof(UpgradeResourceStorageModule));
+			UpgradeResourceStorageModule module = storage.GetComponent<UpgradeResourceStorageModule>();
+			module.size = new Vector2(0.8f, 0.8f);
+			module.buttonSize = new Vector2(0.6f, 0.2f);
+			module.barSize = new Vector2(0.6f, 0.1f);
+			module.iconSize = 0.2f;
+			AssetBundle.Register("prefabs", name, ShopPrefab(name, storage));
+		}
+
+		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for.
+		GameObject farm = Prefab("kFarm");
+		foreach (string house in new[] { "Winter_House", "Winter_House2", "Winter_House3" })
+		{
+			Make(house, farm.transform, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject)).GetComponent<TutorialObject>().tutorialName = house;
+		}
+		AssetBundle.Register("prefabs", farm.name, farm);
+	}
+
+	// The rewards of the quests that name one: the others pay what the controller picks.
+	static ChallengeController.ChallengeRewardType[] ChallengeRewards()
+	{
+		return new[]
+		{
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeCollectHappystars", resource = Resource.Wool },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindShip" },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventurePirateHat" },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindParrot" },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFeedParrot" },
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureMapParrot" }
+		};
+	}
+
+	// A prop's complete and broken look.
+	static void DecayLooks(DefaultDecayHandler decay)
+	{
+		decay.completeObject = Make("complete", decay.transform);
+		decay.brokenObject = Make("broken", decay.transform);
+		decay.brokenObject.SetActive(false);
+	}
+
+	// A balloon over a sheep: its anchor with the progress text, the balloon and the check mark.
+	static GameObject Balloon(string name, Type balloon)
+	{
+		GameObject go = Prefab(name, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(Animator), typeof(BoxCollider), typeof(ShadowMeshGenerator));
+		Transform anchor = Make("Anchor", go.transform).transform;
+		anchor.tag = "AnimatedObject";
+		Make("Progress", anchor, typeof(CCText));
+		GameObject sprite = Make("BalloonSprite", anchor, typeof(SpriteRenderer));
+		GameObject check = Make("CheckMark", anchor, typeof(SpriteRenderer));
+		check.SetActive(false);
+		Component module = go.AddComponent(balloon);
+		Dress(module);
+		if (module is ChallengeBalloon)
+		{
+			((ChallengeBalloon)module).checkMark = check;
+		}
+		if (module is ChallengeItemBalloon)
+		{
+			Set(module, "mBalloon", sprite);
+		}
+		return go;
+	}
+
+	// A shop popup's content: its modules side by side in one row.
+	static GameObject ShopPrefab(string name, params GameObject[] modules)
+	{
+		GameObject shop = Prefab(name, typeof(ResourceShopLayout));
+		shop.layer = LayerID.UI;
+		ResourceShopLayout layout = shop.GetComponent<ResourceShopLayout>();
+		layout.Rows = 1;
+		layout.Columns = modules.Length;
+		layout.HeightPercentage = 0.6f;
+		layout.maxTextHeight = 0.1f;
+		layout.Modules = modules.Select((m, i) => new FlexGridLayout.ModulePosition { X = i, Y = 0, ModulePrefab = m }).ToArray();
+		foreach (GameObject m in modules)
+		{
+			m.GetComponent<FlexGridModule>().GridWidth = 1f;
+			m.GetComponent<FlexGridModule>().GridHeight = 1f;
+		}
+		return shop;
+	}
+}
