@@ -418,4 +418,127 @@ public class ProgressTests : IDisposable
 	}
 
 	#endregion
+
+	#region Experience, unlocks and discounts in the started game
+
+	// Where an experience bubble flies to: the display's bubble, seen from the world camera 13 units away.
+	static Vector3 ExperienceTarget()
+	{
+		Vector3 screen = GlobalGameObjects.UICamera.WorldToScreenPoint(GlobalGameObjects.ExperienceDisplay.GetBubblePosition());
+		return Camera.main.ScreenToWorldPoint(screen + new Vector3(0f, 0f, 13f));
+	}
+
+	// The game started for a player who has been through the introduction: no sheep talks in between.
+	static void StartAfterIntroduction()
+	{
+		GameStart.Start(1);
+		string done = string.Empty;
+		foreach (Type tutorial in typeof(Tutorial).Assembly.GetTypes())
+		{
+			if (tutorial.IsSubclassOf(typeof(Tutorial)) && !tutorial.IsAbstract)
+			{
+				done += tutorial.Name + "=" + (int)Tutorial.TutorialState.kStateDone + ",0;";
+			}
+		}
+		TutorialSystem.GetInstance().savedTutorials = done;
+		Assert.True(Program.Play(30));
+	}
+
+	// Levels 1, 2 and 3 need 20 + 27 + 36 points: 101 points, the last in a bubble sent a little later, lift the player
+	// to level 4 in one go, but only once that bubble arrived; level 2 unlocks the injection, shown with the level-up.
+	[Fact]
+	public void ExperienceBubblesFlyToTheDisplayAndLevelUpOnceAllArrivedUnlockingTheLevelsItems()
+	{
+		StartAfterIntroduction();
+		PlayerStats stats = GlobalGameObjects.PlayerStats;
+		ShopItem injection = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemInjection);
+		List<GameObject> inFlight = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultExpBubble);
+		Assert.Equal(1, stats.Level);
+		Assert.True(injection.IsLocked());
+		int experience = stats.Experience;
+
+		ExpBubbles.Spawn(100, new Vector3(-3f, 1f, 2f));
+		Assert.Equal(10, inFlight.Count);
+		Engine.Run(18);
+		ExpBubbles.Spawn(1, new Vector3(3f, 1f, 2f));
+		GameObject late = inFlight[inFlight.Count - 1];
+		float distance = Vector3.Distance(late.transform.position, ExperienceTarget());
+		Vector3 last = late.transform.position;
+		int heldWithAll = 0;
+		for (int i = 0; i < 90 && inFlight.Count > 0; i++)
+		{
+			last = late.transform.position;
+			heldWithAll += stats.Experience == experience + 100 ? 1 : 0;
+			Assert.Equal(1, stats.Level);
+			Engine.Step();
+		}
+
+		Assert.Empty(inFlight);
+		Assert.True(heldWithAll > 0, "the first 100 points never all arrived before the last bubble");
+		Assert.InRange(Vector3.Distance(last, ExperienceTarget()), 0f, distance * 0.1f);
+		Assert.Equal(4, stats.Level);
+		Assert.Equal(experience + 101 - 83, stats.Experience);
+		Assert.False(injection.IsLocked());
+		Engine.Run(30);
+		Assert.Equal("4", GlobalGameObjects.ExperienceDisplay.bubbleAnimation.GetComponentInChildren<CCText>().Text);
+		LevelUpMessage message = UnityEngine.Object.FindObjectOfType<LevelUpMessage>();
+		Assert.NotNull(message);
+		Assert.Single(message.mIcons);
+	}
+
+	// 20 minutes into the game (a frame here is 10 s of game time) an unlocked item is offered at half its price, rounded
+	// up, with a badge on the chest, for 10 minutes of play; while the player has an item of the shop selected, its time stands.
+	[Fact]
+	public void AnItemIsOfferedAtHalfPriceAfterTwentyMinutesForTenMinutesNotCountingWhileAnItemIsSelected()
+	{
+		StartAfterIntroduction();
+		DiscountManager discounts = GlobalGameObjects.DiscountManager;
+		ShopHud hud = GlobalGameObjects.ShopHud;
+		hud.EnableShop();
+		Dictionary<ShopItem, int> prices = new Dictionary<ShopItem, int>();
+		foreach (ShopItem shopItem in GlobalGameObjects.ShopItemHolder.GetAllShopItems())
+		{
+			prices[shopItem] = shopItem.itemPrice == null || shopItem.itemPrice.Count == 0 ? 0 : shopItem.itemPrice[0].amount;
+		}
+		float frame = Time.captureDeltaTime;
+		try
+		{
+			Time.captureDeltaTime = 10f;
+			Engine.Run(118);
+			Assert.Null(discounts.currentDiscountItem);
+			Engine.Run(3);
+			ShopItem item = discounts.currentDiscountItem;
+			Assert.NotNull(item);
+			Assert.False(item.IsLocked());
+			Assert.Equal((prices[item] + 1) / 2, item.itemPrice[0].amount);
+			Assert.NotNull(GameObject.Find("_discount"));
+
+			// A tap on the chest opens the shop; an item is selected as a tap on its tile does.
+			Time.captureDeltaTime = frame;
+			Input.SetMousePosition(GlobalGameObjects.UICamera.WorldToScreenPoint(hud.GetChest().GetComponentInChildren<BoxCollider>().transform.position));
+			Input.SetMouseButton(0, true);
+			Engine.Run(1);
+			Input.SetMouseButton(0, false);
+			Engine.Run(40);
+			Assert.True(hud.shopVisible);
+			ItemSelectionInputHandler items = hud.GetCurrentItemSelectionInputHandler();
+			hud.SetSelectedShopItem(items.GetShopHudItemForShopItem(items.CategoryShopItems[0]));
+			Time.captureDeltaTime = 10f;
+			Engine.Run(70);
+			Assert.Same(item, discounts.currentDiscountItem);
+			hud.SetSelectedShopItem(null);
+			Engine.Run(55);
+			Assert.Equal((prices[item] + 1) / 2, item.itemPrice[0].amount);
+			Engine.Run(6);
+			Assert.Null(discounts.currentDiscountItem);
+			Assert.Equal(prices[item], item.itemPrice[0].amount);
+			Assert.Null(GameObject.Find("_discount"));
+		}
+		finally
+		{
+			Time.captureDeltaTime = frame;
+		}
+	}
+
+	#endregion
 }
