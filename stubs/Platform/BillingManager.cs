@@ -26,14 +26,6 @@ namespace miberen
 		private readonly List<string> mOwned = new List<string>();
 
 		/// <summary>
-		/// Test entry: the next purchase of this item is paid.
-		/// </summary>
-		public void AllowTestPurchase(string itemIdentifier)
-		{
-			mPaid.Add(itemIdentifier);
-		}
-
-		/// <summary>
 		/// There is no store to tell names and prices.
 		/// </summary>
 		public void RequestItemInformation(List<string> itemIdentifiers, string moduleIdentifier = null)

@@ -108,16 +108,6 @@ namespace galrerel
 		}
 
 		/// <summary>
-		/// Test entry: signs the player out again.
-		/// </summary>
-		public void SignOut()
-		{
-			mLocalPlayer = null;
-			mActivePlayer = null;
-			Answer(d => d.OnLogout(kModule));
-		}
-
-		/// <summary>
 		/// Signs in silently when a player is already known on this device.
 		/// </summary>
 		public override void Init()
@@ -259,23 +249,6 @@ namespace galrerel
 			}
 			mRequests.Add(request);
 			Answer(d => d.OnRequestSent(kModule, request));
-			return request;
-		}
-
-		/// <summary>
-		/// Test entry: a request from another player arrives for the signed-in player.
-		/// </summary>
-		public Request ReceiveTestRequest(PlayerProfile sender, RequestType type, byte[] data)
-		{
-			Request request = new Request
-			{
-				RequestIdentifier = Guid.NewGuid().ToString(),
-				Type = type,
-				Sender = sender,
-				Recipients = new List<string> { PlayerName() },
-				Data = data
-			};
-			mRequests.Add(request);
 			return request;
 		}
 

@@ -10,12 +10,5 @@ namespace miberen
 
 		private const string kModule = "DefaultModule";
 
-		/// <summary>
-		/// Test entry: the player earned this amount on an offer wall.
-		/// </summary>
-		public void CreditTestCurrency(int amount)
-		{
-			Answer(d => d.OnVirtualCurrencyReceived(kModule, amount));
-		}
 	}
 }

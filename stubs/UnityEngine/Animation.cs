@@ -47,12 +47,6 @@ namespace UnityEngine
 		public string[] defaultStates = new string[0];
 		internal readonly Dictionary<string, string> mTriggerTransitions = new Dictionary<string, string>();
 
-		/// <summary>Setting the trigger moves the layer of the state (0 unless given) to that state.</summary>
-		public void AddTriggerTransition(string trigger, string toState)
-		{
-			mTriggerTransitions[trigger] = toState;
-		}
-
 		internal AnimationClip FindClip(string stateName)
 		{
 			foreach (AnimationClip clip in animationClips)
@@ -368,7 +362,6 @@ namespace UnityEngine
 
 		public void ResetTrigger(string name) { mTriggers.Remove(StringToHash(name)); }
 		public void ResetTrigger(int id) { mTriggers.Remove(id); }
-		public bool IsTriggerSet(string name) { return mTriggers.Contains(StringToHash(name)); }
 
 		public void SetBool(string name, bool value) { mBools[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { mBools[id] = value; }

@@ -72,11 +72,6 @@ namespace UnityEngine
 			set { mAspect = value; }
 		}
 
-		public void ResetAspect()
-		{
-			mAspect = -1f;
-		}
-
 		public Rect pixelRect
 		{
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }

@@ -247,8 +247,6 @@ namespace UnityEngine
 
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption("width", width); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption("height", height); }
-		public static GUILayoutOption MinWidth(float width) { return new GUILayoutOption("minwidth", width); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("expandwidth", expand ? 1f : 0f); }
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{

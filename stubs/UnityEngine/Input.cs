@@ -302,9 +302,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return sKeysDown.Contains(MouseKey(button)); }
 		public static bool GetMouseButtonUp(int button) { return sKeysUp.Contains(MouseKey(button)); }
 
-		public static bool GetKey(KeyCode key) { return sKeys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return sKeysUp.Contains(key); }
 
 		public static bool anyKey { get { return sKeys.Count > 0 || sButtons.Count > 0; } }
 		public static bool anyKeyDown { get { return sKeysDown.Count > 0 || sButtonsDown.Count > 0; } }
@@ -316,24 +314,11 @@ namespace UnityEngine
 			return sAxes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
-		/// <summary>No smoothing is applied here, so the raw value is the value set.</summary>
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
-		}
-
 		public static bool GetButton(string buttonName) { return sButtons.Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return sButtonsDown.Contains(buttonName); }
 		public static bool GetButtonUp(string buttonName) { return sButtonsUp.Contains(buttonName); }
 
 		// ---- setters for the host and tests ----
-
-		public static void SetTouches(params Touch[] newTouches)
-		{
-			sTouches.Clear();
-			if (newTouches != null)
-				sTouches.AddRange(newTouches);
-		}
 
 		/// <summary>Puts a finger down (phase Began).</summary>
 		public static void BeginTouch(int fingerId, Vector2 position)
@@ -400,11 +385,6 @@ namespace UnityEngine
 				sKeysDown.Add(key);
 			else if (!pressed && sKeys.Remove(key))
 				sKeysUp.Add(key);
-		}
-
-		public static void SetAxis(string axisName, float value)
-		{
-			sAxes[axisName] = Mathf.Clamp(value, -1f, 1f);
 		}
 
 		public static void SetButton(string buttonName, bool pressed)

@@ -164,11 +164,6 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !isDone; } }
 
-		public static string EscapeURL(string s)
-		{
-			return Uri.EscapeDataString(s ?? string.Empty);
-		}
-
 		public void Dispose()
 		{
 		}

@@ -52,13 +52,8 @@ namespace UnityEngine
 		/// <summary>Drops the values held in memory so that the next read loads the file again (for tests).</summary>
 		public static void Reload() { sValues = null; }
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
-
 		public static void SetInt(string key, int value) { Values[key] = "i" + value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { Values[key] = "f" + value.ToString("R", CultureInfo.InvariantCulture); }
-		public static void SetString(string key, string value) { Values[key] = "s" + (value ?? string.Empty); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)

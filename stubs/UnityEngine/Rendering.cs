@@ -279,14 +279,6 @@ namespace UnityEngine
 			return mTextureScales.TryGetValue(nameID, out v) ? v : Vector2.one;
 		}
 
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			CopyFrom(mat);
-		}
-
-		public void EnableKeyword(string keyword) { mKeywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { mKeywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return mKeywords.Contains(keyword); }
 	}
 
 	public partial class Texture : Object
@@ -535,16 +527,6 @@ namespace UnityEngine
 
 		public bool isDynamic { get { return mDynamic; } }
 
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			this.triangles = triangles;
-		}
-
-		public int[] GetTriangles(int submesh)
-		{
-			return triangles;
-		}
-
 		public void Clear()
 		{
 			Clear(true);
@@ -605,8 +587,6 @@ namespace UnityEngine
 				normals[i] = normals[i].normalized;
 			mNormals = normals;
 		}
-
-		public void UploadMeshData(bool markNoLongerReadable) { }
 
 		/// <summary>
 		/// Puts the given meshes into this one (moved by their matrices when useMatrices). Channels that only some

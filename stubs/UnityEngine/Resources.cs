@@ -266,11 +266,6 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
-		{
-			return sLoadedBundles.ToArray();
-		}
-
 		/// <summary>Puts an asset into every bundle named bundleName (without a variant suffix), loaded now or later.</summary>
 		public static void Register(string bundleName, string assetName, Object asset)
 		{
@@ -286,11 +281,6 @@ namespace UnityEngine
 		public bool Contains(string name)
 		{
 			return mAssets.ContainsKey(name);
-		}
-
-		public string[] GetAllAssetNames()
-		{
-			return mAssets.Keys.ToArray();
 		}
 
 		public Object LoadAsset(string name)

@@ -28,12 +28,5 @@ namespace UnityEngine
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool fullScreen = true;
 
-		/// <summary>Sets the size of the screen (host and tests).</summary>
-		public static void SetResolution(int w, int h, bool full)
-		{
-			width = w;
-			height = h;
-			fullScreen = full;
-		}
 	}
 }

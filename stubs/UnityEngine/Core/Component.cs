@@ -188,11 +188,6 @@ namespace UnityEngine
 			Engine.AddInvoke(this, methodName, time, -1.0f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.AddInvoke(this, methodName, time, repeatRate);
-		}
-
 		public void CancelInvoke()
 		{
 			Engine.CancelInvoke(this, null);

@@ -369,11 +369,6 @@ namespace UnityEngine
 			return Engine.LiveObjects().FirstOrDefault(go => go.tag == tag);
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.LiveObjects().Where(go => go.tag == tag).ToArray();
-		}
-
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);

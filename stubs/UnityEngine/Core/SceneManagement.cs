@@ -47,11 +47,6 @@ namespace UnityEngine.SceneManagement
 			get { return sLoaded.Contains(mHandle); }
 		}
 
-		public bool IsValid()
-		{
-			return mName != null;
-		}
-
 		public GameObject[] GetRootGameObjects()
 		{
 			int handle = mHandle;

@@ -205,19 +205,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in mChildren.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public int GetSiblingIndex()
-		{
-			return mParent == null ? 0 : mParent.mChildren.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (mParent == null)
@@ -226,16 +213,6 @@ namespace UnityEngine
 			}
 			mParent.mChildren.Remove(this);
 			mParent.mChildren.Insert(Mathf.Clamp(index, 0, mParent.mChildren.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public Vector3 TransformPoint(Vector3 position)
@@ -264,11 +241,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public Vector3 TransformVector(Vector3 vector)
@@ -352,13 +324,6 @@ namespace UnityEngine
 			{
 				rotation = delta * rotation;
 			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion delta = Quaternion.AngleAxis(angle, axis);
-			position = point + delta * (position - point);
-			rotation = delta * rotation;
 		}
 
 		public void Translate(Vector3 translation)

@@ -68,8 +68,6 @@ namespace UnityEngine
 
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
-		public void RemoveKey(int index) { mKeys.RemoveAt(index); }
-
 		public float Evaluate(float time)
 		{
 			int count = mKeys.Count;
@@ -107,12 +105,6 @@ namespace UnityEngine
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)

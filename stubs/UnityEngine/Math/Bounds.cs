@@ -69,11 +69,6 @@ namespace UnityEngine
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
 		}
 
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
 		public bool IntersectRay(Ray ray)
 		{
 			float distance;
@@ -147,8 +142,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
 		public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
 
 		public override string ToString()
 		{

@@ -62,12 +62,6 @@ namespace UnityEngine
 			set { mAlphaKeys = SortedAlphaKeys(value); }
 		}
 
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			mColorKeys = SortedColorKeys(colorKeys);
-			mAlphaKeys = SortedAlphaKeys(alphaKeys);
-		}
-
 		static GradientColorKey[] SortedColorKeys(GradientColorKey[] keys)
 		{
 			GradientColorKey[] copy = keys == null ? new GradientColorKey[0] : (GradientColorKey[])keys.Clone();

@@ -39,12 +39,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= sLayerNames.Length) return "";
-			return sLayerNames[layer] ?? "";
-		}
-
 		// Bits of the named layers; unknown names are skipped.
 		public static int GetMask(params string[] layerNames)
 		{

@@ -66,17 +66,6 @@ namespace UnityEngine
 		}
 
 		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-		}
 
 		// Translation, then rotation, then scale applied to a point read from right to left (T * R * S).
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -88,36 +77,9 @@ namespace UnityEngine
 				new Vector4(forward.x, forward.y, forward.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
 		public static Matrix4x4 Translate(Vector3 vector) { return TRS(vector, Quaternion.identity, Vector3.one); }
 		public static Matrix4x4 Rotate(Quaternion q) { return TRS(Vector3.zero, q, Vector3.one); }
 		public static Matrix4x4 Scale(Vector3 vector) { return TRS(Vector3.zero, Quaternion.identity, vector); }
-
-		// OpenGL-style projections, as Unity builds them.
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			Matrix4x4 m = zero;
-			m.m00 = f / aspect;
-			m.m11 = f;
-			m.m22 = (zFar + zNear) / (zNear - zFar);
-			m.m23 = 2f * zFar * zNear / (zNear - zFar);
-			m.m32 = -1f;
-			return m;
-		}
 
 		public Matrix4x4 transpose
 		{
@@ -180,16 +142,6 @@ namespace UnityEngine
 		}
 
 		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
-		// Full transform with the perspective divide.
-		public Vector3 MultiplyPoint(Vector3 point)
-		{
-			Vector3 res = MultiplyPoint3x4(point);
-			float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-			if (w == 0f) return res;
-			w = 1f / w;
-			return new Vector3(res.x * w, res.y * w, res.z * w);
-		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 point)
 		{

@@ -84,7 +84,6 @@ namespace UnityEngine
 		public static float SqrMagnitude(Vector2 a) { return a.x * a.x + a.y * a.y; }
 		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
 		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
-		public static Vector2 Perpendicular(Vector2 v) { return new Vector2(-v.y, v.x); }
 
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
 		{
