@@ -1,4 +1,4 @@
-// Stand-in for the studio's platform kit (in-app billing): no store, every purchase answers unpaid unless a test pays for it.
+// Stand-in for the studio's platform kit (in-app billing): no store, every purchase answers unpaid, so nothing is ever owned.
 using System.Collections.Generic;
 
 namespace miberen
@@ -21,10 +21,6 @@ namespace miberen
 
 		private const string kModule = "DefaultModule";
 
-		// Items a test has paid for, and items bought and owned.
-		private readonly HashSet<string> mPaid = new HashSet<string>();
-		private readonly List<string> mOwned = new List<string>();
-
 		/// <summary>
 		/// There is no store to tell names and prices.
 		/// </summary>
@@ -35,31 +31,14 @@ namespace miberen
 
 		public void Purchase(string itemIdentifier, string moduleIdentifier = null)
 		{
-			if (mPaid.Remove(itemIdentifier))
-			{
-				if (!mOwned.Contains(itemIdentifier))
-				{
-					mOwned.Add(itemIdentifier);
-				}
-				Answer(d => d.OnPurchaseSucceeded(kModule, itemIdentifier));
-			}
-			else
-			{
-				Answer(d => d.OnPurchaseFailed(kModule, itemIdentifier, Error.NOT_PAID));
-			}
+			Answer(d => d.OnPurchaseFailed(kModule, itemIdentifier, Error.NOT_PAID));
 		}
 
 		/// <summary>
-		/// Hands back every item bought, then says that the restore is done.
+		/// Nothing was ever bought, so the restore is done at once.
 		/// </summary>
 		public void RestoreTransactions(string moduleIdentifier = null)
 		{
-			string[] owned = mOwned.ToArray();
-			for (int i = 0; i < owned.Length; i++)
-			{
-				string item = owned[i];
-				Answer(d => d.OnPurchaseRestored(kModule, item));
-			}
 			Answer(d => d.OnRestoreTransactionsFinished(kModule, true));
 		}
 	}

@@ -37,15 +37,13 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The state machine of an Animator, reduced to data: its clips (a state plays the clip of its name) and the
-	/// transitions that a trigger starts from any state.
+	/// The state machine of an Animator, reduced to data: its clips (a state plays the clip of its name).
 	/// </summary>
 	public partial class RuntimeAnimatorController : Object
 	{
 		public AnimationClip[] animationClips = new AnimationClip[0];
 		/// <summary>Default state of each layer, by layer index (missing: none).</summary>
 		public string[] defaultStates = new string[0];
-		internal readonly Dictionary<string, string> mTriggerTransitions = new Dictionary<string, string>();
 
 		internal AnimationClip FindClip(string stateName)
 		{
@@ -343,20 +341,9 @@ namespace UnityEngine
 			SetTrigger(StringToHash(name));
 		}
 
-		/// <summary>Sets the trigger; a transition of the controller for it plays its state and uses the trigger up.</summary>
+		/// <summary>Sets the trigger until a state reads or resets it.</summary>
 		public void SetTrigger(int id)
 		{
-			if (runtimeAnimatorController != null)
-			{
-				foreach (KeyValuePair<string, string> transition in runtimeAnimatorController.mTriggerTransitions)
-				{
-					if (StringToHash(transition.Key) == id)
-					{
-						Play(transition.Value, 0);
-						return;
-					}
-				}
-			}
 			mTriggers.Add(id);
 		}
 
