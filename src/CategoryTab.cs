@@ -14,7 +14,6 @@ public class CategoryTab : HighlightableCategory
 	private Sprite mCategoryIcon;
 	private Sprite mBackIcon;
 
-	private bool mSelected;
 
 	/// <summary>
 	/// Builds the sprites of the tab. The tab's own scale is set by the caller; all sizes here are
@@ -55,7 +54,6 @@ public class CategoryTab : HighlightableCategory
 	/// </summary>
 	public void SetSelected(bool selected, bool showBackIcon, Sprite backgroundBig, Sprite backgroundBigForeground, Sprite backgroundSmall)
 	{
-		mSelected = selected;
 
 		mBackground.sprite = selected ? backgroundBig : backgroundSmall;
 		mForeground.sprite = backgroundBigForeground;
@@ -63,11 +61,6 @@ public class CategoryTab : HighlightableCategory
 
 		// A category without a back icon keeps its own icon.
 		mIcon.sprite = (showBackIcon && mBackIcon != null) ? mBackIcon : mCategoryIcon;
-	}
-
-	public bool IsSelected()
-	{
-		return mSelected;
 	}
 
 	/// <summary>

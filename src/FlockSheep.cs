@@ -399,6 +399,11 @@ public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 			dying.transform.localScale = transform.localScale;
 		}
 
+		// The flock remembers its dead: the sheep's name goes on a tombstone where it died.
+		if (GlobalGameObjects.TombstoneManager != null)
+		{
+			GlobalGameObjects.TombstoneManager.PlaceTombstone(transform.position, Name, gender);
+		}
 		TutorialSystem.GetInstance().OnObjectRemoved(gameObject, null);
 		GlobalGameObjects.FlockManager.RemoveSheep(this);
 		pool.PoolObject(gameObject, IsBaby() ? ObjectPool.ObjectType.kSheepBaby : ObjectPool.ObjectType.kSheepAdult);

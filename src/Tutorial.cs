@@ -194,11 +194,6 @@ public abstract class Tutorial
 		mElementProgress = elementProgress;
 	}
 
-	public List<ItemEnum> GetTutorialItems()
-	{
-		return mTutorialItems;
-	}
-
 	/// <summary>
 	/// Called once when TutorialSystem creates the instance.
 	/// </summary>
