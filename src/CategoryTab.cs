@@ -54,7 +54,6 @@ public class CategoryTab : HighlightableCategory
 	/// </summary>
 	public void SetSelected(bool selected, bool showBackIcon, Sprite backgroundBig, Sprite backgroundBigForeground, Sprite backgroundSmall)
 	{
-
 		mBackground.sprite = selected ? backgroundBig : backgroundSmall;
 		mForeground.sprite = backgroundBigForeground;
 		mForeground.gameObject.SetActive(selected && backgroundBigForeground != null);

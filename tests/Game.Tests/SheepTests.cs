@@ -25,7 +25,7 @@ public class SheepTests : IDisposable
 	static void BuildPasture()
 	{
 		GameObject managers = new GameObject("GlobalManager");
-		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(AchievementManager), typeof(ChallengeController), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(LookupTextureManager), typeof(DecayManager) })
+		foreach (Type type in new[] { typeof(Config), typeof(EnvironmentsManager), typeof(AchievementManager), typeof(ChallengeController), typeof(TutorialSystem), typeof(StatisticsManager), typeof(PlayerStats), typeof(ResourceManager), typeof(LookupTextureManager), typeof(DecayManager), typeof(TombstoneManager) })
 		{
 			new GameObject(type.Name, type).transform.SetParent(managers.transform, false);
 		}
@@ -359,6 +359,9 @@ public class SheepTests : IDisposable
 		Assert.True(sheep.isDying);
 		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
 		Assert.Equal(1, ObjectPool.GetInstance().GetObjectCount(ObjectPool.ObjectType.kSheepDying));
+		Tombstone tombstone = UnityEngine.Object.FindObjectOfType<Tombstone>();
+		Assert.Equal(1, tombstone.sheepCount);
+		Assert.Contains(sheep.Name, tombstone._names);
 	}
 
 	#endregion
