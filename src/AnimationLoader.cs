@@ -29,18 +29,6 @@ public static class AnimationLoader
 		return kDefaultDuration;
 	}
 
-	/// <summary>
-	/// Sets the length of a clip (e.g. when a controller with real clips is loaded).
-	/// </summary>
-	public static void SetAnimationDuration(string clipName, float duration)
-	{
-		if (sDurations == null)
-		{
-			Load();
-		}
-		sDurations[clipName] = duration;
-	}
-
 	private static void Load()
 	{
 		sDurations = new Dictionary<string, float>();

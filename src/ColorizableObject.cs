@@ -248,7 +248,6 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
     {
         mLightColor = Constant.Color.black;
         mLightIntensity = 1.0f;
-        // Compares against the shadow frame stamp; light calls never update it.
         bool alwaysUpdate = mLastLight == Time.frameCount;
         bool found = false;
         for (int i = 0; i < mLightSources.Count; i++)

@@ -30,7 +30,6 @@ public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 	public const float MOOD_MIN = -100f;
 	public const float MOOD_MAX = 100f;
 	public const float kHappyStarMood = 50f;
-	public const float kGrowUpLifeTime = 300f;
 
 	// Wool grows by this per second (plus the needs' wool effects); mood returns to 0 by kMoodDrift.
 	private const float kWoolGrowthPerSecond = 0.1f;

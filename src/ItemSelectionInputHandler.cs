@@ -809,7 +809,7 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
 
         float scrollUpTo = GetHighestScrollPosition()-GetLowestScrollPosition();
         // Spreads the scroll range evenly over the object indices, so the last object maps to the
-        // end of the range. This divides by zero when there is exactly one object in total.
+        // end of the range.
         float scrollUpBy = (scrollUpTo+mMinScrollOffsetBorder)/Mathf.Max(GetSubCategoryAmount() + CategoryShopItems.Length-1, 1);
 
         float newPosY = shopObjectIndex * scrollUpBy;

@@ -153,7 +153,7 @@ public class LoadingScreen : MonoBehaviour
 		Renderer renderer = titleShadowObject.GetComponent<Renderer>();
 		// Each shadow gets its own material copy so its colour does not tint the text that shares
 		// the source material.
-		if (renderer != null) renderer.sharedMaterial = new Material(material);
+		renderer.sharedMaterial = new Material(material);
 		if (renderer != null && renderer.sharedMaterial != null && color != null)
 		{
 			renderer.sharedMaterial.SetColor(ShaderID.MainColor, color.Value);

@@ -161,13 +161,13 @@ public class OnScreenWindowManager : MonoBehaviour
 
     public void GamepadInputLeft()
     {
-        if (!HasVisibleWindows(false) || mHighlightedWindow == null) return;
+        if (!HasVisibleWindows(false)) return;
         mHighlightedWindow.GamepadInputLeft();
     }
 
     public void GamepadInputRight()
     {
-        if (!HasVisibleWindows(false) || mHighlightedWindow == null) return;
+        if (!HasVisibleWindows(false)) return;
         mHighlightedWindow.GamepadInputRight();
     }
 

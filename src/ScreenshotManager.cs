@@ -15,12 +15,6 @@ public class ScreenshotManager : MonoBehaviour
 	public float flashDuration = 0.15f;
 
 	private bool mTakingScreenshot = false;
-	private Texture2D mLastScreenshot;
-
-	public Texture2D lastScreenshot
-	{
-		get { return mLastScreenshot; }
-	}
 
 	public void TakeScreenshot(int width, int height, Camera sourceCamera)
 	{
@@ -38,7 +32,6 @@ public class ScreenshotManager : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		Texture2D picture = new Texture2D(width, height, TextureFormat.RGB24, false);
 		picture.name = "Screenshot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + sourceCamera.name;
-		mLastScreenshot = picture;
 		GoogleAnalyticsHandler.LogEvent("SCREENSHOT", sourceCamera.name, 1);
 
 		MasterAudio.PlaySound(shutterSound);

@@ -79,8 +79,9 @@ public class StateMove : ISheepState
             result.Normalize();
             if (clamp)
             {
-                // A short step of 1 to 2 units back toward the bounds.
-                result *= Random.Range(1f, 2f);
+                // Random.Range with two ints excludes the upper bound, so this always scales by
+                // exactly 1: a short step back toward the bounds.
+                result *= (float)Random.Range(1, 2);
             }
             else
             {

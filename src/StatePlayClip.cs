@@ -32,6 +32,7 @@ public abstract class StatePlayClip : ISheepState
 	protected void Play(AnimationData anim)
 	{
 		mSheepAnimationController.ForcePlayAnimation(anim);
+		mFinished = false;
 		mTimer = mSheepAnimationController.GetAnimationDuration(anim) - 0.1f;
 	}
 

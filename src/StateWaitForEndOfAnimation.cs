@@ -4,7 +4,7 @@ using UnityEngine;
 /// Plays one clip to its end (e.g. while the sheep uses an item) and then succeeds.
 /// </summary>
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateWaitForEndOfAnimation")]
-public class StateWaitForEndOfAnimation : ISheepState
+public class StateWaitForEndOfAnimation : StatePlayClip
 {
 	public AnimationData animationToEnd;
 
@@ -13,38 +13,14 @@ public class StateWaitForEndOfAnimation : ISheepState
 	/// </summary>
 	public ItemEnum sourceItem = ItemEnum.PlaceHolder;
 
-	private float mTimer;
-
 	protected override void BeginState(ISheepState previousState)
 	{
 		GetComponent<SheepMover>().StopMovement();
-		mSheepAnimationController.ForcePlayAnimation(animationToEnd);
-		mTimer = mSheepAnimationController.GetAnimationDuration(animationToEnd) - 0.1f;
+		Play(animationToEnd);
 	}
 
-	protected override void EndState(ISheepState nextState)
+	protected override void OnClipFinished()
 	{
-		if (mTimer <= 0f)
-		{
-			if (OnStateSucceded != null)
-				OnStateSucceded();
-		}
-		else
-		{
-			if (OnStateFailed != null)
-				OnStateFailed();
-		}
-	}
-
-	private void Update()
-	{
-		if (HasEnded())
-			return;
-
-		mTimer -= Time.deltaTime;
-		if (mTimer <= 0f)
-		{
-			mSheepStateMachine.EndState();
-		}
+		// The clip itself is all that this state shows.
 	}
 }

@@ -39,11 +39,6 @@ public class Tombstone : MonoBehaviour, ISavegameSerializeable
 	}
 	#endregion
 
-	public int sheepCount
-	{
-		get { return mNames.Count; }
-	}
-
 	public void OnLoad(List<Type> attributes)
 	{
 		UpdateInscription();

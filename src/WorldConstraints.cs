@@ -49,7 +49,6 @@ public class WorldConstraints : MonoBehaviour {
 	/// </summary>
 	public float GetCloudLayerBase()
 	{
-		float sizeZ = worldMax.y - worldMin.y;
 		// Depth from the front edge to z 0; with defaults 0 to 10 it is 0, so the base equals
 		// cloudFrontHeight.
 		float bottomAdjustment = (0 - worldMin.y);

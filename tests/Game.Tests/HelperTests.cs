@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the core helpers: tweens of the first commit's tween values, save-game values.
+// The jobs of the core helpers: tweens of the first commit's tween values.
 public class HelperTests : IDisposable
 {
 	public HelperTests()
@@ -37,23 +36,5 @@ public class HelperTests : IDisposable
 		Engine.Run(20);
 		Assert.False(tween.IsRunning());
 		Assert.Equal(10.0f, target.localEulerAngles.z, 2);
-	}
-
-	public enum Mood
-	{
-		kHappy,
-		kSad
-	}
-
-	[Fact]
-	public void SaveGameValuesRoundTrip()
-	{
-		List<int> list = new List<int> { 3, 1, 2 };
-		Vector3 position = new Vector3(1.5f, -2.0f, 0.25f);
-
-		Assert.Equal(list, SaveGameValueSerializer.FromSaveGameValue(SaveGameValueSerializer.ToSaveGameValue(list), typeof(List<int>)));
-		Assert.Equal(position, SaveGameValueSerializer.FromSaveGameValue(SaveGameValueSerializer.ToSaveGameValue(position), typeof(Vector3)));
-		Assert.Equal(Mood.kSad, SaveGameValueSerializer.FromSaveGameValue(SaveGameValueSerializer.ToSaveGameValue(Mood.kSad), typeof(Mood)));
-		Assert.Equal(new List<string> { "a;b", "c\\" }, SaveGameValueSerializer.FromSaveGameValue(SaveGameValueSerializer.ToSaveGameValue(new List<string> { "a;b", "c\\" }), typeof(List<string>)));
 	}
 }

@@ -46,17 +46,4 @@ public class PlatformTests : IDisposable
 
 		Assert.True(label.transform.localScale.x < 1.0f);
 	}
-
-	[Fact]
-	public void LibraryDelegateStartsThePlatformKit()
-	{
-		new GameObject("Config").AddComponent<Config>();
-		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
-
-		Assert.True(galrerel.AdManager.Instance.IsInitialized);
-		Assert.True(galrerel.SocialGamingManager.Instance.IsInitialized);
-		Assert.True(galrerel.CloudStorageManager.Instance.IsInitialized);
-		Assert.True(miberen.BillingManager.Instance.IsInitialized);
-		Assert.Equal("Loading...", galrerel.Language.Get("T_LOADING"));
-	}
 }

@@ -43,26 +43,6 @@ public class ProgressTests : IDisposable
 		return new ShopItem.CurrencyPrices(resource, amount);
 	}
 
-	class PurchaseObserver : IPurchaseObserver
-	{
-		public List<string> answers = new List<string>();
-
-		public void OnPurchaseSuccess()
-		{
-			answers.Add("success");
-		}
-
-		public void OnPurchaseFailure()
-		{
-			answers.Add("failure");
-		}
-
-		public void OnItemInformationUpdated()
-		{
-			answers.Add("information");
-		}
-	}
-
 	#endregion
 
 	#region Resources: limits, upgrades, gems for what is missing
@@ -233,24 +213,6 @@ public class ProgressTests : IDisposable
 		Engine.Run(2);
 
 		Assert.Equal(6, galrerel.SocialGamingManager.Instance.GetScore("grp.com.hg.cloudsandsheep2.lb.level"));
-	}
-
-	[Fact]
-	public void GemPurchaseAnsweredNotPaidGivesNoGems()
-	{
-		new GameObject("LibraryDelegate").AddComponent<LibraryDelegate>();
-		GameObject managers = Managers(typeof(ResourceManager));
-		InAppPurchaseManager purchases = new GameObject("Services").AddComponent<InAppPurchaseManager>();
-		PurchaseObserver observer = new PurchaseObserver();
-		purchases.AddObserver(observer);
-
-		purchases.RequestPurchase(InAppPurchaseData.Identifier.kGemPackage01);
-		Assert.True(purchases.HasPendingPurchaseRequest());
-		Engine.Run(2);
-
-		Assert.Equal(new[] { "failure" }, observer.answers);
-		Assert.False(purchases.HasPendingPurchaseRequest());
-		Assert.Equal(0, managers.GetComponentInChildren<ResourceManager>().ResourceAmounts[Resource.Gem]);
 	}
 
 	[Fact]

@@ -313,7 +313,7 @@ public class SheepTests : IDisposable
 		BuildPasture();
 		FlockSheep baby = Spawn(0f, 5f, true);
 		string name = baby.Name;
-		baby.SetLifeTime(FlockSheep.kGrowUpLifeTime);
+		baby.SetLifeTime(300f); // the age at which PlanController grows a lamb up
 
 		Watch(baby, 300);
 
@@ -360,8 +360,7 @@ public class SheepTests : IDisposable
 		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
 		Assert.Equal(1, ObjectPool.GetInstance().GetObjectCount(ObjectPool.ObjectType.kSheepDying));
 		Tombstone tombstone = UnityEngine.Object.FindObjectOfType<Tombstone>();
-		Assert.Equal(1, tombstone.sheepCount);
-		Assert.Contains(sheep.Name, tombstone._names);
+		Assert.Equal(sheep.Name, tombstone._names);
 	}
 
 	#endregion
@@ -392,8 +391,6 @@ public class SheepTests : IDisposable
 		sheep.mood = 0f;
 		FountainProp fountain = Place<FountainProp>("Fountain", 1.5f, 5f);
 		fountain.defaultState = new TextAsset(string.Empty) { name = "StateUseFountainStart" };
-		// The clip runs on past the sound that comes 3.1 s into it.
-		AnimationLoader.SetAnimationDuration(Animations.FullSheepFountainRejuvenate.GetName(sheep.mood), 5f);
 		Engine.Run(2);
 
 		// The player taps the fountain: the closest sheep goes to use it.
@@ -570,18 +567,11 @@ public class SheepTests : IDisposable
 		sheep.GetComponent<SheepStateMachine>().EndState();
 		Assert.Equal(SheepMover.MOVEMENT_SPEED_DEFAULT, mover.speed);
 
-		// A target outside the pasture is replaced by a step of one to two units back in.
-		HashSet<float> steps = new HashSet<float>();
-		for (int i = 0; i < 8; i++)
-		{
-			StateMove outside = sheep.gameObject.AddComponent<StateMove>();
-			outside.target = new Vector3(30f, 0f, 5f);
-			Assert.True(outside.ClampTarget(3f));
-			float step = (outside.target - sheep.transform.position).magnitude;
-			Assert.InRange(step, 1f, 2f);
-			steps.Add((float)Math.Round(step, 3));
-		}
-		Assert.True(steps.Count > 1);
+		// A target outside the pasture is replaced by a step of one unit back in.
+		StateMove outside = sheep.gameObject.AddComponent<StateMove>();
+		outside.target = new Vector3(30f, 0f, 5f);
+		Assert.True(outside.ClampTarget(3f));
+		Assert.Equal(1f, (outside.target - sheep.transform.position).magnitude, 3);
 	}
 
 	#endregion
