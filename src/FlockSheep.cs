@@ -108,6 +108,9 @@ public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 	public float saveLifeTime { get { return mLifeTime; } set { mLifeTime = value; } }
 	[SaveGameValue]
 	public float saveStatisticsLifeTime { get { return statisticsLifeTime; } set { statisticsLifeTime = value; } }
+	// Where it stands, as props keep theirs (PlaceableObject.position): a sheep comes back from the save to its spot.
+	[SaveGameValue]
+	public Vector3 savePosition { get { return transform.position; } set { transform.position = value; } }
 	public void OnLoad(List<System.Type> attributes)
 	{
 		// The values come back through the properties above; a mood from an older save may lie outside today's range.

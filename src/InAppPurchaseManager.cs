@@ -128,6 +128,7 @@ public class InAppPurchaseManager : MonoBehaviour
 		GoogleAnalyticsHandler.LogEvent("IN_APP_PURCHASE", "FAILED_" + key, 0);
 		mCurrentRequest = InAppPurchaseData.Identifier.kNone;
 		NotifyObservers(o => o.OnPurchaseFailure());
+		MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(false, 0, string.Empty, galrerel.Language.Get(Strings.T_INAPP_FAILED));
 	}
 
 	/// <summary>

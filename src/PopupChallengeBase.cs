@@ -356,7 +356,7 @@ public abstract class PopupChallengeBase : Popup
                 }
             };
 
-            GameObject positve = BasicButton.CreateButton("ButtonConfirm", PopupConfiguration.ButtonAccept(), inputDelegate_positive, buttons.transform);
+            GameObject positve = BasicButton.CreateButton("ButtonConfirm", PopupConfiguration.ButtonAccept(), inputDelegate_positive, buttons.transform, 12000f);
             positve.transform.parent = buttons.transform;
             // The confirm button becomes the default input handler.
             defaultInputHandler = positve.GetComponent<InputHandler>();
@@ -402,7 +402,7 @@ public abstract class PopupChallengeBase : Popup
                 PopupQueue.CreatePopup<PopupYesNo>(yesNoParameters);
             };
 
-            GameObject negative = BasicButton.CreateButton("ButtonRemove", PopupConfiguration.ButtonDustBin(), inputDelegate_negative, buttons.transform);
+            GameObject negative = BasicButton.CreateButton("ButtonRemove", PopupConfiguration.ButtonDustBin(), inputDelegate_negative, buttons.transform, 12000f);
             negative.transform.parent = buttons.transform;
 
             SpriteRenderer negativeButtonRenderer = negative.GetComponent<SpriteRenderer>();

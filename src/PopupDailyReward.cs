@@ -200,7 +200,7 @@ public class PopupDailyReward : Popup {
 		buttonContainer.transform.parent = speechBubble.transform;
 		mPlayButton = BasicButton.CreateButton("ButtonDoubleReward", PopupConfiguration.DailyRewardDoubleButton(), () => {
 			ShowInterstitial();
-		}, buttonContainer.transform);
+		}, buttonContainer.transform, 12000f);
 		mPlayButton.transform.parent = buttonContainer.transform;
 		mPlayButton.transform.localScale = Constant.Vector3.one * 0.25f;
 		mPlayButton.transform.localPosition = Constant.Vector3.zero;
@@ -244,7 +244,7 @@ public class PopupDailyReward : Popup {
 
 		GameObject okButton = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), () => {
 			StartCoroutine(ClosePopupWithMessage());
-		}, buttonRoot.transform);
+		}, buttonRoot.transform, 12000f);
 
 		okButton.transform.parent = buttonRoot.transform;
 

@@ -207,7 +207,7 @@ public class PopupSettings : Popup
 		GameObject buttonCarrier = new GameObject ("buttonCarrier");
 
 		if (isMainMenu) {
-			GameObject achievements = BasicButton.CreateButton ("button_stats", PopupConfiguration.ButtonStats (), new ButtonInputHandler.InputEndDelegate (OpenStatisticsPopup), buttonCarrier.transform);
+			GameObject achievements = BasicButton.CreateButton ("button_stats", PopupConfiguration.ButtonStats (), new ButtonInputHandler.InputEndDelegate (OpenStatisticsPopup), buttonCarrier.transform, 12000f);
 			// In the main menu there is no home button, so statistics takes the top slot at the
 			// same 0.85 height factor the info button uses there.
 			offsetY = -defaultButtonSize.y * scaleButtons * 0.85f;
@@ -216,26 +216,26 @@ public class PopupSettings : Popup
 			// The negative x scale mirrors the button graphic for the left column.
 			achievements.transform.localScale = new Vector3 (-1, 1, 1) * scaleButtons;
 
-			GameObject notifications = BasicButton.CreateButton ("button_notify", PopupConfiguration.ButtonNotifications (), new ButtonInputHandler.InputEndDelegate (OpenNotificationsPopup), buttonCarrier.transform);
+			GameObject notifications = BasicButton.CreateButton ("button_notify", PopupConfiguration.ButtonNotifications (), new ButtonInputHandler.InputEndDelegate (OpenNotificationsPopup), buttonCarrier.transform, 12000f);
 			offsetY -= 0.5f * defaultButtonSize.y * scaleButtons + 0.775f * offset;
 			notifications.transform.parent = buttonCarrier.transform;
 			notifications.transform.localPosition = new Vector3 (defaultButtonSize.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + offset - borderDistance * 0.05f, offsetY, -0.1f);
 			notifications.transform.localScale = new Vector3 (-1, 1, 1) * scaleButtons;
 		}
 		else {
-			GameObject home = BasicButton.CreateButton ("button_home", PopupConfiguration.ButtonHome (), new ButtonInputHandler.InputEndDelegate (OpenMainMenu), buttonCarrier.transform);
+			GameObject home = BasicButton.CreateButton ("button_home", PopupConfiguration.ButtonHome (), new ButtonInputHandler.InputEndDelegate (OpenMainMenu), buttonCarrier.transform, 12000f);
 			offsetY = -defaultButtonSize.y * scaleButtons * 0.3f;
 			home.transform.parent = buttonCarrier.transform;
 			home.transform.localPosition = new Vector3 (defaultButtonSize.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + offset - borderDistance * 0.05f, offsetY, -0.1f);
 			home.transform.localScale = new Vector3 (-1, 1, 1) * scaleButtons;
 
-			GameObject statistics = BasicButton.CreateButton ("button_stats", PopupConfiguration.ButtonStats (), new ButtonInputHandler.InputEndDelegate (OpenStatisticsPopup), buttonCarrier.transform);
+			GameObject statistics = BasicButton.CreateButton ("button_stats", PopupConfiguration.ButtonStats (), new ButtonInputHandler.InputEndDelegate (OpenStatisticsPopup), buttonCarrier.transform, 12000f);
 			offsetY -= 0.5f * defaultButtonSize.y * scaleButtons + 0.7f * offset;
 			statistics.transform.parent = buttonCarrier.transform;
 			statistics.transform.localPosition = new Vector3 (defaultButtonSize.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + offset - borderDistance * 0.05f, offsetY, -0.1f);
 			statistics.transform.localScale = new Vector3 (-1, 1, 1) * scaleButtons;
 
-			GameObject notifications = BasicButton.CreateButton ("button_notify", PopupConfiguration.ButtonNotifications (), new ButtonInputHandler.InputEndDelegate (OpenNotificationsPopup), buttonCarrier.transform);
+			GameObject notifications = BasicButton.CreateButton ("button_notify", PopupConfiguration.ButtonNotifications (), new ButtonInputHandler.InputEndDelegate (OpenNotificationsPopup), buttonCarrier.transform, 12000f);
 			offsetY -= 0.5f * defaultButtonSize.y * scaleButtons + 0.7f * offset;
 			notifications.transform.parent = buttonCarrier.transform;
 			notifications.transform.localPosition = new Vector3 (defaultButtonSize.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + offset - borderDistance * 0.05f, offsetY, -0.1f);
@@ -265,7 +265,7 @@ public class PopupSettings : Popup
 			boxSlider.gameObject.transform.localPosition = hasCloudSave == true ? new Vector3 (0.15f * size.x, size.y * 0.14f, -0.05f) : new Vector3 (0.2225f * size.x, size.y * 0.14f, -0.05f);
 			boxSlider.SetColor (new Color (254f / 255f, 254f / 255f, 218f / 255f, 1f));
 
-			GameObject leaderboard = BasicButton.CreateButton ("button_leaderboard", PopupConfiguration.ButtonAppleLeaderboard (), new ButtonInputHandler.InputEndDelegate (OpenLeaderbord), buttonCarrier.transform);
+			GameObject leaderboard = BasicButton.CreateButton ("button_leaderboard", PopupConfiguration.ButtonAppleLeaderboard (), new ButtonInputHandler.InputEndDelegate (OpenLeaderbord), buttonCarrier.transform, 12000f);
 			float positionX = 0.5f * size.x - leaderboard.GetComponent<Renderer> ().bounds.size.x / 2 * scaleButtons - UI_BORDER_SIZE / scaleButtons - (hasCloudSave ? 1.10f * offset : 0.75f * offset);
 			float positionY = size.y * sliderY + leaderboard.GetComponent<Renderer> ().bounds.size.y / 2 * scaleButtons;
 			float distanceZ = -0.15f;
@@ -273,7 +273,7 @@ public class PopupSettings : Popup
 			leaderboard.transform.localPosition = new Vector3 (positionX, positionY, distanceZ);
 			leaderboard.transform.localScale = Constant.Vector3.one * scaleButtons;
 
-			GameObject achievements = BasicButton.CreateButton ("button_achievements", PopupConfiguration.ButtonAppleAchievements (), new ButtonInputHandler.InputEndDelegate (OpenAchievements), buttonCarrier.transform);
+			GameObject achievements = BasicButton.CreateButton ("button_achievements", PopupConfiguration.ButtonAppleAchievements (), new ButtonInputHandler.InputEndDelegate (OpenAchievements), buttonCarrier.transform, 12000f);
 			achievements.transform.parent = buttonCarrier.transform;
 			// Without cloud saves there are only two buttons, so achievements moves right by 1.3 *
 			// 0.25 = 0.325.
@@ -282,7 +282,7 @@ public class PopupSettings : Popup
 			achievements.transform.localScale = Constant.Vector3.one * scaleButtons;
 
 			if (hasCloudSave) {
-				GameObject cloudStorage = BasicButton.CreateButton ("button_cloudstorage", PopupConfiguration.ButtonICloud (), new ButtonInputHandler.InputEndDelegate (OpenCloudStorage), buttonCarrier.transform);
+				GameObject cloudStorage = BasicButton.CreateButton ("button_cloudstorage", PopupConfiguration.ButtonICloud (), new ButtonInputHandler.InputEndDelegate (OpenCloudStorage), buttonCarrier.transform, 12000f);
 				cloudStorage.transform.parent = buttonCarrier.transform;
 				positionX = 0.5f * size.x + cloudStorage.GetComponent<Renderer> ().bounds.size.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + 1.10f * offset;
 				cloudStorage.transform.localPosition = new Vector3 (positionX, positionY, distanceZ);
@@ -308,7 +308,7 @@ public class PopupSettings : Popup
 			SpriteRenderer iconRenderer = iconBox.AddComponent<SpriteRenderer> ();
 			iconRenderer.sprite = PopupConfiguration.IconGooglePlayServices();
 
-			GameObject leaderboard = BasicButton.CreateButton ("button_leaderboard", PopupConfiguration.ButtonGoogleLeaderboard (), new ButtonInputHandler.InputEndDelegate (OpenLeaderbord), buttonCarrier.transform);
+			GameObject leaderboard = BasicButton.CreateButton ("button_leaderboard", PopupConfiguration.ButtonGoogleLeaderboard (), new ButtonInputHandler.InputEndDelegate (OpenLeaderbord), buttonCarrier.transform, 12000f);
 			float positionX = 0.5f * size.x - leaderboard.GetComponent<Renderer> ().bounds.size.x / 2 * scaleButtons - UI_BORDER_SIZE / scaleButtons - (hasCloudSave ? (1.10f + 0.50f) * offset : 1.10f * offset);
 			float positionY = size.y * sliderY + leaderboard.GetComponent<Renderer> ().bounds.size.y / 2 * scaleButtons;
 			float distanceZ = -0.15f;
@@ -316,20 +316,20 @@ public class PopupSettings : Popup
 			leaderboard.transform.localPosition = new Vector3 (positionX, positionY, distanceZ);
 			leaderboard.transform.localScale = Constant.Vector3.one * scaleButtons;
 
-			GameObject achievements = BasicButton.CreateButton ("button_achievements", PopupConfiguration.ButtonGoogleAchievements (), new ButtonInputHandler.InputEndDelegate (OpenAchievements), buttonCarrier.transform);
+			GameObject achievements = BasicButton.CreateButton ("button_achievements", PopupConfiguration.ButtonGoogleAchievements (), new ButtonInputHandler.InputEndDelegate (OpenAchievements), buttonCarrier.transform, 12000f);
 			achievements.transform.parent = buttonCarrier.transform;
 			positionX = 0.5f * size.x - (hasCloudSave ? 0.5f * offset : 0f);
 			achievements.transform.localPosition = new Vector3 (positionX, positionY, distanceZ);
 			achievements.transform.localScale = Constant.Vector3.one * scaleButtons;
 
-			GameObject quest = BasicButton.CreateButton ("button_quests", PopupConfiguration.ButtonGoogleQuests (), new ButtonInputHandler.InputEndDelegate (OpenQuests), buttonCarrier.transform);
+			GameObject quest = BasicButton.CreateButton ("button_quests", PopupConfiguration.ButtonGoogleQuests (), new ButtonInputHandler.InputEndDelegate (OpenQuests), buttonCarrier.transform, 12000f);
 			quest.transform.parent = buttonCarrier.transform;
 			positionX = 0.5f * size.x + quest.GetComponent<Renderer> ().bounds.size.x / 2 * scaleButtons + UI_BORDER_SIZE / scaleButtons + (hasCloudSave ? 0.5f * offset : 1.10f * offset);
 			quest.transform.localPosition = new Vector3 (positionX, positionY, distanceZ);
 			quest.transform.localScale = Constant.Vector3.one * scaleButtons;
 
 			if (hasCloudSave == true) {
-				GameObject cloudStorage = BasicButton.CreateButton ("button_saved_games", PopupConfiguration.ButtonGoogleSavedGames (), new ButtonInputHandler.InputEndDelegate (OpenCloudStorage), buttonCarrier.transform);
+				GameObject cloudStorage = BasicButton.CreateButton ("button_saved_games", PopupConfiguration.ButtonGoogleSavedGames (), new ButtonInputHandler.InputEndDelegate (OpenCloudStorage), buttonCarrier.transform, 12000f);
 				cloudStorage.transform.parent = buttonCarrier.transform;
 				// The saved-games button sits at twice the quest button's spacing from the centre,
 				// to the right of the quest button.
@@ -352,7 +352,7 @@ public class PopupSettings : Popup
 		float offset = 0.25f;
 		GameObject buttonCarrier = new GameObject ("buttonCarrier");
 
-		GameObject buttonInfo = BasicButton.CreateButton ("button_info", PopupConfiguration.ButtonInfo (), new ButtonInputHandler.InputEndDelegate (OpenInfoPopup), buttonCarrier.transform);
+		GameObject buttonInfo = BasicButton.CreateButton ("button_info", PopupConfiguration.ButtonInfo (), new ButtonInputHandler.InputEndDelegate (OpenInfoPopup), buttonCarrier.transform, 12000f);
 		Renderer rendererInfo = buttonInfo.GetComponent<Renderer> ();
 		defaultButtonSize = new Vector2 (rendererInfo.bounds.size.x, rendererInfo.bounds.size.y);
 
@@ -365,13 +365,13 @@ public class PopupSettings : Popup
 
 		// The lock button appears only in game and only in debug builds.
 		if (!isMainMenu && Debug.isDebugBuild) {
-			GameObject buttonCheatsMenu = BasicButton.CreateButton ("button_cheats", PopupConfiguration.LockIcon(), new ButtonInputHandler.InputEndDelegate (OpenCheats), buttonCarrier.transform);
+			GameObject buttonCheatsMenu = BasicButton.CreateButton ("button_cheats", PopupConfiguration.LockIcon(), new ButtonInputHandler.InputEndDelegate (OpenCheats), buttonCarrier.transform, 12000f);
 			buttonCheatsMenu.transform.parent = buttonCarrier.transform;
 			buttonCheatsMenu.transform.localPosition = new Vector3 (size.x - 0.75f * defaultButtonSize.x * scaleButtons - UI_BORDER_SIZE / scaleButtons - offset + borderDistance * 0.05f, - 0.5f * defaultButtonSize.y * scaleButtons * 0.75f, -0.1f);
 			buttonCheatsMenu.transform.localScale = new Vector3 (-1, 1, 1) * scaleButtons;
 		}
 
-		GameObject buttonHelp = BasicButton.CreateButton ("button_help", PopupConfiguration.ButtonHelp (), new ButtonInputHandler.InputEndDelegate (OpenHelpPopup), buttonCarrier.transform);
+		GameObject buttonHelp = BasicButton.CreateButton ("button_help", PopupConfiguration.ButtonHelp (), new ButtonInputHandler.InputEndDelegate (OpenHelpPopup), buttonCarrier.transform, 12000f);
 		offsetY -= isMainMenu ? 0.5f * defaultButtonSize.y * scaleButtons + 0.8f * offset : 0.5f * defaultButtonSize.y * scaleButtons + 0.7f * offset;
 		buttonHelp.transform.parent = buttonCarrier.transform;
 		buttonHelp.transform.localPosition = new Vector3 (size.x - defaultButtonSize.x / 2 * scaleButtons - UI_BORDER_SIZE / scaleButtons - offset + borderDistance * 0.05f, offsetY, -0.1f);

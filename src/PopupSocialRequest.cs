@@ -131,7 +131,7 @@ public class PopupSocialRequest : Popup
 
         GameObject go = new GameObject( "Ok" );
         go.transform.SetParent( resultPopup.transform );
-        result.mAcceptButton = BasicButton.CreateButton( "ok", PopupConfiguration.SocialRequestConfig().OkButton, result.OnOk, go.transform );
+        result.mAcceptButton = BasicButton.CreateButton( "ok", PopupConfiguration.SocialRequestConfig().OkButton, result.OnOk, go.transform, 12000f );
         go.transform.localScale = new Vector2( PopupConfiguration.SocialRequestConfig().navigationButtonSize, 
                                                PopupConfiguration.SocialRequestConfig().navigationButtonSize );
         go.transform.localPosition = new Vector3( PopupConfiguration.SocialRequestConfig().okButtonOffset.x, PopupConfiguration.SocialRequestConfig().okButtonOffset.y, -2.0f );
@@ -141,7 +141,7 @@ public class PopupSocialRequest : Popup
 
         go = new GameObject( "Cancel" );
         go.transform.SetParent( resultPopup.transform );
-        GameObject cancelButton = BasicButton.CreateButton( "cancel", PopupConfiguration.SocialRequestConfig().CancelButton, result.OnCancel, go.transform );
+        GameObject cancelButton = BasicButton.CreateButton( "cancel", PopupConfiguration.SocialRequestConfig().CancelButton, result.OnCancel, go.transform, 12000f );
         go.transform.localScale = new Vector2( PopupConfiguration.SocialRequestConfig().navigationButtonSize, 
                                                PopupConfiguration.SocialRequestConfig().navigationButtonSize );
         go.transform.localPosition = new Vector3( PopupConfiguration.SocialRequestConfig().cancelButtonOffset.x, 
@@ -247,7 +247,7 @@ public class PopupSocialRequest : Popup
         GameObject increase = new GameObject( "Increase" );
         increase.transform.SetParent( picker.transform );
 
-        GameObject incBtn = BasicButton.CreateButton( "increase", config.increaseEnabled, delegate { OnIncrease( resource ); }, increase.transform );
+        GameObject incBtn = BasicButton.CreateButton( "increase", config.increaseEnabled, delegate { OnIncrease( resource ); }, increase.transform, 12000f );
         increase.transform.localScale = new Vector2( config.buttonSize, config.buttonSize );
         increase.transform.localPosition = new Vector3( config.increaseOffset.x, config.increaseOffset.y, -2.0f );
         mIncreaseButtons.Add( resource, incBtn.GetComponent<SpriteRenderer>() );
@@ -263,7 +263,7 @@ public class PopupSocialRequest : Popup
         GameObject decrease = new GameObject( "Decrease" );
         decrease.transform.SetParent( picker.transform );
 
-        GameObject decBtn = BasicButton.CreateButton( "decrease", config.decreaseEnabled, delegate { OnDecrease( resource ); }, decrease.transform );
+        GameObject decBtn = BasicButton.CreateButton( "decrease", config.decreaseEnabled, delegate { OnDecrease( resource ); }, decrease.transform, 12000f );
         decrease.transform.localScale = new Vector2( config.buttonSize, config.buttonSize );
         decrease.transform.localPosition = new Vector3( config.decreaseOffset.x, config.decreaseOffset.y, -2.0f );
         mDecreaseButtons.Add( resource, decBtn.GetComponent<SpriteRenderer>() );

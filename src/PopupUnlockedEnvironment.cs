@@ -251,11 +251,9 @@ public class PopupUnlockedEnvironment : Popup
         // to the new one.
         renderer.material.shader = ShaderID.Desaturate;
 
-        // The amount material is copied before its outline colour and desaturation are changed.
-        // This keeps the shared resourceGraphics.amountMaterial, which the new price also uses,
-        // untouched.
-        var priceMaterial = UnityEngine.Object.Instantiate(resourceGraphics.amountMaterial);
-        var price = CreateText("" + amount, priceMaterial);
+        // The renderer's material is its own copy once read, so its outline colour and desaturation
+        // leave the shared resourceGraphics.amountMaterial, which the new price also uses, untouched.
+        var price = CreateText("" + amount, resourceGraphics.amountMaterial);
         price.transform.SetParent(oldPriceObj.transform);
         price.transform.localPosition = new Vector3(PopupConfiguration.UnlockedEnvironmentParams().pricesPriceOffset.x, PopupConfiguration.UnlockedEnvironmentParams().pricesPriceOffset.y, -0.3f);
         price.transform.localScale = new Vector3(PopupConfiguration.UnlockedEnvironmentParams().pricesPriceScale, PopupConfiguration.UnlockedEnvironmentParams().pricesPriceScale, 1f);

@@ -391,6 +391,8 @@ public class PullTail : IInputModule {
         // rolling.
         if (distToTail < mMaxDistToPullTail && mSheepMover.groundDistance < 0.1f && stateRoll == null) {
             mInputHandler.inputMode = ModularInputHandler.InputMode.kModeSheepRoll;
+            // Taken again at each grab: the tail lies on the other side of a turned sheep.
+            mTailPositionStart = mTailCollider.transform.position - mInputHandler.transform.position;
             StateUserInputRoll userInputRoll = gameObject.AddComponent<StateUserInputRoll>();
             userInputRoll.tail = mTail.transform;
             mStateMachine.ForceState(userInputRoll);

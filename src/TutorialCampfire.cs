@@ -44,6 +44,16 @@ public class TutorialCampfire : SheepTutorial
 	}
 
 	/// <summary>
+	/// Quests come from here on: the countdown to the first one ends at once, and gem quests are allowed.
+	/// </summary>
+	public override void OnSolved()
+	{
+		base.OnSolved();
+		GlobalGameObjects.ChallengeController.SkipWaitTime();
+		GlobalGameObjects.ChallengeController.AllowGemQuests();
+	}
+
+	/// <summary>
 	/// Waits for the evening, where DayController holds the time until this tutorial is done.
 	/// </summary>
 	public override GameObject FindTarget()
