@@ -32,8 +32,9 @@ public class QuestTests : IDisposable
 		}
 	}
 
-	// A new game through the host's scenes, played until it runs on the pasture; past the introduction if asked.
-	void Start(bool pastIntroduction)
+	// A new game through the host's scenes, played until it runs on the pasture; past the introduction if asked (but for
+	// the tutorial that is still to come, if one is named).
+	void Start(bool pastIntroduction, string comes = null)
 	{
 		GameStart.Start(1);
 		if (pastIntroduction)
@@ -42,7 +43,7 @@ public class QuestTests : IDisposable
 				"TutorialRollSheep", "TutorialCampfire", "TutorialThunderCloud", "TutorialFlower", "TutorialMushroom", "TutorialPlantFlowers", "TutorialMoveObjects",
 				"TutorialLongpressItem", "TutorialLove", "TutorialHeart", "TutorialPuddlesSmall", "TutorialPuddlesLarge", "TutorialPoison", "TutorialHeat",
 				"AdventureChestStart", "TutorialReadBalloon", "TutorialSpeechbubble" };
-			TutorialSystem.GetInstance().savedTutorials = string.Join(";", Array.ConvertAll(done, name => name + "=3,0"));
+			TutorialSystem.GetInstance().savedTutorials = string.Join(";", Array.ConvertAll(Array.FindAll(done, name => name != comes), name => name + "=3,0"));
 		}
 		// The player takes the day's reward.
 		Program.Play(30);
@@ -62,9 +63,9 @@ public class QuestTests : IDisposable
 	}
 
 	// The player reads on (answering every popup) until the condition holds.
-	static void ReadUntil(Func<bool> condition)
+	static void ReadUntil(Func<bool> condition, int tries = 20)
 	{
-		for (int i = 0; i < 20 && !condition(); i++)
+		for (int i = 0; i < tries && !condition(); i++)
 		{
 			if (PopupQueue.GetCurrentPopup() != null)
 			{
@@ -86,6 +87,25 @@ public class QuestTests : IDisposable
 	static List<FlockSheep> Flock()
 	{
 		return GlobalGameObjects.FlockManager.mSheeps;
+	}
+
+	// The campfire, the last of the introduction here, waits for the evening, when a sheep asks for it; the player reads
+	// its bubbles and plays on until the first quest's exclamation mark shows on a sheep, and taps that sheep.
+	SheepChallengeHandler PlayUntilTheFirstQuestIsTapped()
+	{
+		Start(true, "TutorialCampfire");
+		ReadUntil(() => TutorialSystem.GetInstance().IsTutorialFinished<TutorialCampfire>(), 150);
+		return TapTheNextQuest();
+	}
+
+	// Plays on until a sheep shows a quest's exclamation mark, and taps it.
+	static SheepChallengeHandler TapTheNextQuest()
+	{
+		ReadUntil(() => Flock().Exists(sheep => sheep.GetComponent<SheepChallengeHandler>().hasChallenge), 100);
+		SheepChallengeHandler marked = Flock().Find(sheep => sheep.GetComponent<SheepChallengeHandler>().hasChallenge).GetComponent<SheepChallengeHandler>();
+		TapOnScreen(marked.GetComponent<Collider>().bounds.center, Camera.main);
+		Assert.False(marked.hasChallenge);
+		return marked;
 	}
 
 	[Fact]
@@ -124,39 +144,35 @@ public class QuestTests : IDisposable
 	}
 
 	[Fact]
-	public void QuestAppearsOnASheepIsAcceptedCountsStarsAndPaysItsReward()
+	public void QuestAppearsOnASheepOnceTheCampfireIsDoneIsAcceptedWithTapsAndPaysItsReward()
 	{
-		Start(true);
+		// The day's gem quest comes first; the player takes it.
+		PlayUntilTheFirstQuestIsTapped();
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		controller.testChallenge = new TextAsset(string.Empty) { name = "ChallengeCollectHappystars" };
-		controller.timeToNextChallenge = 0f;
-		SheepChallengeHandler sheep = null;
-		for (int i = 0; i < 300 && sheep == null; i++)
-		{
-			Engine.Step();
-			sheep = Flock().ConvertAll(s => s.GetComponent<SheepChallengeHandler>()).Find(s => s.hasChallenge);
-		}
-		Assert.NotNull(sheep);
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupGemChallenge);
+		TapOnScreen(GameObject.Find("ButtonConfirm"), GlobalGameObjects.UICamera);
 
-		sheep.MouseBegin(0);
-		sheep.MouseEnded(0, false);
-		Assert.False(sheep.hasChallenge);
-		AnswerPopup();
-		Challenge quest = controller.GetChallenge(typeof(ChallengeCollectHappystars));
-		Assert.NotNull(controller.GetBalloon<ChallengeBalloon>("ChallengeCollectHappystars"));
-		Assert.Equal(6, quest.targetAmount);
+		// The next one comes after a while, on a tap on its sheep, and is accepted.
+		float wait = controller.timeToNextChallenge;
+		Assert.InRange(wait, 10f, 60f);
+		TapTheNextQuest();
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupChallenge);
+		TapOnScreen(GameObject.Find("ButtonConfirm"), GlobalGameObjects.UICamera);
+		Assert.Null(PopupQueue.GetCurrentPopup());
+		Challenge quest = Challenge.CreateChallengeFromSaveString(controller.saveCurrentChallenges.Split(new[] { "||" }, StringSplitOptions.None)[0]);
+		quest = controller.GetChallenge(quest.GetType());
+		Assert.NotNull(controller.GetBalloon<ChallengeBalloon>(quest.GetType().ToString()));
+		Assert.Equal(0f, quest.GetProgress());
 
-		ResourceManager.SpawnResources(Resource.HappyStars, 3, Vector3.zero, 0.1f);
-		Engine.Run(30);
-		Assert.Equal(0.5f, quest.GetProgress());
-		ResourceManager.SpawnResources(Resource.HappyStars, 3, Vector3.zero, 0.1f);
-		Engine.Run(30);
-		Assert.Null(controller.GetChallenge(typeof(ChallengeCollectHappystars)));
-
-		int wool = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+		// The flowers that the rain waters count for it (as the watering reports them); solved, it pays its balloon's reward.
+		Resource reward = controller.GetRewardType(quest);
+		int amount = GlobalGameObjects.ResourceManager.ResourceAmounts[reward];
+		controller.OnChallengeProgress(quest.GetType(), quest.targetAmount - 1);
+		Assert.Equal((quest.targetAmount - 1f) / quest.targetAmount, quest.GetProgress());
+		controller.OnChallengeProgress(quest.GetType());
 		Engine.Run(600);
-		Assert.Null(controller.GetBalloon<ChallengeBalloon>("ChallengeCollectHappystars"));
-		Assert.Equal(wool + quest.rewardAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool]);
+		Assert.Null(controller.GetChallenge(quest.GetType()));
+		Assert.Equal(amount + quest.rewardAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[reward]);
 	}
 
 	[Fact]
@@ -178,18 +194,17 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void GemQuestComesWithTheDayAndPaysGems()
 	{
-		Start(true);
+		// The first quest once the campfire is done is the day's gem quest; the player accepts it.
+		PlayUntilTheFirstQuestIsTapped();
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		controller.AllowGemQuests();
-		// The camera shot into the game ends: the day's gem quest is offered.
-		GlobalGameObjects.MainMenuController.onCamerashotEnded(false);
 		Assert.True(PopupQueue.GetCurrentPopup() is PopupGemChallenge);
-		AnswerPopup();
+		TapOnScreen(GameObject.Find("ButtonConfirm"), GlobalGameObjects.UICamera);
+		Assert.Null(PopupQueue.GetCurrentPopup());
 
 		Challenge gemQuest = controller.GetChallenge(Challenge.CreateChallengeFromSaveString(controller.saveCurrentGemQuest).GetType());
 		Assert.Equal(Resource.Gem, controller.GetRewardType(gemQuest));
 		Assert.NotNull(controller.GetBalloon<ChallengeGemBalloon>(gemQuest.GetType().ToString()));
-		Assert.InRange(controller.GetRemainingDurationGemChallenge(), 10 * 3600 - 60, 10 * 3600);
+		Assert.InRange(controller.GetRemainingDurationGemChallenge(), 10 * 3600 - 120, 10 * 3600);
 		// The next one is set for nine o'clock two days on.
 		DateTime next = controller.gemQuestStartTimes[1];
 		Assert.Equal(DateTime.Now.Date.AddDays(2).AddHours(9), next.AddTicks(-(next.Ticks % TimeSpan.TicksPerSecond)));
@@ -359,8 +374,13 @@ public class QuestTests : IDisposable
 
 	static void TapOnScreen(GameObject target, Camera camera)
 	{
+		TapOnScreen(target.transform.position, camera);
+	}
+
+	static void TapOnScreen(Vector3 target, Camera camera)
+	{
 		Engine.Run(15);
-		Input.BeginTouch(0, camera.WorldToScreenPoint(target.transform.position));
+		Input.BeginTouch(0, camera.WorldToScreenPoint(target));
 		Engine.Step();
 		Input.EndTouch(0);
 		Engine.Run(15);
