@@ -282,25 +282,38 @@ public class SheepTests : IDisposable
 	}
 
 	[Fact]
-	public void PulledByTheTailTheSheepRollsAway()
+	public void PulledByTheTailTheSheepRollsAwayWhicheverWayItFaces()
 	{
 		BuildPasture();
 		BuildInput();
 		FlockSheep sheep = Spawn(0f, 5f);
 		Engine.Run(2);
-		Vector3 tail = ScreenPoint(sheep, 0.7f, 0.5f);
+		foreach (bool turned in new[] { false, true })
+		{
+			// A sheep that walks the other way is mirrored: its tail is on its other side and is pulled that way.
+			sheep.GetComponent<SheepMover>().TurnAround(turned, true);
+			Engine.Step();
+			float side = turned ? -1f : 1f;
+			float start = sheep.transform.position.x;
+			Vector3 tail = ScreenPoint(sheep, 0.7f * side, 0.5f);
 
-		Input.SetMousePosition(tail);
-		Input.SetMouseButton(0, true);
-		Engine.Step();
-		Assert.IsType<StateUserInputRoll>(State(sheep));
-		Drag(tail, tail + new Vector3(150f, 0f, 0f), 6);
-		Input.SetMouseButton(0, false);
-		Engine.Step();
+			Input.SetMousePosition(tail);
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Assert.IsType<StateUserInputRoll>(State(sheep));
+			// The tail held where it was grabbed is not pulled yet; a few pixels pull it a little.
+			Assert.InRange(sheep.GetComponent<StateUserInputRoll>().GetPullValue().magnitude, 0f, 0.05f);
+			Drag(tail, tail + new Vector3(4f * side, 0f, 0f), 1);
+			Assert.InRange(sheep.GetComponent<StateUserInputRoll>().GetPullValue().x * side, 0f, 0.1f);
+			Drag(tail, tail + new Vector3(150f * side, 0f, 0f), 6);
+			Input.SetMouseButton(0, false);
+			Engine.Step();
 
-		Assert.IsType<StateRoll>(State(sheep));
-		Engine.Run(60);
-		Assert.True(sheep.transform.position.x < -0.5f);
+			Assert.IsType<StateRoll>(State(sheep));
+			Engine.Run(60);
+			Assert.True((sheep.transform.position.x - start) * side < -0.5f);
+			Engine.Run(120);
+		}
 	}
 
 	#endregion

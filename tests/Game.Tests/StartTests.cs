@@ -32,9 +32,18 @@ public class StartTests : IDisposable
 		Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
 		Assert.NotNull(GlobalGameObjects.WorldGenerator);
 
-		// The default flock walks and plans.
+		// The default flock stands apart on the pasture, on the ground, and walks and plans.
 		List<FlockSheep> flock = Flock();
 		Assert.Equal(3, flock.Count);
+		WorldConstraints pasture = GlobalGameObjects.WorldConstraints;
+		foreach (FlockSheep sheep in flock)
+		{
+			Vector3 at = sheep.transform.position;
+			Assert.InRange(at.x, pasture.worldMin.x + 1f, pasture.worldMax.x - 1f);
+			Assert.InRange(at.z, pasture.worldMin.y + 1f, pasture.worldMax.y - 1f);
+			Assert.True(sheep.GetComponent<SheepMover>().isGrounded, sheep.Name);
+			Assert.All(flock, other => Assert.True(other == sheep || Vector3.Distance(other.transform.position, at) > 1f));
+		}
 		Dictionary<FlockSheep, Vector3> start = new Dictionary<FlockSheep, Vector3>();
 		HashSet<Type> plans = new HashSet<Type>();
 		foreach (FlockSheep sheep in flock)
@@ -55,7 +64,11 @@ public class StartTests : IDisposable
 		}
 		Assert.NotEmpty(plans);
 		Assert.Contains(flock, sheep => Vector3.Distance(sheep.transform.position, start[sheep]) > 0.5f);
-		string[] names = flock.ConvertAll(sheep => sheep.Name).ToArray();
+		Dictionary<string, Vector3> saved = new Dictionary<string, Vector3>();
+		foreach (FlockSheep sheep in flock)
+		{
+			saved[sheep.Name] = sheep.transform.position;
+		}
 
 		// Quitting saves the game.
 		Engine.SendApplicationQuit();
@@ -64,11 +77,12 @@ public class StartTests : IDisposable
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "cns2_" + file + ".xml")), file);
 		}
 
-		// A second start finds the save and brings the same flock back.
+		// A second start finds the save and brings the same flock back, each sheep where it stood.
 		GameStart.Restart();
-		GameStart.Start(30);
+		GameStart.Start(1);
 		Assert.True(SaveGameManager.loadedFromSavegame);
 		Assert.Equal(3, Flock().Count);
-		Assert.Equal(new HashSet<string>(names), new HashSet<string>(Flock().ConvertAll(sheep => sheep.Name)));
+		Assert.Equal(new HashSet<string>(saved.Keys), new HashSet<string>(Flock().ConvertAll(sheep => sheep.Name)));
+		Assert.All(Flock(), sheep => Assert.InRange(Vector3.Distance(sheep.transform.position, saved[sheep.Name]), 0f, 0.5f));
 	}
 }
