@@ -4,7 +4,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save.
+// The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
+// at the level at which the winter comes, leading through its offer to the gem shop.
 public class StartTests : IDisposable
 {
 	public StartTests()
@@ -14,7 +15,18 @@ public class StartTests : IDisposable
 
 	public void Dispose()
 	{
+		Application.logMessageReceived -= OnLog;
 		GameStart.End();
+	}
+
+	readonly List<string> mErrors = new List<string>();
+
+	void OnLog(string text, string trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error)
+		{
+			mErrors.Add(text + "\n" + trace);
+		}
 	}
 
 	static List<FlockSheep> Flock()
@@ -84,5 +96,63 @@ public class StartTests : IDisposable
 		Assert.Equal(3, Flock().Count);
 		Assert.Equal(new HashSet<string>(saved.Keys), new HashSet<string>(Flock().ConvertAll(sheep => sheep.Name)));
 		Assert.All(Flock(), sheep => Assert.InRange(Vector3.Distance(sheep.transform.position, saved[sheep.Name]), 0f, 0.5f));
+	}
+
+	// The player taps the button (as the host's player does) until the popup of the type has faded in.
+	static T TapUntil<T>(string button) where T : Popup
+	{
+		for (int i = 0; i < 600 && !(PopupQueue.GetCurrentPopup() is T && PopupQueue.GetCurrentPopup().CanProcessInputs()); i++)
+		{
+			Engine.Run(1);
+			if (button != null && Program.Tap(button))
+			{
+				Engine.Run(Program.kTapWait);
+			}
+		}
+		return Assert.IsType<T>(PopupQueue.GetCurrentPopup());
+	}
+
+	[Fact]
+	public void SavedGameAtTheWintersLevelOffersTheWinterAndAFailedPurchaseOfItsGemsIsShown()
+	{
+		Application.logMessageReceived += OnLog;
+		// The player reaches level 4 (the winter's) and leaves the game before the level-up is shown.
+		GameStart.Start(30);
+		PlayerStats stats = GlobalGameObjects.PlayerStats;
+		while (stats.Level < 4)
+		{
+			stats.Experience += 100;
+			Engine.Step();
+		}
+		EnvironmentData winter = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kWinter);
+		Assert.Equal(EnvironmentData.State.kStateLocked, winter.GetState());
+		Engine.SendApplicationQuit();
+
+		// The next start loads that save, and the menu offers the winter (at half price in December and January).
+		GameStart.Restart();
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		PopupUnlockedEnvironment offer = TapUntil<PopupUnlockedEnvironment>(null);
+		Assert.Equal(4, GlobalGameObjects.PlayerStats.Level);
+		winter = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kWinter);
+		Assert.Equal(EnvironmentData.State.kStateBuyable, winter.GetState());
+		string[] texts = Array.ConvertAll(offer.transform.root.GetComponentsInChildren<CCText>(), text => text.Text);
+		Assert.Contains(winter.GetFinalPrice().ToString(), texts);
+		Assert.Equal(EnvironmentsManager.GetHighlightedEnvironment() == Environments.kWinter, Array.IndexOf(texts, "-50%") >= 0);
+
+		// Too few happy stars: the missing ones cost gems, which the player has not, so the gem shop opens. The billing
+		// answers the purchase unpaid, and a message says that it failed.
+		TapUntil<PopupMissingResources>("Ok");
+		PopupGems shop = TapUntil<PopupGems>("ButtonYes");
+		Collider tile = shop.GetComponentInChildren<BuyGemsModule>().GetComponent<Collider>();
+		Input.BeginTouch(0, GlobalGameObjects.UICamera.WorldToScreenPoint(tile.bounds.center));
+		Engine.Step();
+		Input.EndTouch(0);
+		Engine.Run(30);
+		ImportantMessageGems message = UnityEngine.Object.FindObjectOfType<ImportantMessageGems>();
+		Assert.NotNull(message);
+		Assert.Same(GlobalGameObjects.MessageSystem.iapFailMessageData, message.data);
+		Assert.Equal(galrerel.Language.Get("T_INAPP_FAILED"), message.title);
+		Assert.Empty(mErrors);
 	}
 }
