@@ -35,9 +35,12 @@ public class CloudSaveTests : IDisposable
 		Program.RegisterScenes();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		WaitFor<PopupCloudStorage>();
-		// The player reads the question while the loading screen fades out.
+		// The player reads the question while the loading screen and the menu fade in, and taps ok until it takes the tap.
 		UntilLoaded();
-		Tap(GameObject.Find("ok"));
+		for (int i = 0; i < 20 && GameObject.Find("ok") != null; i++)
+		{
+			Tap(GameObject.Find("ok"));
+		}
 	}
 
 	static void UntilLoaded()
@@ -65,10 +68,12 @@ public class CloudSaveTests : IDisposable
 		return (T)PopupQueue.GetCurrentPopup();
 	}
 
-	// What the input layer sends when a finger lifts off the button; then the game answers.
+	// A finger taps the button at its screen point; then the game answers.
 	static void Tap(GameObject button)
 	{
-		button.GetComponent<ButtonInputHandler>().OnInputEnd();
+		Input.BeginTouch(0, GlobalGameObjects.UICamera.WorldToScreenPoint(button.transform.position));
+		Engine.Step();
+		Input.EndTouch(0);
 		Engine.Run(Program.kTapWait);
 	}
 

@@ -80,14 +80,6 @@ public class PopupTests : IDisposable
 		TapAt(FindInPopup(name).transform.position);
 	}
 
-	// Buttons of a lower priority than the popup's input preventer, which covers the camera's plane in the host's HUD: the
-	// player lifts a finger off them as the host's player does, through the button's own input end.
-	static void Press(string name)
-	{
-		FindInPopup(name).GetComponent<ButtonInputHandler>().OnInputEnd();
-		Engine.Run(20);
-	}
-
 	static GameObject FindInPopup(string name)
 	{
 		return Find(PopupQueue.GetCurrentPopup().transform.root, name);
@@ -243,23 +235,23 @@ public class PopupTests : IDisposable
 		AssertNoPopupOpen();
 
 		Open<PopupSettings>(new PopupQueue.PopupSettingsParameters { Target = pauseButton });
-		Press("button_stats");
+		Tap("button_stats");
 		PopupStatistics statistics = WaitFor<PopupStatistics>();
-		Assert.Contains("T_STATISTICS_COLLECTED_GEMS", Texts(statistics));
+		Assert.Contains(galrerel.Language.Get("T_STATISTICS_COLLECTED_GEMS"), Texts(statistics));
 		Tap("Back-Button");
 		WaitFor<PopupSettings>();
 
-		Press("button_notify");
+		Tap("button_notify");
 		WaitFor<PopupNotifications>();
 		PressBack();
 		WaitFor<PopupSettings>();
 
-		Press("button_help");
+		Tap("button_help");
 		WaitFor<PopupHelpBoard>();
-		Press("ButtonConfirm");
+		Tap("ButtonConfirm");
 		WaitFor<PopupSettings>();
 
-		Press("button_info");
+		Tap("button_info");
 		WaitFor<PopupInfo>();
 		PressBack();
 		WaitFor<PopupSettings>();
@@ -287,7 +279,10 @@ public class PopupTests : IDisposable
 		rewards.CheckDailyReward();
 		WaitFor<PopupDailyReward>();
 
-		Press("ButtonYes");
+		// OK is tapped, and again while the popup fades out: the reward is paid once.
+		Vector3 ok = FindInPopup("ButtonYes").transform.position;
+		TapAt(ok, 3);
+		TapAt(ok);
 		Engine.Run(60);
 
 		Assert.Equal(gems + 4, Amount(Resource.Gem));

@@ -269,9 +269,8 @@ public class QuestTests : IDisposable
 		ShopItem coffee = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemCoffee);
 		int charges = coffee.charges;
 		Assert.True(PopupQueue.GetCurrentPopup() is PopupYesNoPriceText);
-		Engine.Run(30);
-		GameObject.Find("ButtonYes").GetComponent<ButtonInputHandler>().OnInputEnd();
-		Engine.Run(30);
+		TapOnScreen(GameObject.Find("ButtonYes"), GlobalGameObjects.UICamera);
+		Engine.Run(15);
 		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
 		AnswerPopup();
 		AnswerPopup();
