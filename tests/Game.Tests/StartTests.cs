@@ -138,6 +138,8 @@ public class StartTests : IDisposable
 		Assert.Equal(EnvironmentData.State.kStateBuyable, winter.GetState());
 		string[] texts = Array.ConvertAll(offer.transform.root.GetComponentsInChildren<CCText>(), text => text.Text);
 		Assert.Contains(winter.GetFinalPrice().ToString(), texts);
+		// Every text that the offer and the menu show is English, no key of the text table.
+		Assert.DoesNotContain(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<CCText>(), text => text.Text), text => text.StartsWith("T_"));
 		Assert.Equal(EnvironmentsManager.GetHighlightedEnvironment() == Environments.kWinter, Array.IndexOf(texts, "-50%") >= 0);
 
 		// Too few happy stars: the missing ones cost gems, which the player has not, so the gem shop opens. The billing
@@ -152,7 +154,7 @@ public class StartTests : IDisposable
 		ImportantMessageGems message = UnityEngine.Object.FindObjectOfType<ImportantMessageGems>();
 		Assert.NotNull(message);
 		Assert.Same(GlobalGameObjects.MessageSystem.iapFailMessageData, message.data);
-		Assert.Equal(galrerel.Language.Get("T_INAPP_FAILED"), message.title);
+		Assert.Equal("Purchase failed", message.title);
 		Assert.Empty(mErrors);
 	}
 }
