@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
-// at the level at which the winter comes, leading through its offer to the gem shop.
+// at the level at which the winter comes, leading through its offer to the gem shop, and a third to the menu's worlds.
 public class StartTests : IDisposable
 {
 	public StartTests()
@@ -113,7 +113,7 @@ public class StartTests : IDisposable
 	}
 
 	[Fact]
-	public void SavedGameAtTheWintersLevelOffersTheWinterAndAFailedPurchaseOfItsGemsIsShown()
+	public void SavedGameAtTheWintersLevelOffersTheWinterAFailedPurchaseOfItsGemsIsShownAndTheMenuLeadsToTheWorlds()
 	{
 		Application.logMessageReceived += OnLog;
 		// The player reaches level 4 (the winter's) and leaves the game before the level-up is shown.
@@ -155,6 +155,14 @@ public class StartTests : IDisposable
 		Assert.NotNull(message);
 		Assert.Same(GlobalGameObjects.MessageSystem.iapFailMessageData, message.data);
 		Assert.Equal("Purchase failed", message.title);
+
+		// The menu shows the button of the worlds from its next opening on, now that two are open: at the next start it
+		// takes the finger's tap once the menu has faded in (the menu blocks the taps before).
+		Engine.SendApplicationQuit();
+		GameStart.Restart();
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		TapUntil<PopupEnvironmentSelection>("EnvironmentsButton");
 		Assert.Empty(mErrors);
 	}
 }
