@@ -352,7 +352,12 @@ public class ProgressTests : IDisposable
 			Engine.Run(30);
 		}
 		Assert.IsType<PopupDailyReward>(PopupQueue.GetCurrentPopup());
-		GameObject.Find("ButtonYes").GetComponent<ButtonInputHandler>().OnInputEnd();
+		// The player taps its OK once the popup has come up.
+		int frames = 0;
+		while (!Program.Tap("ButtonYes") && frames++ < 60)
+		{
+			Engine.Step();
+		}
 		Engine.Run(90);
 	}
 
