@@ -34,15 +34,25 @@ public static partial class Program
 
 	static void RegisterPlayPrefabs()
 	{
+		ShopItem[] sheepItems = new ShopItem[kSheepItems.Length];
 		for (int i = 0; i < kSheepItems.Length; i++)
 		{
-			ShopItem item = (ShopItem)Prefab(kSheepItems[i].Name, kSheepItems[i]).GetComponent(kSheepItems[i]);
+			ShopItem item = sheepItems[i] = (ShopItem)Prefab(kSheepItems[i].Name, kSheepItems[i]).GetComponent(kSheepItems[i]);
 			item.category = ShopItem.ShopItemCategory.kSheepItem;
 			item.itemType = ShopItem.ShopItemType.kTypeConsumableItem;
 			item.sortingOrder = i;
 			item.itemPrice = new List<ShopItem.CurrencyPrices> { new ShopItem.CurrencyPrices(Resource.Wool, 10 + i) };
 			AssetBundle.Register("shopitems", item.name, item.gameObject);
 		}
+		// What the sheep items give, of a need's 200 (choices): coffee wakes and warms a little, milk quenches, the
+		// bottle warms, the perfume kindles love (the injection keeps its own values).
+		ItemCoffee coffee = (ItemCoffee)sheepItems[0];
+		coffee.caffeinValue = 40f;
+		coffee.waterValue = 10f;
+		coffee.heatValue = 10f;
+		((ItemMilkBottle)sheepItems[1]).waterValue = 40f;
+		((ItemPerfume)sheepItems[2]).loveValue = 50f;
+		((ItemHotWaterBottle)sheepItems[3]).heatValue = 50f;
 		// The scissors that the wool tutorial hands out.
 		AssetBundle.Register("shopitems", "ItemScissors", Prefab("ItemScissors", typeof(ItemScissor)));
 		// The fence of the building tab, 10 wool: it can be moved, keeps its spot in the save, wears out and then shows its broken look.
@@ -85,19 +95,20 @@ public static partial class Program
 		AssetBundle.Register("prefabs", "Gem_Challenge_Balloon", Balloon("Gem_Challenge_Balloon", typeof(ChallengeGemBalloon)));
 		AssetBundle.Register("prefabs", "Item_Challenge_Balloon", Balloon("Item_Challenge_Balloon", typeof(ChallengeItemBalloon)));
 
-		// The gem shop (a tile per gem package) and the resource shops (the storage upgrade), with and without gifts and for gems.
+		// The gem shops, from the popup and from the gem counter (a tile per gem package), and the resource shops (the
+		// storage upgrade), without and with gifts: the gift tile below the upgrade, at cell (0,2).
 		GameObject gems = Prefab("BuyGems", typeof(BuyGemsModule));
 		AssetBundle.Register("prefabs", "GemShop", ShopPrefab("GemShop", gems, gems));
-		foreach (string name in new[] { "ResourceShop", "ResourceShop_NoGifts", "ResourceShopGem" })
-		{
-			GameObject storage = Prefab("UpgradeStorage", typeof(UpgradeResourceStorageModule));
-			UpgradeResourceStorageModule module = storage.GetComponent<UpgradeResourceStorageModule>();
-			module.size = new Vector2(0.8f, 0.8f);
-			module.buttonSize = new Vector2(0.6f, 0.2f);
-			module.barSize = new Vector2(0.6f, 0.1f);
-			module.iconSize = 0.2f;
-			AssetBundle.Register("prefabs", name, ShopPrefab(name, storage));
-		}
+		AssetBundle.Register("prefabs", "ResourceShopGem", ShopPrefab("ResourceShopGem", gems, gems));
+		AssetBundle.Register("prefabs", "ResourceShop_NoGifts", ShopPrefab("ResourceShop_NoGifts", StorageModule()));
+		GameObject shop = ShopPrefab("ResourceShop", StorageModule(), Prefab("Gift", typeof(GiftModule)));
+		ResourceShopLayout shopLayout = shop.GetComponent<ResourceShopLayout>();
+		shopLayout.Rows = 3;
+		shopLayout.Columns = 1;
+		shopLayout.Modules[0].ModulePrefab.GetComponent<FlexGridModule>().GridHeight = 2f;
+		shopLayout.Modules[1].X = 0;
+		shopLayout.Modules[1].Y = 2;
+		AssetBundle.Register("prefabs", shop.name, shop);
 
 		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for.
 		GameObject farm = Prefab("kFarm");

@@ -122,7 +122,8 @@ public class PastureSizeRightRequirement : Requirement
             // Placeholder only; TryGetValue overwrites it, and it is read only when the lookup
             // succeeded.
             int requiredPastureSize = -1;
-            if (mUnlockPasturesForEnviroment.TryGetValue(currentEnvironment, out requiredPastureSize))
+            // The shop's items are made with the HUD, before the pasture and its limitter are there: until then no size counts.
+            if (mUnlockPasturesForEnviroment.TryGetValue(currentEnvironment, out requiredPastureSize) && GlobalGameObjects.PastureLimitter != null)
             {
                 return (GlobalGameObjects.PastureLimitter.GetCurrentLimitRight() >= requiredPastureSize);
             }

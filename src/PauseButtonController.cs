@@ -12,6 +12,16 @@ public class PauseButtonController : MonoBehaviour
 
 	private int mDisableRequests = 0;
 
+	private void Start()
+	{
+		// A tap opens the settings, as the back key does when nothing else takes it.
+		ButtonInputHandler button = (pauseButton != null ? pauseButton : gameObject).GetComponent<ButtonInputHandler>();
+		if (button != null)
+		{
+			button.OnInputEnd += GlobalGameObjects.InputMaster.OnBackKeyFallback;
+		}
+	}
+
 	public void DisablePauseButton()
 	{
 		mDisableRequests++;

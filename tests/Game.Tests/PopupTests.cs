@@ -414,6 +414,8 @@ public class PopupTests : IDisposable
 	[Fact]
 	public void MessagesShowAndGoAndImportantMessagesGoWhenTapped()
 	{
+		// The message of the item that the pasture's size unlocked on the way in goes first.
+		Engine.Run(100);
 		GlobalGameObjects.MessageSystem.displayDuration = 1f;
 		GlobalGameObjects.MessageSystem.fadeDuration = 0.2f;
 		TextOnlyMessage message = MessageSystem.ShowMessage<TextOnlyMessage>("T_HELLO");
