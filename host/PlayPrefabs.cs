@@ -30,7 +30,7 @@ public static partial class Program
 		"shopPriceTagMaterial", "shopPriceMaterial", "shopPriceNumberMaterial", "cloudStorageButtonMaterial", "cloudStorageToggleMaterial", "cloudStorageMaterial",
 		"cloudStorageButtonTextMaterial", "cloudStorageNotificationMaterial", "chargesTextMaterial", "shopDescriptionMaterial", "materialChestUnlockedItems",
 		"materialGrayscaleText", "materialButtonTitle", "textMaterialBig", "amountMaterial", "priceMaterial", "gemsTextMaterial", "stateTextMaterial", "defaultMaterial", "Material",
-		"TitleMaterial", "titleMaterial", "displayMaterial", "HeaderMaterial", "NameMaterial"
+		"TitleMaterial", "titleMaterial", "displayMaterial", "HeaderMaterial", "NameMaterial", "ButtonTextMaterial"
 	};
 
 	static void RegisterPlayPrefabs()

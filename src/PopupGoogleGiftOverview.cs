@@ -173,6 +173,7 @@ public partial class PopupGoogleGiftOverview : Popup
 
 		// The ScrollAreaModule component is added before Init, because CreateButton reads
 		// mScrollArea to wire each ScrollableButton.
+		popup.AddComponent<ModularInputHandler>();
 		script.mScrollArea = popup.AddComponent<ScrollAreaModule>();
 		script.Init(script.mScrollRoot);		
 		

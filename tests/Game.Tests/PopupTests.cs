@@ -231,18 +231,21 @@ public class PopupTests : IDisposable
 		Assert.False(manager.IsPopupOpen());
 	}
 
-	// The settings close with their callback; they open statistics, notifications, help and info, each of which goes back to them.
+	// The pause button opens the settings, which give it back when they close; they open statistics, notifications, help and
+	// info, each of which goes back to them.
 	[Fact]
 	public void SettingsLeadToStatisticsNotificationsAndHelpAndBack()
 	{
-		int closed = 0;
 		GameObject pauseButton = GlobalGameObjects.PauseButtonController.gameObject;
-		Open<PopupSettings>(new PopupQueue.PopupSettingsParameters { Target = pauseButton, CallbackClose = () => closed++ });
+		TapAt(pauseButton.transform.position);
+		WaitFor<PopupSettings>();
+		Assert.False(pauseButton.GetComponent<Collider>().enabled);
 		Tap("Back-Button");
-		Assert.Equal(1, closed);
 		AssertNoPopupOpen();
+		Assert.True(pauseButton.GetComponent<Collider>().enabled);
 
-		Open<PopupSettings>(new PopupQueue.PopupSettingsParameters { Target = pauseButton });
+		TapAt(pauseButton.transform.position);
+		WaitFor<PopupSettings>();
 		Press("button_stats");
 		PopupStatistics statistics = WaitFor<PopupStatistics>();
 		Assert.Contains("T_STATISTICS_COLLECTED_GEMS", Texts(statistics));
@@ -307,27 +310,27 @@ public class PopupTests : IDisposable
 		public void OnItemInformationUpdated() { }
 	}
 
-	// The billing stand-in answers every purchase "not paid": no gems come, the tile waits no more, the shop stays open.
+	// The gem counter opens the gem shop with its packages; the billing stand-in answers every purchase "not paid": no gems
+	// come, the tile waits no more, the shop stays open.
 	[Fact]
-	public void GemShopLeavesTheGemsAsTheyWereWhenThePurchaseIsNotPaid()
+	public void GemShopOfTheCounterLeavesTheGemsAsTheyWereWhenThePurchaseIsNotPaid()
 	{
-		int cancelled = 0;
 		int gems = Amount(Resource.Gem);
 		PurchaseCounter failures = new PurchaseCounter();
 		GlobalGameObjects.InAppPurchaseManager.AddObserver(failures);
-		PopupGems shop = Open<PopupGems>(new PopupQueue.PopupGemsParameters { AddBackgroundPlane = true, CallbackCancel = () => cancelled++,
-			ResourceDisplayVisibility = PopupQueue.Visibility.kOpen });
-		BuyGemsModule tile = shop.GetComponentInChildren<BuyGemsModule>();
-		TapAt(tile.GetComponent<Collider>().bounds.center);
+		TapAt(GameObject.Find("ResourceAmountDisplay_Gem").GetComponent<Collider>().bounds.center);
+		PopupResourceShop shop = WaitFor<PopupResourceShop>();
+		BuyGemsModule[] tiles = shop.GetComponentsInChildren<BuyGemsModule>();
+		Assert.Equal(2, tiles.Length);
+		TapAt(tiles[0].GetComponent<Collider>().bounds.center);
 
 		Assert.Equal(1, failures.count);
 		Assert.False(GlobalGameObjects.InAppPurchaseManager.HasPendingPurchaseRequest());
-		Assert.False(Find(tile.transform, "Spinner").activeSelf);
+		Assert.False(Find(tiles[0].transform, "Spinner").activeSelf);
 		Assert.Equal(gems, Amount(Resource.Gem));
 		Assert.Same(shop, PopupQueue.GetCurrentPopup());
 
 		PressBack();
-		Assert.Equal(1, cancelled);
 		AssertNoPopupOpen();
 	}
 

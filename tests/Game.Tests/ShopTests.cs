@@ -228,4 +228,132 @@ public class ShopTests : IDisposable
 		Engine.Run(30);
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
 	}
+
+	// While an item is dragged over a sheep, the four corners of the highlight frame the sheep that it would go to.
+	[Fact]
+	public void DraggedItemIsFramedByTheHighlightOverTheSheep()
+	{
+		PlayALongGame();
+		ItemSelectionInputHandler items = null;
+		InputHandler framed = null;
+		Vector3[] corners = null;
+		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemInjection, On(Sheep(false)), () =>
+		{
+			items = GlobalGameObjects.ShopHud.GetCurrentItemSelectionInputHandler();
+			framed = GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(items);
+			Transform cursor = UI.GetComponentsInChildren<Transform>().First(part => part.name.StartsWith("HighlightingCursor_") && part.gameObject.activeInHierarchy);
+			corners = cursor.GetComponentsInChildren<SpriteRenderer>().Select(corner => UI.WorldToScreenPoint(corner.transform.position)).ToArray();
+		});
+		Assert.NotNull(framed.GetComponent<FlockSheep>());
+		Assert.Equal(4, corners.Length);
+		Vector3 center = Camera.main.WorldToScreenPoint(framed.transform.position + framed.averageColliderCenter);
+		Assert.InRange(center.x, corners.Min(corner => corner.x), corners.Max(corner => corner.x));
+		Assert.InRange(center.y, corners.Min(corner => corner.y), corners.Max(corner => corner.y));
+	}
+
+	#region The pad
+
+	static void Press(InputDevice pad, InputControlType control, int frames = 2, float value = 1f)
+	{
+		pad.UpdateWithValue(control, value);
+		Engine.Run(frames);
+		pad.UpdateWithValue(control, 0f);
+		Engine.Run(2);
+	}
+
+	// A pad attached to the game moves the cursor with its stick; its D-pad steers the cursor to a sheep, which the highlight
+	// then frames.
+	[Fact]
+	public void PadMovesTheCursorAndItsDPadBringsTheHighlightOntoASheep()
+	{
+		InputDevice pad = new InputDevice("Pad");
+		InputManager.AttachDevice(pad);
+		Engine.Run(10);
+		CursorInputHandler cursor = GamePadController.GetGamePad(0).GetCursorInputHandler();
+		Vector2 start = cursor.GetScreenPosition();
+		Press(pad, InputControlType.LeftStickX, 10);
+		Assert.True(cursor.GetScreenPosition().x > start.x + 100f);
+
+		FlockSheep sheep = Sheep(false);
+		for (int i = 0; i < 150 && GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(cursor) == null; i++)
+		{
+			Vector2 toSheep = (Vector2)Camera.main.WorldToScreenPoint(sheep.transform.position) - cursor.GetScreenPosition();
+			pad.UpdateWithValue(InputControlType.DPadRight, toSheep.x > 20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadLeft, toSheep.x < -20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadUp, toSheep.y > 20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadDown, toSheep.y < -20f ? 1f : 0f);
+			Engine.Step();
+		}
+		InputHandler framed = GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(cursor);
+		Assert.NotNull(framed);
+		Assert.NotNull(framed.GetComponent<FlockSheep>());
+		Assert.Contains(UI.GetComponentsInChildren<Transform>(), part => part.name.StartsWith("HighlightingCursor_") && part.gameObject.activeInHierarchy);
+	}
+
+	// The pad's cheat key (the right stick pressed) opens the debug windows; the third, the cheats, opens with A, and A on
+	// its first cheat spawns a sheep.
+	[Fact]
+	public void PadOpensTheDebugWindowsAndTheCheatWindowSpawnsASheep()
+	{
+		InputDevice pad = new InputDevice("Pad");
+		InputManager.AttachDevice(pad);
+		Engine.Run(10);
+		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<OnScreenWindow>().Length);
+		Press(pad, InputControlType.RightStickButton);
+		Assert.True(OnScreenWindowManager.instance.showWindowManager);
+		Press(pad, InputControlType.LeftStickY, value: -1f);
+		Press(pad, InputControlType.LeftStickY, value: -1f);
+		Press(pad, InputControlType.Action1);
+		Assert.True(UnityEngine.Object.FindObjectOfType<OnScreenCheatWindow>().show);
+
+		int flock = GlobalGameObjects.FlockManager.GetSheepCount();
+		Press(pad, InputControlType.Action1);
+		Engine.Run(30);
+		Assert.Equal(flock + 1, GlobalGameObjects.FlockManager.GetSheepCount());
+	}
+
+	#endregion
+
+	// With the wool storage full, a tapped wool drop stays on the pasture and the storage popup opens beside it, holding the
+	// storage's upgrade.
+	[Fact]
+	public void TappedWoolOfAFullStorageOpensTheStoragePopup()
+	{
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.AddResource(Resource.Wool, resources.ResourceMax[Resource.Wool] - Amount(Resource.Wool), false);
+		ResourceManager.SpawnResources(Resource.Wool, 1, new Vector3(-2f, 0.5f, 0f), 1000f);
+		Engine.Run(90);
+		ResourceInputHandler wool = UnityEngine.Object.FindObjectOfType<ResourceInputHandler>();
+		Tap(Camera.main.WorldToScreenPoint(wool.transform.position));
+
+		PopupStorageIncrease popup = Assert.IsType<PopupStorageIncrease>(PopupQueue.GetCurrentPopup());
+		Assert.NotNull(popup.GetComponentInChildren<UpgradeResourceStorageModule>());
+		Assert.Equal(resources.ResourceMax[Resource.Wool], Amount(Resource.Wool));
+	}
+
+	// The gift tile of the wool's shop asks friends for wool; the gift icon, shown while a friend's wish waits, opens the
+	// overview of the requests.
+	[Fact]
+	public void GiftTileAsksFriendsForWoolAndTheGiftIconOpensTheOverview()
+	{
+		// The wool's counter shows once the player has some.
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 5, false);
+		Engine.Run(30);
+		Tap(UI.WorldToScreenPoint(GameObject.Find("ResourceAmountDisplay_Wool").GetComponent<Collider>().bounds.center), 40);
+		GiftModule tile = Assert.IsType<PopupResourceShop>(PopupQueue.GetCurrentPopup()).GetComponentInChildren<GiftModule>();
+		Tap(UI.WorldToScreenPoint(tile.GetComponent<Collider>().bounds.center), 40);
+		Assert.IsType<PopupSocialRequest>(PopupQueue.GetCurrentPopup());
+		PressBack();
+		Assert.Null(PopupQueue.GetCurrentPopup());
+
+		// A friend wishes for wool; the platform hands the player's requests to the game.
+		SocialGamingManager.Instance.SignInLocalPlayer("friend", "Friend");
+		SocialGamingManager.Instance.SendRequest(SocialGamingManager.RequestType.WISH, new Request(0, 2, 0, 0).Bytes, new List<string> { "Shepherd" });
+		SocialGamingManager.Instance.SignInLocalPlayer("shepherd", "Shepherd");
+		SocialGamingManager.Instance.LoadRequests(null);
+		Engine.Run(30);
+		Assert.True(RequestDisplay.instance.displayRoot.activeSelf);
+		Tap(UI.WorldToScreenPoint(RequestDisplay.instance.transform.position), 40);
+		Assert.IsType<PopupGoogleGiftOverview>(PopupQueue.GetCurrentPopup());
+	}
 }
