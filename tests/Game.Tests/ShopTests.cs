@@ -177,7 +177,7 @@ public class ShopTests : IDisposable
 
 	// Each sheep item is paid and acts on the sheep it is dropped on: the drinks and the bottle, the perfume, the
 	// injection and the fruit lift their need, the goblet (paid in gems) the flock's needs, the scissors shear, the
-	// wool tonic and the happy star start their plans and the puberty pill makes the lamb an adult.
+	// wool tonic grows the fleece, the happy star pill brings a star and the puberty pill makes the lamb an adult.
 	[Fact]
 	public void SheepItemsBoughtInTheShopActOnTheSheepTheyAreDroppedOn()
 	{
