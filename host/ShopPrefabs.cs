@@ -120,7 +120,12 @@ public static partial class Program
 		layout.Modules = new[] { new FlexGridLayout.ModulePosition { X = 0, Y = 0, ModulePrefab = StorageModule() } };
 		AssetBundle.Register("prefabs", storage.name, storage);
 
-		AssetBundle.Register("prefabs", "Rewarded_Video_Balloon", Balloon("Rewarded_Video_Balloon", typeof(RewardedVideoBalloon)));
+		// The balloon that offers gems for a video: its gem icon and the spinner that turns while the video loads.
+		GameObject video = Balloon("Rewarded_Video_Balloon", typeof(RewardedVideoBalloon));
+		Transform anchor = video.transform.Find("Anchor");
+		Set(video.GetComponent<RewardedVideoBalloon>(), "mIcon", Make("Icon", anchor, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+		Set(video.GetComponent<RewardedVideoBalloon>(), "mSpinner", Make("Spinner", anchor, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+		AssetBundle.Register("prefabs", video.name, video);
 
 		// The bundles' one definition (a choice: all art in one set), which the debug window of the asset bundles lists.
 		AssetBundleConfiguration bundles = ScriptableObject.CreateInstance<AssetBundleConfiguration>();
