@@ -1,0 +1,359 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using galrerel;
+using InControl;
+using UnityEngine;
+using Xunit;
+
+// The jobs of the shop and the HUD (issue 14) in the started game: each item class bought in the shop and used on a sheep
+// or placed, the highlight while an item is dragged, the pad's cursor, the debug windows and their cheats, the full
+// storage's popup, the gift tile and the gift icon.
+public class ShopTests : IDisposable
+{
+	readonly List<string> mErrors = new List<string>();
+
+	// A player who has been through the introduction, once the message of what entering the pasture unlocked has gone.
+	public ShopTests()
+	{
+		GameStart.Fresh();
+		GameStart.Start(1);
+		TutorialSystem.GetInstance().savedTutorials = string.Concat(typeof(Tutorial).Assembly.GetTypes()
+			.Where(t => t.IsSubclassOf(typeof(Tutorial)) && !t.IsAbstract).Select(t => t.Name + "=" + (int)Tutorial.TutorialState.kStateDone + ",0;"));
+		Assert.True(Program.Play(30));
+		Application.logMessageReceived += OnLog;
+		Engine.Run(100);
+	}
+
+	// Every test also fails when the game logged an error or an exception on the way.
+	public void Dispose()
+	{
+		Application.logMessageReceived -= OnLog;
+		GameStart.End();
+		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors.Take(3)));
+	}
+
+	void OnLog(string text, string trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error)
+		{
+			mErrors.Add(text + "\n" + trace);
+		}
+	}
+
+	#region The player
+
+	static Camera UI
+	{
+		get { return GlobalGameObjects.UICamera; }
+	}
+
+	static void Tap(Vector2 at, int frames = 30)
+	{
+		Input.BeginTouch(0, at);
+		Engine.Run(2);
+		Input.EndTouch(0);
+		Engine.Run(frames);
+	}
+
+	static void PressBack()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.Run(1);
+		Input.SetKey(KeyCode.Escape, false);
+		Engine.Run(30);
+	}
+
+	// Plays on a while the game speaks up (level-ups, new worlds), answering each popup with the back key.
+	static void AnswerPopups()
+	{
+		for (int i = 0; i < 20; i++)
+		{
+			Engine.Run(30);
+			if (PopupQueue.GetCurrentPopup() != null)
+			{
+				PressBack();
+			}
+		}
+		Assert.Null(PopupQueue.GetCurrentPopup());
+	}
+
+	// What a player earns in a long game: every level, the shop and the items that the introduction hands out, and plenty
+	// of each resource.
+	static void PlayALongGame()
+	{
+		GlobalGameObjects.ShopHud.EnableShop();
+		GlobalGameObjects.PlayerStats.Experience += 100000;
+		foreach (ItemEnum item in new[] { ItemEnum.ItemBuySheep, ItemEnum.ItemHotWaterBottle, ItemEnum.ItemScissors, ItemEnum.ItemFlowerSeedling })
+		{
+			GlobalGameObjects.ShopItemHolder.GetItem(item).Unlock(false);
+		}
+		foreach (Resource resource in new[] { Resource.Wool, Resource.Wood, Resource.Petal, Resource.Gem })
+		{
+			GlobalGameObjects.ResourceManager.AddResource(resource, 500, false);
+		}
+		AnswerPopups();
+	}
+
+	static int Amount(Resource resource)
+	{
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
+	}
+
+	// Opens the shop with a tap on the chest if it is closed and taps the item's tab.
+	static void OpenTab(ShopItem.ShopItemCategory tab)
+	{
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (!shop.IsShopOnScreen())
+		{
+			Tap(UI.WorldToScreenPoint(shop.GetChest().GetComponentInChildren<BoxCollider>().transform.position), 40);
+		}
+		Tap(UI.WorldToScreenPoint(shop.GetCategoryInputHandler().GetCategoryTabForCategory(tab).transform.position));
+		Assert.Equal(tab, shop.GetCurrentlyShownCategory());
+	}
+
+	// The item's tile in the open tab, the list dragged up or down by a finger until the tile is in the middle of the screen.
+	static Vector2 Tile(ItemEnum identifier)
+	{
+		ItemSelectionInputHandler items = GlobalGameObjects.ShopHud.GetCurrentItemSelectionInputHandler();
+		Transform tile = items.GetShopHudItemForShopItem(GlobalGameObjects.ShopItemHolder.GetItem(identifier)).transform;
+		for (int i = 0; i < 20 && Mathf.Abs(UI.WorldToScreenPoint(tile.position).y - Screen.height * 0.5f) > Screen.height * 0.1f; i++)
+		{
+			float step = Mathf.Clamp(Screen.height * 0.5f - UI.WorldToScreenPoint(tile.position).y, -300f, 300f) / 20f;
+			Vector3 finger = UI.WorldToScreenPoint(items.GetComponent<Collider>().bounds.center);
+			Input.BeginTouch(0, finger);
+			for (int j = 0; j < 20; j++)
+			{
+				Engine.Step();
+				finger.y += step;
+				Input.MoveTouch(0, finger);
+			}
+			Engine.Step();
+			Input.EndTouch(0);
+			// The list glides on a little after the finger.
+			Engine.Run(60);
+		}
+		return UI.WorldToScreenPoint(tile.position);
+	}
+
+	// A finger takes the item out of its tab and lets it go over the target's point (a sheep that may walk on meanwhile).
+	static void Drag(ShopItem.ShopItemCategory tab, ItemEnum item, Func<Vector2> target, Action whileOver = null, int after = 30, Action atTile = null)
+	{
+		OpenTab(tab);
+		Vector2 from = Tile(item);
+		if (atTile != null)
+		{
+			atTile();
+		}
+		Input.BeginTouch(0, from);
+		Engine.Step();
+		for (int i = 1; i <= 20; i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, target(), i / 20f));
+			Engine.Step();
+		}
+		if (whileOver != null)
+		{
+			whileOver();
+		}
+		Input.EndTouch(0);
+		Engine.Run(after);
+	}
+
+	static Func<Vector2> On(FlockSheep sheep)
+	{
+		return () => Camera.main.WorldToScreenPoint(sheep.transform.position + Vector3.up * 0.5f);
+	}
+
+	// An adult or the lamb, the one that stands farthest from the others (where a finger drops an item on it alone).
+	static FlockSheep Sheep(bool baby)
+	{
+		List<FlockSheep> flock = GlobalGameObjects.FlockManager.mSheeps;
+		return flock.Where(sheep => sheep.IsBaby() == baby)
+			.OrderByDescending(sheep => flock.Where(other => other != sheep).Min(other => Vector3.Distance(other.transform.position, sheep.transform.position))).First();
+	}
+
+	#endregion
+
+	// Each sheep item is paid and acts on the sheep it is dropped on: the drinks and the bottle, the perfume, the
+	// injection and the fruit lift their need, the goblet (paid in gems) the flock's needs, the scissors shear, the
+	// wool tonic grows the fleece, the happy star pill brings a star and the puberty pill makes the lamb an adult.
+	[Fact]
+	public void SheepItemsBoughtInTheShopActOnTheSheepTheyAreDroppedOn()
+	{
+		PlayALongGame();
+		foreach (var use in new (ItemEnum item, Func<FlockSheep, float> need, float rise)[]
+		{
+			(ItemEnum.ItemCoffee, sheep => sheep.energy.value, 15f), (ItemEnum.ItemMilkBottle, sheep => sheep.water.value, 15f),
+			(ItemEnum.ItemPerfume, sheep => sheep.love.value, 15f), (ItemEnum.ItemApple, sheep => sheep.food.value, 15f),
+			// Warmth is full at 25; health is full already, so the injection's cure shows against poison.
+			(ItemEnum.ItemHotWaterBottle, sheep => sheep.heat.value - 25f, 0f), (ItemEnum.ItemInjection, sheep => sheep.poison.value, 15f)
+		})
+		{
+			ShopItem item = GlobalGameObjects.ShopItemHolder.GetItem(use.item);
+			List<FlockSheep> flock = GlobalGameObjects.FlockManager.mSheeps;
+			Dictionary<FlockSheep, float> before = null;
+			int wool = Amount(Resource.Wool);
+			// The needs as they are when the finger takes the item (they fall while the player looks for it).
+			Drag(ShopItem.ShopItemCategory.kSheepItem, use.item, On(Sheep(false)), atTile: () => before = flock.ToDictionary(sheep => sheep, sheep => Math.Min(use.need(sheep), 0f)));
+			Assert.Equal(wool - item.itemPrice[0].amount, Amount(Resource.Wool));
+			Assert.True(flock.Any(sheep => !sheep.IsBaby() && use.need(sheep) >= before[sheep] + use.rise), use.item + ": " + string.Join(",", flock.Select(sheep => before[sheep] + "->" + use.need(sheep))));
+		}
+
+		int gems = Amount(Resource.Gem);
+		int price = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemGoblet).itemPrice[0].amount;
+		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemGoblet, On(Sheep(false)));
+		Assert.Equal(gems - price, Amount(Resource.Gem));
+		Assert.All(GlobalGameObjects.FlockManager.mSheeps, sheep => Assert.True(sheep.water.value >= sheep.water.defaultValue - 1f && sheep.mood > 9f, sheep.water.value + " " + sheep.water.defaultValue + " " + sheep.mood));
+
+		// The scissors shear the fleece off; once the sheep has grown back what its wool allows, the wool tonic grows it one
+		// size more.
+		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, On(Sheep(false)), after: 2);
+		FlockSheep shorn = GlobalGameObjects.FlockManager.mSheeps.Find(sheep => sheep.GetWoolSize() == WoolSizeController.WoolSize.kSizeNaked);
+		Assert.NotNull(shorn);
+		WoolSizeController woolSize = shorn.GetComponent<WoolSizeController>();
+		Engine.Run(150);
+		WoolSizeController.WoolSize size = woolSize.GetWoolSize();
+		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemNormelia, On(shorn));
+		Engine.Run(60);
+		Assert.True(woolSize.GetWoolSize() > size);
+		List<GameObject> stars = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceStarFlying);
+		int starCount = stars.Count;
+		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemAddHappyStar, On(Sheep(false)));
+		Engine.Run(60);
+		Assert.True(stars.Count > starCount);
+
+		FlockSheep lamb = Sheep(true);
+		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(lamb));
+		Engine.Run(30);
+		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
+	}
+
+	// While an item is dragged over a sheep, the four corners of the highlight frame the sheep that it would go to.
+	[Fact]
+	public void DraggedItemIsFramedByTheHighlightOverTheSheep()
+	{
+		PlayALongGame();
+		ItemSelectionInputHandler items = null;
+		InputHandler framed = null;
+		Vector3[] corners = null;
+		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemInjection, On(Sheep(false)), () =>
+		{
+			items = GlobalGameObjects.ShopHud.GetCurrentItemSelectionInputHandler();
+			framed = GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(items);
+			Transform cursor = UI.GetComponentsInChildren<Transform>().First(part => part.name.StartsWith("HighlightingCursor_") && part.gameObject.activeInHierarchy);
+			corners = cursor.GetComponentsInChildren<SpriteRenderer>().Select(corner => UI.WorldToScreenPoint(corner.transform.position)).ToArray();
+		});
+		Assert.NotNull(framed.GetComponent<FlockSheep>());
+		Assert.Equal(4, corners.Length);
+		Vector3 center = Camera.main.WorldToScreenPoint(framed.transform.position + framed.averageColliderCenter);
+		Assert.InRange(center.x, corners.Min(corner => corner.x), corners.Max(corner => corner.x));
+		Assert.InRange(center.y, corners.Min(corner => corner.y), corners.Max(corner => corner.y));
+	}
+
+	#region The pad
+
+	static void Press(InputDevice pad, InputControlType control, int frames = 2, float value = 1f)
+	{
+		pad.UpdateWithValue(control, value);
+		Engine.Run(frames);
+		pad.UpdateWithValue(control, 0f);
+		Engine.Run(2);
+	}
+
+	// A pad attached to the game moves the cursor with its stick; its D-pad steers the cursor to a sheep, which the highlight
+	// then frames.
+	[Fact]
+	public void PadMovesTheCursorAndItsDPadBringsTheHighlightOntoASheep()
+	{
+		InputDevice pad = new InputDevice("Pad");
+		InputManager.AttachDevice(pad);
+		Engine.Run(10);
+		CursorInputHandler cursor = GamePadController.GetGamePad(0).GetCursorInputHandler();
+		Vector2 start = cursor.GetScreenPosition();
+		Press(pad, InputControlType.LeftStickX, 10);
+		Assert.True(cursor.GetScreenPosition().x > start.x + 100f);
+
+		FlockSheep sheep = Sheep(false);
+		for (int i = 0; i < 150 && GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(cursor) == null; i++)
+		{
+			Vector2 toSheep = (Vector2)Camera.main.WorldToScreenPoint(sheep.transform.position) - cursor.GetScreenPosition();
+			pad.UpdateWithValue(InputControlType.DPadRight, toSheep.x > 20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadLeft, toSheep.x < -20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadUp, toSheep.y > 20f ? 1f : 0f);
+			pad.UpdateWithValue(InputControlType.DPadDown, toSheep.y < -20f ? 1f : 0f);
+			Engine.Step();
+		}
+		InputHandler framed = GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(cursor);
+		Assert.NotNull(framed);
+		Assert.NotNull(framed.GetComponent<FlockSheep>());
+		Assert.Contains(UI.GetComponentsInChildren<Transform>(), part => part.name.StartsWith("HighlightingCursor_") && part.gameObject.activeInHierarchy);
+	}
+
+	// The pad's cheat key (the right stick pressed) opens the debug windows; the third, the cheats, opens with A, and A on
+	// its first cheat spawns a sheep.
+	[Fact]
+	public void PadOpensTheDebugWindowsAndTheCheatWindowSpawnsASheep()
+	{
+		InputDevice pad = new InputDevice("Pad");
+		InputManager.AttachDevice(pad);
+		Engine.Run(10);
+		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<OnScreenWindow>().Length);
+		Press(pad, InputControlType.RightStickButton);
+		Assert.True(OnScreenWindowManager.instance.showWindowManager);
+		Press(pad, InputControlType.LeftStickY, value: -1f);
+		Press(pad, InputControlType.LeftStickY, value: -1f);
+		Press(pad, InputControlType.Action1);
+		Assert.True(UnityEngine.Object.FindObjectOfType<OnScreenCheatWindow>().show);
+
+		int flock = GlobalGameObjects.FlockManager.GetSheepCount();
+		Press(pad, InputControlType.Action1);
+		Engine.Run(30);
+		Assert.Equal(flock + 1, GlobalGameObjects.FlockManager.GetSheepCount());
+	}
+
+	#endregion
+
+	// With the wool storage full, a tapped wool drop stays on the pasture and the storage popup opens beside it, holding the
+	// storage's upgrade.
+	[Fact]
+	public void TappedWoolOfAFullStorageOpensTheStoragePopup()
+	{
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.AddResource(Resource.Wool, resources.ResourceMax[Resource.Wool] - Amount(Resource.Wool), false);
+		ResourceManager.SpawnResources(Resource.Wool, 1, new Vector3(-2f, 0.5f, 0f), 1000f);
+		Engine.Run(90);
+		ResourceInputHandler wool = UnityEngine.Object.FindObjectOfType<ResourceInputHandler>();
+		Tap(Camera.main.WorldToScreenPoint(wool.transform.position));
+
+		PopupStorageIncrease popup = Assert.IsType<PopupStorageIncrease>(PopupQueue.GetCurrentPopup());
+		Assert.NotNull(popup.GetComponentInChildren<UpgradeResourceStorageModule>());
+		Assert.Equal(resources.ResourceMax[Resource.Wool], Amount(Resource.Wool));
+	}
+
+	// The gift tile of the wool's shop asks friends for wool; the gift icon, shown while a friend's wish waits, opens the
+	// overview of the requests.
+	[Fact]
+	public void GiftTileAsksFriendsForWoolAndTheGiftIconOpensTheOverview()
+	{
+		// The wool's counter shows once the player has some.
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 5, false);
+		Engine.Run(30);
+		Tap(UI.WorldToScreenPoint(GameObject.Find("ResourceAmountDisplay_Wool").GetComponent<Collider>().bounds.center), 40);
+		GiftModule tile = Assert.IsType<PopupResourceShop>(PopupQueue.GetCurrentPopup()).GetComponentInChildren<GiftModule>();
+		Tap(UI.WorldToScreenPoint(tile.GetComponent<Collider>().bounds.center), 40);
+		Assert.IsType<PopupSocialRequest>(PopupQueue.GetCurrentPopup());
+		PressBack();
+		Assert.Null(PopupQueue.GetCurrentPopup());
+
+		// A friend wishes for wool; the platform hands the player's requests to the game.
+		SocialGamingManager.Instance.SignInLocalPlayer("friend", "Friend");
+		SocialGamingManager.Instance.SendRequest(SocialGamingManager.RequestType.WISH, new Request(0, 2, 0, 0).Bytes, new List<string> { "Shepherd" });
+		SocialGamingManager.Instance.SignInLocalPlayer("shepherd", "Shepherd");
+		SocialGamingManager.Instance.LoadRequests(null);
+		Engine.Run(30);
+		Assert.True(RequestDisplay.instance.displayRoot.activeSelf);
+		Tap(UI.WorldToScreenPoint(RequestDisplay.instance.transform.position), 40);
+		Assert.IsType<PopupGoogleGiftOverview>(PopupQueue.GetCurrentPopup());
+	}
+}
