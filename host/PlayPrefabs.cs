@@ -59,11 +59,14 @@ public static partial class Program
 		AssetBundle.Register("prefabs", fence.name, fence);
 
 		// The campfire (its warmth), the tumbleweed of the Wild West, and the tools and sparkle that rebuild a worn-out prop.
-		GameObject fire = Prefab("prefFireDecay", typeof(Item), typeof(LightZone));
-		fire.GetComponent<LightZone>().heat = 5f;
-		SphereCollider warmth = fire.AddComponent<SphereCollider>();
-		warmth.isTrigger = true;
-		warmth.radius = 2f;
+		GameObject fire = Placeable("prefFireDecay", ItemEnum.ItemCampFire, typeof(Item), typeof(FireDecayHandler), typeof(LightZone), typeof(CampFireController));
+		fire.GetComponent<DecayHandler>().completeObject.name = "Complete_Root";
+		CampFireController campfire = Fire(fire).GetComponent<CampFireController>();
+		Transform logs = Make("ScalingHelper", campfire.GetComponent<DecayHandler>().completeObject.transform).transform;
+		campfire.logLightRenderer = Make("LogLight", logs, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		campfire.logShadows = Make("LogShadows", logs);
+		campfire.sparks = new[] { Make("Sparks", logs, typeof(ParticleSystem)) };
+		campfire.sparks[0].SetActive(false);
 		AssetBundle.Register("prefabs", fire.name, fire);
 		AssetBundle.Register("prefabs", "pref_tumbleweed", Prefab("pref_tumbleweed", typeof(BoxCollider), typeof(PhysicObject), typeof(ShadowMeshGenerator), typeof(Tumbleweed)));
 		GameObject tools = Prefab("prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter));
@@ -101,11 +104,19 @@ public static partial class Program
 
 		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for.
 		GameObject farm = Prefab("kFarm");
-		foreach (string house in new[] { "Winter_House", "Winter_House2", "Winter_House3" })
+		string[] houses = { "Winter_House", "Winter_House2", "Winter_House3" };
+		for (int i = 0; i < houses.Length; i++)
 		{
-			Make(house, farm.transform, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject)).GetComponent<TutorialObject>().tutorialName = house;
+			string house = houses[i];
+			GameObject building = Make(house, farm.transform, typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject));
+			building.layer = LayerMask.NameToLayer("RaycastOnly"); // where a tap finds it
+			// Choices: a house's size, and the three side by side behind the pasture's back edge.
+			building.GetComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
+			building.transform.localPosition = new Vector3((i - 1) * 6f, 1.5f, 12f);
+			building.GetComponent<TutorialObject>().tutorialName = house;
 		}
 		AssetBundle.Register("prefabs", farm.name, farm);
+		RegisterPropPrefabs();
 	}
 
 	// The rewards of the quests that name one: the others pay what the controller picks.
@@ -124,7 +135,7 @@ public static partial class Program
 	}
 
 	// A prop's complete and broken look.
-	static void DecayLooks(DefaultDecayHandler decay)
+	static void DecayLooks(DecayHandler decay)
 	{
 		decay.completeObject = Make("complete", decay.transform);
 		decay.brokenObject = Make("broken", decay.transform);
