@@ -230,7 +230,7 @@ public static partial class Program
 		foreach (string name in new[] { "prefab_sheep_man_salto", "prefab_sheep_baby_salto" })
 		{
 			GameObject jumper = Sheep(name);
-			Add(jumper, new[] { name.Contains("baby") ? typeof(BabyTrampolineAnimationController) : typeof(SheepTrampolineAnimationController), typeof(SheepSoundController), typeof(PoisonHandler), typeof(WoolSizeController) });
+			Add(jumper, new[] { name.Contains("baby") ? typeof(BabyTrampolineAnimationController) : typeof(SheepTrampolineAnimationController), typeof(SheepSoundController), typeof(ColorizableSheep), typeof(PoisonHandler), typeof(WoolSizeController) });
 			Register(jumper);
 		}
 

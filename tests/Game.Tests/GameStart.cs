@@ -56,6 +56,17 @@ public static class GameStart
 		Assert.True(Program.Play(frames), "the player never got from the menu into the game");
 	}
 
+	// The player has done the introduction (its tutorials, which hold the sheep while they run), as a save has it.
+	public static void IntroductionDone()
+	{
+		string introduction = "";
+		foreach (Type tutorial in (Type[])typeof(TutorialSystem).GetField("kIntroduction", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+		{
+			introduction += tutorial.Name + "=3,0;";
+		}
+		TutorialSystem.GetInstance().savedTutorials = introduction;
+	}
+
 	// Every static field of the program's classes but the engine's own (Engine.Reset empties those), with the value that
 	// it had when the tests began, before any game code ran: what a new process starts with. (A generic class's statics
 	// are those of the closed types that the program's classes derive from.)

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Cloud;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the pasture (issue 7): day and night, weather and its strikes, puddles, plants and fruit,
-// props bought, placed, moved, stored, worn out and rebuilt, toys, the camera, the pasture's size and the environment.
+// The jobs of the pasture (issue 7): day and night, weather and its strikes, puddles, plants,
+// props bought, placed, moved, stored, worn out and rebuilt, the camera and the environment (fruit, toys and the
+// pasture's size: PropTests).
 public class PastureTests : IDisposable
 {
 	public PastureTests()
@@ -328,116 +328,7 @@ public class PastureTests : IDisposable
 
 	#endregion
 
-	#region fruit, props, toys
-
-	[Fact]
-	public void FruitGrowsOnTheTreeAndATapDropsItIntoThePasture()
-	{
-		BuildPasture();
-		Prefab("prefApple", typeof(BoxCollider), typeof(Consumable), typeof(PhysicObject));
-		ObjectPool.GetInstance().Initialize(true);
-		GameObject tree = new GameObject("AppleTree", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ItemSpawner), typeof(TreeDecayHandler));
-		tree.transform.position = new Vector3(0f, 0f, 4f);
-		FruitTree fruitTree = tree.AddComponent<FruitTree>();
-		fruitTree.poolType = ObjectPool.ObjectType.kFruitApple;
-		fruitTree.timeToGrowFruit = 1f;
-		fruitTree.fruits = new Fruit[2];
-		for (int i = 0; i < 2; i++)
-		{
-			GameObject sprite = new GameObject("Fruit" + i, typeof(SpriteRenderer));
-			sprite.transform.SetParent(tree.transform, false);
-			sprite.transform.localPosition = new Vector3(i - 0.5f, 1.5f, 0f);
-			fruitTree.fruits[i] = new Fruit();
-			Program.Set(fruitTree.fruits[i], "spriteRenderer", sprite.GetComponent<SpriteRenderer>());
-		}
-		Engine.Step();
-		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kGrowing, fruit.GetState()));
-
-		// One fruit ripens per second.
-		Engine.Run(35);
-		Assert.Single(fruitTree.fruits, fruit => fruit.GetState() == Fruit.FruitState.kGrown);
-		Engine.Run(30);
-		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kGrown, fruit.GetState()));
-
-		fruitTree.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch);
-		fruitTree.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch);
-		Assert.All(fruitTree.fruits, fruit => Assert.Equal(Fruit.FruitState.kHarvested, fruit.GetState()));
-		Assert.False(tree.GetComponent<ItemSpawner>().paused);
-		List<GameObject> apples = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple);
-		Assert.Equal(2, apples.Count);
-
-		// The apples fall and come to rest on the ground in front of the tree.
-		Engine.Run(150);
-		Assert.All(apples, apple => Assert.True(apple.GetComponent<PhysicObject>().isSleeping));
-		Assert.All(apples, apple => Assert.InRange(apple.transform.position.y, -0.1f, 0.5f));
-		Assert.All(apples, apple => Assert.True(apple.transform.position.z < 4f));
-	}
-
-	// A swing as its prefab carries it: the complete and the broken look, wear, and the input of a tap.
-	static GameObject SwingPrefab()
-	{
-		GameObject swing = Prefab("prefSwingDecay", typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(SwingController), typeof(DefaultDecayHandler));
-		GameObject complete = new GameObject("complete");
-		complete.transform.SetParent(swing.transform, false);
-		GameObject broken = new GameObject("broken");
-		broken.transform.SetParent(swing.transform, false);
-		broken.SetActive(false);
-		DefaultDecayHandler decay = swing.GetComponent<DefaultDecayHandler>();
-		decay.completeObject = complete;
-		decay.brokenObject = broken;
-		decay.completeScripts = new MonoBehaviour[0];
-		decay.minutesToBeRemoved = 10f;
-		return swing;
-	}
-
-	// The widest angle of the seat over the frames.
-	static float SwingAmplitude(GameObject swing, int frames)
-	{
-		float widest = 0f;
-		for (int i = 0; i < frames; i++)
-		{
-			Engine.Step();
-			widest = Mathf.Max(widest, Mathf.Abs(Mathf.DeltaAngle(0f, swing.transform.localRotation.eulerAngles.z)));
-		}
-		return widest;
-	}
-
-	[Fact]
-	public void PushedSwingSwingsAndSettlesAndWornOutNobodyCanPlayWithIt()
-	{
-		BuildPasture();
-		MakeCamera();
-		GameObject ui = new GameObject("UICamera", typeof(Camera));
-		ui.tag = "UI_Camera";
-		SwingPrefab();
-		ObjectPool.GetInstance().Initialize(true);
-		GameObject swing = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSwing, 0, false, true, new Vector3(2f, 0f, 3f));
-		SwingController toy = swing.GetComponent<SwingController>();
-		DefaultDecayHandler decay = swing.GetComponent<DefaultDecayHandler>();
-		Engine.Step();
-		Assert.True(toy.CanBeUsed(Vector3.zero));
-
-		toy.OnTapped(true);
-		float early = SwingAmplitude(swing, 60);
-		Engine.Run(900);
-		Assert.True(early > 20f);
-		Assert.True(SwingAmplitude(swing, 60) < early * 0.2f);
-
-		// Every ride wears it; worn out it shows its broken look and nobody can play with it.
-		for (int i = 0; i < 20; i++)
-		{
-			decay.OnObjectUse();
-		}
-		Engine.Run(45);
-		Assert.True(decay.isDecayed);
-		Assert.False(toy.CanBeUsed(Vector3.zero));
-		Assert.True(decay.brokenObject.activeSelf);
-		Assert.False(decay.completeObject.activeSelf);
-	}
-
-	#endregion
-
-	#region camera, pasture size
+	#region camera
 
 	static CameraController MakeCamera()
 	{
@@ -480,32 +371,6 @@ public class PastureTests : IDisposable
 		Engine.Run(20);
 		Assert.Equal(40f, view.fieldOfView, 3);
 	}
-
-	[Fact]
-	public void PastureGrowsStepByStepUntilItsSideIsFull()
-	{
-		BuildPasture();
-		PastureLimitter limitter = new GameObject("Pasture").AddComponent<PastureLimitter>();
-		limitter.maxIncreasesLeft = 1;
-		WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
-		Engine.Step();
-		Assert.Equal(8, GlobalGameObjects.FlockManager.maxSheep);
-
-		limitter.IncreasePasture(PastureLimitter.PastureSide.kLeft);
-		Engine.Run(10);
-		Assert.True(limitter.PastureGetsUpdated());
-		Assert.InRange(constraints.worldMin.x, -13f, -10.1f);
-		Engine.Run(30);
-		Assert.False(limitter.PastureGetsUpdated());
-		Assert.Equal(-13f, constraints.worldMin.x);
-		Assert.Equal(10f, constraints.worldMax.x);
-		Assert.Equal(10, GlobalGameObjects.FlockManager.maxSheep);
-
-		limitter.IncreasePasture(PastureLimitter.PastureSide.kLeft);
-		Engine.Run(40);
-		Assert.Equal(-13f, constraints.worldMin.x);
-		Assert.Equal(1, limitter._increasesLeft);
-	}
 	#endregion
 
 	#region the started game: props bought, moved, stored and rebuilt; the environment switched
@@ -515,12 +380,7 @@ public class PastureTests : IDisposable
 	static void StartGame()
 	{
 		GameStart.Start(1);
-		string introduction = "";
-		foreach (Type tutorial in (Type[])typeof(TutorialSystem).GetField("kIntroduction", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-		{
-			introduction += tutorial.Name + "=3,0;";
-		}
-		TutorialSystem.GetInstance().savedTutorials = introduction;
+		GameStart.IntroductionDone();
 		GlobalGameObjects.ShopHud.EnableShop();
 		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 25, false);
 		Engine.Run(30);
