@@ -1,6 +1,7 @@
 // The host, continued: the props of the pool (toys, fires, trees and bushes, well, fountain, the environments' things,
 // tombstones, the pasture's stones and signs), the fruit that the trees drop and the sheep that the toys hand out.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Program
@@ -136,7 +137,13 @@ public static partial class Program
 			GameObject go = Tree(tree.name, tree.item, tree.seedling);
 			if (tree.item == ItemEnum.ItemConifer)
 			{
+				// Its look: one of the stage's sprites and one of the sway animations (their names are choices).
 				Add(go, new[] { typeof(Animator), typeof(RollTarget), typeof(ConiferRandomizer) });
+				ConiferRandomizer.Stage stage = new ConiferRandomizer.Stage();
+				stage.renderer = go.GetComponentInChildren<SpriteRenderer>(true);
+				stage.variations = new List<Sprite> { Art("conifer_01"), Art("conifer_02") };
+				Set(go.GetComponent<ConiferRandomizer>(), "mStages", new List<ConiferRandomizer.Stage> { stage });
+				Set(go.GetComponent<ConiferRandomizer>(), "mAnimations", new List<string> { "conifer_sway_01", "conifer_sway_02" });
 			}
 			Register(go);
 		}
@@ -231,6 +238,13 @@ public static partial class Program
 		{
 			GameObject jumper = Sheep(name);
 			Add(jumper, new[] { name.Contains("baby") ? typeof(BabyTrampolineAnimationController) : typeof(SheepTrampolineAnimationController), typeof(SheepSoundController), typeof(ColorizableSheep), typeof(PoisonHandler), typeof(WoolSizeController) });
+			BabyTrampolineAnimationController baby = jumper.GetComponent<BabyTrampolineAnimationController>();
+			if (baby != null)
+			{
+				baby.isBaby = true;
+				baby.earFront = jumper.transform.Find("Head/EarFront").gameObject;
+				baby.earBack = jumper.transform.Find("Head/EarBack").gameObject;
+			}
 			Register(jumper);
 		}
 
