@@ -99,14 +99,9 @@ public static partial class Program
 		surface.radiusY = 0.6f;
 		foreach (float x in new[] { -1f, 1f })
 		{
-			Make("Pole", trampoline.transform).transform.localPosition = new Vector3(x, 0f, 0f);
-		}
-		foreach (Transform pole in trampoline.transform)
-		{
-			if (pole.name == "Pole")
-			{
-				pole.tag = "AnimatedObject"; // the legs that the surface's bounce tilts
-			}
+			GameObject pole = Make("Pole", trampoline.transform);
+			pole.transform.localPosition = new Vector3(x, 0f, 0f);
+			pole.tag = "AnimatedObject"; // the legs that the surface's bounce tilts
 		}
 		TrampolineController jumps = trampoline.GetComponent<TrampolineController>();
 		jumps.UseActionScript = Script("StateUseTrampoline");
