@@ -108,6 +108,8 @@ public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 	public float saveLifeTime { get { return mLifeTime; } set { mLifeTime = value; } }
 	[SaveGameValue]
 	public float saveStatisticsLifeTime { get { return statisticsLifeTime; } set { statisticsLifeTime = value; } }
+	[SaveGameValue]
+	public Vector3 savePosition { get { return transform.position; } set { transform.position = value; } }
 	public void OnLoad(List<System.Type> attributes)
 	{
 		// The values come back through the properties above; a mood from an older save may lie outside today's range.

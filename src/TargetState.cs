@@ -37,7 +37,8 @@ public abstract class TargetState : ISheepState
 		mFlockSheep.water.value += consumable.waterFactor * taken;
 		mFlockSheep.love.value += consumable.loveFactor * taken;
 		mFlockSheep.health.value += consumable.healthFactor * taken;
-		mFlockSheep.poison.value += consumable.poisonFactor * taken;
+		// A poisonous consumable lowers the poison value (poisoned below -50), an antidote (negative factor) raises it.
+		mFlockSheep.poison.value -= consumable.poisonFactor * taken;
 		mFlockSheep.mood = Mathf.Clamp(mFlockSheep.mood + consumable.moodFactor * taken, FlockSheep.MOOD_MIN, FlockSheep.MOOD_MAX);
 
 		consumable.consumeValue -= taken;

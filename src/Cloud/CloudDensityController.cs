@@ -4,9 +4,9 @@ using UnityEngine;
 namespace Cloud
 {
 	/// <summary>
-	/// Keeps the number of clouds in the sky at the weather's target: clouds that are missing
-	/// appear one by one at the upwind edge of the sky, surplus clouds go back into the pool once
-	/// they have drifted out of sight.
+	/// Keeps the number of clouds in the sky at the weather's target: the clouds drift with the
+	/// wind, clouds that are missing appear one by one at the upwind edge of the sky, and clouds
+	/// go back into the pool once they have drifted out of sight.
 	/// </summary>
 	[AddComponentMenu("CloudsAndSheep/Clouds/CloudDensityController")]
 	public class CloudDensityController : MonoBehaviour
@@ -21,21 +21,25 @@ namespace Cloud
 
 		void Update()
 		{
+			CloudMaster master = GlobalGameObjects.CloudMaster;
+			WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
+			ObjectPool pool = ObjectPool.GetInstance();
+			List<GameObject> clouds = pool.GetObjectsInPasture(ObjectPool.ObjectType.kCloudCloud);
+			if (master == null || constraints == null || clouds == null)
+			{
+				return;
+			}
+			// The clouds drift with the wind.
+			for (int i = 0; i < clouds.Count; i++)
+			{
+				clouds[i].transform.position += new Vector3(master.windForce * Time.deltaTime, 0f, 0f);
+			}
 			mTimer += Time.deltaTime;
 			if (mTimer < spawnInterval)
 			{
 				return;
 			}
 			mTimer = 0f;
-
-			CloudMaster master = GlobalGameObjects.CloudMaster;
-			WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
-			if (master == null || constraints == null)
-			{
-				return;
-			}
-			ObjectPool pool = ObjectPool.GetInstance();
-			List<GameObject> clouds = pool.GetObjectsInPasture(ObjectPool.ObjectType.kCloudCloud);
 			if (clouds.Count < cloudTargetAmount)
 			{
 				float z = Random.Range(constraints.worldMin.y, constraints.worldMax.y);
@@ -43,7 +47,7 @@ namespace Cloud
 				float x = master.windForce >= 0f ? master.GetLeftBoundForDepth(z) : master.GetRightBoundForDepth(z);
 				pool.GetObject(ObjectPool.ObjectType.kCloudCloud, 0, true, true, new Vector3(x, constraints.GetCloudLayerHeight(z), z));
 			}
-			else if (clouds.Count > cloudTargetAmount)
+			else
 			{
 				for (int i = 0; i < clouds.Count; i++)
 				{

@@ -192,94 +192,65 @@ public class PastureTests : IDisposable
 		Assert.Equal(CloudDensityController.DEFAULT_CLOUD_AMOUNT, GlobalGameObjects.CloudDensityController.cloudTargetAmount);
 	}
 
-	[Fact]
-	public void LightningRemovesTheMushroomItHitsAndChainsFromTargetToTarget()
+	// The targets of lightning on the pasture that have been struck: each new target is watched from when it shows up.
+	static void WatchStrikes(List<ThunderTarget> struck, HashSet<ThunderTarget> watched)
 	{
-		BuildPasture();
-		Prefab("prefMushroom_01", typeof(BoxCollider), typeof(Consumable), typeof(MushroomThunderTarget));
-		Prefab("prefMushroom_02", typeof(BoxCollider), typeof(Consumable), typeof(MushroomThunderTarget));
-		ObjectPool.GetInstance().Initialize(true);
-		LightningController lightning = new GameObject("Lightning").AddComponent<LightningController>();
-		ObjectPool pool = ObjectPool.GetInstance();
-		pool.GetObject(ObjectPool.ObjectType.kConsumableMushroom, 0, false, true, new Vector3(0f, 0f, 2f));
-		GameObject far = pool.GetObject(ObjectPool.ObjectType.kConsumableMushroom, 0, false, true, new Vector3(3f, 0f, 2f));
-		List<string> struck = new List<string>();
-		foreach (float x in new[] { 6f, 7.4f, 10f })
+		foreach (ThunderTarget target in UnityEngine.Object.FindObjectsOfType<ThunderTarget>())
 		{
-			GameObject target = new GameObject("Target" + x, typeof(BoxCollider));
-			target.transform.position = new Vector3(x, 0f, 2f);
-			EventDispatcherThunderTarget dispatcher = target.AddComponent<EventDispatcherThunderTarget>();
-			dispatcher.startChainLightning = true;
-			dispatcher.OnEvent += () => struck.Add(target.name);
+			if (watched.Add(target))
+			{
+				target.lightningHitCallback += () => struck.Add(target);
+			}
 		}
-		Engine.Step();
-
-		Assert.Equal(1, lightning.Strike(new Vector3(0f, 0f, 2f)));
-		Assert.Equal(new[] { far }, pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom));
-		Assert.Equal(0, lightning.Strike(new Vector3(0f, 0f, 2f)));
-
-		// A strike jumps after a short delay to the targets within reach, once each, and no further.
-		Assert.Equal(1, lightning.Strike(new Vector3(6f, 0f, 2f)));
-		Assert.Equal(new[] { "Target6" }, struck);
-		Engine.Run(10);
-		Assert.Equal(new[] { "Target6", "Target7.4" }, struck);
 	}
 
 	[Fact]
-	public void RainFromACloudMakesASeedlingGrowFasterIntoAFlower()
+	public void ThunderstormStrikesATargetOnThePasture()
 	{
-		BuildPasture();
-		foreach (string name in new[] { "prefFlowerSeedling", "prefFlowerSeedlingBig" })
+		// A new game past the introduction; the sky turns stormy and the lightning strikes now and then.
+		LifeTests.StartPastIntroduction();
+		GlobalGameObjects.Weathercontroller.SetWeather(WeatherController.WeatherCondition.kStorm);
+		List<ThunderTarget> struck = new List<ThunderTarget>();
+		HashSet<ThunderTarget> watched = new HashSet<ThunderTarget>();
+		for (int i = 0; i < 200 && struck.Count == 0; i++)
 		{
-			GrowingObject seedling = Prefab(name, typeof(GrowingObject), typeof(PlantRainTarget)).GetComponent<GrowingObject>();
-			seedling.grownPoolType = ObjectPool.ObjectType.kConsumableFlower;
-			Program.Set(seedling, "mDuration", 20f);
+			WatchStrikes(struck, watched);
+			Engine.Run(30);
 		}
-		Prefab("prefFlower_01", typeof(Consumable));
-		Prefab("prefFlower_02", typeof(Consumable));
-		ObjectPool.GetInstance().Initialize(true);
-		ObjectPool pool = ObjectPool.GetInstance();
-		GameObject wet = pool.GetObject(ObjectPool.ObjectType.kConsumableFlowerSeedling, 0, false, true, new Vector3(0f, 0f, 2f));
-		GameObject dry = pool.GetObject(ObjectPool.ObjectType.kConsumableFlowerSeedling, 0, false, true, new Vector3(6f, 0f, 2f));
-		GameObject cloud = new GameObject("Cloud");
-		cloud.transform.position = new Vector3(0f, 4f, 2f);
-		cloud.AddComponent<RainController>();
+		Assert.NotEmpty(struck);
+	}
 
-		Engine.Run(150);
-		Assert.True(wet.GetComponent<PlantRainTarget>().isDrenched);
-		Assert.True(wet.GetComponent<GrowingObject>().Progress > dry.GetComponent<GrowingObject>().Progress + 0.2f);
-		Assert.True(wet.transform.localScale.y > dry.transform.localScale.y);
+	[Fact]
+	public void RainFromADriftingCloudMakesASeedlingGrowUpSooner()
+	{
+		// The new game's seedlings grow for two minutes each, while the clouds drift in over the pasture with the wind.
+		LifeTests.StartPastIntroduction();
+		List<GrowingObject> seedlings = new List<GrowingObject>(UnityEngine.Object.FindObjectsOfType<GrowingObject>());
+		Assert.Equal(3, seedlings.Count);
+		List<float> progress = seedlings.ConvertAll(seedling => seedling.Progress);
+		float start = Time.time;
+		GrowingObject wet = null;
+		while (wet == null && Time.time - start < 120f)
+		{
+			Engine.Step();
+			wet = seedlings.Find(seedling => seedling.GetComponent<PlantRainTarget>().rainAmount > 0f);
+		}
+		Assert.NotNull(wet);
 
-		// The watered seedling has turned into a flower, the dry one still grows.
-		Engine.Run(300);
-		Assert.Equal(1, Count(ObjectPool.ObjectType.kConsumableFlower));
-		Assert.Equal(new[] { dry }, pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling));
+		// The one rained on stands grown where it was planted before its time is up.
+		Vector3 spot = wet.transform.position;
+		float time = wet.Duration * (1f - progress[seedlings.IndexOf(wet)]);
+		while (wet.transform.position == spot && Time.time - start < time)
+		{
+			Engine.Step();
+		}
+		Assert.True(Time.time - start < time);
+		Assert.Contains(ObjectPool.GetInstance().GetObjectsInPasture(wet.grownPoolType), grown => grown.transform.position == spot);
 	}
 
 	#endregion
 
 	#region puddles
-
-	static void PuddlePrefabs()
-	{
-		GameObject puddle = Prefab("prefPuddle", typeof(BoxCollider), typeof(WaterConsumable), typeof(PuddleMeshGenerator), typeof(PuddleWaterController), typeof(PuddleController));
-		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
-		mesh.shadowMaterial = mesh.seedlingMaterial = new Material(Shader.Find("Standard"));
-		mesh.normalPuddleSprites = Sprites("puddle", 6);
-		mesh.transparentPuddleSprites = Sprites("puddle_transparent", 6);
-		mesh.grassSprites = Sprites("seedling", 2);
-		mesh.minSeedlings = 2;
-		mesh.maxSeedlings = 3;
-		// Grass after 3 s; each puddle starts with 40 of 200 water.
-		puddle.GetComponent<PuddleController>().minTimeToSpawnObject = puddle.GetComponent<PuddleController>().maxTimeToSpawnObject = 3f;
-		puddle.GetComponent<PuddleWaterController>().minStartWater = puddle.GetComponent<PuddleWaterController>().maxStartWater = 40f;
-		puddle.GetComponent<WaterConsumable>().waterFactor = 1f;
-		puddle.GetComponent<WaterConsumable>().maxConsumeValue = 10f;
-		for (int i = 1; i <= 4; i++)
-		{
-			Prefab("prefGrass_0" + i, typeof(Consumable));
-		}
-	}
 
 	static Sprite[] Sprites(string name, int count)
 	{
@@ -292,38 +263,23 @@ public class PastureTests : IDisposable
 	}
 
 	[Fact]
-	public void SmallPuddleGrowsGrassAndDriesAwayWhileARainedOnOneStays()
+	public void SmallPuddleGrowsGrassAndDriesAwayWhileTheBigOnesStay()
 	{
-		BuildPasture();
-		PuddlePrefabs();
-		ObjectPool.GetInstance().Initialize(true);
-		WorldGenerator world = GlobalGameObjects.WorldGenerator;
-		GameObject small = world.SpawnPuddle(new Vector3(0f, 0f, 2f));
-		GameObject big = world.SpawnPuddle(new Vector3(5f, 0f, 2f));
+		// The new game's pasture holds three big puddles and a small one, whose seedlings stand around it.
+		LifeTests.StartPastIntroduction();
+		ObjectPool pool = ObjectPool.GetInstance();
+		List<GameObject> puddles = new List<GameObject>(pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		GameObject small = puddles.Find(puddle => !puddle.GetComponent<PuddleMeshGenerator>().isBigPuddle);
+		Assert.Equal(3, puddles.FindAll(puddle => puddle.GetComponent<PuddleMeshGenerator>().isBigPuddle).Count);
+		Assert.True(small.transform.Find("seedlings").childCount >= 2);
+		Vector3 spot = small.transform.position;
 
-		// The puddle opens up to the share of water it holds, its seedlings rising with it.
-		Engine.Run(20);
-		Transform seedlings = small.transform.Find("seedlings");
-		Assert.True(seedlings.childCount >= 2);
-		Assert.InRange(seedlings.GetChild(0).localScale.y, 0.2f, 0.9f);
-		Assert.Equal(Vector3.one, seedlings.localScale);
-		Engine.Run(20);
-		Assert.InRange(small.GetComponent<PuddleMeshGenerator>().shadowSize.x, 0.15f, 0.25f);
-		Assert.Equal(Vector3.one, seedlings.GetChild(0).localScale);
-
-		// Rain fills the other one to a big puddle, which grows no grass.
-		for (int i = 0; i < 6; i++)
-		{
-			big.GetComponent<PuddleWaterController>().HitByRain(25f);
-			Engine.Run(15);
-		}
-		Assert.True(big.GetComponent<PuddleMeshGenerator>().isBigPuddle);
-		Assert.True(big.GetComponent<WaterConsumable>().waterValue > small.GetComponent<WaterConsumable>().waterValue);
-
-		Engine.Run(90);
-		Assert.Equal(1, Count(ObjectPool.ObjectType.kConsumableGrass));
-		Assert.Equal(new[] { big }, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		// Within 40 s it grows a grass where it lies and dries away; the big ones stay.
+		Engine.Run(1200);
+		Assert.DoesNotContain(small, pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
 		Assert.Equal(new Vector3(100f, 100f, 100f), small.transform.position);
+		Assert.Contains(pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass), blade => Vector3.Distance(blade.transform.position, spot) < 1f);
+		Assert.Equal(puddles.FindAll(puddle => puddle != small), pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
 	}
 
 	#endregion

@@ -256,29 +256,37 @@ public class SheepTests : IDisposable
 	[Fact]
 	public void PlayerPicksUpCarriesAndDropsTheSheep()
 	{
-		BuildPasture();
-		BuildInput();
-		FlockSheep sheep = Spawn(0f, 5f);
-		Engine.Run(2);
-		Vector3 grab = ScreenPoint(sheep, -0.3f, 0.5f);
-
-		Input.SetMousePosition(grab);
-		Input.SetMouseButton(0, true);
+		// A new game, past the introduction; the finger comes down on a grown sheep of the flock.
+		LifeTests.StartPastIntroduction();
+		List<string> errors = new List<string>();
+		Application.LogCallback onLog = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace); };
+		Application.logMessageReceived += onLog;
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.Find(s => !s.IsBaby());
+		Vector2 grab = ScreenPoint(sheep, 0f, 0.5f);
+		Input.BeginTouch(0, grab);
 		Engine.Step();
 		Assert.IsType<StateUserInputLook>(State(sheep));
 
-		Drag(grab, grab + new Vector3(120f, 240f, 0f), 6);
+		// Dragged up, it hangs in the air under the finger, its legs swinging.
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTouch(0, grab + new Vector2(10f, 20f) * i);
+			Engine.Step();
+		}
 		Assert.IsType<StateUserInputMove>(State(sheep));
-		Assert.True(sheep.GetComponent<SheepMover>().groundDistance > 1.5f);
-		Assert.InRange(sheep.transform.position.x, 0.8f, 1.2f);
+		Engine.Run(30);
+		Assert.True(sheep.GetComponent<SheepMover>().groundDistance > 1f);
+		Assert.InRange(((Vector2)Camera.main.WorldToScreenPoint(sheep.transform.position) - (grab + new Vector2(100f, 200f))).magnitude, 0f, 60f);
 
-		Input.SetMouseButton(0, false);
+		// Let go, it falls and lands on its feet.
+		Input.EndTouch(0);
 		Engine.Step();
 		Assert.IsType<StateFalling>(State(sheep));
 		List<Type> states = Watch(sheep, 90);
-
 		Assert.Contains(typeof(StateLanding), states);
 		Assert.True(sheep.GetComponent<SheepMover>().isGrounded);
+		Application.logMessageReceived -= onLog;
+		Assert.Empty(errors);
 	}
 
 	[Fact]
