@@ -141,6 +141,15 @@ public static partial class Program
 		AssetBundle.Register("prefabs", heart.name, heart);
 		AssetBundle.Register("prefabs", "Social_Quest_Balloon", Balloon("Social_Quest_Balloon", typeof(SocialQuestBalloon)));
 
+		// What a sheep shows while it sleeps (the zzz on the side it faces), is poisoned or in love.
+		foreach (string zzz in new[] { "fx_zzz_left", "fx_zzz_right" })
+		{
+			AssetBundle.Register(ItemEffectController.kBundle, zzz, Prefab(zzz, typeof(Animator), typeof(SpriteRenderer)));
+		}
+		foreach (string bubbles in new[] { "poisonBubbleParticle", "heartParticle" })
+		{
+			AssetBundle.Register("particles", bubbles, Prefab(bubbles, typeof(ParticleSystem)));
+		}
 		foreach (var particle in kParticles)
 		{
 			GameObject go = Prefab(particle.name, typeof(ParticleSystem), typeof(ParticleSystemHandler));
