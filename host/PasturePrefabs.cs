@@ -1,6 +1,6 @@
-// The host, continued: the living pasture's prefabs as the bundle files hold them: what the sheep eat and drink, the
-// seedlings, puddle, clouds and sky, the sheep's other bodies, the hearts, balloons and particles. What lies on the
-// ground keeps its spot in the save through its PlaceableObject.
+// The host, continued: the prefabs of the living pasture as the bundle files hold them (what the sheep eat and drink,
+// the seedlings, puddle, clouds and sky, the sheep's other bodies, the hearts, balloons and particles). What lies on
+// the ground keeps its spot in the save through its PlaceableObject.
 using System;
 using UnityEngine;
 
@@ -31,7 +31,6 @@ public static partial class Program
 	{
 		("particles", "prefabFeedbackParticle", ObjectPool.ObjectType.kParticleHitFeedback, 0),
 		("particles", "prefabFeedbackNegativeParticle", ObjectPool.ObjectType.kParticleHitFeedbackNegative, 0),
-		("prefabs", "pref_goblet", ObjectPool.ObjectType.kParticleGoblet, 0),
 		("particles", "EggBreakParticle", ObjectPool.ObjectType.kEggBreakParticle, 0),
 		("particles_variants", "prefCloudParticle", ObjectPool.ObjectType.kCloudParticle, 0),
 		("particles", "dustParticle_sheep", ObjectPool.ObjectType.kSheepDustParticle, 0),
@@ -140,6 +139,8 @@ public static partial class Program
 		heart.layer = LayerMask.NameToLayer("RaycastOnly");
 		AssetBundle.Register("prefabs", heart.name, heart);
 		AssetBundle.Register("prefabs", "Social_Quest_Balloon", Balloon("Social_Quest_Balloon", typeof(SocialQuestBalloon)));
+		// The goblet that rises over the flock (its item takes it away again).
+		AssetBundle.Register("prefabs", "pref_goblet", Prefab("pref_goblet", typeof(SpriteRenderer), typeof(Animator), typeof(ParticleSystem)));
 
 		// What a sheep shows while it sleeps (the zzz on the side it faces), is poisoned or in love.
 		foreach (string zzz in new[] { "fx_zzz_left", "fx_zzz_right" })
