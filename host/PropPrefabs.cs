@@ -43,7 +43,7 @@ public static partial class Program
 	};
 
 	// The seedlings and what they grow into.
-	static readonly (string name, ObjectPool.ObjectType grown)[] kSeedlings =
+	static readonly (string name, ObjectPool.ObjectType grown)[] kTreeSeedlings =
 	{
 		("prefTreeSeedling", ObjectPool.ObjectType.kPropTree), ("prefAppleTreeSeedling", ObjectPool.ObjectType.kPropAppleTree),
 		("prefBananaTreeSeedling", ObjectPool.ObjectType.kPropBananaTree), ("prefBlackberryBushSeedling", ObjectPool.ObjectType.kPropBlackberryBush),
@@ -166,7 +166,7 @@ public static partial class Program
 			}
 			Register(go);
 		}
-		foreach (var seedling in kSeedlings)
+		foreach (var seedling in kTreeSeedlings)
 		{
 			GameObject go = Prefab(seedling.name, typeof(SpriteRenderer), typeof(BoxCollider), typeof(GrowingObject), typeof(ResourceSpawner), typeof(PlantRainTarget));
 			go.GetComponent<GrowingObject>().grownPoolType = seedling.grown;

@@ -75,17 +75,12 @@ namespace UnityEngine
 			Object result;
 			if (type == typeof(Object))
 				return null;
-			if (type == typeof(GameObject))
+			// A prefab (a GameObject or a component on one) is what the host registered: a name that nobody registered
+			// answers null, as Unity does for an asset that is not there.
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				result = GameObject.CreatePrefab(name);
-			}
-			else if (typeof(Component).IsAssignableFrom(type))
-			{
-				if (type.IsAbstract)
-					return null;
-				GameObject prefab = GameObject.CreatePrefab(name);
-				Component c = prefab.GetComponent(type);
-				result = c != null ? c : prefab.AddComponent(type);
+				Debug.LogWarning("No prefab registered under " + name + " (" + type.Name + ")");
+				return null;
 			}
 			else if (type == typeof(Sprite))
 				result = Sprite.CreatePlaceholder(name, 100, 100);
