@@ -146,8 +146,8 @@ public class PropTests : IDisposable
 		// The well fills a bucket of water beside it once a minute.
 		GameObject well = Place(ObjectPool.ObjectType.kPropWell, -5f, 5f);
 		Engine.Run(1830);
-		GameObject bucket = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultWaterBucket));
-		Assert.InRange(Vector3.Distance(bucket.transform.position, well.transform.position), 0f, 1.6f);
+		// (A new game's pasture has its own bucket, away from the well.)
+		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultWaterBucket), bucket => Vector3.Distance(bucket.transform.position, well.transform.position) < 1.6f);
 	}
 
 	[Fact]
