@@ -85,6 +85,9 @@ public static partial class Program
 		Make("hammer_transform", tools.transform.GetChild(0));
 		AssetBundle.Register("prefabs", tools.name, tools);
 		AssetBundle.Register("particles", "prefBuildFXBling", Prefab("prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter)));
+		// The sparkle of a sheep that the fountain turns into a lamb (or back), and the range under a prop being placed.
+		AssetBundle.Register("particles", "prefabGrowUpParticle", Prefab("prefabGrowUpParticle", typeof(ParticleSystem)));
+		AssetBundle.Register("particles", "prefPlaceObjectParticle", Prefab("prefPlaceObjectParticle", typeof(MeshFilter), typeof(ParticleSystem)));
 
 		foreach (var collectable in kCollectables)
 		{

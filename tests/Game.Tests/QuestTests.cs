@@ -172,7 +172,8 @@ public class QuestTests : IDisposable
 		controller.OnChallengeProgress(quest.GetType());
 		Engine.Run(600);
 		Assert.Null(controller.GetChallenge(quest.GetType()));
-		Assert.Equal(amount + quest.rewardAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[reward]);
+		// (The living pasture may drop one of the same resource meanwhile.)
+		Assert.True(GlobalGameObjects.ResourceManager.ResourceAmounts[reward] >= amount + quest.rewardAmount);
 	}
 
 	[Fact]
