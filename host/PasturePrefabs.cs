@@ -142,10 +142,16 @@ public static partial class Program
 		// The goblet that rises over the flock (its item takes it away again).
 		AssetBundle.Register("prefabs", "pref_goblet", Prefab("pref_goblet", typeof(SpriteRenderer), typeof(Animator), typeof(ParticleSystem)));
 
-		// What a sheep shows while it sleeps (the zzz on the side it faces), is poisoned or in love.
-		foreach (string zzz in new[] { "fx_zzz_left", "fx_zzz_right" })
+		// What a sheep shows while it sleeps (the zzz on the side it faces), while an item acts on it (the brush tints its
+		// paint, fx7_sprite), is poisoned or in love.
+		foreach (string effect in new[] { "fx_zzz_left", "fx_zzz_right", "item_coffee", "item_injection", "item_milkbottle_baby", "item_milkbottle_man", "item_perfume 1", "item_waterbottle_baby", "item_waterbottle_man", "item_brush_man" })
 		{
-			AssetBundle.Register(ItemEffectController.kBundle, zzz, Prefab(zzz, typeof(Animator), typeof(SpriteRenderer)));
+			GameObject go = Prefab(effect, typeof(Animator), typeof(SpriteRenderer));
+			if (effect == "item_brush_man")
+			{
+				Make("fx7_sprite", go.transform, typeof(SpriteRenderer));
+			}
+			AssetBundle.Register(ItemEffectController.kBundle, effect, go);
 		}
 		foreach (string bubbles in new[] { "poisonBubbleParticle", "heartParticle" })
 		{

@@ -131,6 +131,11 @@ public static partial class Program
 			building.GetComponent<TutorialObject>().tutorialName = house;
 		}
 		AssetBundle.Register("prefabs", farm.name, farm);
+		// The wild west's and the winter's own parts of the pasture: their looks alone (blank art).
+		foreach (string background in new[] { "kWildWest", "kWinter" })
+		{
+			AssetBundle.Register("prefabs", background, Prefab(background));
+		}
 		RegisterPropPrefabs();
 	}
 
