@@ -103,8 +103,11 @@ public static partial class Program
 		AssetBundle.Register("prefabs", bucket.name, bucket);
 
 		// The watering can that pours puddles, and the clouds that drift over the pasture and rain on what lies below.
-		GameObject can = Prefab("prefab_watercan_fx", typeof(WateringCan), typeof(Animator), typeof(ParticleSystem));
+		GameObject can = Prefab("prefab_watercan_fx", typeof(WateringCan), typeof(Animator), typeof(ParticleSystem), typeof(PlaceableObjectData));
+		can.GetComponent<PlaceableObjectData>().item = ItemEnum.ItemWateringCan;
 		AssetBundle.Register("particles", can.name, can);
+		// Its shop item: the player places the can, and once it is paid the can rains its puddles there.
+		SellItem(ItemEnum.ItemWateringCan, typeof(ItemWateringCan), ShopItem.ShopItemType.kTypePlaceableItem).poolType = ObjectPool.ObjectType.kConsumableWateringCan;
 		GameObject cloud = Prefab("Cloud", typeof(CloudShadowMeshGenerator), typeof(Cloud.RainController));
 		Make("Sprite", cloud.transform, typeof(SpriteRenderer));
 		// Its rain reaches 1.5 to each side and brings 20 with each hit (choices).

@@ -282,6 +282,41 @@ public class PastureTests : IDisposable
 		Assert.Equal(puddles.FindAll(puddle => puddle != small), pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
 	}
 
+	[Fact]
+	public void WateringCanFromTheShopRainsBigPuddlesAroundWhereItIsPlaced()
+	{
+		// At the level that unlocks it, the plant tab sells the watering can for 5 petals.
+		StartGame();
+		GlobalGameObjects.PlayerStats.Level = LevelRequirement.GetRequirement(ItemEnum.ItemWateringCan).GetLevel();
+		GlobalGameObjects.ShopItemHolder.CheckUnlocks();
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Petal, 10, false);
+		Engine.Run(5);
+		ObjectPool pool = ObjectPool.GetInstance();
+		List<GameObject> before = new List<GameObject>(pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		int petals = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal];
+		TapShopTab(ShopItem.ShopItemCategory.kPlant);
+		ShopHudItem can = Array.Find(GlobalGameObjects.ShopHud.GetCurrentItemSelectionInputHandler().GetComponentsInChildren<ShopHudItem>(), tile => tile.GetShopItem() is ItemWateringCan);
+
+		// The finger scrolls the list up until the can's tile shows, drags it onto the pasture and accepts.
+		while (OnScreen(can.gameObject, GlobalGameObjects.UICamera).y < 100f)
+		{
+			Vector2 tile = OnScreen(can.gameObject, GlobalGameObjects.UICamera);
+			Drag(new Vector2(tile.x, 60f), 0f, new Vector2(tile.x, 60f + Mathf.Min(500f, 300f - tile.y)));
+		}
+		Drag(OnScreen(can.gameObject, GlobalGameObjects.UICamera), 0f, new Vector2(700f, 150f));
+		Vector3 spot = PlaceablePropInputHandler.currentlyPlaced.transform.position;
+		TapButton("Button_Accept");
+		Assert.Equal(petals - 5, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal]);
+
+		// It rains three puddles within its range, each filled until it is a big one, and goes back to its pool.
+		Engine.Run(300);
+		List<GameObject> formed = pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).FindAll(puddle => !before.Contains(puddle));
+		Assert.Equal(3, formed.Count);
+		Assert.All(formed, puddle => Assert.InRange(Vector2.Distance(new Vector2(puddle.transform.position.x, puddle.transform.position.z), new Vector2(spot.x, spot.z)), 0f, 2.01f));
+		Assert.All(formed, puddle => Assert.True(puddle.GetComponent<PuddleMeshGenerator>().isBigPuddle));
+		Assert.Empty(pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableWateringCan));
+	}
+
 	#endregion
 
 	#region camera
