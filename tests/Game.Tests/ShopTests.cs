@@ -229,6 +229,32 @@ public class ShopTests : IDisposable
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
 	}
 
+	// The placed items are paid once they are accepted where the finger left them: the shop's sheep joins the flock, the
+	// flower seedlings' bag sows flowers around it and the trampoline stands on the pasture.
+	[Fact]
+	public void PlacedItemsBoughtInTheShopJoinThePasture()
+	{
+		PlayALongGame();
+		// The trampoline comes with the pasture's first widening.
+		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemTrampoline).Unlock(false);
+		ObjectPool pool = ObjectPool.GetInstance();
+		foreach (var place in new (ShopItem.ShopItemCategory tab, ItemEnum item, Func<int> count)[]
+		{
+			(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemBuySheep, () => GlobalGameObjects.FlockManager.GetSheepCount()),
+			(ShopItem.ShopItemCategory.kPlant, ItemEnum.ItemFlowerSeedling, () => pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling).Count),
+			(ShopItem.ShopItemCategory.kBuilding, ItemEnum.ItemTrampoline, () => pool.GetObjectsInPasture(ObjectPool.ObjectType.kPropTrampoline).Count)
+		})
+		{
+			ShopItem.CurrencyPrices price = GlobalGameObjects.ShopItemHolder.GetItem(place.item).itemPrice[0];
+			int paid = Amount(price.resource), count = place.count(), amount = price.amount;
+			Drag(place.tab, place.item, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f), () => amount = price.amount);
+			Engine.Run(15);
+			Tap(UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+			Assert.Equal(paid - amount, Amount(price.resource));
+			Assert.True(place.count() > count, place.item + ": " + count + "->" + place.count());
+		}
+	}
+
 	// While an item is dragged over a sheep, the four corners of the highlight frame the sheep that it would go to.
 	[Fact]
 	public void DraggedItemIsFramedByTheHighlightOverTheSheep()
