@@ -209,7 +209,12 @@ public class ShopTests : IDisposable
 		// The scissors shear the fleece off; once the sheep has grown back what its wool allows, the wool tonic grows it one
 		// size more.
 		Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, On(Sheep(false)), after: 2);
-		FlockSheep shorn = GlobalGameObjects.FlockManager.mSheeps.Find(sheep => sheep.GetWoolSize() == WoolSizeController.WoolSize.kSizeNaked);
+		// A sleeping sheep wakes up before it is shorn.
+		FlockSheep shorn = null;
+		for (int i = 0; i < 150 && (shorn = GlobalGameObjects.FlockManager.mSheeps.Find(sheep => sheep.GetWoolSize() == WoolSizeController.WoolSize.kSizeNaked)) == null; i++)
+		{
+			Engine.Step();
+		}
 		Assert.NotNull(shorn);
 		WoolSizeController woolSize = shorn.GetComponent<WoolSizeController>();
 		Engine.Run(150);
