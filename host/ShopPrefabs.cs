@@ -95,13 +95,6 @@ public static partial class Program
 			item.poolType = prop.pool;
 			item.poolVariation = prop.variation;
 		}
-		// What the sheep items show on the sheep they are used on (the bottles have one for a lamb and one for an adult).
-		foreach (string effect in new[] { "item_coffee", "item_milkbottle_baby", "item_milkbottle_man", "item_perfume 1", "item_waterbottle_baby", "item_waterbottle_man", "item_injection" })
-		{
-			AssetBundle.Register(ItemEffectController.kBundle, effect, Prefab(effect, typeof(Animator), typeof(SpriteRenderer)));
-		}
-		// The mark on the ground under a prop that the player places (its code scales it to the prop's size).
-		AssetBundle.Register("particles", "prefPlaceObjectParticle", Prefab("prefPlaceObjectParticle", typeof(ParticleSystem)));
 
 		// The corners that frame what a finger drags an item to, or what the pad's cursor is near, in the order that
 		// their code places them: top right, bottom left, bottom right, top left.
