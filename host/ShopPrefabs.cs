@@ -95,6 +95,30 @@ public static partial class Program
 			item.poolType = prop.pool;
 			item.poolVariation = prop.variation;
 		}
+		// The hats and the wool's colours, each the one that its name tells; the hats that cover the ears are helmets (a
+		// choice). The pirate hat is what the pirates' adventure waits for.
+		foreach (string name in Enum.GetNames(typeof(ItemEnum)))
+		{
+			ItemEnum identifier = (ItemEnum)Enum.Parse(typeof(ItemEnum), name);
+			if (name.StartsWith("ItemHat"))
+			{
+				ItemHat hat = (ItemHat)SellItem(identifier, typeof(ItemHat), ShopItem.ShopItemType.kTypeConsumableItem);
+				hat.hat = (HatSpriteProvider.Hat)Enum.Parse(typeof(HatSpriteProvider.Hat), "kHat" + name.Substring("ItemHat".Length));
+				hat.hatType = Array.IndexOf(new[] { "ItemHatViking", "ItemHatFootball", "ItemHatEarMuffs", "ItemHatFur", "ItemHatWoolenCap" }, name) < 0 ? AnimatedSprite.HatType.kHat : AnimatedSprite.HatType.kHelmet;
+				if (identifier == ItemEnum.ItemHatPirate)
+				{
+					hat.challengeTypes = new[] { Script("ChallengeAdventurePirateHat") };
+				}
+			}
+			else if (name.StartsWith("ItemColor"))
+			{
+				((ItemColor)SellItem(identifier, typeof(ItemColor), ShopItem.ShopItemType.kTypeConsumableItem)).color = (SheepColor)Enum.Parse(typeof(SheepColor), "k" + name.Substring("ItemColor".Length));
+			}
+		}
+		// The hats' looks: a blank sprite for each layer and way that a hat faces.
+		HatSpriteProvider hats = ScriptableObject.CreateInstance<HatSpriteProvider>();
+		hats.hatData = Array.ConvertAll((HatSpriteProvider.Hat[])Enum.GetValues(typeof(HatSpriteProvider.Hat)), hat => Dressed(new HatSpriteProvider.HatSpriteData { hat = hat }));
+		AssetBundle.Register("data", "HatSpriteProvider", hats);
 
 		// The corners that frame what a finger drags an item to, or what the pad's cursor is near, in the order that
 		// their code places them: top right, bottom left, bottom right, top left.

@@ -110,6 +110,11 @@ public class FlockSheep : MonoBehaviour, IPoolable, ISavegameSerializeable
 	// Where it stands, as props keep theirs (PlaceableObject.position): a sheep comes back from the save to its spot.
 	[SaveGameValue]
 	public Vector3 savePosition { get { return transform.position; } set { transform.position = value; } }
+	// What it wears: the colour of its wool and its hat.
+	[SaveGameValue]
+	public SheepColor saveWoolColor { get { return mAnimationController.GetWoolColorType(); } set { mAnimationController.SetSheepColor(value, true); } }
+	[SaveGameValue]
+	public (HatSpriteProvider.Hat, AnimatedSprite.HatType) saveHat { get { return (mAnimationController.GetHatSprite(), mAnimationController.GetHatType()); } set { mAnimationController.SetHatSprite(value.Item1, value.Item2); } }
 	public void OnLoad(List<System.Type> attributes)
 	{
 		// The values come back through the properties above; a mood from an older save may lie outside today's range.

@@ -292,7 +292,7 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
 			go.layer = gameObject.layer;
 
 			go.transform.parent = itemSelectionWrapper.transform;
-			go.transform.localPosition = new Vector3(0, heightSpace - shopItemHeight, -0.00001f);
+			go.transform.localPosition = new Vector3(0, heightSpace - shopItemHeight / 2, -0.00001f);
 			// Scales the sprite so that its longer side matches the tile height.
 			go.transform.localScale = Constant.Vector3.one * (shopItemHeight / Mathf.Max(subcategoryBackground.bounds.size.y, subcategoryBackground.bounds.size.x));
 

@@ -100,15 +100,25 @@ public class ShopTests : IDisposable
 		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
 	}
 
-	// Opens the shop with a tap on the chest if it is closed and taps the item's tab.
+	// Opens the shop with a tap on the chest if it is closed and taps the item's tab (a sub-tab, such as the hats', is a tile
+	// in its parent's tab).
 	static void OpenTab(ShopItem.ShopItemCategory tab)
 	{
 		ShopHud shop = GlobalGameObjects.ShopHud;
-		if (!shop.IsShopOnScreen())
+		ShopItem.ShopItemCategory parent = ShopItemCategoryRelations.GetParentCategoryFor(tab);
+		if (parent != ShopItem.ShopItemCategory.kNone)
 		{
-			Tap(UI.WorldToScreenPoint(shop.GetChest().GetComponentInChildren<BoxCollider>().transform.position), 40);
+			OpenTab(parent);
+			Tap(UI.WorldToScreenPoint(shop.GetCurrentItemSelectionInputHandler().GetComponentsInChildren<SubCategoryShopItem>().First(tile => tile.category == tab).transform.position));
 		}
-		Tap(UI.WorldToScreenPoint(shop.GetCategoryInputHandler().GetCategoryTabForCategory(tab).transform.position));
+		else
+		{
+			if (!shop.IsShopOnScreen())
+			{
+				Tap(UI.WorldToScreenPoint(shop.GetChest().GetComponentInChildren<BoxCollider>().transform.position), 40);
+			}
+			Tap(UI.WorldToScreenPoint(shop.GetCategoryInputHandler().GetCategoryTabForCategory(tab).transform.position));
+		}
 		Assert.Equal(tab, shop.GetCurrentlyShownCategory());
 	}
 
@@ -232,6 +242,30 @@ public class ShopTests : IDisposable
 		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(lamb));
 		Engine.Run(30);
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
+	}
+
+	// The hats' and the colours' tabs list what the levels unlocked: a hat dropped on a sheep is paid and worn, a colour
+	// paints its wool, and both are still on the sheep after a restart.
+	[Fact]
+	public void HatAndColourBoughtInTheShopAreWornAndKeptAfterARestart()
+	{
+		PlayALongGame();
+		FlockSheep sheep = Sheep(false);
+		int wool = Amount(Resource.Wool);
+		Drag(ShopItem.ShopItemCategory.kSheepHat, ItemEnum.ItemHatSombrero, On(sheep));
+		Drag(ShopItem.ShopItemCategory.kSheepColor, ItemEnum.ItemColorPink, On(sheep));
+		Assert.Equal(wool - 30, Amount(Resource.Wool));
+		BaseAnimationController looks = sheep.GetComponent<BaseAnimationController>();
+		Assert.Equal(HatSpriteProvider.Hat.kHatSombrero, looks.GetHatSprite());
+		Assert.Equal(SheepColor.kPink, looks.GetWoolColorType());
+
+		string name = sheep.Name;
+		Engine.SendApplicationQuit();
+		GameStart.Restart();
+		GameStart.Start(1);
+		looks = GlobalGameObjects.FlockManager.mSheeps.Find(other => other.Name == name).GetComponent<BaseAnimationController>();
+		Assert.Equal(HatSpriteProvider.Hat.kHatSombrero, looks.GetHatSprite());
+		Assert.Equal(SheepColor.kPink, looks.GetWoolColorType());
 	}
 
 	// The placed items are paid once they are accepted where the finger left them: the shop's sheep joins the flock, the
