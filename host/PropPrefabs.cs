@@ -12,7 +12,7 @@ public static partial class Program
 		("prefRamp", ItemEnum.ItemRamp), ("prefStoneComplete", ItemEnum.ItemStone001), ("prefBrokenBarrelComplete", ItemEnum.ItemBrokenBarrel),
 		// the farm's
 		("pref_barrow", ItemEnum.ItemBarrow), ("pref_birdhouse", ItemEnum.ItemBirdhouse), ("pref_brokenwheel", ItemEnum.ItemBrokenWheel),
-		("pref_heylevers", ItemEnum.ItemHeylevers), ("pref_pinwheel", ItemEnum.ItemPinwheel), ("pref_scarecrow", ItemEnum.ItemScareCrow),
+		("pref_heylevers", ItemEnum.ItemHeylevers), ("pref_pinwheel", ItemEnum.ItemPinwheel),
 		// the pirates'
 		("bottle", ItemEnum.ItemBottle), ("steering wheel", ItemEnum.ItemSteeringWheel), ("figurehead", ItemEnum.ItemFigurehead),
 		("BarrelComplete", ItemEnum.ItemBarrel), ("SaberComplete", ItemEnum.ItemSaber), ("anker", ItemEnum.ItemAnchor), ("pref_treasure", ItemEnum.ItemTreasure),
@@ -78,6 +78,14 @@ public static partial class Program
 		{
 			Register(Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler)));
 		}
+		// The scarecrow takes the colour that is dropped on it (its sprite painted through its ColorizableObject, white at
+		// first), which the adventure of its painting waits for.
+		GameObject scarecrow = Placeable("pref_scarecrow", ItemEnum.ItemScareCrow, typeof(Prop), typeof(DefaultDecayHandler), typeof(ColorizableObject), typeof(ColorTarget), typeof(ItemEffectController));
+		ColorTarget paint = scarecrow.GetComponent<ColorTarget>();
+		Set(paint, "targetRenderer", new[] { Make("Sprite", scarecrow.GetComponent<DecayHandler>().completeObject.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>() });
+		Set(paint, "_targetColor", SheepColor.kWhite);
+		Set(paint, "solvesChallenges", new[] { Script("ChallengeAdventurePaintScarecrow") });
+		Register(scarecrow);
 		foreach (var light in kNightLights)
 		{
 			GameObject go = Placeable(light.name, light.item, typeof(Prop), typeof(DefaultDecayHandler), typeof(ActivateByDaytime));

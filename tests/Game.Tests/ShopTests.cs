@@ -127,7 +127,7 @@ public class ShopTests : IDisposable
 	{
 		ItemSelectionInputHandler items = GlobalGameObjects.ShopHud.GetCurrentItemSelectionInputHandler();
 		Transform tile = items.GetShopHudItemForShopItem(GlobalGameObjects.ShopItemHolder.GetItem(identifier)).transform;
-		for (int i = 0; i < 20 && Mathf.Abs(UI.WorldToScreenPoint(tile.position).y - Screen.height * 0.5f) > Screen.height * 0.1f; i++)
+		for (int i = 0; i < 60 && Mathf.Abs(UI.WorldToScreenPoint(tile.position).y - Screen.height * 0.5f) > Screen.height * 0.1f; i++)
 		{
 			float step = Mathf.Clamp(Screen.height * 0.5f - UI.WorldToScreenPoint(tile.position).y, -300f, 300f) / 20f;
 			Vector3 finger = UI.WorldToScreenPoint(items.GetComponent<Collider>().bounds.center);
@@ -175,11 +175,12 @@ public class ShopTests : IDisposable
 		return () => Camera.main.WorldToScreenPoint(sheep.transform.position + Vector3.up * 0.5f);
 	}
 
-	// An adult or the lamb, the one that stands farthest from the others (where a finger drops an item on it alone).
-	static FlockSheep Sheep(bool baby)
+	// An adult or the lamb (of those that the condition takes), the one that stands farthest from the others (where a
+	// finger drops an item on it alone).
+	static FlockSheep Sheep(bool baby, Func<FlockSheep, bool> which = null)
 	{
 		List<FlockSheep> flock = GlobalGameObjects.FlockManager.mSheeps;
-		return flock.Where(sheep => sheep.IsBaby() == baby)
+		return flock.Where(sheep => sheep.IsBaby() == baby && (which == null || which(sheep)))
 			.OrderByDescending(sheep => flock.Where(other => other != sheep).Min(other => Vector3.Distance(other.transform.position, sheep.transform.position))).First();
 	}
 
@@ -266,6 +267,61 @@ public class ShopTests : IDisposable
 		looks = GlobalGameObjects.FlockManager.mSheeps.Find(other => other.Name == name).GetComponent<BaseAnimationController>();
 		Assert.Equal(HatSpriteProvider.Hat.kHatSombrero, looks.GetHatSprite());
 		Assert.Equal(SheepColor.kPink, looks.GetWoolColorType());
+	}
+
+	// A colour dropped on the scarecrow paints it: the scarecrow fades to the colour. (Its painting adventure, which the
+	// scarecrow's colour reports to, is played in the adventure's own test.)
+	[Fact]
+	public void ColourDroppedOnTheScarecrowPaintsIt()
+	{
+		PlayALongGame();
+		GameObject scarecrow = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropScarecrow, position: new Vector3(4f, GlobalGameObjects.WorldGenerator.GetGroundHeight(4f, 4f), 4f));
+		Drag(ShopItem.ShopItemCategory.kSheepColor, ItemEnum.ItemColorPink, () => Camera.main.WorldToScreenPoint(scarecrow.transform.position + Vector3.up * 0.5f), after: 90);
+		Assert.Equal(SheepColor.kPink, scarecrow.GetComponent<ColorTarget>().targetColor);
+		Assert.Equal(CustomColor.GetColor(SheepColor.kPink), scarecrow.GetComponentInChildren<SpriteRenderer>().color);
+	}
+
+	// In the pirates' pasture the pirate hat on a male white sheep gives its achievement; without the wool (and the gems)
+	// of its price the hat is refused.
+	[Fact]
+	public void PirateHatOnAMaleWhiteSheepInThePiratesPastureGivesItsAchievement()
+	{
+		PlayALongGame();
+		// The pirates' pasture, open at the player's level, is bought and gone to.
+		EnvironmentData pirates = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kPirate);
+		pirates.Buy();
+		Assert.Equal(EnvironmentData.State.kStateAvailable, pirates.GetState());
+		GlobalGameObjects.EnvironmentsManager.SetEnvironment(Environments.kPirate);
+		Engine.Run(300);
+		AnswerPopups();
+		// The player carries the ram out from under the shop's side.
+		FlockSheep sheep = Sheep(false, other => other.gender == FlockSheep.SheepGender.Male);
+		Vector2 grab = On(sheep)();
+		Input.BeginTouch(0, grab);
+		for (int i = 1; i <= 20; i++)
+		{
+			Engine.Step();
+			Input.MoveTouch(0, Vector2.Lerp(grab, new Vector2(Screen.width * 0.6f, Screen.height * 0.3f), i / 20f));
+		}
+		Engine.Step();
+		Input.EndTouch(0);
+		Engine.Run(90);
+		BaseAnimationController looks = sheep.GetComponent<BaseAnimationController>();
+		Assert.Equal(SheepColor.kWhite, looks.GetWoolColorType());
+
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.UseResource(Resource.Wool, Amount(Resource.Wool) - 10);
+		resources.UseResource(Resource.Gem, Amount(Resource.Gem));
+		Drag(ShopItem.ShopItemCategory.kSheepHat, ItemEnum.ItemHatPirate, On(sheep));
+		Assert.IsType<PopupMissingResources>(PopupQueue.GetCurrentPopup());
+		PressBack();
+		Assert.Equal(10, Amount(Resource.Wool));
+		Assert.Equal(HatSpriteProvider.Hat.kHatNone, looks.GetHatSprite());
+
+		resources.AddResource(Resource.Wool, 20, false);
+		Drag(ShopItem.ShopItemCategory.kSheepHat, ItemEnum.ItemHatPirate, On(sheep));
+		Assert.Equal(HatSpriteProvider.Hat.kHatPirate, looks.GetHatSprite());
+		Assert.True(GlobalGameObjects.AchievementManager.savedAchievements.Find(achievement => achievement.identifier == Achievements.CAPTAIN_BLACKBAA).IsDone());
 	}
 
 	// The placed items are paid once they are accepted where the finger left them: the shop's sheep joins the flock, the
