@@ -54,8 +54,9 @@ public static partial class Program
 		((ItemMilkBottle)sheepItems[1]).waterValue = 40f;
 		((ItemPerfume)sheepItems[2]).loveValue = 50f;
 		((ItemHotWaterBottle)sheepItems[3]).heatValue = 50f;
-		// The scissors that the wool tutorial hands out; shearing costs a single wool (a choice: the wool is the pay).
-		SellItem(ItemEnum.ItemScissors, typeof(ItemScissor), ShopItem.ShopItemType.kTypeConsumableItem, new ShopItem.CurrencyPrices(Resource.Wool, 1));
+		// The scissors that the wool tutorial hands out; shearing costs a single wool (a choice: the wool is the pay), but
+		// for a charge that a new game's scissors carry, since the first wool comes of the first shearing.
+		Set(SellItem(ItemEnum.ItemScissors, typeof(ItemScissor), ShopItem.ShopItemType.kTypeConsumableItem, new ShopItem.CurrencyPrices(Resource.Wool, 1)), "_charges", 1);
 		// The fence of the building tab, 10 wool: it can be moved, keeps its spot in the save, wears out and then shows its broken look.
 		ItemPlaceable fenceItem = Prefab("ItemFence001", typeof(ItemPlaceable)).GetComponent<ItemPlaceable>();
 		fenceItem.itemType = ShopItem.ShopItemType.kTypePlaceableItem;

@@ -749,8 +749,9 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
             var yPosition = scaleratio * (itemSelectionWrapper.transform.localPosition.y - mHeightOfShownItems);
             // Converts the tap into a distance down the list in pixels, measured from the top of
             // the first tile: the screen height without the ad strip, minus the tap height, plus
-            // the wrapper scroll converted to pixels, minus the top gap.
-            var localypos = screenwidth - screenPosition.y + yPosition - shopitemoffset;
+            // the wrapper scroll converted to pixels, minus the top gap that UpdateItemLayout
+            // leaves (an offset, then half a tile and another offset).
+            var localypos = screenwidth - screenPosition.y + yPosition - shopitemoffset * 2 - scaleratio * GlobalGameObjects.ShopHud.GetShopWidth() * ItemSelectionInputHandler.SHOP_ITEM_EDGE_LENGTH * 0.45f;
             for (int i = 0; i < mItemHeights.Count; i++)
             {
                 if (localypos < 0)

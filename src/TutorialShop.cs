@@ -16,7 +16,7 @@ public class TutorialShop : Tutorial
 	{
 		if (mTarget != null && base.OnStart())
 		{
-			// A new game keeps the shop hidden (Config.ShowShop) until this tutorial brings it in.
+			// A new game keeps the shop hidden (Config.ShowShop) until a tutorial brings it in.
 			GlobalGameObjects.ShopHud.EnableShop();
 			mTutorialElements.Enqueue(new TutorialElementArrow(this, "T_TUTORIAL_SHOP_01", TutorialElementArrow.Direction.kDownLeft, mTarget, false, 0.35f, false));
 			return true;

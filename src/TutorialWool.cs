@@ -13,6 +13,8 @@ public class TutorialWool : SheepTutorial
 	{
 		if (base.OnStart())
 		{
+			// The scissors are taken from the shop, which a new game keeps hidden until now.
+			GlobalGameObjects.ShopHud.EnableShop();
 			EnqueueSpeechBubbles("T_TUTORIAL_WOOL_01");
 			EnqueueBoard("T_TUTORIAL_WOOL_02", "tut_use_scissor", 15);
 			return true;

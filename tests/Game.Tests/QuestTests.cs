@@ -108,39 +108,64 @@ public class QuestTests : IDisposable
 		return marked;
 	}
 
-	[Fact]
-	public void IntroductionLeadsANewPlayerThroughTheSheepToldTutorials()
+	// The player reads on with a finger: a tap on the speech bubble, or on the board's button.
+	internal static void ReadOnByTap()
 	{
-		Start(false);
+		Engine.Run(30);
+		Popup popup = PopupQueue.GetCurrentPopup();
+		if (popup is PopupSpeechbubble)
+		{
+			TapOnScreen(popup.GetComponentInChildren<ButtonInputHandler>().GetComponent<Collider>().bounds.center, GlobalGameObjects.UICamera);
+		}
+		else
+		{
+			Assert.True(Program.Tap("ButtonConfirm"));
+			Engine.Run(30);
+		}
+	}
+
+	// A new player reads the introduction's first tutorials with a finger, each told by a grown sheep of the flock once
+	// the one before is done. The wool tutorial's sheep is let go once read; the shop came in, and the finger takes the
+	// scissors out of it and shears that sheep.
+	internal static void ReadTheIntroductionAndShear()
+	{
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		ShopItem scissors = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors);
-		Assert.True(scissors.IsLocked());
+		Assert.True(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).IsLocked());
 		Type[] steps = { typeof(TutorialFirstHappyStar), typeof(TutorialHappyStars), typeof(TutorialSplitClouds), typeof(TutorialWool) };
 		for (int step = 0; step < steps.Length; step++)
 		{
-			// Each starts once the one before is done (the player reads what else the sheep say), told by a grown sheep of the flock.
-			ReadUntil(() => tutorials.GetTutorialState(steps[step]) != Tutorial.TutorialState.kStateAvailable);
+			for (int i = 0; i < 20 && tutorials.GetTutorialState(steps[step]) == Tutorial.TutorialState.kStateAvailable; i++)
+			{
+				Engine.Run(30);
+			}
 			Assert.All(steps, later => Assert.True(Array.IndexOf(steps, later) <= step || tutorials.GetTutorialState(later) == Tutorial.TutorialState.kStateAvailable));
 			Assert.Contains(Flock(), sheep => !sheep.IsBaby() && tutorials.IsTutorialTarget(sheep.gameObject));
 			// Its bubbles and boards are read one after the other.
 			for (int i = 0; i < 6 && !tutorials.IsTutorialFinished(steps[step]) && PopupQueue.GetCurrentPopup() != null; i++)
 			{
-				AnswerPopup();
+				ReadOnByTap();
 			}
 		}
 		Assert.True(tutorials.IsTutorialFinished<TutorialSplitClouds>());
 
-		// The wool tutorial handed out the scissors and waits until the player shears its sheep.
 		FlockSheep teller = Flock().Find(sheep => tutorials.IsTutorialTarget(sheep.gameObject));
 		Assert.True(tutorials.IsTutorialActive<TutorialWool>());
-		Assert.False(scissors.IsLocked());
-		scissors.ActivateItem(teller.GetComponent<ModularInputHandler>(), true);
+		Assert.IsNotType<StateTutorialTalk>(teller.GetComponent<SheepStateMachine>().GetCurrentState());
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, ShopTests.On(teller));
 		Assert.True(tutorials.IsTutorialFinished<TutorialWool>());
+		Assert.Equal(WoolSizeController.WoolSize.kSizeNaked, teller.GetWoolSize());
+	}
+
+	[Fact]
+	public void IntroductionLeadsANewPlayerThroughTheSheepToldTutorials()
+	{
+		Start(false);
+		ReadTheIntroductionAndShear();
 
 		// Then an arrow points at the shop's chest.
 		Engine.Run(90);
-		Assert.True(tutorials.IsTutorialActive<TutorialShop>());
-		Assert.True(tutorials.IsTutorialTarget(GlobalGameObjects.ShopHud.GetChest()));
+		Assert.True(TutorialSystem.GetInstance().IsTutorialActive<TutorialShop>());
+		Assert.True(TutorialSystem.GetInstance().IsTutorialTarget(GlobalGameObjects.ShopHud.GetChest()));
 	}
 
 	[Fact]
