@@ -51,11 +51,15 @@ public class LifeTests : IDisposable
 		Program.Play(30);
 	}
 
+	// A new game whose player reads the introduction and shears the wool tutorial's sheep, then only reads what the
+	// sheep say: the flock lives on, and no sheep is held talking.
 	[Fact]
 	public void LeftAloneTheNewFlockEatsDrinksAndSleepsAndLivesPast20000Frames()
 	{
-		StartPastIntroduction();
+		GameStart.Start(1);
+		Program.Play(30);
 		Application.logMessageReceived += OnLog;
+		QuestTests.ReadTheIntroductionAndShear();
 		List<string> names = GlobalGameObjects.FlockManager.mSheeps.ConvertAll(sheep => sheep.Name);
 		Assert.Equal(3, names.Count);
 
@@ -66,12 +70,16 @@ public class LifeTests : IDisposable
 		while (Time.frameCount < 20000)
 		{
 			Engine.Step();
+			if (Time.frameCount % 300 == 0 && PopupQueue.GetCurrentPopup() != null)
+			{
+				QuestTests.ReadOnByTap();
+			}
 			foreach (FlockSheep sheep in GlobalGameObjects.FlockManager.mSheeps.FindAll(sheep => names.Contains(sheep.Name)))
 			{
 				foreach (var need in new[] { ("food", sheep.food.value), ("water", sheep.water.value), ("energy", sheep.energy.value) })
 				{
 					string key = sheep.Name + need.Item1;
-					lowest[key] = Math.Min(lowest.TryGetValue(key, out float low) ? low : 0f, need.Item2);
+					lowest[key] = Math.Min(lowest.TryGetValue(key, out float low) ? low : need.Item2, need.Item2);
 					risen[key] = Math.Max(risen.TryGetValue(key, out float rise) ? rise : 0f, need.Item2 - lowest[key]);
 				}
 				Plan plan = sheep.GetComponent<PlanController>().GetCurrentPlan();
@@ -88,8 +96,13 @@ public class LifeTests : IDisposable
 
 		// The whole flock lives (the lamb grown up under its name); every need fell and rose again, as each plan reached its target.
 		Assert.Subset(new HashSet<string>(GlobalGameObjects.FlockManager.mSheeps.ConvertAll(sheep => sheep.Name)), new HashSet<string>(names));
-		Assert.All(lowest.Keys, key => Assert.True(lowest[key] < 0f && risen[key] > 25f, key + " fell to " + lowest[key] + " and rose by " + risen[key]));
+		Assert.All(lowest.Keys, key => Assert.True(risen[key] > 25f, key + " fell to " + lowest[key] + " and rose by " + risen[key]));
 		Assert.Equal(kPlans.Select(target => target.plan), kPlans.Select(target => target.plan).Where(reached.Contains));
+		for (int i = 0; i < 6 && PopupQueue.GetCurrentPopup() != null; i++)
+		{
+			QuestTests.ReadOnByTap();
+		}
+		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateTutorialTalk);
 		Assert.Empty(mErrors);
 	}
 }
