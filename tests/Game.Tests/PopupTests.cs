@@ -408,20 +408,18 @@ public class PopupTests : IDisposable
 		Assert.Contains(item.itemPrice[0].amount.ToString(), Texts(tile));
 	}
 
-	// A message shows under the xp bar and goes after its time; an important message goes when tapped.
+	// A message shows under the xp bar long enough to be read and goes after its time; an important message goes when tapped.
 	[Fact]
 	public void MessagesShowAndGoAndImportantMessagesGoWhenTapped()
 	{
 		// The message of the item that the pasture's size unlocked on the way in goes first.
-		Engine.Run(100);
-		GlobalGameObjects.MessageSystem.displayDuration = 1f;
-		GlobalGameObjects.MessageSystem.fadeDuration = 0.2f;
+		Engine.Run(120);
 		TextOnlyMessage message = MessageSystem.ShowMessage<TextOnlyMessage>("T_HELLO");
 		Assert.Null(MessageSystem.ShowMessage<TextOnlyMessage>("T_HELLO"));
-		Engine.Run(2);
+		Engine.Run(32);
 		Assert.True(message.gameObject.activeInHierarchy);
 		Assert.Contains("T_HELLO", Texts(message));
-		Engine.Run(45);
+		Engine.Run(75);
 		Assert.True(message == null, "the message did not go");
 
 		ImportantMessageGems important = MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, 5, "T_THANKS");
@@ -430,5 +428,37 @@ public class PopupTests : IDisposable
 		TapAt(important.transform.position);
 		Engine.Run(20);
 		Assert.True(important == null, "the important message did not go");
+	}
+
+	// The level that opens a world brings its offer: Cancel declines it (the stars stay, the world waits to be bought), and
+	// the next world's offer is bought with Ok.
+	[Fact]
+	public void NewWorldsOfferIsDeclinedWithCancelAndTheNextIsBoughtWithOk()
+	{
+		GlobalGameObjects.ResourceManager.AddResource(Resource.HappyStars, 300, false);
+		int stars = Amount(Resource.HappyStars);
+		EnvironmentData declined = LevelUpToAnOffer();
+		Tap("Cancel");
+		AssertNoPopupOpen();
+		Assert.Equal(EnvironmentData.State.kStateBuyable, declined.GetState());
+		Assert.Equal(stars, Amount(Resource.HappyStars));
+
+		EnvironmentData bought = LevelUpToAnOffer();
+		Tap("Ok");
+		Engine.Run(200);
+		Assert.Equal(stars - bought.GetFinalPrice(), Amount(Resource.HappyStars));
+		Assert.Equal(bought.environmentType, GlobalGameObjects.EnvironmentsManager.CurrentEnvironment);
+	}
+
+	// The player gains experience until a level brings a world's offer; gives the world that it offers.
+	static EnvironmentData LevelUpToAnOffer()
+	{
+		for (int i = 0; i < 100 && !(PopupQueue.GetCurrentPopup() is PopupUnlockedEnvironment); i++)
+		{
+			GlobalGameObjects.PlayerStats.Experience += 100;
+			Engine.Run(30);
+		}
+		string[] texts = Texts(WaitFor<PopupUnlockedEnvironment>());
+		return Array.Find(GlobalGameObjects.EnvironmentsManager.environments, world => texts.Contains(world.GetName()));
 	}
 }
