@@ -67,6 +67,18 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one;
 
 		public override Bounds bounds { get { return TransformBox(center, size); } }
+
+		// As in the engine, a box added to an object that draws something fits the local box of what it draws.
+		internal void FitToRenderer()
+		{
+			Renderer renderer = GetComponent<Renderer>();
+			Bounds? local = renderer != null ? renderer.LocalBounds() : null;
+			if (local.HasValue)
+			{
+				center = local.Value.center;
+				size = local.Value.size;
+			}
+		}
 	}
 
 	public partial class SphereCollider : Collider

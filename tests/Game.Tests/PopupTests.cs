@@ -158,6 +158,10 @@ public class PopupTests : IDisposable
 		PopupYesNoPrice popup = Open<PopupYesNoPrice>(new PopupQueue.PopupYesNoPriceParameters { Title = "T_REBUILD", AddBackgroundPlane = true,
 			Prices = new[] { new ShopItem.CurrencyPrices(Resource.Wood, 35) }, CallbackConfirm = () => confirmed++ });
 		Assert.Contains("35", Texts(popup));
+		// The popup dims the screen: a tap beside it, on the experience bar, reaches nothing under it.
+		TapAt(GlobalGameObjects.ExperienceDisplay.transform.position);
+		Assert.Same(popup, PopupQueue.GetCurrentPopup());
+		Assert.Null(PopupQueue.GetNextPopupParameters());
 		Tap("ButtonYes");
 		Assert.Equal(1, confirmed);
 		AssertNoPopupOpen();

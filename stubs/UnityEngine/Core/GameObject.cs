@@ -137,6 +137,10 @@ namespace UnityEngine
 			}
 			Component component = (Component)Activator.CreateInstance(type, true);
 			AttachComponent(component, true);
+			if (component is BoxCollider)
+			{
+				((BoxCollider)component).FitToRenderer();
+			}
 			return component;
 		}
 
