@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays the shop chest's animations on the Animator of the chest prefab and keeps its
-/// "new item" state, which the chest shows until every unlocked item has been seen.
+/// Plays the shop chest's animations on the Animator of the chest prefab: it unrolls its band as the
+/// shop opens and rolls it in as it closes (ShopHud follows the band), and keeps its "new item" state,
+/// which the chest shows until every unlocked item has been seen.
 /// </summary>
 public class ChestAnimationController : MonoBehaviour
 {
@@ -14,6 +15,12 @@ public class ChestAnimationController : MonoBehaviour
 	private void Awake()
 	{
 		mAnimator = GetComponentInChildren<Animator>(true);
+		GetComponentInParent<ShopHud>().shopOpenStateChangedCallback += OnShopOpenStateChanged;
+	}
+
+	private void OnShopOpenStateChanged()
+	{
+		PlayAnimation(GetComponentInParent<ShopHud>().shopVisible ? "chest_open" : "chest_close");
 	}
 
 	public void PlayAnimation(string animationName)

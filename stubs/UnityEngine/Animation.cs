@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine (engine stub): Animator with its current states and parameters, AnimationClip, RuntimeAnimatorController.
+// Stand-in for UnityEngine (engine stub): Animator with its current states and parameters, AnimationClip (whose curves pose transforms), RuntimeAnimatorController.
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 
@@ -17,6 +18,14 @@ namespace UnityEngine
 		}
 
 		public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
+
+		// What the clip moves: a transform's local position or scale on one axis ("localScale.x"), below the animator by path.
+		internal readonly List<(string path, string property, AnimationCurve curve)> mCurves = new List<(string, string, AnimationCurve)>();
+
+		public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+		{
+			mCurves.Add((relativePath, propertyName, curve));
+		}
 	}
 
 	public enum AnimatorUpdateMode
@@ -246,8 +255,38 @@ namespace UnityEngine
 			Play(hash, layer, normalizedTime);
 		}
 
+		// The animators whose states move something: the engine poses them every frame, after Update.
+		static readonly List<Animator> sPosed = new List<Animator>();
+
+		internal static void PoseAll()
+		{
+			sPosed.RemoveAll(animator => animator == null);
+			foreach (Animator animator in sPosed)
+			{
+				LayerState state = animator.Layer(0);
+				AnimationClip clip = animator.runtimeAnimatorController.FindClip(state.name);
+				if (!animator.isActiveAndEnabled || clip == null)
+					continue;
+				float normalized = animator.NormalizedTime(state);
+				float time = (clip.isLooping ? Mathf.Repeat(normalized, 1f) : Mathf.Min(normalized, 1f)) * clip.length;
+				foreach ((string path, string property, AnimationCurve curve) in clip.mCurves)
+				{
+					Transform target = animator.transform.Find(path);
+					bool scale = property.StartsWith("localScale");
+					Vector3 value = scale ? target.localScale : target.localPosition;
+					value["xyz".IndexOf(property[property.Length - 1])] = curve.Evaluate(time);
+					if (scale)
+						target.localScale = value;
+					else
+						target.localPosition = value;
+				}
+			}
+		}
+
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
+			if (runtimeAnimatorController != null && runtimeAnimatorController.animationClips.Any(clip => clip.mCurves.Count > 0) && !sPosed.Contains(this))
+				sPosed.Add(this);
 			LayerState state = Layer(layer);
 			string name;
 			if (!mHashNames.TryGetValue(stateNameHash, out name))

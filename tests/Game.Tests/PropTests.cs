@@ -154,28 +154,34 @@ public class PropTests : IDisposable
 	public void TappedSignEnlargesThePastureForWoodAndIsRefusedWithoutIt()
 	{
 		StartGame();
+		// The shop's chest is on screen, closed: its tabs, rolled in, leave the sign at the pasture's left edge free.
+		GlobalGameObjects.ShopHud.EnableShop();
+		Engine.Run(15);
 		WorldConstraints world = GlobalGameObjects.WorldConstraints;
-		float right = world.worldMax.x;
+		float left = world.worldMin.x;
 		int sheep = GlobalGameObjects.FlockManager.maxSheep;
-		PastureIncreaseHandler sign = Array.Find(UnityEngine.Object.FindObjectsOfType<PastureIncreaseHandler>(), s => s.side == PastureLimitter.PastureSide.kRight);
+		PastureIncreaseHandler sign = Array.Find(UnityEngine.Object.FindObjectsOfType<PastureIncreaseHandler>(), s => s.side == PastureLimitter.PastureSide.kLeft);
+		// The finger taps the sign near its left end, the side of the chest.
+		Bounds board = sign.GetComponentInChildren<Collider>().bounds;
+		Vector3 onSign = board.center + Vector3.left * board.extents.x * 0.8f;
 
 		// Without the wood the player is asked to pay the rest in gems, and says no: the pasture stays.
-		Tap(sign.transform.position + Vector3.up * 0.5f);
+		Tap(onSign);
 		Assert.IsType<PopupIncreasePasture>(PopupQueue.GetCurrentPopup());
 		TapButton("ButtonYes");
 		Assert.IsType<PopupMissingResources>(PopupQueue.GetCurrentPopup());
 		TapButton("ButtonNo");
 		Engine.Run(60);
-		Assert.Equal(right, world.worldMax.x);
+		Assert.Equal(left, world.worldMin.x);
 
 		// With the wood it moves out one step on that side and holds more sheep; the sign moves along.
 		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 100, false);
-		Tap(sign.transform.position + Vector3.up * 0.5f);
+		Tap(onSign);
 		TapButton("ButtonYes");
 		Engine.Run(60);
-		Assert.Equal(right + 3f, world.worldMax.x);
+		Assert.Equal(left - 3f, world.worldMin.x);
 		Assert.Equal(sheep + 2, GlobalGameObjects.FlockManager.maxSheep);
 		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
-		Assert.Equal(world.worldMax.x, sign.transform.position.x);
+		Assert.Equal(world.worldMin.x, sign.transform.position.x);
 	}
 }

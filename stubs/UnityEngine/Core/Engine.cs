@@ -82,6 +82,7 @@ namespace UnityEngine
 			CallOnLive("Update");
 			RunInvokes();
 			RunCoroutines(false);
+			Animator.PoseAll();
 			CallOnLive("LateUpdate");
 			RunCoroutines(true);
 			RunDestroys();
