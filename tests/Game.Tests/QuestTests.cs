@@ -258,11 +258,11 @@ public class QuestTests : IDisposable
 		}
 		Assert.True(controller.currentAdventure is ChallengeAdventureFindBook);
 
-		// Two wrong houses, then the right one, each tapped and its two bubbles read.
+		// Two wrong houses, then the right one, each tapped by a finger and its two bubbles read.
 		foreach (string house in new[] { "Winter_House3", "Winter_House2", "Winter_House" })
 		{
 			Assert.True(tutorials.IsTutorialTarget(houses[house]), house);
-			Tap(houses[house]);
+			TapOnScreen(houses[house], Camera.main);
 			AnswerPopup();
 			AnswerPopup();
 		}
@@ -342,7 +342,7 @@ public class QuestTests : IDisposable
 		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>(); i++)
 		{
 			ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
-			Drag(camera.WorldToScreenPoint(parrot.transform.position), aim);
+			Drag(Uncovered(parrot, camera), aim);
 			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
 			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(parrot.transform.position));
 		}
@@ -370,6 +370,15 @@ public class QuestTests : IDisposable
 		}
 		Input.EndTouch(0);
 		Engine.Run(5);
+	}
+
+	// A point of the object on screen where no sheep of the flock stands in front of it, where a finger takes it.
+	static Vector2 Uncovered(GameObject target, Camera camera)
+	{
+		Bounds bounds = target.GetComponent<Collider>().bounds;
+		Vector3[] points = { bounds.center, bounds.center + Vector3.left * bounds.extents.x * 0.8f, bounds.center + Vector3.right * bounds.extents.x * 0.8f, bounds.center + Vector3.up * bounds.extents.y * 0.8f };
+		return camera.WorldToScreenPoint(Array.Find(points, point => !Array.Exists(Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(point))),
+			hit => hit.collider.GetComponentInParent<FlockSheep>() != null)));
 	}
 
 	static void TapOnScreen(GameObject target, Camera camera)
