@@ -54,8 +54,9 @@ public static partial class Program
 		((ItemMilkBottle)sheepItems[1]).waterValue = 40f;
 		((ItemPerfume)sheepItems[2]).loveValue = 50f;
 		((ItemHotWaterBottle)sheepItems[3]).heatValue = 50f;
-		// The scissors that the wool tutorial hands out; shearing costs a single wool (a choice: the wool is the pay).
-		SellItem(ItemEnum.ItemScissors, typeof(ItemScissor), ShopItem.ShopItemType.kTypeConsumableItem, new ShopItem.CurrencyPrices(Resource.Wool, 1));
+		// The scissors that the wool tutorial hands out; shearing costs a single wool (a choice: the wool is the pay). A sheep
+		// shorn is what entertains the adventure's Santa.
+		SellItem(ItemEnum.ItemScissors, typeof(ItemScissor), ShopItem.ShopItemType.kTypeConsumableItem, new ShopItem.CurrencyPrices(Resource.Wool, 1)).challengeTypes = new[] { Script("ChallengeAdventureMapSanta") };
 		// The fence of the building tab, 10 wool: it can be moved, keeps its spot in the save, wears out and then shows its broken look.
 		ItemPlaceable fenceItem = Prefab("ItemFence001", typeof(ItemPlaceable)).GetComponent<ItemPlaceable>();
 		fenceItem.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
@@ -117,41 +118,46 @@ public static partial class Program
 		shopLayout.Modules[1].Y = 2;
 		AssetBundle.Register("prefabs", shop.name, shop);
 
-		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for.
+		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for, and
+		// the waterfall where the fountain of youth is built (the farm, as every player has it when the map is whole).
 		GameObject farm = Prefab("kFarm");
 		string[] houses = { "Winter_House", "Winter_House2", "Winter_House3" };
 		for (int i = 0; i < houses.Length; i++)
 		{
-			string house = houses[i];
-			GameObject building = Make(house, farm.transform, typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TutorialObject));
-			building.layer = LayerMask.NameToLayer("RaycastOnly"); // where a tap finds it
 			// Choices: a house's size, and the three side by side behind the pasture's back edge.
-			building.GetComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
-			building.transform.localPosition = new Vector3((i - 1) * 6f, 1.5f, 12f);
-			building.GetComponent<TutorialObject>().tutorialName = house;
+			AdventureTarget(houses[i], farm.transform, new Vector3((i - 1) * 6f, 1.5f, 12f)).GetComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
 		}
+		AdventureTarget("Waterfall", farm.transform, new Vector3(10f, 2f, 12f));
 		AssetBundle.Register("prefabs", farm.name, farm);
-		// The wild west's and the winter's own parts of the pasture: their looks alone (blank art).
-		foreach (string background in new[] { "kWildWest", "kWinter" })
-		{
-			AssetBundle.Register("prefabs", background, Prefab(background));
-		}
+		// The winter's train, which stops (its animation and smoke) when found; the wild west's tribe and its ghost,
+		// shown at night by the ghost's child.
+		GameObject winter = Prefab("kWinter");
+		GameObject train = AdventureTarget("Winter_Train", winter.transform, new Vector3(-8f, 1f, 10f));
+		train.AddComponent<Animator>();
+		Make("smoke_transform", train.transform);
+		AssetBundle.Register("prefabs", winter.name, winter);
+		GameObject wildWest = Prefab("kWildWest");
+		AdventureTarget("Adventure_Tribe", wildWest.transform, new Vector3(-6f, 1f, 10f));
+		GameObject ghost = AdventureTarget("Ghost", wildWest.transform, new Vector3(2f, 1f, 2f), typeof(Ghost));
+		Add(ghost, new[] { typeof(Animator), typeof(ShadowMeshGenerator) });
+		GameObject shown = Make("GhostObject", ghost.transform, typeof(SpriteRenderer));
+		shown.SetActive(false);
+		Set(ghost.GetComponent<Ghost>(), "mGhostObject", shown);
+		AssetBundle.Register("prefabs", wildWest.name, wildWest);
 		RegisterPropPrefabs();
 	}
 
 	// The rewards of the quests that name one: the others pay what the controller picks.
 	static ChallengeController.ChallengeRewardType[] ChallengeRewards()
 	{
+		// Every other adventure step pays nothing but its experience.
+		string[] adventures = { "FindShip", "PirateHat", "FindParrot", "FeedParrot", "MapParrot", "LevelUp", "FindScarecrow", "PaintScarecrow", "MapScarecrow",
+			"FindTrain", "FindSanta", "MapSanta", "FindTribe", "FindGhost", "BuildStake", "MapStake", "FindWaterfall", "BuildFountain" };
 		return new[]
 		{
 			new ChallengeController.ChallengeRewardType { typeName = "ChallengeCollectHappystars", resource = Resource.Wool },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindShip" },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventurePirateHat" },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindParrot" },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFeedParrot" },
-			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureMapParrot" }
-		};
+			new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventureFindBook", itemType = ItemEnum.ItemCoffee, itemCount = 2 }
+		}.Concat(adventures.Select(step => new ChallengeController.ChallengeRewardType { typeName = "ChallengeAdventure" + step })).ToArray();
 	}
 
 	// A prop's complete and broken look.

@@ -76,7 +76,12 @@ public static partial class Program
 	{
 		foreach (var prop in kPlainProps)
 		{
-			Register(Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler)));
+			GameObject go = Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler));
+			if (prop.item == ItemEnum.ItemScareCrow || prop.item == ItemEnum.ItemStake)
+			{
+				AddCompass(go); // carried on the adventure's treasure hunts
+			}
+			Register(go);
 		}
 		foreach (var light in kNightLights)
 		{
@@ -212,7 +217,7 @@ public static partial class Program
 			Make("Inscription", stone.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(CCText)).GetComponent<Renderer>().sharedMaterial = Text("textMaterial");
 			Register(stone);
 		}
-		GameObject beam = Prefab("pref_ResurrectionBeam", typeof(SphereCollider), typeof(LightZone), typeof(LightMeshGenerator), typeof(ResurrectionBeam));
+		GameObject beam = Prefab("pref_ResurrectionBeam", typeof(SphereCollider), typeof(LightZone), typeof(LightMeshGenerator), typeof(ResurrectionBeam), typeof(Animator));
 		beam.GetComponent<SphereCollider>().isTrigger = true;
 		Register(beam);
 

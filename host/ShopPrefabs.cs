@@ -94,6 +94,12 @@ public static partial class Program
 			ShopItem item = SellItem(prop.item, typeof(ItemPlaceable), ShopItem.ShopItemType.kTypePlaceableItem);
 			item.poolType = prop.pool;
 			item.poolVariation = prop.variation;
+			// The stake and the fountain of youth, placed, are what their adventure steps ask to be built.
+			string build = prop.item == ItemEnum.ItemStake ? "Stake" : prop.item == ItemEnum.ItemFountainOfYouth ? "Fountain" : null;
+			if (build != null)
+			{
+				item.challengeTypes = new[] { Script("ChallengeAdventureBuild" + build) };
+			}
 		}
 
 		// The corners that frame what a finger drags an item to, or what the pad's cursor is near, in the order that

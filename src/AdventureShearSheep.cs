@@ -31,6 +31,14 @@ public class AdventureShearSheep : Adventure
     void FoundSanta() {
         GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeAdventureFindSanta>(1, true, ItemEnum.PlaceHolder, mTarget.transform.position);
     }
+
+    /// <summary>
+    /// A sheep shorn for Santa solves the step, and Santa gives the map piece that he keeps.
+    /// </summary>
+    public override void OnSolved() {
+        base.OnSolved();
+        Adventure.SpawnMapPiece(mTarget.transform.position);
+    }
 }
 
 /// <summary>

@@ -33,6 +33,14 @@ public class ScreenshotManager : MonoBehaviour
 		Texture2D picture = new Texture2D(width, height, TextureFormat.RGB24, false);
 		picture.name = "Screenshot_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + sourceCamera.name;
 		GoogleAnalyticsHandler.LogEvent("SCREENSHOT", sourceCamera.name, 1);
+		// The adventure's ghost shows only while it haunts (at night in its hunt): a picture with it in sight finds it.
+		TutorialObject ghost = TutorialSystem.GetInstance().GetTutorialObject("Ghost");
+		Renderer shown = ghost != null ? ghost.GetComponentInChildren<Renderer>() : null;
+		Vector3 sight = shown != null ? sourceCamera.WorldToViewportPoint(shown.transform.position) : Constant.Vector3.zero;
+		if (sight.z > 0f && new Rect(0f, 0f, 1f, 1f).Contains(sight))
+		{
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeAdventureFindGhost>(1, true, ItemEnum.PlaceHolder, ghost.transform.position);
+		}
 
 		MasterAudio.PlaySound(shutterSound);
 		Camera uiCamera = GlobalGameObjects.UICamera;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -292,13 +293,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(Tutorial.TutorialState.kStateAvailable, tutorials.GetTutorialState<AdventurePiratesHat>());
 		Assert.Contains("?AdventurePiratesHat;", tutorials.savedTutorials);
 
-		// The player buys the pirates' pasture and goes there (as its popup does), taking in the first change's popup.
-		EnvironmentData pirates = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kPirate);
-		pirates.Unlock();
-		pirates.Buy();
-		GlobalGameObjects.EnvironmentsManager.SetEnvironment(Environments.kPirate);
-		Engine.Run(300);
-		AnswerPopup();
+		GoTo(Environments.kPirate);
 		// An arrow on the ship: tapped, the ship is found; the parrot talks (the book's second page) and asks for a hat.
 		GameObject ship = tutorials.GetTutorialObject("Pirate_Ship").gameObject;
 		ReadUntil(() => tutorials.IsTutorialTarget(ship));
@@ -332,22 +327,8 @@ public class QuestTests : IDisposable
 		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
 		Tap(parrot);
 		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
-		Assert.True(parrot.GetComponentInChildren<Compass>() != null);
-		Vector2 hidden = (Vector2)typeof(AdventureTreasureHuntParrot).GetField("treasurePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		Vector3 spot = new Vector3(hidden.x, 0f, hidden.y);
-		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
-		// Dragged without a long press and put down, the parrot tells how far off it is, until it stands on the spot.
-		Camera camera = Camera.main;
-		Vector2 aim = camera.WorldToScreenPoint(spot);
-		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>(); i++)
-		{
-			ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
-			Drag(camera.WorldToScreenPoint(parrot.transform.position), aim);
-			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
-			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(parrot.transform.position));
-		}
+		Hunt(typeof(AdventureTreasureHuntParrot), parrot);
 		// Found, the second map piece flies to the book.
-		Assert.True(tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>());
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotStart>());
 		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
 		// The parrot is glad (the fourth page), and the book tells of the scarecrow, which waits for level 10.
@@ -356,6 +337,178 @@ public class QuestTests : IDisposable
 		Tap(book);
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotSuccess>());
 		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// A treasure hunt: the compass of what the player carries points to the hidden spot. Dragged without a long press
+	// and put down, the carried prop tells how far off it is, until it stands on the spot.
+	static void Hunt(Type hunt, GameObject carried)
+	{
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		Assert.True(carried.GetComponentInChildren<Compass>() != null);
+		Vector2 hidden = (Vector2)hunt.GetField("treasurePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Vector3 spot = new Vector3(hidden.x, 0f, hidden.y);
+		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
+		Camera camera = Camera.main;
+		Vector2 aim = camera.WorldToScreenPoint(spot);
+		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished(hunt); i++)
+		{
+			ReadUntil(() => tutorials.GetTutorialState(hunt) == Tutorial.TutorialState.kStateActive && PopupQueue.GetCurrentPopup() == null);
+			Drag(camera.WorldToScreenPoint(carried.transform.position), aim);
+			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
+			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(carried.transform.position));
+		}
+		Assert.True(tutorials.IsTutorialFinished(hunt));
+	}
+
+	// The player buys the pasture and goes there (as its popup does), taking in the first change's popup.
+	static void GoTo(Environments pasture)
+	{
+		EnvironmentData data = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(pasture);
+		data.Unlock();
+		data.Buy();
+		GlobalGameObjects.EnvironmentsManager.SetEnvironment(pasture);
+		Engine.Run(300);
+		AnswerPopup();
+	}
+
+	// The adventure's steps in their order, as a save names them.
+	static readonly string[] kAdventure =
+	{
+		"AdventureChestStart", "AdventureHouseWrong1", "AdventureHouseWrong2", "AdventureHouseCorrect", "AdventureBookPurchaseSuccess",
+		"AdventureBookIntroduction", "AdventureFindPirates", "AdventurePiratesHat", "AdventurePiratesMap", "AdventurePiratesParrot",
+		"AdventureFeedParrot", "AdventureTreasureHuntParrotStart", "AdventureTreasureHuntParrot", "AdventureTreasureHuntParrotFound", "AdventureTreasureHuntParrotSuccess",
+		"AdventureFindScarecrow", "AdventurePaintScarecrow", "AdventureTreasureHuntScarecrowStart", "AdventureTreasureHuntScarecrow", "AdventureTreasureHuntScarecrowFound",
+		"AdventureTreasureHuntScarecrowSuccess", "AdventureFindTrain", "AdventureFindSanta", "AdventureShearSheep", "AdventureShearSheepFinish", "AdventureFindTribe",
+		"AdventureGhostHunt", "AdventureStake", "AdventureTreasureHuntStakeStart", "AdventureTreasureHuntStake", "AdventureFindWaterfall", "AdventureFountain", "AdventureEnd"
+	};
+
+	// The save of a game that has come to the given step of the adventure: the steps before it are done and the book is
+	// owned, with the pictures and map pieces found so far; the player reached the level before the one given and earns
+	// that one now.
+	static void AdventureSavedAt(string step, int pictures, int mapPieces, int level)
+	{
+		TutorialSystem.GetInstance().savedTutorials += string.Concat(kAdventure.TakeWhile(done => done != step).Select(done => done + "=3,0;")) + "?" + step + ";";
+		GlobalGameObjects.AdventureDisplay.BookOwned = true;
+		GlobalGameObjects.AdventureDisplay.adventurePicturesFound = pictures;
+		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
+		PlayerStats stats = GlobalGameObjects.PlayerStats;
+		stats.Level = level - 1;
+		stats.Experience += stats.GetExperienceLeftForLevelUp();
+		Assert.Equal(level, stats.Level);
+	}
+
+	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train,
+	// which stops when tapped; Santa rides on it. The singing Santa bought in the shop and placed is tapped, and a sheep
+	// shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
+	[Fact]
+	public void AdventureInTheWinterFindsTheTrainAndGetsSantasMapPieceForAShornSheep()
+	{
+		Start(true);
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		ChallengeController controller = GlobalGameObjects.ChallengeController;
+		GoTo(Environments.kWinter);
+		AdventureSavedAt("AdventureFindTrain", 5, 3, 13);
+		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
+		ReadUntil(() => tutorials.IsTutorialTarget(book));
+		Tap(book);
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureFindSanta>() && PopupQueue.GetCurrentPopup() == null);
+		GameObject train = tutorials.GetTutorialObject("Winter_Train").gameObject;
+		Assert.True(tutorials.IsTutorialTarget(train));
+		Tap(train);
+		Assert.Equal(0f, train.GetComponent<Animator>().speed);
+		Assert.False(train.transform.Find("smoke_transform").gameObject.activeSelf);
+		Assert.True(tutorials.IsTutorialFinished<AdventureFindTrain>());
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(1f, train.GetComponent<Animator>().speed);
+		Assert.Equal(6, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+
+		ShopTests.Drag(ShopItem.ShopItemCategory.kWinter, ItemEnum.ItemSingingSanta, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		GameObject santa = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropSingingSanta)[0];
+		ReadUntil(() => tutorials.IsTutorialTarget(santa));
+		Tap(santa);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureMapSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(tutorials.IsTutorialFinished<AdventureFindSanta>());
+		// The scissors that the wool tutorial handed out, and wool to pay with.
+		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemScissors).Unlock(false);
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 5, false);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, ShopTests.On(Flock().Find(sheep => !sheep.IsBaby())));
+		Assert.True(tutorials.IsTutorialFinished<AdventureShearSheep>());
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventureShearSheepFinish>());
+		Assert.Equal(4, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		Assert.Equal(7, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// The wild west's part: from a save where Santa's map piece is found, at night, the book sends the player to the
+	// tribe; tapped, it tells of the ghost, and the photo button turns to its ghost mode. A photo with the ghost in sight
+	// finds it; tapped, the ghost asks for a stake, which is bought in the shop and placed. Tapped again, the ghost goes
+	// up in its beam, and the stake, carried after its compass, finds the last map piece: the book tells of the waterfall.
+	[Fact]
+	public void AdventureInTheWildWestPhotographsTheGhostAndFindsTheMapPieceWithItsStake()
+	{
+		Start(true);
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		ChallengeController controller = GlobalGameObjects.ChallengeController;
+		GoTo(Environments.kWildWest);
+		GlobalGameObjects.DayController.timeValue = 0.9f;
+		AdventureSavedAt("AdventureFindTribe", 7, 4, 18);
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 20, false);
+		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
+		ReadUntil(() => tutorials.IsTutorialTarget(book));
+		Tap(book);
+		GameObject tribe = tutorials.GetTutorialObject("Adventure_Tribe").gameObject;
+		ReadUntil(() => tutorials.IsTutorialTarget(tribe) && PopupQueue.GetCurrentPopup() == null);
+		Tap(tribe);
+		Assert.True(tutorials.IsTutorialFinished<AdventureFindTribe>());
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindGhost && PopupQueue.GetCurrentPopup() == null);
+		TapOnScreen(GlobalGameObjects.ScreenshotDisplay.GetButton(), GlobalGameObjects.UICamera);
+		Assert.True(tutorials.IsTutorialFinished<AdventureGhostHunt>());
+
+		GameObject ghost = tutorials.GetTutorialObject("Ghost").gameObject;
+		ReadUntil(() => tutorials.IsTutorialTarget(ghost));
+		Tap(ghost);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureBuildStake && PopupQueue.GetCurrentPopup() == null);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kWildWest, ItemEnum.ItemStake, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		Assert.True(tutorials.IsTutorialFinished<AdventureStake>());
+		ReadUntil(() => tutorials.IsTutorialTarget(ghost));
+		Tap(ghost);
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntStake>() && PopupQueue.GetCurrentPopup() == null);
+		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropResurrection));
+		Hunt(typeof(AdventureTreasureHuntStake), ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropStake)[0]);
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntStakeStart>());
+		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+	}
+
+	// The farm's end: from a save where the last map piece is found, the book tells of the waterfall at the farm's edge.
+	// Tapped, the waterfall hides the fountain of youth, which is bought in the shop and placed there; the book closes the
+	// adventure.
+	[Fact]
+	public void AdventureEndsWithTheFountainOfYouthBuiltAtTheFarmsWaterfall()
+	{
+		Start(true);
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		ChallengeController controller = GlobalGameObjects.ChallengeController;
+		AdventureSavedAt("AdventureFindWaterfall", 7, 5, 18);
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 20, false);
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		GameObject waterfall = tutorials.GetTutorialObject("Waterfall").gameObject;
+		ReadUntil(() => tutorials.IsTutorialTarget(waterfall));
+		Tap(waterfall);
+		Assert.True(tutorials.IsTutorialFinished<AdventureFindWaterfall>());
+		ReadUntil(() => controller.currentAdventure is ChallengeAdventureBuildFountain && PopupQueue.GetCurrentPopup() == null);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kBuilding, ItemEnum.ItemFountainOfYouth, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		Assert.True(tutorials.IsTutorialFinished<AdventureFountain>());
+		Assert.Equal(9, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
+		ReadUntil(() => tutorials.IsTutorialTarget(book));
+		Tap(book);
+		ReadUntil(() => tutorials.IsTutorialFinished<AdventureEnd>());
 	}
 
 	// A finger drags from one screen point to another without waiting, and lifts.

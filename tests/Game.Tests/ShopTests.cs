@@ -43,12 +43,12 @@ public class ShopTests : IDisposable
 
 	#region The player
 
-	static Camera UI
+	internal static Camera UI
 	{
 		get { return GlobalGameObjects.UICamera; }
 	}
 
-	static void Tap(Vector2 at, int frames = 30)
+	internal static void Tap(Vector2 at, int frames = 30)
 	{
 		Input.BeginTouch(0, at);
 		Engine.Run(2);
@@ -137,7 +137,7 @@ public class ShopTests : IDisposable
 	}
 
 	// A finger takes the item out of its tab and lets it go over the target's point (a sheep that may walk on meanwhile).
-	static void Drag(ShopItem.ShopItemCategory tab, ItemEnum item, Func<Vector2> target, Action whileOver = null, int after = 30, Action atTile = null)
+	internal static void Drag(ShopItem.ShopItemCategory tab, ItemEnum item, Func<Vector2> target, Action whileOver = null, int after = 30, Action atTile = null)
 	{
 		OpenTab(tab);
 		Vector2 from = Tile(item);
@@ -160,7 +160,7 @@ public class ShopTests : IDisposable
 		Engine.Run(after);
 	}
 
-	static Func<Vector2> On(FlockSheep sheep)
+	internal static Func<Vector2> On(FlockSheep sheep)
 	{
 		return () => Camera.main.WorldToScreenPoint(sheep.transform.position + Vector3.up * 0.5f);
 	}
