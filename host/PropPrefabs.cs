@@ -77,9 +77,11 @@ public static partial class Program
 		foreach (var prop in kPlainProps)
 		{
 			GameObject go = Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler));
+			// Carried on the adventure's treasure hunts, which know them by their pool type.
 			if (prop.item == ItemEnum.ItemScareCrow || prop.item == ItemEnum.ItemStake)
 			{
-				AddCompass(go); // carried on the adventure's treasure hunts
+				AddCompass(go);
+				go.GetComponent<Prop>().poolType = prop.item == ItemEnum.ItemStake ? ObjectPool.ObjectType.kPropStake : ObjectPool.ObjectType.kPropScarecrow;
 			}
 			Register(go);
 		}

@@ -301,8 +301,9 @@ public class QuestTests : IDisposable
 		Assert.False(controller.currentAdventure is ChallengeAdventureFindShip);
 		ReadUntil(() => controller.currentAdventure is ChallengeAdventurePirateHat && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		// The hat items' class is not in the first commit: the count that a hat put on a sheep makes (ShopItem.UpdateChallenges).
-		controller.OnChallengeProgress(typeof(ChallengeAdventurePirateHat), 1, true, ItemEnum.ItemHatPirate, Flock()[0].transform.position);
+		// A pirate's hat from the shop, put on a sheep.
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 15, false);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepHat, ItemEnum.ItemHatPirate, ShopTests.On(Flock().Find(sheep => !sheep.IsBaby())));
 		Assert.True(tutorials.IsTutorialFinished<AdventurePiratesHat>());
 
 		// Tapped again, the ship's parrot gives the first map piece, which flies to the book; then it asks for a parrot.
