@@ -77,11 +77,9 @@ public static partial class Program
 		foreach (var prop in kPlainProps)
 		{
 			GameObject go = Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler));
-			// Carried on the adventure's treasure hunts, which know them by their pool type.
-			if (prop.item == ItemEnum.ItemScareCrow || prop.item == ItemEnum.ItemStake)
+			if (prop.item == ItemEnum.ItemStake)
 			{
-				AddCompass(go);
-				go.GetComponent<Prop>().poolType = prop.item == ItemEnum.ItemStake ? ObjectPool.ObjectType.kPropStake : ObjectPool.ObjectType.kPropScarecrow;
+				TreasureHuntProp(go, ObjectPool.ObjectType.kPropStake);
 			}
 			Register(go);
 		}
@@ -92,6 +90,7 @@ public static partial class Program
 		Set(paint, "targetRenderer", new[] { Make("Sprite", scarecrow.GetComponent<DecayHandler>().completeObject.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>() });
 		Set(paint, "_targetColor", SheepColor.kWhite);
 		Set(paint, "solvesChallenges", new[] { Script("ChallengeAdventurePaintScarecrow") });
+		TreasureHuntProp(scarecrow, ObjectPool.ObjectType.kPropScarecrow);
 		Register(scarecrow);
 		foreach (var light in kNightLights)
 		{

@@ -383,62 +383,114 @@ public class QuestTests : IDisposable
 		"AdventureGhostHunt", "AdventureStake", "AdventureTreasureHuntStakeStart", "AdventureTreasureHuntStake", "AdventureFindWaterfall", "AdventureFountain", "AdventureEnd"
 	};
 
-	// The save of a game that has come to the given step of the adventure: the steps before it are done and the book is
-	// owned, with the pictures and map pieces found so far; the player reached the level before the one given and earns
-	// that one now.
-	static void AdventureSavedAt(string step, int pictures, int mapPieces, int level)
+	// A game saved in the given pasture when the adventure had come to the given step: the steps before it are done and
+	// the book is owned, with the pictures and map pieces found so far; the player reached the level before the one given
+	// and earns that one now, and has earned what the step's shop items are paid with.
+	void AdventureSavedAt(Environments pasture, string step, int pictures, int mapPieces, int level, Resource pay)
 	{
-		TutorialSystem.GetInstance().savedTutorials += string.Concat(kAdventure.TakeWhile(done => done != step).Select(done => done + "=3,0;")) + "?" + step + ";";
-		GlobalGameObjects.AdventureDisplay.BookOwned = true;
-		GlobalGameObjects.AdventureDisplay.adventurePicturesFound = pictures;
-		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
+		Start(true);
+		if (pasture != Environments.kFarm)
+		{
+			GoTo(pasture);
+		}
 		PlayerStats stats = GlobalGameObjects.PlayerStats;
 		stats.Level = level - 1;
 		stats.Experience += stats.GetExperienceLeftForLevelUp();
 		Assert.Equal(level, stats.Level);
+		GlobalGameObjects.ResourceManager.AddResource(pay, 40, false);
+		TutorialSystem.GetInstance().savedTutorials += string.Concat(kAdventure.TakeWhile(done => done != step).Select(done => done + "=3,0;")) + "?" + step + ";";
+		GlobalGameObjects.AdventureDisplay.BookOwned = true;
+		GlobalGameObjects.AdventureDisplay.adventurePicturesFound = pictures;
+		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
 	}
 
-	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train,
-	// which stops when tapped; Santa rides on it. The singing Santa bought in the shop and placed is tapped, and a sheep
-	// shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
+	// A prop bought in the shop (its tab) and placed on the pasture.
+	static GameObject Place(ItemEnum item, ObjectPool.ObjectType type)
+	{
+		ShopTests.Drag(GlobalGameObjects.ShopItemHolder.GetItem(item).category, item, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		return ObjectPool.GetInstance().GetObjectsInPasture(type)[0];
+	}
+
+	static TutorialSystem Tutorials
+	{
+		get { return TutorialSystem.GetInstance(); }
+	}
+
+	static ChallengeController Controller
+	{
+		get { return GlobalGameObjects.ChallengeController; }
+	}
+
+	static GameObject Book
+	{
+		get { return GlobalGameObjects.AdventureDisplay.GetBook(); }
+	}
+
+	// The farm's part: from a save where the parrot's map piece is found, the book sends the player to the scarecrow. One
+	// is bought in the shop and placed; tapped and painted with the shop's colour, it starts its treasure hunt, carried after
+	// its compass. Its map piece found, the book tells of the winter's train, which waits for level 12.
+	[Fact]
+	public void AdventureOnTheFarmPaintsTheScarecrowAndFindsItsMapPiece()
+	{
+		AdventureSavedAt(Environments.kFarm, "AdventureFindScarecrow", 4, 2, 11, Resource.Wool);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindScarecrow && PopupQueue.GetCurrentPopup() == null);
+		GameObject scarecrow = Place(ItemEnum.ItemScareCrow, ObjectPool.ObjectType.kPropScarecrow);
+		ReadUntil(() => Tutorials.IsTutorialTarget(scarecrow) && PopupQueue.GetCurrentPopup() == null);
+		Tap(scarecrow);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindScarecrow>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventurePaintScarecrow && PopupQueue.GetCurrentPopup() == null);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepColor, ItemEnum.ItemColorTurquois, () => Camera.main.WorldToScreenPoint(scarecrow.GetComponent<Collider>().bounds.center));
+		Assert.True(Tutorials.IsTutorialFinished<AdventurePaintScarecrow>());
+
+		ReadUntil(() => Tutorials.IsTutorialTarget(scarecrow) && PopupQueue.GetCurrentPopup() == null);
+		Tap(scarecrow);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureTreasureHuntScarecrow>() && PopupQueue.GetCurrentPopup() == null);
+		Hunt(typeof(AdventureTreasureHuntScarecrow), scarecrow);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowStart>());
+		Assert.Equal(3, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowSuccess>());
+		Assert.True(Controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train, and
+	// a singing Santa is bought in the shop and placed. The train stops when tapped; Santa rides on it. The Santa is tapped,
+	// and a sheep shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
 	[Fact]
 	public void AdventureInTheWinterFindsTheTrainAndGetsSantasMapPieceForAShornSheep()
 	{
-		Start(true);
-		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		GoTo(Environments.kWinter);
-		AdventureSavedAt("AdventureFindTrain", 5, 3, 13);
-		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
-		ReadUntil(() => tutorials.IsTutorialTarget(book));
-		Tap(book);
-		ReadUntil(() => tutorials.IsTutorialActive<AdventureFindSanta>() && PopupQueue.GetCurrentPopup() == null);
-		GameObject train = tutorials.GetTutorialObject("Winter_Train").gameObject;
-		Assert.True(tutorials.IsTutorialTarget(train));
+		AdventureSavedAt(Environments.kWinter, "AdventureFindTrain", 5, 3, 13, Resource.Wool);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureFindSanta>() && PopupQueue.GetCurrentPopup() == null);
+		GameObject santa = Place(ItemEnum.ItemSingingSanta, ObjectPool.ObjectType.kPropSingingSanta);
+		GameObject train = Tutorials.GetTutorialObject("Winter_Train").gameObject;
+		Assert.True(Tutorials.IsTutorialTarget(train));
 		Tap(train);
 		Assert.Equal(0f, train.GetComponent<Animator>().speed);
 		Assert.False(train.transform.Find("smoke_transform").gameObject.activeSelf);
-		Assert.True(tutorials.IsTutorialFinished<AdventureFindTrain>());
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindTrain>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindSanta && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(1f, train.GetComponent<Animator>().speed);
 		Assert.Equal(6, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 
-		ShopTests.Drag(ShopItem.ShopItemCategory.kWinter, ItemEnum.ItemSingingSanta, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
-		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
-		GameObject santa = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropSingingSanta)[0];
-		ReadUntil(() => tutorials.IsTutorialTarget(santa));
+		ReadUntil(() => Tutorials.IsTutorialTarget(santa));
 		Tap(santa);
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureMapSanta && PopupQueue.GetCurrentPopup() == null);
-		Assert.True(tutorials.IsTutorialFinished<AdventureFindSanta>());
-		// The scissors that the wool tutorial handed out, and wool to pay with.
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureMapSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindSanta>());
+		// The scissors that the wool tutorial handed out.
 		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemScissors).Unlock(false);
-		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 5, false);
 		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, ShopTests.On(Flock().Find(sheep => !sheep.IsBaby())));
-		Assert.True(tutorials.IsTutorialFinished<AdventureShearSheep>());
-		ReadUntil(() => tutorials.IsTutorialFinished<AdventureShearSheepFinish>());
+		Assert.True(Tutorials.IsTutorialFinished<AdventureShearSheep>());
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureShearSheepFinish>());
 		Assert.Equal(4, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
 		Assert.Equal(7, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+		Assert.True(Controller.currentAdventure is ChallengeAdventureLevelUp);
 	}
 
 	// The wild west's part: from a save where Santa's map piece is found, at night, the book sends the player to the
@@ -448,39 +500,32 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void AdventureInTheWildWestPhotographsTheGhostAndFindsTheMapPieceWithItsStake()
 	{
-		Start(true);
-		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		GoTo(Environments.kWildWest);
+		AdventureSavedAt(Environments.kWildWest, "AdventureFindTribe", 7, 4, 18, Resource.Wool);
 		GlobalGameObjects.DayController.timeValue = 0.9f;
-		AdventureSavedAt("AdventureFindTribe", 7, 4, 18);
-		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 20, false);
-		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
-		ReadUntil(() => tutorials.IsTutorialTarget(book));
-		Tap(book);
-		GameObject tribe = tutorials.GetTutorialObject("Adventure_Tribe").gameObject;
-		ReadUntil(() => tutorials.IsTutorialTarget(tribe) && PopupQueue.GetCurrentPopup() == null);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		GameObject tribe = Tutorials.GetTutorialObject("Adventure_Tribe").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(tribe) && PopupQueue.GetCurrentPopup() == null);
 		Tap(tribe);
-		Assert.True(tutorials.IsTutorialFinished<AdventureFindTribe>());
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindGhost && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindTribe>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindGhost && PopupQueue.GetCurrentPopup() == null);
 		TapOnScreen(GlobalGameObjects.ScreenshotDisplay.GetButton(), GlobalGameObjects.UICamera);
-		Assert.True(tutorials.IsTutorialFinished<AdventureGhostHunt>());
+		Assert.True(Tutorials.IsTutorialFinished<AdventureGhostHunt>());
 
-		GameObject ghost = tutorials.GetTutorialObject("Ghost").gameObject;
-		ReadUntil(() => tutorials.IsTutorialTarget(ghost));
+		GameObject ghost = Tutorials.GetTutorialObject("Ghost").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(ghost));
 		Tap(ghost);
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureBuildStake && PopupQueue.GetCurrentPopup() == null);
-		ShopTests.Drag(ShopItem.ShopItemCategory.kWildWest, ItemEnum.ItemStake, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
-		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
-		Assert.True(tutorials.IsTutorialFinished<AdventureStake>());
-		ReadUntil(() => tutorials.IsTutorialTarget(ghost));
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureBuildStake && PopupQueue.GetCurrentPopup() == null);
+		GameObject stake = Place(ItemEnum.ItemStake, ObjectPool.ObjectType.kPropStake);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureStake>());
+		ReadUntil(() => Tutorials.IsTutorialTarget(ghost));
 		Tap(ghost);
-		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntStake>() && PopupQueue.GetCurrentPopup() == null);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureTreasureHuntStake>() && PopupQueue.GetCurrentPopup() == null);
 		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropResurrection));
-		Hunt(typeof(AdventureTreasureHuntStake), ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropStake)[0]);
-		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntStakeStart>());
+		Hunt(typeof(AdventureTreasureHuntStake), stake);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntStakeStart>());
 		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 	}
 
@@ -490,26 +535,20 @@ public class QuestTests : IDisposable
 	[Fact]
 	public void AdventureEndsWithTheFountainOfYouthBuiltAtTheFarmsWaterfall()
 	{
-		Start(true);
-		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		ChallengeController controller = GlobalGameObjects.ChallengeController;
-		AdventureSavedAt("AdventureFindWaterfall", 7, 5, 18);
-		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 20, false);
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		AdventureSavedAt(Environments.kFarm, "AdventureFindWaterfall", 7, 5, 18, Resource.Wood);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		GameObject waterfall = tutorials.GetTutorialObject("Waterfall").gameObject;
-		ReadUntil(() => tutorials.IsTutorialTarget(waterfall));
+		GameObject waterfall = Tutorials.GetTutorialObject("Waterfall").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(waterfall));
 		Tap(waterfall);
-		Assert.True(tutorials.IsTutorialFinished<AdventureFindWaterfall>());
-		ReadUntil(() => controller.currentAdventure is ChallengeAdventureBuildFountain && PopupQueue.GetCurrentPopup() == null);
-		ShopTests.Drag(ShopItem.ShopItemCategory.kBuilding, ItemEnum.ItemFountainOfYouth, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
-		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
-		Assert.True(tutorials.IsTutorialFinished<AdventureFountain>());
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindWaterfall>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureBuildFountain && PopupQueue.GetCurrentPopup() == null);
+		Place(ItemEnum.ItemFountainOfYouth, ObjectPool.ObjectType.kPropFountainOfYouth);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFountain>());
 		Assert.Equal(9, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
-		ReadUntil(() => tutorials.IsTutorialTarget(book));
-		Tap(book);
-		ReadUntil(() => tutorials.IsTutorialFinished<AdventureEnd>());
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureEnd>());
 	}
 
 	// A finger drags from one screen point to another without waiting, and lifts.
