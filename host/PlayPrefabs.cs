@@ -119,7 +119,8 @@ public static partial class Program
 		AssetBundle.Register("prefabs", shop.name, shop);
 
 		// The farm's own part of the pasture: the three houses at its edge where the adventure book is looked for, and
-		// the waterfall where the fountain of youth is built (the farm, as every player has it when the map is whole).
+		// the waterfall where the fountain of youth is built (the farm's: unlike the ship's and the tribe's steps, the
+		// waterfall's ask for no pasture to be bought, and the farm is the one every player has).
 		GameObject farm = Prefab("kFarm");
 		string[] houses = { "Winter_House", "Winter_House2", "Winter_House3" };
 		for (int i = 0; i < houses.Length; i++)
