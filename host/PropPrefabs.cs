@@ -76,7 +76,12 @@ public static partial class Program
 	{
 		foreach (var prop in kPlainProps)
 		{
-			Register(Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler)));
+			GameObject go = Placeable(prop.name, prop.item, typeof(Prop), typeof(DefaultDecayHandler));
+			if (prop.item == ItemEnum.ItemStake)
+			{
+				TreasureHuntProp(go, ObjectPool.ObjectType.kPropStake);
+			}
+			Register(go);
 		}
 		// The scarecrow takes the colour that is dropped on it (its sprite painted through its ColorizableObject, white at
 		// first), which the adventure of its painting waits for.
@@ -85,6 +90,7 @@ public static partial class Program
 		Set(paint, "targetRenderer", new[] { Make("Sprite", scarecrow.GetComponent<DecayHandler>().completeObject.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>() });
 		Set(paint, "_targetColor", SheepColor.kWhite);
 		Set(paint, "solvesChallenges", new[] { Script("ChallengeAdventurePaintScarecrow") });
+		TreasureHuntProp(scarecrow, ObjectPool.ObjectType.kPropScarecrow);
 		Register(scarecrow);
 		foreach (var light in kNightLights)
 		{
@@ -220,7 +226,7 @@ public static partial class Program
 			Make("Inscription", stone.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(CCText)).GetComponent<Renderer>().sharedMaterial = Text("textMaterial");
 			Register(stone);
 		}
-		GameObject beam = Prefab("pref_ResurrectionBeam", typeof(SphereCollider), typeof(LightZone), typeof(LightMeshGenerator), typeof(ResurrectionBeam));
+		GameObject beam = Prefab("pref_ResurrectionBeam", typeof(SphereCollider), typeof(LightZone), typeof(LightMeshGenerator), typeof(ResurrectionBeam), typeof(Animator));
 		beam.GetComponent<SphereCollider>().isTrigger = true;
 		Register(beam);
 

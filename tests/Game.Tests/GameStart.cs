@@ -34,9 +34,30 @@ public static class GameStart
 		UnityEngine.Random.InitState(seed);
 	}
 
-	// Leaves nothing behind: the engine emptied, the data folder deleted and GAME_DATA_DIR unset.
+	// What the game logged as an error or an exception since WatchErrors.
+	static readonly List<string> sErrors = new List<string>();
+
+	// From here on, an error or an exception that the game logs fails the test when it ends (End).
+	public static void WatchErrors()
+	{
+		Application.logMessageReceived += OnLog;
+	}
+
+	static void OnLog(string text, string trace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error)
+		{
+			sErrors.Add(text + "\n" + trace);
+		}
+	}
+
+	// Leaves nothing behind: the engine emptied, the data folder deleted and GAME_DATA_DIR unset; then fails with the
+	// first errors that the game logged while watched.
 	public static void End()
 	{
+		Application.logMessageReceived -= OnLog;
+		string errors = string.Join("\n-----\n", sErrors.Take(3));
+		sErrors.Clear();
 		Engine.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 		Application.ResetDataPaths();
@@ -46,6 +67,7 @@ public static class GameStart
 			Directory.Delete(sDataDir, true);
 		}
 		sDataDir = null;
+		Assert.True(errors.Length == 0, errors);
 	}
 
 	// Builds the scenes with the host's builders, loads the first and plays until the given frames ran on the pasture.

@@ -8,8 +8,6 @@ using Xunit;
 // The living pasture (issue 13): a new game's pasture holds what its flock lives on.
 public class LifeTests : IDisposable
 {
-	readonly List<string> mErrors = new List<string>();
-
 	public LifeTests()
 	{
 		GameStart.Fresh();
@@ -17,16 +15,7 @@ public class LifeTests : IDisposable
 
 	public void Dispose()
 	{
-		Application.logMessageReceived -= OnLog;
 		GameStart.End();
-	}
-
-	void OnLog(string text, string trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			mErrors.Add(text + "\n" + trace);
-		}
 	}
 
 	// The plans of the needs that the pasture serves, each with the states in which it reaches its target.
@@ -58,7 +47,7 @@ public class LifeTests : IDisposable
 	{
 		GameStart.Start(1);
 		Program.Play(30);
-		Application.logMessageReceived += OnLog;
+		GameStart.WatchErrors();
 		QuestTests.ReadTheIntroductionAndShear();
 		List<string> names = GlobalGameObjects.FlockManager.mSheeps.ConvertAll(sheep => sheep.Name);
 		Assert.Equal(3, names.Count);
@@ -103,6 +92,5 @@ public class LifeTests : IDisposable
 			QuestTests.ReadOnByTap();
 		}
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateTutorialTalk);
-		Assert.Empty(mErrors);
 	}
 }

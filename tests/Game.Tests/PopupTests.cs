@@ -10,31 +10,19 @@ using Xunit;
 // notifications and help; the shops sell, upgrade and answer the billing; messages come and go.
 public class PopupTests : IDisposable
 {
-	readonly List<string> mErrors = new List<string>();
-
 	public PopupTests()
 	{
 		GameStart.Fresh();
 		GameStart.Start(1);
 		FinishTutorials();
 		Assert.True(Program.Play(30));
-		Application.logMessageReceived += OnLog;
+		GameStart.WatchErrors();
 	}
 
 	// Every test also fails when the game logged an error or an exception on the way.
 	public void Dispose()
 	{
-		Application.logMessageReceived -= OnLog;
 		GameStart.End();
-		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
-	}
-
-	void OnLog(string text, string trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			mErrors.Add(text + "\n" + trace);
-		}
 	}
 
 	// A player who has been through the introduction: no tutorial talks in between.

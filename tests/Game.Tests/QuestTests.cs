@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +10,6 @@ using Xunit;
 // chain and its treasure hunt, and the rules they rest on.
 public class QuestTests : IDisposable
 {
-	readonly List<string> mErrors = new List<string>();
-
 	public QuestTests()
 	{
 		GameStart.Fresh();
@@ -19,17 +18,7 @@ public class QuestTests : IDisposable
 	// Every test also fails when the game logged an error or an exception once it ran on the pasture.
 	public void Dispose()
 	{
-		Application.logMessageReceived -= OnLog;
 		GameStart.End();
-		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors));
-	}
-
-	void OnLog(string text, string trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			mErrors.Add(text + "\n" + trace);
-		}
 	}
 
 	// A new game through the host's scenes, played until it runs on the pasture; past the introduction if asked (but for
@@ -48,7 +37,7 @@ public class QuestTests : IDisposable
 		// The player takes the day's reward.
 		Program.Play(30);
 		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
-		Application.logMessageReceived += OnLog;
+		GameStart.WatchErrors();
 	}
 
 	// The player answers the open popup with the back button, which accepts a quest and reads on a speech bubble.
@@ -317,13 +306,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(Tutorial.TutorialState.kStateAvailable, tutorials.GetTutorialState<AdventurePiratesHat>());
 		Assert.Contains("?AdventurePiratesHat;", tutorials.savedTutorials);
 
-		// The player buys the pirates' pasture and goes there (as its popup does), taking in the first change's popup.
-		EnvironmentData pirates = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kPirate);
-		pirates.Unlock();
-		pirates.Buy();
-		GlobalGameObjects.EnvironmentsManager.SetEnvironment(Environments.kPirate);
-		Engine.Run(300);
-		AnswerPopup();
+		GoTo(Environments.kPirate);
 		// An arrow on the ship: tapped, the ship is found; the parrot talks (the book's second page) and asks for a hat.
 		GameObject ship = tutorials.GetTutorialObject("Pirate_Ship").gameObject;
 		ReadUntil(() => tutorials.IsTutorialTarget(ship));
@@ -331,8 +314,9 @@ public class QuestTests : IDisposable
 		Assert.False(controller.currentAdventure is ChallengeAdventureFindShip);
 		ReadUntil(() => controller.currentAdventure is ChallengeAdventurePirateHat && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		// The hat items' class is not in the first commit: the count that a hat put on a sheep makes (ShopItem.UpdateChallenges).
-		controller.OnChallengeProgress(typeof(ChallengeAdventurePirateHat), 1, true, ItemEnum.ItemHatPirate, Flock()[0].transform.position);
+		// A pirate's hat from the shop, put on a sheep.
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wool, 15, false);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepHat, ItemEnum.ItemHatPirate, ShopTests.On(Flock().Find(sheep => !sheep.IsBaby())));
 		Assert.True(tutorials.IsTutorialFinished<AdventurePiratesHat>());
 
 		// Tapped again, the ship's parrot gives the first map piece, which flies to the book; then it asks for a parrot.
@@ -357,22 +341,8 @@ public class QuestTests : IDisposable
 		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
 		Tap(parrot);
 		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
-		Assert.True(parrot.GetComponentInChildren<Compass>() != null);
-		Vector2 hidden = (Vector2)typeof(AdventureTreasureHuntParrot).GetField("treasurePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		Vector3 spot = new Vector3(hidden.x, 0f, hidden.y);
-		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
-		// Dragged without a long press and put down, the parrot tells how far off it is, until it stands on the spot.
-		Camera camera = Camera.main;
-		Vector2 aim = camera.WorldToScreenPoint(spot);
-		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>(); i++)
-		{
-			ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrot>() && PopupQueue.GetCurrentPopup() == null);
-			Drag(Uncovered(parrot, camera), aim);
-			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
-			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(parrot.transform.position));
-		}
+		Hunt(typeof(AdventureTreasureHuntParrot), parrot);
 		// Found, the second map piece flies to the book.
-		Assert.True(tutorials.IsTutorialFinished<AdventureTreasureHuntParrot>());
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotStart>());
 		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
 		// The parrot is glad (the fourth page), and the book tells of the scarecrow, which waits for level 10.
@@ -381,6 +351,217 @@ public class QuestTests : IDisposable
 		Tap(book);
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotSuccess>());
 		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// A treasure hunt: the compass of what the player carries points to the hidden spot. Dragged without a long press
+	// and put down, the carried prop tells how far off it is, until it stands on the spot.
+	static void Hunt(Type hunt, GameObject carried)
+	{
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		Assert.True(carried.GetComponentInChildren<Compass>() != null);
+		Vector2 hidden = (Vector2)hunt.GetField("treasurePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Vector3 spot = new Vector3(hidden.x, 0f, hidden.y);
+		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
+		Camera camera = Camera.main;
+		Vector2 aim = camera.WorldToScreenPoint(spot);
+		for (int i = 0; i < 4 && !tutorials.IsTutorialFinished(hunt); i++)
+		{
+			ReadUntil(() => tutorials.GetTutorialState(hunt) == Tutorial.TutorialState.kStateActive && PopupQueue.GetCurrentPopup() == null);
+			Drag(Uncovered(carried, camera), aim);
+			TapOnScreen(GameObject.Find("Button_Accept"), GlobalGameObjects.UICamera);
+			aim += (Vector2)(camera.WorldToScreenPoint(spot) - camera.WorldToScreenPoint(carried.transform.position));
+		}
+		Assert.True(tutorials.IsTutorialFinished(hunt));
+	}
+
+	// The player buys the pasture and goes there (as its popup does), taking in the first change's popup.
+	static void GoTo(Environments pasture)
+	{
+		EnvironmentData data = GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(pasture);
+		data.Unlock();
+		data.Buy();
+		GlobalGameObjects.EnvironmentsManager.SetEnvironment(pasture);
+		Engine.Run(300);
+		AnswerPopup();
+	}
+
+	// The adventure's steps in their order, as a save names them.
+	static readonly string[] kAdventure =
+	{
+		"AdventureChestStart", "AdventureHouseWrong1", "AdventureHouseWrong2", "AdventureHouseCorrect", "AdventureBookPurchaseSuccess",
+		"AdventureBookIntroduction", "AdventureFindPirates", "AdventurePiratesHat", "AdventurePiratesMap", "AdventurePiratesParrot",
+		"AdventureFeedParrot", "AdventureTreasureHuntParrotStart", "AdventureTreasureHuntParrot", "AdventureTreasureHuntParrotFound", "AdventureTreasureHuntParrotSuccess",
+		"AdventureFindScarecrow", "AdventurePaintScarecrow", "AdventureTreasureHuntScarecrowStart", "AdventureTreasureHuntScarecrow", "AdventureTreasureHuntScarecrowFound",
+		"AdventureTreasureHuntScarecrowSuccess", "AdventureFindTrain", "AdventureFindSanta", "AdventureShearSheep", "AdventureShearSheepFinish", "AdventureFindTribe",
+		"AdventureGhostHunt", "AdventureStake", "AdventureTreasureHuntStakeStart", "AdventureTreasureHuntStake", "AdventureFindWaterfall", "AdventureFountain", "AdventureEnd"
+	};
+
+	// A game saved in the given pasture when the adventure had come to the given step: the steps before it are done and
+	// the book is owned, with the pictures and map pieces found so far; the player reached the level before the one given
+	// and earns that one now, and has earned what the step's shop items are paid with.
+	void AdventureSavedAt(Environments pasture, string step, int pictures, int mapPieces, int level, Resource pay)
+	{
+		Start(true);
+		if (pasture != Environments.kFarm)
+		{
+			GoTo(pasture);
+		}
+		PlayerStats stats = GlobalGameObjects.PlayerStats;
+		stats.Level = level - 1;
+		stats.Experience += stats.GetExperienceLeftForLevelUp();
+		Assert.Equal(level, stats.Level);
+		GlobalGameObjects.ResourceManager.AddResource(pay, 40, false);
+		TutorialSystem.GetInstance().savedTutorials += string.Concat(kAdventure.TakeWhile(done => done != step).Select(done => done + "=3,0;")) + "?" + step + ";";
+		GlobalGameObjects.AdventureDisplay.BookOwned = true;
+		GlobalGameObjects.AdventureDisplay.adventurePicturesFound = pictures;
+		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
+	}
+
+	// A prop bought in the shop (its tab) and placed on the pasture.
+	static GameObject Place(ItemEnum item, ObjectPool.ObjectType type)
+	{
+		ShopTests.Drag(GlobalGameObjects.ShopItemHolder.GetItem(item).category, item, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		return ObjectPool.GetInstance().GetObjectsInPasture(type)[0];
+	}
+
+	static TutorialSystem Tutorials
+	{
+		get { return TutorialSystem.GetInstance(); }
+	}
+
+	static ChallengeController Controller
+	{
+		get { return GlobalGameObjects.ChallengeController; }
+	}
+
+	static GameObject Book
+	{
+		get { return GlobalGameObjects.AdventureDisplay.GetBook(); }
+	}
+
+	// The farm's part: from a save where the parrot's map piece is found, the book sends the player to the scarecrow. One
+	// is bought in the shop and placed; tapped and painted with the shop's colour, it starts its treasure hunt, carried after
+	// its compass. Its map piece found, the book tells of the winter's train, which waits for level 12.
+	[Fact]
+	public void AdventureOnTheFarmPaintsTheScarecrowAndFindsItsMapPiece()
+	{
+		AdventureSavedAt(Environments.kFarm, "AdventureFindScarecrow", 4, 2, 11, Resource.Wool);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindScarecrow && PopupQueue.GetCurrentPopup() == null);
+		GameObject scarecrow = Place(ItemEnum.ItemScareCrow, ObjectPool.ObjectType.kPropScarecrow);
+		ReadUntil(() => Tutorials.IsTutorialTarget(scarecrow) && PopupQueue.GetCurrentPopup() == null);
+		Tap(scarecrow);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindScarecrow>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventurePaintScarecrow && PopupQueue.GetCurrentPopup() == null);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepColor, ItemEnum.ItemColorTurquois, () => Camera.main.WorldToScreenPoint(scarecrow.GetComponent<Collider>().bounds.center));
+		Assert.True(Tutorials.IsTutorialFinished<AdventurePaintScarecrow>());
+
+		ReadUntil(() => Tutorials.IsTutorialTarget(scarecrow) && PopupQueue.GetCurrentPopup() == null);
+		Tap(scarecrow);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureTreasureHuntScarecrow>() && PopupQueue.GetCurrentPopup() == null);
+		Hunt(typeof(AdventureTreasureHuntScarecrow), scarecrow);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowStart>());
+		Assert.Equal(3, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowSuccess>());
+		Assert.True(Controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train, and
+	// a singing Santa is bought in the shop and placed. The train stops when tapped; Santa rides on it. The Santa is tapped,
+	// and a sheep shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
+	[Fact]
+	public void AdventureInTheWinterFindsTheTrainAndGetsSantasMapPieceForAShornSheep()
+	{
+		AdventureSavedAt(Environments.kWinter, "AdventureFindTrain", 5, 3, 13, Resource.Wool);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureFindSanta>() && PopupQueue.GetCurrentPopup() == null);
+		GameObject santa = Place(ItemEnum.ItemSingingSanta, ObjectPool.ObjectType.kPropSingingSanta);
+		GameObject train = Tutorials.GetTutorialObject("Winter_Train").gameObject;
+		Assert.True(Tutorials.IsTutorialTarget(train));
+		Tap(train);
+		Assert.Equal(0f, train.GetComponent<Animator>().speed);
+		Assert.False(train.transform.Find("smoke_transform").gameObject.activeSelf);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindTrain>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(1f, train.GetComponent<Animator>().speed);
+		Assert.Equal(6, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+
+		ReadUntil(() => Tutorials.IsTutorialTarget(santa));
+		Tap(santa);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureMapSanta && PopupQueue.GetCurrentPopup() == null);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindSanta>());
+		// The scissors that the wool tutorial handed out.
+		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemScissors).Unlock(false);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemScissors, ShopTests.On(Flock().Find(sheep => !sheep.IsBaby())));
+		Assert.True(Tutorials.IsTutorialFinished<AdventureShearSheep>());
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureShearSheepFinish>());
+		Assert.Equal(4, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		Assert.Equal(7, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		Assert.True(Controller.currentAdventure is ChallengeAdventureLevelUp);
+	}
+
+	// The wild west's part: from a save where Santa's map piece is found, at night, the book sends the player to the
+	// tribe; tapped, it tells of the ghost, and the photo button turns to its ghost mode. A photo with the ghost in sight
+	// finds it; tapped, the ghost asks for a stake, which is bought in the shop and placed. Tapped again, the ghost goes
+	// up in its beam, and the stake, carried after its compass, finds the last map piece: the book tells of the waterfall.
+	[Fact]
+	public void AdventureInTheWildWestPhotographsTheGhostAndFindsTheMapPieceWithItsStake()
+	{
+		AdventureSavedAt(Environments.kWildWest, "AdventureFindTribe", 7, 4, 18, Resource.Wool);
+		GlobalGameObjects.DayController.timeValue = 0.9f;
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		GameObject tribe = Tutorials.GetTutorialObject("Adventure_Tribe").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(tribe) && PopupQueue.GetCurrentPopup() == null);
+		Tap(tribe);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindTribe>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindGhost && PopupQueue.GetCurrentPopup() == null);
+		TapOnScreen(GlobalGameObjects.ScreenshotDisplay.GetButton(), GlobalGameObjects.UICamera);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureGhostHunt>());
+
+		GameObject ghost = Tutorials.GetTutorialObject("Ghost").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(ghost));
+		Tap(ghost);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureBuildStake && PopupQueue.GetCurrentPopup() == null);
+		GameObject stake = Place(ItemEnum.ItemStake, ObjectPool.ObjectType.kPropStake);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureStake>());
+		ReadUntil(() => Tutorials.IsTutorialTarget(ghost));
+		Tap(ghost);
+		ReadUntil(() => Tutorials.IsTutorialActive<AdventureTreasureHuntStake>() && PopupQueue.GetCurrentPopup() == null);
+		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropResurrection));
+		Hunt(typeof(AdventureTreasureHuntStake), stake);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntStakeStart>());
+		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+	}
+
+	// The farm's end: from a save where the last map piece is found, the book tells of the waterfall at the farm's edge.
+	// Tapped, the waterfall hides the fountain of youth, which is bought in the shop and placed there; the book closes the
+	// adventure.
+	[Fact]
+	public void AdventureEndsWithTheFountainOfYouthBuiltAtTheFarmsWaterfall()
+	{
+		AdventureSavedAt(Environments.kFarm, "AdventureFindWaterfall", 7, 5, 18, Resource.Wood);
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindWaterfall && PopupQueue.GetCurrentPopup() == null);
+		Assert.Equal(8, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		GameObject waterfall = Tutorials.GetTutorialObject("Waterfall").gameObject;
+		ReadUntil(() => Tutorials.IsTutorialTarget(waterfall));
+		Tap(waterfall);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFindWaterfall>());
+		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureBuildFountain && PopupQueue.GetCurrentPopup() == null);
+		Place(ItemEnum.ItemFountainOfYouth, ObjectPool.ObjectType.kPropFountainOfYouth);
+		Assert.True(Tutorials.IsTutorialFinished<AdventureFountain>());
+		Assert.Equal(9, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		Tap(Book);
+		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureEnd>());
 	}
 
 	// A finger drags from one screen point to another without waiting, and lifts.
@@ -400,7 +581,7 @@ public class QuestTests : IDisposable
 	// A point of the object on screen where no sheep of the flock stands in front of it, where a finger takes it.
 	static Vector2 Uncovered(GameObject target, Camera camera)
 	{
-		Bounds bounds = target.GetComponent<Collider>().bounds;
+		Bounds bounds = target.GetComponentInChildren<Collider>().bounds;
 		Vector3[] points = { bounds.center, bounds.center + Vector3.left * bounds.extents.x * 0.8f, bounds.center + Vector3.right * bounds.extents.x * 0.8f, bounds.center + Vector3.up * bounds.extents.y * 0.8f };
 		return camera.WorldToScreenPoint(Array.Find(points, point => !Array.Exists(Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(point))),
 			hit => hit.collider.GetComponentInParent<FlockSheep>() != null)));

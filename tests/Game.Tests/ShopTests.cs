@@ -11,8 +11,6 @@ using Xunit;
 // storage's popup, the gift tile and the gift icon.
 public class ShopTests : IDisposable
 {
-	readonly List<string> mErrors = new List<string>();
-
 	// A player who has been through the introduction, once the message of what entering the pasture unlocked has gone.
 	public ShopTests()
 	{
@@ -21,34 +19,24 @@ public class ShopTests : IDisposable
 		TutorialSystem.GetInstance().savedTutorials = string.Concat(typeof(Tutorial).Assembly.GetTypes()
 			.Where(t => t.IsSubclassOf(typeof(Tutorial)) && !t.IsAbstract).Select(t => t.Name + "=" + (int)Tutorial.TutorialState.kStateDone + ",0;"));
 		Assert.True(Program.Play(30));
-		Application.logMessageReceived += OnLog;
+		GameStart.WatchErrors();
 		Engine.Run(100);
 	}
 
 	// Every test also fails when the game logged an error or an exception on the way.
 	public void Dispose()
 	{
-		Application.logMessageReceived -= OnLog;
 		GameStart.End();
-		Assert.True(mErrors.Count == 0, string.Join("\n-----\n", mErrors.Take(3)));
-	}
-
-	void OnLog(string text, string trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			mErrors.Add(text + "\n" + trace);
-		}
 	}
 
 	#region The player
 
-	static Camera UI
+	internal static Camera UI
 	{
 		get { return GlobalGameObjects.UICamera; }
 	}
 
-	static void Tap(Vector2 at, int frames = 30)
+	internal static void Tap(Vector2 at, int frames = 30)
 	{
 		Input.BeginTouch(0, at);
 		Engine.Run(2);

@@ -15,18 +15,7 @@ public class StartTests : IDisposable
 
 	public void Dispose()
 	{
-		Application.logMessageReceived -= OnLog;
 		GameStart.End();
-	}
-
-	readonly List<string> mErrors = new List<string>();
-
-	void OnLog(string text, string trace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			mErrors.Add(text + "\n" + trace);
-		}
 	}
 
 	static List<FlockSheep> Flock()
@@ -115,7 +104,7 @@ public class StartTests : IDisposable
 	[Fact]
 	public void SavedGameAtTheWintersLevelOffersTheWinterAFailedPurchaseOfItsGemsIsShownAndTheMenuLeadsToTheWorlds()
 	{
-		Application.logMessageReceived += OnLog;
+		GameStart.WatchErrors();
 		// The player reaches level 4 (the winter's) and leaves the game before the level-up is shown.
 		GameStart.Start(30);
 		PlayerStats stats = GlobalGameObjects.PlayerStats;
@@ -163,6 +152,5 @@ public class StartTests : IDisposable
 		Program.RegisterScenes();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 		TapUntil<PopupEnvironmentSelection>("EnvironmentsButton");
-		Assert.Empty(mErrors);
 	}
 }
