@@ -171,6 +171,8 @@ public static partial class Program
 		item.category = (ShopItem.ShopItemCategory)Enum.Parse(typeof(ShopItem.ShopItemCategory), "k" + path.Split('/')[0]);
 		item.itemType = itemType;
 		item.itemPrice = new List<ShopItem.CurrencyPrices> { price ?? PriceOf(item.category) };
+		// An item of no tab (the None category) is never shown in the shop, so it is never the shop's offer.
+		item.allowDiscount = item.category != ShopItem.ShopItemCategory.kNone;
 		AssetBundle.Register("shopitems", item.name, item.gameObject);
 		return item;
 	}

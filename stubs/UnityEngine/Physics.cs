@@ -234,7 +234,8 @@ namespace UnityEngine
 				float da = d[axis];
 				if (Mathf.Abs(da) < 1e-8f)
 				{
-					if (oa < min[axis] || oa > max[axis])
+					// Running along the axis, the ray misses a box that has no size on it (scaled to nothing).
+					if (oa < min[axis] || oa > max[axis] || min[axis] == max[axis])
 						return false;
 					continue;
 				}

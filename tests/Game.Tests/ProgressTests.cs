@@ -412,8 +412,8 @@ public class ProgressTests : IDisposable
 	}
 
 	// Levels 1, 2 and 3 need 20 + 27 + 36 points: 101 points, the last in a bubble sent a little later, lift the player
-	// to level 4 in one go, but only once that bubble arrived; levels 2 to 4 unlock the injection, the goblet, the barrow and
-	// the scarecrow, shown with the level-up.
+	// to level 4 in one go, but only once that bubble arrived; levels 2 to 4 unlock the injection, the goblet, the barrow, the
+	// scarecrow and the yellow colour, shown with the level-up.
 	[Fact]
 	public void ExperienceBubblesFlyToTheDisplayAndLevelUpOnceAllArrivedUnlockingTheLevelsItems()
 	{
@@ -451,7 +451,7 @@ public class ProgressTests : IDisposable
 		Assert.Equal("4", GlobalGameObjects.ExperienceDisplay.bubbleAnimation.GetComponentInChildren<CCText>().Text);
 		LevelUpMessage message = UnityEngine.Object.FindObjectOfType<LevelUpMessage>();
 		Assert.NotNull(message);
-		Assert.Equal(4, message.mIcons.Count);
+		Assert.Equal(5, message.mIcons.Count);
 	}
 
 	// 20 minutes into the game (a frame here is 10 s of game time) an unlocked item is offered at half its price, rounded
