@@ -283,6 +283,11 @@ public abstract class Tutorial
 		if (element != null)
 		{
 			element.Hide();
+			// Hidden, the element no longer waits for a tap: the tutorial can be solved.
+			if (mState == TutorialState.kStateHighlight)
+			{
+				mState = TutorialState.kStateActive;
+			}
 		}
 	}
 

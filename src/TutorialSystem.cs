@@ -195,6 +195,12 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 		{
 			return false;
 		}
+		// While the player places an object, its preview stands among the pasture's objects: no
+		// tutorial starts and takes it as its target.
+		if (PlaceablePropInputHandler.currentlyPlaced != null)
+		{
+			return false;
+		}
 		return GlobalGameObjects.StateHandler == null || GlobalGameObjects.StateHandler.GetState() == StateHandler.State.Game;
 	}
 

@@ -33,6 +33,8 @@ public class QuestTests : IDisposable
 				"TutorialLongpressItem", "TutorialLove", "TutorialHeart", "TutorialPuddlesSmall", "TutorialPuddlesLarge", "TutorialPoison", "TutorialHeat",
 				"AdventureChestStart", "TutorialReadBalloon", "TutorialSpeechbubble" };
 			TutorialSystem.GetInstance().savedTutorials = string.Join(";", Array.ConvertAll(Array.FindAll(done, name => name != comes), name => name + "=3,0"));
+			// The wool and shop tutorials brought the shop in.
+			GlobalGameObjects.ShopHud.EnableShop();
 		}
 		// The player takes the day's reward.
 		Program.Play(30);
@@ -68,9 +70,19 @@ public class QuestTests : IDisposable
 		Assert.True(condition());
 	}
 
+	// A finger taps the object where no sheep stands in front of it; a part of the HUD, once no popup hides it.
 	static void Tap(GameObject target)
 	{
-		target.GetComponent<ActivateOnTap>().InvokeActivation(Vector3.zero, ActivateOnTap.ActivatedByInputMethod.kGamePad);
+		Engine.Run(15);
+		if (target.layer == LayerID.UI)
+		{
+			ReadUntil(() => PopupQueue.GetCurrentPopup() == null);
+			Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
+		}
+		else
+		{
+			Touch(Uncovered(target, Camera.main));
+		}
 	}
 
 	static List<FlockSheep> Flock()
@@ -254,7 +266,6 @@ public class QuestTests : IDisposable
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.savedTutorials = "AdventureChestStart=0,0";
 		GlobalGameObjects.PlayerStats.Level = 5;
-		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 5, false);
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		// The three houses at the pasture's edge.
 		Dictionary<string, GameObject> houses = new Dictionary<string, GameObject>();
@@ -280,13 +291,22 @@ public class QuestTests : IDisposable
 			AnswerPopup();
 			AnswerPopup();
 		}
-		// The book costs five wood; two more bubbles, and the quest pays two coffees.
+		// The book costs five wood, which the player does not have: refused, an arrow on the house offers it again. With
+		// the wood earned, its tap opens the offer and the book is bought; two more bubbles, and the quest pays two coffees.
 		ShopItem coffee = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemCoffee);
 		int charges = coffee.charges;
 		Assert.True(PopupQueue.GetCurrentPopup() is PopupYesNoPriceText);
 		TapOnScreen(GameObject.Find("ButtonYes"), GlobalGameObjects.UICamera);
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupMissingResources);
+		AnswerPopup();
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureBookPurchaseFailed>() && tutorials.IsTutorialTarget(houses["Winter_House"]));
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 5, false);
+		Tap(houses["Winter_House"]);
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupYesNoPriceText);
+		TapOnScreen(GameObject.Find("ButtonYes"), GlobalGameObjects.UICamera);
 		Engine.Run(15);
 		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
+		Assert.True(tutorials.IsTutorialFinished<AdventureBookPurchaseFailed>());
 		AnswerPopup();
 		AnswerPopup();
 		Assert.True(tutorials.IsTutorialFinished<AdventureBookPurchaseSuccess>());
@@ -295,8 +315,8 @@ public class QuestTests : IDisposable
 
 		// The book comes to the HUD; tapped, it tells of itself and opens its first page, then sends the player to
 		// find the pirates' ship.
-		ReadUntil(() => tutorials.IsTutorialActive<AdventureBookIntroduction>());
 		GameObject book = GlobalGameObjects.AdventureDisplay.GetBook();
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureBookIntroduction>() && PopupQueue.GetCurrentPopup() == null);
 		Assert.True(tutorials.IsTutorialTarget(book));
 		Tap(book);
 		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindShip);
@@ -329,13 +349,17 @@ public class QuestTests : IDisposable
 		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFindParrot && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(3, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 
-		// A parrot placed on the pasture (as the shop's parrot places it) is found with a tap, then fed a blackberry.
-		GameObject parrot = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropParrot, 0, false, true, new Vector3(0f, 0f, 3f));
-		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
+		// At level 9 the shop sells parrots and blackberries: a parrot bought and placed is found with a tap, then fed a
+		// blackberry from the shop.
+		EarnLevel(9);
+		ShopTests.AnswerPopups();
+		GameObject parrot = Place(ItemEnum.ItemParrot, ObjectPool.ObjectType.kPropParrot);
+		ReadUntil(() => tutorials.IsTutorialTarget(parrot) && PopupQueue.GetCurrentPopup() == null);
 		Tap(parrot);
 		ReadUntil(() => controller.currentAdventure is ChallengeAdventureFeedParrot && PopupQueue.GetCurrentPopup() == null);
-		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBlackberry).ActivateItem(parrot.GetComponent<ModularInputHandler>(), true);
+		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepItem, ItemEnum.ItemBlackberry, () => Camera.main.WorldToScreenPoint(parrot.GetComponent<Collider>().bounds.center));
 		Assert.True(tutorials.IsTutorialFinished<AdventureFeedParrot>());
+		CloseShop();
 
 		// Tapped, the parrot tells of the treasure hunt; its compass points to where the treasure lies.
 		ReadUntil(() => tutorials.IsTutorialTarget(parrot));
@@ -346,11 +370,16 @@ public class QuestTests : IDisposable
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotStart>());
 		Assert.Equal(2, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
 		// The parrot is glad (the fourth page), and the book tells of the scarecrow, which waits for level 10.
-		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrotSuccess>());
+		ReadUntil(() => tutorials.IsTutorialActive<AdventureTreasureHuntParrotSuccess>() && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(4, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 		Tap(book);
 		ReadUntil(() => tutorials.IsTutorialFinished<AdventureTreasureHuntParrotSuccess>());
 		Assert.True(controller.currentAdventure is ChallengeAdventureLevelUp);
+
+		// With no arrow on it, the book on the HUD opens with a tap.
+		ReadUntil(() => PopupQueue.GetCurrentPopup() == null && !tutorials.IsTutorialTarget(book));
+		Tap(book);
+		Assert.True(PopupQueue.GetCurrentPopup() is PopupAdventure);
 	}
 
 	// A treasure hunt: the compass of what the player carries points to the hidden spot. Dragged without a long press
@@ -406,23 +435,43 @@ public class QuestTests : IDisposable
 		{
 			GoTo(pasture);
 		}
-		PlayerStats stats = GlobalGameObjects.PlayerStats;
-		stats.Level = level - 1;
-		stats.Experience += stats.GetExperienceLeftForLevelUp();
-		Assert.Equal(level, stats.Level);
+		EarnLevel(level);
 		GlobalGameObjects.ResourceManager.AddResource(pay, 40, false);
 		TutorialSystem.GetInstance().savedTutorials += string.Concat(kAdventure.TakeWhile(done => done != step).Select(done => done + "=3,0;")) + "?" + step + ";";
-		GlobalGameObjects.AdventureDisplay.BookOwned = true;
+		GlobalGameObjects.AdventureDisplay.ShowBook();
 		GlobalGameObjects.AdventureDisplay.adventurePicturesFound = pictures;
 		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
 	}
 
-	// A prop bought in the shop (its tab) and placed on the pasture.
+	// The player has reached the level before the one given and earns that one now; the game tells of it.
+	static void EarnLevel(int level)
+	{
+		PlayerStats stats = GlobalGameObjects.PlayerStats;
+		stats.Level = level - 1;
+		stats.Experience += stats.GetExperienceLeftForLevelUp();
+		Assert.Equal(level, stats.Level);
+		Engine.Run(30);
+	}
+
+	// A prop bought in the shop (its tab) and placed on the pasture, the player looking at the spot a while before Accept;
+	// then the shop is closed.
 	static GameObject Place(ItemEnum item, ObjectPool.ObjectType type)
 	{
-		ShopTests.Drag(GlobalGameObjects.ShopItemHolder.GetItem(item).category, item, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f));
+		ShopTests.Drag(GlobalGameObjects.ShopItemHolder.GetItem(item).category, item, () => new Vector2(Screen.width * 0.6f, Screen.height * 0.3f), after: 200);
 		ShopTests.Tap(ShopTests.UI.WorldToScreenPoint(GameObject.Find("Button_Accept").transform.position));
+		CloseShop();
 		return ObjectPool.GetInstance().GetObjectsInPasture(type)[0];
+	}
+
+	// The player closes the shop, which covers the book, with a tap on its chest.
+	static void CloseShop()
+	{
+		ReadUntil(() => PopupQueue.GetCurrentPopup() == null && !GlobalGameObjects.ShopHud.IsShopMovedOutOfScreen());
+		if (GlobalGameObjects.ShopHud.IsShopOnScreen())
+		{
+			Tap(GlobalGameObjects.ShopHud.GetChest());
+		}
+		Assert.False(GlobalGameObjects.ShopHud.IsShopOnScreen());
 	}
 
 	static TutorialSystem Tutorials
@@ -447,7 +496,7 @@ public class QuestTests : IDisposable
 	public void AdventureOnTheFarmPaintsTheScarecrowAndFindsItsMapPiece()
 	{
 		AdventureSavedAt(Environments.kFarm, "AdventureFindScarecrow", 4, 2, 11, Resource.Wool);
-		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book) && PopupQueue.GetCurrentPopup() == null);
 		Tap(Book);
 		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureFindScarecrow && PopupQueue.GetCurrentPopup() == null);
 		GameObject scarecrow = Place(ItemEnum.ItemScareCrow, ObjectPool.ObjectType.kPropScarecrow);
@@ -457,6 +506,7 @@ public class QuestTests : IDisposable
 		ReadUntil(() => Controller.currentAdventure is ChallengeAdventurePaintScarecrow && PopupQueue.GetCurrentPopup() == null);
 		ShopTests.Drag(ShopItem.ShopItemCategory.kSheepColor, ItemEnum.ItemColorTurquois, () => Camera.main.WorldToScreenPoint(scarecrow.GetComponent<Collider>().bounds.center));
 		Assert.True(Tutorials.IsTutorialFinished<AdventurePaintScarecrow>());
+		CloseShop();
 
 		ReadUntil(() => Tutorials.IsTutorialTarget(scarecrow) && PopupQueue.GetCurrentPopup() == null);
 		Tap(scarecrow);
@@ -464,24 +514,23 @@ public class QuestTests : IDisposable
 		Hunt(typeof(AdventureTreasureHuntScarecrow), scarecrow);
 		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowStart>());
 		Assert.Equal(3, GlobalGameObjects.AdventureDisplay.mapPiecesFound);
-		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book) && PopupQueue.GetCurrentPopup() == null);
 		Assert.Equal(5, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 		Tap(Book);
 		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureTreasureHuntScarecrowSuccess>());
 		Assert.True(Controller.currentAdventure is ChallengeAdventureLevelUp);
 	}
 
-	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train, and
-	// a singing Santa is bought in the shop and placed. The train stops when tapped; Santa rides on it. The Santa is tapped,
-	// and a sheep shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
+	// The winter's part: from a save where the scarecrow's map piece is found, the book sends the player to the train, which
+	// stops when tapped. Then Santa is asked for: a singing Santa is bought in the shop and placed, and tapped, and a sheep
+	// shorn with the shop's scissors entertains him: his map piece flies to the book, which tells of the tribe.
 	[Fact]
 	public void AdventureInTheWinterFindsTheTrainAndGetsSantasMapPieceForAShornSheep()
 	{
 		AdventureSavedAt(Environments.kWinter, "AdventureFindTrain", 5, 3, 13, Resource.Wool);
-		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book) && PopupQueue.GetCurrentPopup() == null);
 		Tap(Book);
 		ReadUntil(() => Tutorials.IsTutorialActive<AdventureFindSanta>() && PopupQueue.GetCurrentPopup() == null);
-		GameObject santa = Place(ItemEnum.ItemSingingSanta, ObjectPool.ObjectType.kPropSingingSanta);
 		GameObject train = Tutorials.GetTutorialObject("Winter_Train").gameObject;
 		Assert.True(Tutorials.IsTutorialTarget(train));
 		Tap(train);
@@ -492,6 +541,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(1f, train.GetComponent<Animator>().speed);
 		Assert.Equal(6, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
 
+		GameObject santa = Place(ItemEnum.ItemSingingSanta, ObjectPool.ObjectType.kPropSingingSanta);
 		ReadUntil(() => Tutorials.IsTutorialTarget(santa));
 		Tap(santa);
 		ReadUntil(() => Controller.currentAdventure is ChallengeAdventureMapSanta && PopupQueue.GetCurrentPopup() == null);
@@ -515,7 +565,7 @@ public class QuestTests : IDisposable
 	{
 		AdventureSavedAt(Environments.kWildWest, "AdventureFindTribe", 7, 4, 18, Resource.Wool);
 		GlobalGameObjects.DayController.timeValue = 0.9f;
-		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book) && PopupQueue.GetCurrentPopup() == null);
 		Tap(Book);
 		GameObject tribe = Tutorials.GetTutorialObject("Adventure_Tribe").gameObject;
 		ReadUntil(() => Tutorials.IsTutorialTarget(tribe) && PopupQueue.GetCurrentPopup() == null);
@@ -559,7 +609,7 @@ public class QuestTests : IDisposable
 		Place(ItemEnum.ItemFountainOfYouth, ObjectPool.ObjectType.kPropFountainOfYouth);
 		Assert.True(Tutorials.IsTutorialFinished<AdventureFountain>());
 		Assert.Equal(9, GlobalGameObjects.AdventureDisplay.adventurePicturesFound);
-		ReadUntil(() => Tutorials.IsTutorialTarget(Book));
+		ReadUntil(() => Tutorials.IsTutorialTarget(Book) && PopupQueue.GetCurrentPopup() == null);
 		Tap(Book);
 		ReadUntil(() => Tutorials.IsTutorialFinished<AdventureEnd>());
 	}
@@ -578,13 +628,28 @@ public class QuestTests : IDisposable
 		Engine.Run(5);
 	}
 
-	// A point of the object on screen where no sheep of the flock stands in front of it, where a finger takes it.
+	// A point of the object on screen where no sheep of the flock stands in front of it or behind, where a finger takes it;
+	// where sheep cover it all, the player waits for them to walk on.
 	static Vector2 Uncovered(GameObject target, Camera camera)
 	{
-		Bounds bounds = target.GetComponentInChildren<Collider>().bounds;
-		Vector3[] points = { bounds.center, bounds.center + Vector3.left * bounds.extents.x * 0.8f, bounds.center + Vector3.right * bounds.extents.x * 0.8f, bounds.center + Vector3.up * bounds.extents.y * 0.8f };
-		return camera.WorldToScreenPoint(Array.Find(points, point => !Array.Exists(Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(point))),
-			hit => hit.collider.GetComponentInParent<FlockSheep>() != null)));
+		for (int wait = 0; ; wait++)
+		{
+			Bounds bounds = target.GetComponentInChildren<Collider>().bounds;
+			// The middle first, then a grid over the object.
+			Vector3[] points = new Vector3[26];
+			points[0] = bounds.center;
+			for (int i = 1; i < points.Length; i++)
+			{
+				points[i] = bounds.center + new Vector3(bounds.extents.x * ((i - 1) % 5 - 2) * 0.4f, bounds.extents.y * ((i - 1) / 5 - 2) * 0.4f, 0f);
+			}
+			int free = Array.FindIndex(points, point => !Array.Exists(Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(point))),
+				hit => hit.collider.GetComponentInParent<FlockSheep>() != null));
+			if (free >= 0 || wait == 30)
+			{
+				return camera.WorldToScreenPoint(points[Math.Max(free, 0)]);
+			}
+			Engine.Run(10);
+		}
 	}
 
 	static void TapOnScreen(GameObject target, Camera camera)
@@ -595,7 +660,12 @@ public class QuestTests : IDisposable
 	static void TapOnScreen(Vector3 target, Camera camera)
 	{
 		Engine.Run(15);
-		Input.BeginTouch(0, camera.WorldToScreenPoint(target));
+		Touch(camera.WorldToScreenPoint(target));
+	}
+
+	static void Touch(Vector2 point)
+	{
+		Input.BeginTouch(0, point);
 		Engine.Step();
 		Input.EndTouch(0);
 		Engine.Run(15);

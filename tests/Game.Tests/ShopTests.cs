@@ -53,7 +53,7 @@ public class ShopTests : IDisposable
 	}
 
 	// Plays on a while the game speaks up (level-ups, new worlds), answering each popup with the back key.
-	static void AnswerPopups()
+	internal static void AnswerPopups()
 	{
 		for (int i = 0; i < 20; i++)
 		{
