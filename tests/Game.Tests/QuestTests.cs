@@ -77,11 +77,11 @@ public class QuestTests : IDisposable
 		if (target.layer == LayerID.UI)
 		{
 			ReadUntil(() => PopupQueue.GetCurrentPopup() == null);
-			Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
+			ShopTests.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center), 15);
 		}
 		else
 		{
-			Touch(Uncovered(target, Camera.main));
+			ShopTests.Tap(Uncovered(target, Camera.main), 15);
 		}
 	}
 
@@ -443,14 +443,13 @@ public class QuestTests : IDisposable
 		GlobalGameObjects.AdventureDisplay.mapPiecesFound = mapPieces;
 	}
 
-	// The player has reached the level before the one given and earns that one now; the game tells of it.
+	// The player has reached the level before the one given and earns that one now.
 	static void EarnLevel(int level)
 	{
 		PlayerStats stats = GlobalGameObjects.PlayerStats;
 		stats.Level = level - 1;
 		stats.Experience += stats.GetExperienceLeftForLevelUp();
 		Assert.Equal(level, stats.Level);
-		Engine.Run(30);
 	}
 
 	// A prop bought in the shop (its tab) and placed on the pasture, the player looking at the spot a while before Accept;
@@ -660,15 +659,7 @@ public class QuestTests : IDisposable
 	static void TapOnScreen(Vector3 target, Camera camera)
 	{
 		Engine.Run(15);
-		Touch(camera.WorldToScreenPoint(target));
-	}
-
-	static void Touch(Vector2 point)
-	{
-		Input.BeginTouch(0, point);
-		Engine.Step();
-		Input.EndTouch(0);
-		Engine.Run(15);
+		ShopTests.Tap(camera.WorldToScreenPoint(target), 15);
 	}
 
 	[Fact]
