@@ -336,7 +336,11 @@ public class AchievementManager : MonoBehaviour, ISavegameSerializeable
     public void OnFailedToSubmitAchievement(string identifier)
     {
         // Look-up may return null for an unknown identifier.
-        AddAchievementToResendList(GetAchievementByIdentifier(identifier));
+        Achievement achievement = GetAchievementByIdentifier(identifier);
+        if (achievement != null)
+        {
+            AddAchievementToResendList(achievement);
+        }
     }
 
 
