@@ -92,8 +92,8 @@ public class ActivateByDaytime : MonoBehaviour
             else
             {
                 // min above max means the window wraps past midnight; e.g. min 0.9, max 0.1 draws
-                // in 0.1 to 1.9, and a result of 1.3 becomes 0.3.
-                mNextPointInTime = Random.Range(max, min + 1f);
+                // in 0.9 to 1.1, and a result of 1.05 becomes 0.05.
+                mNextPointInTime = Random.Range(min, max + 1f);
                 if (mNextPointInTime >= 1f) mNextPointInTime -= 1f;
             }
         }
@@ -170,7 +170,7 @@ public class ActivateByDaytime : MonoBehaviour
         {
             float nodeNextPointInTime = node.Value.GetNextPointInTime();
 
-            if (nodeNextPointInTime >= nextPointInTime)
+            if ((nodeNextPointInTime >= nextPointInTime) || (nextPointInTime >= mLastTrigger && nodeNextPointInTime < mLastTrigger))
             {
                 // Points already passed today sort after points still ahead, keeping the list in
                 // order of the wrapped day.
