@@ -22,7 +22,7 @@ public class ActivateParticlesByValue : MonoBehaviour, IPoolable
 
         public bool IsPlaying()
         {
-            return particleSystem.GetEmissionRate() > 0 && particleSystem.particleCount > 0;
+            return particleSystem.particleCount > 0;
         }
 
         public void Play()
