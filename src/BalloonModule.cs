@@ -390,6 +390,10 @@ public abstract class BalloonModule : FlyingObjectModule, IActivatableOnTap, IPo
         mUpdatePosition = true;
         mInputHandler.BlockInput(false);
 
+        ActivateOnTap activateOnTap = GetComponent<ActivateOnTap>();
+        if (activateOnTap != null)
+            activateOnTap.RegisterActivatable(this);
+
         mTutorialCountdown = mTutorialCountdownDefault;
     }
 
