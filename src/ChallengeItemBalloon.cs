@@ -181,6 +181,10 @@ public class ChallengeItemBalloon : ChallengeBalloon
 
 	public void RemoveItems()
 	{
+		if (mCarrier == null)
+		{
+			return;
+		}
         SpriteRenderer[] renderers = mCarrier.GetComponentsInChildren<SpriteRenderer>();
         for (int index = 0; index < renderers.Length; index++)
         {
