@@ -232,6 +232,7 @@ public abstract class CollectableInputHandler : IInputModule, IActivatableOnTap,
 		// Restores the timer saved in OnCreated, so a pooled item counts down its full time again.
 		autoCollectTimer = mDefaultCollectTimer;
 		mWasTapped = false;
+		mAttracted = false;
 	}
 
 	public virtual void OnDeactivated()
