@@ -196,8 +196,8 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
     public void SetShadow(GameObject shadowSource, Color color, float intensity)
     {
         mShadowColor =  Constant.Color.white;
-        // On a second call in the same frame the loop stops at this source, so later sources are
-        // not folded into mShadowColor.
+        // On a second call in the same frame the loop still folds every other source into
+        // mShadowColor.
         bool alwaysUpdate = mLastShadow == Time.frameCount;
         bool found = false;
         for (int i = 0; i < mShadowSources.Count; i++)
@@ -217,7 +217,7 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
                 }
                 if (alwaysUpdate)
                 {
-                    break;
+                    continue;
                 }
             }
             else
@@ -266,7 +266,7 @@ public class ColorizableObject : MonoBehaviour, IPoolable {
                 }
                 if (alwaysUpdate)
                 {
-                    break;
+                    continue;
                 }
             }
             else
