@@ -33,9 +33,9 @@ public class ColorizableParticleSystem : ColorizableObject {
 	
 
 	void LateUpdate () { 
-		// Rewrites colors only when the tint changed or the live count differs from last frame, so
-		// newly emitted particles also get the tint.
-		if( mLastTargetColor != mTargetColor || mLastAmount != mParticleSystem.particleCount){
+		// Rewrites colors when the tint changed, the live count differs from last frame, or any
+		// particles are alive, so newly emitted particles also get the tint.
+		if( mLastTargetColor != mTargetColor || mLastAmount != mParticleSystem.particleCount || mParticleSystem.particleCount > 0){
 			// The buffer is sized to maxParticles so GetParticles can return every live particle;
 			// it grows but is never shrunk.
 			if (mParticles == null || mParticles.Length < mParticleSystem.maxParticles){
