@@ -38,6 +38,11 @@ public class CursorInputHandler : InputHandler, IBackButtonReceiver, INullableUn
 
 	protected override void OnDestroy()
 	{
+		if (mGamePad != null)
+		{
+			mGamePad.becomeActiveCallback -= OnGamePadBecameActive;
+			mGamePad.becomeInactiveCallback -= OnGamePadBecameInactive;
+		}
 		// Skipped during quit or scene loading, when the global handlers may already be gone.
 		if (!Config.applicationHasQuit && !SceneManager.isLoadingScene)
 		{
@@ -286,6 +291,7 @@ public class CursorInputHandler : InputHandler, IBackButtonReceiver, INullableUn
 			var cursorArrows = mCursorDisplay.GetComponentsInChildren<SpriteRenderer>();
 			Color clr = Constant.Color.white;
 			clr.a = mIsVisible ? 1f : 0f;
+			mCurrentCursorAlpha = clr.a;
 			foreach (SpriteRenderer cursorArrow in cursorArrows)
 			{
 				cursorArrow.color = clr;
