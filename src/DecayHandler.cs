@@ -131,6 +131,7 @@ public abstract class DecayHandler : MonoBehaviour, IActivatableOnTap, IPoolable
 
         // Removal countdown in seconds; with the default of 600 minutes, 36000 seconds.
         float timer = minutesToBeRemoved * 60;
+        float elapsed = 0;
 
         // Zero or negative removal time means the object stays broken forever and can be rebuilt
         // at once.
@@ -142,7 +143,7 @@ public abstract class DecayHandler : MonoBehaviour, IActivatableOnTap, IPoolable
         while (timer > 0) {
             // The rebuild popup is held back for the first second of the countdown so the tap that
             // broke the object does not immediately open it.
-            mPopupAllowed = timer < minutesToBeRemoved * 60 - 1;
+            mPopupAllowed = elapsed > 1;
 
             if ((this.mIsRebuilding)) {
                 yield break;
@@ -158,6 +159,7 @@ public abstract class DecayHandler : MonoBehaviour, IActivatableOnTap, IPoolable
                 timer -= Time.deltaTime;
             }
 
+            elapsed += Time.deltaTime;
             yield return null;
         }
 
@@ -477,6 +479,7 @@ public abstract class DecayHandler : MonoBehaviour, IActivatableOnTap, IPoolable
         else
         {
             OnRebuild();
+            mIsRebuilding = true;
         }
     }
 
