@@ -29,15 +29,15 @@ public class EnergySheepValue : SheepValue {
 		healthChange = 0;
 		woolChange = 0;
 		
-		if(_value < -60)
+		if(newValue < -60)
 		{
 			newState = State.Lethal;
 			
 			// f runs from 0 at -60 to 1 at -100. For example, -80 gives a mood change of -1.5.
-			float f = (_value - -60) / -40f;
+			float f = (Mathf.Max(newValue, -100f) - -60) / -40f;
 			moodChange = MAX_MOOD_CHANGE * f;
 		}
-		else if(_value < -50) {
+		else if(newValue < -50) {
 			newState = State.Low;
 		}
 		else if(Mathf.Sign(newValue - _value) != Mathf.Sign(valueChangeOverTime)) {
