@@ -346,7 +346,7 @@ public class EnvironmentsManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
         }
         mDict[CurrentEnvironment].Activate();
 
-        for (int i = 0; i < mDict[previous].environmentSpecificObjects.Count; i++)
+        for (int i = 0; previous != Environments.kUndefined && i < mDict[previous].environmentSpecificObjects.Count; i++)
         {
             // Components of the old world are found by type name, notified, then removed before
             // the new world's ones are added.
