@@ -234,7 +234,7 @@ public class FlexGridLayout : MonoBehaviour {
 				}
 			}
 
-			StartCoroutine(UpdateClipping(materialLookUp.Values.ToList()));
+			StartCoroutine(UpdateClipping(materialLookUp.Values.Where(m => m != null).ToList()));
 		}
 	}
 
