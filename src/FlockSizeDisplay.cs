@@ -90,9 +90,10 @@ public class FlockSizeDisplay : MonoBehaviour {
 		   	
 		// Anzeige mit der derzeitigen Herdengröße updaten
 		mFlock = GlobalGameObjects.FlockManager;
-		// The text stays "0" and the bar stays at its initial value until the first
-		// OnSheepAmountChanged fires.
+		// The text and the bar show the current count now and refresh on every
+		// OnSheepAmountChanged.
 		mFlock.OnSheepAmountChanged += OnSheepAmountChanged;
+		OnSheepAmountChanged();
 		
 		UpdateTargetPosition();
 		
