@@ -220,6 +220,7 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 	private void SpawnFruit(int index)
 	{
 		Fruit fruit = fruits[index];
+		int numHarvestsBefore = fruit.GetNumHarvests();
 		bool didHarvest = fruit.Harvest(animateRendererParent, regrowFruit);
 		if (didHarvest)
 		{
@@ -268,7 +269,7 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 			// picks from 1 to 2.
 			float forceDeltaPerFruit = (randomSpawnForceMax.x - randomSpawnForceMin.x) / fruit.GetMaxAmount();
 			
-			float minRandomX = randomSpawnForceMin.x + fruit.GetNumHarvests() * forceDeltaPerFruit;
+			float minRandomX = randomSpawnForceMin.x + numHarvestsBefore * forceDeltaPerFruit;
 			float maxRandomX = minRandomX + forceDeltaPerFruit;
 			float randomSpawnForceX =  Random.Range(minRandomX, maxRandomX);
 			
