@@ -57,6 +57,20 @@ public class GamePadButtonHint : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		for (int i=0; i < 1; i++)
+		{
+			GamePadDevice gamePad = GamePadController.GetGamePad(i);
+			// A game reload resets the pads before the scene is destroyed.
+			if (gamePad != null)
+			{
+				gamePad.becomeActiveCallback -= OnGamePadBecameActive;
+				gamePad.becomeInactiveCallback -= OnGamePadBecameInactive;
+			}
+		}
+	}
+
 	private void OnGamePadBecameActive()
 	{
 		// Counts active notifications, so the hint is created or shown only on the first one.
