@@ -65,7 +65,7 @@ public abstract class GamePadController
 		for (Int32 i = 0; i < MAX_CONTROLLERS; i++)
 		{
 			GamePadDevice gpd = GetGamePad(i);
-			if (gpd.HasDeviceAttached() && gpd.GetInputDevice() == device)
+			if (gpd != null && gpd.HasDeviceAttached() && gpd.GetInputDevice() == device)
 			{
 				gpd.SetIsActive(false);
 				gpd.DetachDevice();
@@ -100,7 +100,7 @@ public abstract class GamePadController
 			for (Int32 j = 0; j < MAX_CONTROLLERS; j++)
 			{
 				GamePadDevice gpd = GetGamePad(j);
-				if (gpd.HasDeviceAttached())
+				if (gpd == null || gpd.HasDeviceAttached())
 				{
 					continue;
 				}
@@ -130,6 +130,10 @@ public abstract class GamePadController
 		for (Int32 i = 0; i < MAX_CONTROLLERS; i++)
 		{
 			GamePadDevice gpd = GetGamePad(i);
+			if (gpd == null)
+			{
+				continue;
+			}
 			if (!gpd.IsActive())
 			{
 				// An inactive pad wakes on any button or stick/D-pad movement.
