@@ -81,11 +81,12 @@ public class GamepadUIBaseInputHandler : InputHandler
                 // If another panel of this kind holds the gamepad, the handler stored under it is
                 // used instead, so the chain resolves to the owner from before any panel opened.
                 if (claimee != null && claimee is GamepadUIBaseInputHandler) //if it were some other input handler nothing should have changed in the meantime
-                    claimee = (gamepad.GetClaimee() as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee[gamepad.GetIndex()]; //initial claimee because new claimee should only ever be another input handler of the popup where this was first called
+                    (gamepad.GetClaimee() as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee.TryGetValue(gamepad.GetIndex(), out claimee); //initial claimee because new claimee should only ever be another input handler of the popup where this was first called
 
                 // Add throws if the index is already a key, so this relies on the map being
                 // cleared by ReleaseInputs between activations.
-                mGamePadIndexToInitialClaimee.Add(gamepad.GetIndex(), claimee);
+                if (claimee != null)
+                    mGamePadIndexToInitialClaimee.Add(gamepad.GetIndex(), claimee);
                 gamepad.GetClaimee().GiveInputsToHandler(this);
             } else {
                 ClaimControllerInput(gamepad.GetIndex());
@@ -410,7 +411,8 @@ public class GamepadUIBaseInputHandler : InputHandler
 
     public IEnumerator UpdateCursorHighlight()
     {
-        while (mHighLightCursorCarrier != null)
+        GameObject carrier = mHighLightCursorCarrier;
+        while (carrier != null && carrier == mHighLightCursorCarrier)
         {
             // Re-placed every frame so the frame follows controls that move or animate.
             yield return new WaitForEndOfFrame();
