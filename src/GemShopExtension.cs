@@ -71,7 +71,7 @@ public class GemShopExtension : MonoBehaviour, IPurchaseObserver {
 		// back so the tag draws over it.
 		mPriceBox = new StretchBox(0.5f, 0.5f * size.y, 0.2f, PopupConfiguration.ShopPriceTagBackground(), textMaterial);
 		mPriceBox.gameObject.transform.parent = mPriceButton.transform;
-		mPriceBox.gameObject.transform.localPosition = new Vector3(-0.25f, -0.25f * size.y * 0.5f, -0.25f);
+		mPriceBox.gameObject.transform.localPosition = new Vector3(-0.25f, -0.25f * size.y * 0.5f, 0.25f);
 		mPriceBox.gameObject.layer = root.layer;
 		mPriceBox.SetColor(new Color(177f / 255f, 227f / 255f, 42f / 255f));
 
