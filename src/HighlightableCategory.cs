@@ -127,6 +127,8 @@ public abstract class HighlightableCategory : HighlightableShopObject
 
 	protected override void Update ()
 	{
+		base.Update ();
+
 		// Needs both the badge and its text; when the badge was not allowed, the count stays
 		// stored and dirty.
 		if (mIsDirty && mUnseenText != null && mUnlockDisplay != null) {
