@@ -63,8 +63,8 @@ public abstract class IInputModule : MonoBehaviour, IComparable<IInputModule>
     public virtual void RemoveFromInputHandler()
     {
         IInputModuleDispatcher dispatcher = null;
-        // Looks only on this object, unlike AddToInputHandler, which also searches parents.
-        InputHandler[] handlers = GetComponents<InputHandler>();
+        // Searches this object and its parents, like AddToInputHandler.
+        InputHandler[] handlers = GetComponentsInParent<InputHandler>();
         for (int i = 0; i < handlers.Length && dispatcher == null; ++i)
         {
             dispatcher = handlers[i] as IInputModuleDispatcher;
