@@ -9,7 +9,8 @@ public class ItemPuberty : ShopItemSheep
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
 		SheepInputHandler sheep = target.GetComponent<SheepInputHandler> ();
-		if(sheep != null)
+		FlockSheep flockSheep = target.GetComponent<FlockSheep>();
+		if(sheep != null && flockSheep != null && flockSheep.IsBaby())
 		{
 			if(isForFree)
 			{
@@ -26,7 +27,7 @@ public class ItemPuberty : ShopItemSheep
 	{
 		FlockSheep sheep = target.GetComponent<FlockSheep>();
 		
-		// Adults and missing sheep are ignored, though a paid use is still charged.
+		// Adults and missing sheep are ignored.
 		if(sheep == null || !sheep.IsBaby()) {
 			return;
 		}
