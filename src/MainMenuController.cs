@@ -397,6 +397,12 @@ public class MainMenuController : MonoBehaviour, IPurchaseObserver, IBackButtonR
 		{
 			GlobalGameObjects.InputMaster.RemoveBackButtonReceiver(this);
 		}
+		PopupQueue.OnPopupOpened -= PopupQueue_OnPopupOpened;
+		PopupQueue.OnPopupClosed -= PopupQueue_OnPopupClosed;
+		if (GlobalGameObjects.EnvironmentsManager != null)
+		{
+			GlobalGameObjects.EnvironmentsManager.OnEnvironmentChanged -= OnEnvironmentChanged;
+		}
 	}
 
 	private void Start()
@@ -1417,7 +1423,7 @@ public class MainMenuController : MonoBehaviour, IPurchaseObserver, IBackButtonR
 	/// </summary>
 	private void OnPopupClosed()
 	{
-		if (PopupQueue.GetNextPopupParameters() == null)
+		if (PopupQueue.GetNextPopupParameters() == null && !mFaded)
 		{
 			GlobalGameObjects.InputMaster.BlockAllInputs(true);
 		}
