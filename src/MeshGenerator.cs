@@ -111,9 +111,9 @@ public class MeshGenerator : MonoBehaviour
 		
 		// check if we changed the assigned tiles, otherwise leave the mesh as is
 		WorldGenerator.VertexData data = mWorldGen.GetVertexDataInRect(worldBounds, this.shadowAnchor);
-		// The mesh is rebuilt only when the covered tile data changes. Empty rows or columns keep
-		// the old mesh.
-		if(data != mPreviousVertexData && data.vertsPerColumn > 0 && data.vertsPerRow > 0)
+		// The mesh is rebuilt only when the covered tile data changes. Areas with fewer than two
+		// rows or columns of vertices keep the old mesh.
+		if(data != mPreviousVertexData && data.vertsPerColumn > 0 && data.vertsPerRow > 1 && (data.numVertices / data.vertsPerRow) > 1)
         {
             mPreviousVertexData = data;
 			
@@ -128,7 +128,7 @@ public class MeshGenerator : MonoBehaviour
 				// calculate triangles
                 int vertsPerRowm1 = data.vertsPerRow-1;
                 // The row count is derived from numVertices. The indices below step through
-                // vertsPerColumn as the stride, which assumes a square grid.
+                // vertsPerColumn as the stride, because the vertices run column after column.
                 int vertsPerColm1 = (data.numVertices / data.vertsPerRow) - 1;
                 int heightVertices = (data.numVertices / data.vertsPerRow);
 				int vertsPerColumn = (data.numVertices / data.vertsPerRow);
@@ -184,7 +184,7 @@ public class MeshGenerator : MonoBehaviour
         }
 
         // update uvs and colors, if wanted
-		if(generateUvs)
+		if(generateUvs && verts != null)
         	UpdateUVs(position, meshSize, verts, vertexColor);
 
 		return success;
