@@ -86,7 +86,11 @@ public class ObjectHighlightHandler : MonoBehaviour
 			// RemoveAt shifts the list.
 			if (mHighlightRequesters[i].IsNull())
 			{
+				IHighlightRequester deadRequester = mHighlightRequesters[i];
 				mHighlightRequesters.RemoveAt(i);
+				mHighlightedObjects.Remove(deadRequester);
+				for (int c = i ; c < mHighlightCursors.Count ; c++)
+					mHighlightCursors[c].SetActive(false);
 				i--;
 				continue;
 			}
