@@ -1030,6 +1030,17 @@ public class ObjectPool
 	{
 		// Null, or an object already in its queue, is ignored, so pooling twice does not enqueue a
 		// duplicate. The variant must match the one the object was created with.
+		// A type without a pool cannot queue the object, so it is destroyed as DestroyObject
+		// does with pooled instances.
+		if (go != null && mObjectPools[type] == null)
+		{
+			if (fromPasture)
+			{
+				mObjectsInPasture[type].Remove(go);
+			}
+			GameObject.Destroy(go);
+			return;
+		}
 		if (go == null || mObjectPools[type][variant].Contains (go))
 		{
 			return;
