@@ -161,13 +161,13 @@ public class OnScreenWindowManager : MonoBehaviour
 
     public void GamepadInputLeft()
     {
-        if (!HasVisibleWindows(false)) return;
+        if (!HasVisibleWindows(false) || mHighlightedWindow == null) return;
         mHighlightedWindow.GamepadInputLeft();
     }
 
     public void GamepadInputRight()
     {
-        if (!HasVisibleWindows(false)) return;
+        if (!HasVisibleWindows(false) || mHighlightedWindow == null) return;
         mHighlightedWindow.GamepadInputRight();
     }
 
