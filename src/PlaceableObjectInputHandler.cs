@@ -69,7 +69,7 @@ public abstract class PlaceableObjectInputHandler : InputHandler
 		base.GamePadUpdate(gamePad, movement);
 		// Gamepad movement is added in screen space from the object's current position, then
 		// converted by GetTargetPosition.
-		Vector3 screenPosition = Camera.main.WorldToScreenPoint(base.transform.position);
+		Vector3 screenPosition = GetReferenceCamera().WorldToScreenPoint(base.transform.position);
 		InputUpdate(screenPosition + movement, movement);
 	}
 
