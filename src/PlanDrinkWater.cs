@@ -93,6 +93,12 @@ public class PlanDrinkWater : Plan {
       move.OnStateSucceded -= OnMovedToWater;
       move.OnStateFailed -= OnStateFailed;
     }
+    StateDrinking drink = gameObject.GetComponent<StateDrinking>();
+    if (drink != null) {
+      drink.OnStateSucceded -= OnDrinkingSuccess;
+      drink.OnStateFailed -= OnStateFailed;
+    }
+    EnablePuddleRemoval();
   }
   #endregion
 
@@ -121,6 +127,9 @@ public class PlanDrinkWater : Plan {
       }
     }
 
+    if (!stateChanged) {
+      EnablePuddleRemoval();
+    }
     if (!stateChanged && OnPlanFailed != null) {
       OnPlanFailed();
     }
