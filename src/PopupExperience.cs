@@ -1117,6 +1117,7 @@ public class PopupExperience : Popup
 
         mSpinner.SetActive(false);
         mPlayButton.GetComponent<SpriteRenderer>().material.SetFloat(ShaderID.Saturation, 1f);
+        mPlayButton.GetComponent<BoxCollider>().enabled = true;
     }
 
     void XpBoostStarted()
