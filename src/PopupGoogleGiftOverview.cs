@@ -406,9 +406,12 @@ public partial class PopupGoogleGiftOverview : Popup
 		{
 			// The handler is found by RequestIdentifier, not by reference, because the Request
 			// object raised by the event can differ from the dictionary key. If nothing matches,
-			// the default pair has a null Value, so calling callback throws and lands in the catch
-			// below.
+			// the request was not registered by this popup and is ignored.
 			var success = this.mFailureHandlers.FirstOrDefault(r => r.Key.RequestIdentifier.Equals(obj.RequestIdentifier));
+			if (success.Equals(default(KeyValuePair<SocialGamingManager.Request, Action>)))
+			{
+				return;
+			}
 			var callback = success.Value;
 							
 		    this.mFailureHandlers.Remove(success.Key);
@@ -1052,6 +1055,10 @@ public partial class PopupGoogleGiftOverview : Popup
     		
     			var gemcosts = ResourceManager.GetGemCostForMissingResources (requestPrices);
     			
+				realCosts[Resource.HappyStars] = (int) parsedRequest.HappyStarAmount;
+				realCosts[Resource.Wool] = (int) parsedRequest.WoolAmount;
+				realCosts[Resource.Wood] = (int) parsedRequest.WoodAmount;
+				realCosts[Resource.Petal] = (int) parsedRequest.PetalAmount;
 				foreach(var price in prices)
 				{
 					var amount = GlobalGameObjects.ResourceManager.ResourceAmounts[price.resource];
