@@ -327,6 +327,9 @@ public class ProgressBar : MonoBehaviour
 
     void OnDestroy()
     {
+        if (mBackgroundMesh != null) Destroy(mBackgroundMesh);
+        if (mForegroundMeshA != null) Destroy(mForegroundMeshA);
+        if (mForegroundMeshB != null) Destroy(mForegroundMeshB);
         Destroy(gameObject);
     }
 }
