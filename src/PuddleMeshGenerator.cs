@@ -294,11 +294,11 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 		{
 			indices[i] 		= x;
 			indices[i+1]	= x + 1;
-			indices[i+2]	= x + 1 + vd.vertsPerRow;
+			indices[i+2]	= x + 1 + vd.vertsPerColumn;
 			
 			indices[i+3]	= x;
-			indices[i+4]	= x + vd.vertsPerRow + 1;
-			indices[i+5]	= x + vd.vertsPerRow;
+			indices[i+4]	= x + vd.vertsPerColumn + 1;
+			indices[i+5]	= x + vd.vertsPerColumn;
 
 			x++;
 			zmod++;
