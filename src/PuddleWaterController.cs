@@ -26,7 +26,9 @@ public class PuddleWaterController : RainTarget, IPoolable, ISavegameSerializeab
     {
         get
         {
-            return rainAmount;
+            if (mConsumable == null)
+                return rainAmount;
+            return (mConsumable.consumeValue / mConsumable.maxConsumeValue) * maxRainAmount;
         }
         set
         {
