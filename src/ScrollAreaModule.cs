@@ -373,22 +373,22 @@ public class ScrollAreaModule : UIInputModule
                     {
                         // Friction grows with speed: Min caps the speed term at 1 once |delta|
                         // reaches 0.1, so fast flings slow down no faster than that.
-                        mDelta.x = Mathf.Max(0F, mDelta.x - Mathf.Cos(1F - Mathf.Min(1F, mDelta.x * 10F) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+                        mDelta.x = Mathf.Max(0F, mDelta.x - Mathf.Cos(1F - Mathf.Min(1F, mDelta.x * 10F)) * Mathf.PI * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
                     }
                     else if (mDelta.x < 0)
                     {
-                        mDelta.x = Mathf.Min(0F, mDelta.x + Mathf.Cos(1F - Mathf.Min(1F, mDelta.x * -10F) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+                        mDelta.x = Mathf.Min(0F, mDelta.x + Mathf.Cos(1F - Mathf.Min(1F, mDelta.x * -10F)) * Mathf.PI * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
                     }
                 }
                 else
                 {
                     if (mDelta.y > 0)
                     {
-                        mDelta.y = Mathf.Max(0F, mDelta.y - Mathf.Cos(1F - Mathf.Min(1F, mDelta.y * 10F) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+                        mDelta.y = Mathf.Max(0F, mDelta.y - Mathf.Cos(1F - Mathf.Min(1F, mDelta.y * 10F)) * Mathf.PI * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
                     }
                     else if (mDelta.y < 0)
                     {
-                        mDelta.y = Mathf.Min(0F, mDelta.y + Mathf.Cos(1F - Mathf.Min(1F, mDelta.y * -10F) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+                        mDelta.y = Mathf.Min(0F, mDelta.y + Mathf.Cos(1F - Mathf.Min(1F, mDelta.y * -10F)) * Mathf.PI * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
                     }
                 }
             }
