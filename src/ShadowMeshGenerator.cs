@@ -221,9 +221,9 @@ public class ShadowMeshGenerator : MeshGenerator, IResetable, IPoolable
 
             // The shadow grows by the ratio of current to initial scale, e.g. initial size 2,
             // initial scale 1 and scale now 1.5 give 3. Abs stops a mirrored (negative) scale from
-            // flipping the size. An initial scale of zero divides by zero.
-            shadowSize.x = mInitialShadowSize.x * (Mathf.Abs(mLastScale.x) / Mathf.Abs(mInitialScale.x));
-            shadowSize.y = mInitialShadowSize.y * (Mathf.Abs(mLastScale.y) / Mathf.Abs(mInitialScale.y));
+            // flipping the size. An initial scale of zero is taken as one.
+            shadowSize.x = mInitialShadowSize.x * (Mathf.Abs(mLastScale.x) / (mInitialScale.x != 0f ? Mathf.Abs(mInitialScale.x) : 1f));
+            shadowSize.y = mInitialShadowSize.y * (Mathf.Abs(mLastScale.y) / (mInitialScale.y != 0f ? Mathf.Abs(mInitialScale.y) : 1f));
 
             CalculateMesh();
             CalculateUvs();
