@@ -1071,6 +1071,17 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver, INullableUnityObject 
         if (GlobalGameObjects.StateHandler != null) {
             GlobalGameObjects.StateHandler.OnStateChanged -= OnGameStateChanged;
         }
+
+        Config.OnAdsDisabled -= UpdateShopPosition;
+        Config.OnAdsEnabled -= UpdateShopPosition;
+
+        if (GlobalGameObjects.EnvironmentsManager != null) {
+            GlobalGameObjects.EnvironmentsManager.OnEnvironmentUnlocked -= OnEnvironmentUnlocked;
+        }
+
+        if (GlobalGameObjects.DiscountManager != null) {
+            GlobalGameObjects.DiscountManager.OnDiscountChanged -= OnDiscountChanged;
+        }
     }
 
     private void LateUpdate() {
