@@ -207,13 +207,14 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 			// Guarded by mIsInCooldown so a restore cannot start a second cooldown coroutine.
 			if(!mIsInCooldown && value < 1)
 			{
-				StartCoroutine(StartCooldown(value));
+				mCooldownRoutine = StartCoroutine(StartCooldown(value));
 			}
 		}
 	}
 	
 	private bool mChargesAreReloading = false;
 	private bool mIsInCooldown = false;
+	private Coroutine mCooldownRoutine = null;
 	
 	private bool _isLocked = true;
 	
@@ -507,7 +508,11 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 			// A cooldown starts only once the last charge is used up.
 			if (!HasCharges())
 			{
-				StartCoroutine(StartCooldown(0.0f));
+				if (mCooldownRoutine != null)
+				{
+					StopCoroutine(mCooldownRoutine);
+				}
+				mCooldownRoutine = StartCoroutine(StartCooldown(0.0f));
 			}
 		  
 		
@@ -537,8 +542,12 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 			{
 				// Using a charge counts as free. The charge is taken after use so the setter does
 				// not clear a cooldown before UseItem runs.
+				int usesBefore = uses;
 				UseItem(successCallback, target, true);
-				charges--;
+				if (uses > usesBefore)
+				{
+					charges--;
+				}
 				return;
 			} 
 			else if (!IsLocked())
