@@ -41,6 +41,7 @@ public class Slider : MonoBehaviour
 	{
 		mWidth = size.x;
 		mHeight = size.y;
+		mSize = size;
         mMinValue = minValue;
         mMaxValue = maxValue;
         mBorder = border;
