@@ -30,9 +30,14 @@ public class SocialQuestBalloon : BalloonModule
 		OnCreated();
 		OnActivated();
 
-        // Subscription to a static event; DestroyBallon removes it so the destroyed balloon is not
-        // called again.
+        // Subscription to a static event; DestroyBallon and OnDestroy remove it so the destroyed
+        // balloon is not called again.
         SocialQuestManager.QuestCompleted += SocialQuestManager_QuestCompleted;
+	}
+
+	private void OnDestroy()
+	{
+		SocialQuestManager.QuestCompleted -= SocialQuestManager_QuestCompleted;
 	}
 
     private void SocialQuestManager_QuestCompleted(SocialGamingManager.Quest obj)
