@@ -304,12 +304,21 @@ public class StateMove : ISheepState
                 }
             }
 
-            // Only contacts not already tracked trigger a new avoidance target; repeat contacts
-            // just keep their entry alive below.
-            if (GetCollision(collisions[i].gameObject) == null)
+            // Only contacts not already tracked, or not touched within the last second, trigger a
+            // new avoidance target; repeat contacts just keep their entry alive.
+            CollisionHelper existingCollision = GetCollision(collisions[i].gameObject);
+            if (existingCollision == null)
             {
                 mLastSecondsCollisions.Add(new CollisionHelper(collisions[i].gameObject));
                 collisionInterference = true;
+            }
+            else
+            {
+                if (existingCollision.lastCollision < Time.timeSinceLevelLoad - 1f)
+                {
+                    collisionInterference = true;
+                }
+                existingCollision.SetCollision();
             }
         }
 
