@@ -55,10 +55,10 @@ public class StateTumble : ISheepState
 
     private IEnumerator ReplayAnimation()
     {
-        while (!mEnded && mPlayTimes > 0)
+        while (!mEnded && (mPlayTimes > 0 || mAnimationTimer >= 0.0f))
         {
             mAnimationTimer -= Time.deltaTime;
-            if (mAnimationTimer < 0.0f)
+            if (mAnimationTimer < 0.0f && mPlayTimes > 0)
             {
                 mPlayTimes--;
                 mSheepAnimationController.PlayAnimation(animData);
