@@ -40,6 +40,7 @@ public class Toggle : UnityEngine.MonoBehaviour
 		UnityEngine.Sprite backgroundSprite, UnityEngine.Vector4 backColor, UnityEngine.Sprite foregroundSprite, UnityEngine.Vector4 frontColor, UnityEngine.Sprite thumbSprite, UnityEngine.Vector4 thumbColor, UnityEngine.Sprite thumbIcon, bool startValue,
 		UnityEngine.Material mat, System.Action<bool> callback)
 	{
+		mSize = size;
 		mWidth = size.x;
 		mHeight = size.y;
 		mBorder = border;
