@@ -17,6 +17,8 @@ public class ToggleInputHandler : UIInputModule, IBackButtonReceiver, INullableU
 
 	public		bool		inputIsGamePad;
 
+	private		int			mControllerFlipFrame = -1;
+
 	private struct MoveDelta
 	{
 		public Vector3	vector;		// delta
@@ -86,9 +88,12 @@ public class ToggleInputHandler : UIInputModule, IBackButtonReceiver, INullableU
 	public override void HitControllerInput(int number)
 	{
 		base.HitControllerInput( number );
-		// A controller hit flips the toggle as well, so a gamepad press can flip it both here and
-		// in GamePadBegin.
-		mToggle.SetValue( !mToggle.GetValue() );
+		// A controller hit flips the toggle as well, at most once per frame together with GamePadBegin.
+		if ( mControllerFlipFrame != Time.frameCount )
+		{
+			mControllerFlipFrame = Time.frameCount;
+			mToggle.SetValue( !mToggle.GetValue() );
+		}
 	}
 
 	public override bool GamePadUpdate(GamePadDevice gamePad, Vector3 movement)
@@ -104,6 +109,9 @@ public class ToggleInputHandler : UIInputModule, IBackButtonReceiver, INullableU
 		// stands in for one.
 		Vector3 pos = Camera.main.WorldToScreenPoint( transform.position );
 		
+		if ( mControllerFlipFrame == Time.frameCount )
+			return false;
+		mControllerFlipFrame = Time.frameCount;
 		return InputBegin( pos );
 	}
 
