@@ -70,17 +70,18 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		mRoot.transform.localPosition = new Vector3(GridWidth * 0.5f, -GridHeight * 0.5f, 0);
 		mRoot.gameObject.layer = LayerID.UI;
 		
+		Resource displayResource = mResourceType;
 		if(useCustomResource)
 		{
-			// The custom resource replaces mResourceType for everything below, including prices
-			// and limits read later in OnClicked.
-			mResourceType = customResourceType;
+			// The custom resource only changes the displayed graphics; prices and limits still use
+			// mResourceType.
+			displayResource = customResourceType;
 		}
 		
-		ResourceDisplay.ResourceGraphics resourceData = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(mResourceType);
+		ResourceDisplay.ResourceGraphics resourceData = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(displayResource);
 		// A maxed storage is drawn grayed out, gets a shorter panel (80% height) and no price box;
 		// only the non-maxed case can be bought.
-		bool grayedOut = GlobalGameObjects.ResourceManager.IsResourceStorageMaxed(resourceData.type);
+		bool grayedOut = GlobalGameObjects.ResourceManager.IsResourceStorageMaxed(mResourceType);
 		bool isPoorCat = !grayedOut;
 		mUsedSize = size;
 		// Example: size.y 2.0 gives 2.0 when upgradable and 1.6 when maxed.
