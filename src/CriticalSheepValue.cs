@@ -19,8 +19,6 @@ public class CriticalSheepValue : SheepValue {
 	
 	public override void setValue(float newValue)
 	{
-		// Apart from the positive branch, the state and changes come from the previous _value, not
-		// newValue.
 		State newState = State.Normal;
 		
 		moodChange = 0;
@@ -38,25 +36,25 @@ public class CriticalSheepValue : SheepValue {
 				woolChange = 0.05f;
 			}
 		}
-		else if(_value < -80) {
+		else if(newValue < -80) {
 			newState = State.Lethal;
 			
 			moodChange = MAX_MOOD_CHANGE;
 			healthChange = MAX_HEALTH_CHANGE;
 			woolChange = MAX_WOOL_CHANGE;
 		}
-		else if(_value < -60) {
+		else if(newValue < -60) {
 			newState = State.VeryLow;
 			
 			// f runs from 0 at -60 to 1 at -80. For example, -70 gives f 0.5, mood -4, health -0.5
 			// and wool -2.
-			float f = (_value - -60) / -20f;
+			float f = (newValue - -60) / -20f;
 			
 			moodChange = Mathf.Lerp(-5, MAX_MOOD_CHANGE, f);
 			healthChange = MAX_HEALTH_CHANGE * f;
 			woolChange = Mathf.Lerp(-1, MAX_WOOL_CHANGE, f);
 		}
-		else if(_value < -50) {
+		else if(newValue < -50) {
 			newState = State.Low;
 			
 			moodChange = -1.5f;

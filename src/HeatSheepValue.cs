@@ -48,19 +48,19 @@ public class HeatSheepValue : SheepValue {
 		healthChange = 0;
 		woolChange = 0;
 		
-		if(_value < -80) {
+		if(newValue < -80) {
 			newState = State.Lethal;
 			
 			moodChange = MAX_MOOD_CHANGE;
 			healthChange = MAX_HEALTH_CHANGE;
 			woolChange = MAX_WOOL_CHANGE;
 		}
-		else if(_value < -50) {
+		else if(newValue < -50) {
 			newState = State.Low;
 			
 			// f runs from 0 at -50 to 1 at -80. For example, -65 gives -1.5 mood and -0.5 health
 			// and wool.
-			float f = (_value - -50) / -30f;
+			float f = (newValue - -50) / -30f;
 			
 			moodChange = MAX_MOOD_CHANGE * f;
 			healthChange = MAX_HEALTH_CHANGE * f;

@@ -44,30 +44,30 @@ public class PoisonSheepValue : SheepValue {
 		healthChange = 0;
 		woolChange = 0;
 		
-		if(_value < -80) {
+		if(newValue < -80) {
 			newState = State.Lethal;
 			
 			moodChange = MAX_MOOD_CHANGE;
 			healthChange = MAX_HEALTH_CHANGE;
 			woolChange = MAX_WOOL_CHANGE;
 		}
-		else if(_value < -50) {
+		else if(newValue < -50) {
 			newState = State.Low;
 			
 			// f runs from 0 at -40 to 1 at -80. For example, -60 gives f 0.5, so mood is -1.5,
 			// health -0.5 and wool -0.5.
-			float f = (_value - LIMIT_LITTLE) / LIMIT_LITTLE;
+			float f = (newValue - LIMIT_LITTLE) / LIMIT_LITTLE;
 			
 			moodChange = Mathf.Lerp(0, MAX_MOOD_CHANGE, f);
 			healthChange = Mathf.Lerp(0, MAX_HEALTH_CHANGE, f);
 			woolChange = Mathf.Lerp(0, MAX_WOOL_CHANGE, f);
 		}
-		else if(_value < LIMIT_LITTLE)
+		else if(newValue < LIMIT_LITTLE)
 		{
 			// Between -50 and -40, effects apply only to a sheep that is already poisoned, that
 			// is, one recovering from below -50.
 			if(isPoisoned) {
-				float f = (_value - LIMIT_LITTLE) / LIMIT_LITTLE;
+				float f = (newValue - LIMIT_LITTLE) / LIMIT_LITTLE;
 				
 				moodChange = Mathf.Lerp(0, MAX_MOOD_CHANGE, f);
 				healthChange = Mathf.Lerp(0, MAX_HEALTH_CHANGE, f);
