@@ -122,6 +122,10 @@ public class ItemSelectionInputHandler : InputHandler, INullableUnityObject, IIn
 
     protected override void OnDestroy()
     {
+        Config.OnAdsDisabled -= OnScreenLayoutChanged;
+        Config.OnAdsEnabled -= OnScreenLayoutChanged;
+        Config.OnLayoutChanged -= OnScreenLayoutChanged;
+
         // Skips unsubscribing during application quit and scene loads, when the shop may already
         // be destroyed.
         if(!Config.applicationHasQuit && !SceneManager.isLoadingScene && mShopHud != null)
