@@ -84,8 +84,11 @@ public class PlanFindAntidote : Plan {
       move.OnStateSucceded -= OnMovedToTarget;
       move.OnStateFailed -= OnStateFailed;
     }
-    // Only an eating state is unsubscribed here; a drinking state started by OnMovedToTarget keeps
-    // its callbacks.
+    StateDrinking drink = GetComponent<StateDrinking>();
+    if (drink != null) {
+      drink.OnStateSucceded -= OnSuccess;
+      drink.OnStateFailed -= OnStateFailed;
+    }
     StateEating eat = GetComponent<StateEating>();
     if (eat != null) {
       eat.OnStateSucceded -= OnSuccess;

@@ -110,6 +110,19 @@ public class PlanGuessIntention : Plan {
       move.OnStateSucceded -= OnMovedToTarget;
       move.OnStateFailed -= OnFail;
     }
+    if (mAction != null) {
+      ISheepState state = GetComponent(mAction) as ISheepState;
+      if (state != null) {
+        state.OnStateSucceded -= OnSuccess;
+        state.OnStateFailed -= OnFail;
+      }
+    }
+    if (target != null) {
+      PuddleWaterController controller = target.transform.gameObject.GetComponent<PuddleWaterController>();
+      if (controller != null) {
+        controller.EnablePuddleRemoval();
+      }
+    }
   }
 
   #endregion
