@@ -280,6 +280,16 @@ public class PastureTests : IDisposable
 		Assert.Equal(new Vector3(100f, 100f, 100f), small.transform.position);
 		Assert.Contains(pool.GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass), blade => Vector3.Distance(blade.transform.position, spot) < 1f);
 		Assert.Equal(puddles.FindAll(puddle => puddle != small), pool.GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+
+		// Meanwhile the thirsty sheep drank a big puddle low; after a restart from the save it holds what they left.
+		GameObject drunk = puddles.Find(puddle => puddle != small && puddle.GetComponent<Consumable>().consumeValue < 90f);
+		float left = drunk.GetComponent<Consumable>().consumeValue;
+		Vector3 where = drunk.transform.position;
+		Engine.SendApplicationQuit();
+		GameStart.Restart();
+		GameStart.Start(1);
+		GameObject loaded = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).Find(puddle => Vector3.Distance(puddle.transform.position, where) < 0.1f);
+		Assert.InRange(loaded.GetComponent<Consumable>().consumeValue, left - 1f, left + 1f);
 	}
 
 	[Fact]
