@@ -131,6 +131,9 @@ public class StartTests : IDisposable
 		Assert.DoesNotContain(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<CCText>(), text => text.Text), text => text.StartsWith("T_"));
 		Assert.Equal(EnvironmentsManager.GetHighlightedEnvironment() == Environments.kWinter, Array.IndexOf(texts, "-50%") >= 0);
 
+		// The player answers the offer only once the menu has faded in (about 3 s): the taps still reach what follows.
+		Engine.Run(100);
+
 		// Too few happy stars: the missing ones cost gems, which the player has not, so the gem shop opens. The billing
 		// answers the purchase unpaid, and a message says that it failed.
 		TapUntil<PopupMissingResources>("Ok");
