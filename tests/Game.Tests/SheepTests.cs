@@ -189,6 +189,26 @@ public class SheepTests : IDisposable
 		Assert.True(sheep.energy.value > 0f);
 	}
 
+	// A freezing sheep with no fire to go to tumbles: the clip (1 s, 30 frames) plays twice, then the state ends.
+	[Fact]
+	public void FreezingSheepWithNoFireTumblesTwice()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		sheep.heat.value = -70f;
+
+		for (int i = 0; i < 900 && !(State(sheep) is StateTumble); i++)
+		{
+			Engine.Step();
+		}
+		ISheepState tumble = State(sheep);
+		Assert.IsType<StateTumble>(tumble);
+		Engine.Run(45);
+		Assert.Same(tumble, State(sheep));
+		Engine.Run(45);
+		Assert.IsNotType<StateTumble>(State(sheep));
+	}
+
 	[Fact]
 	public void BoredSheepPlaysOnTheSwing()
 	{

@@ -231,6 +231,10 @@ public class ShopTests : IDisposable
 		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(lamb));
 		Engine.Run(30);
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
+		// On an adult the puberty pill does nothing, and so it costs nothing.
+		int woolLeft = Amount(Resource.Wool);
+		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(Sheep(false)));
+		Assert.Equal(woolLeft, Amount(Resource.Wool));
 	}
 
 	// The hats' and the colours' tabs list what the levels unlocked: a hat dropped on a sheep is paid and worn, a colour
