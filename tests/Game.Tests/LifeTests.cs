@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The living pasture (issue 13): a new game's pasture holds what its flock lives on.
+// The living pasture: a new game's pasture holds what its flock lives on.
 public class LifeTests : IDisposable
 {
 	public LifeTests()

@@ -5,7 +5,7 @@ using Cloud;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the pasture (issue 7): day and night, weather and its strikes, puddles, plants,
+// The jobs of the pasture: day and night, weather and its strikes, puddles, plants,
 // props bought, placed, moved, stored, worn out and rebuilt, the camera and the environment (fruit, toys and the
 // pasture's size: PropTests).
 public class PastureTests : IDisposable

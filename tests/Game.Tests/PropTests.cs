@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The props of the pasture (issue 13) in the started game: the fruit tree, the toys, the fire, fountain and well that the
+// The props of the pasture in the started game: the fruit tree, the toys, the fire, fountain and well that the
 // sheep use, and the signs that enlarge the pasture.
 public class PropTests : IDisposable
 {

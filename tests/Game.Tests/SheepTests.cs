@@ -6,7 +6,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the sheep (issue 6): it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies; fountain, goblet, fires and clouds act on it.
+// The jobs of the sheep: it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies; fountain, goblet, fires and clouds act on it.
 public class SheepTests : IDisposable
 {
 	public SheepTests()

@@ -6,7 +6,7 @@ using InControl;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the shop and the HUD (issue 14) in the started game: each item class bought in the shop and used on a sheep
+// The jobs of the shop and the HUD in the started game: each item class bought in the shop and used on a sheep
 // or placed, the highlight while an item is dragged, the pad's cursor, the debug windows and their cheats, the full
 // storage's popup, the gift tile and the gift icon.
 public class ShopTests : IDisposable

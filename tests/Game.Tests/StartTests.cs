@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
+// The start: splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
 // at the level at which the winter comes, leading through its offer to the gem shop, and a third to the menu's worlds.
 public class StartTests : IDisposable
 {
