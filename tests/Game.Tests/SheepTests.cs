@@ -6,7 +6,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the sheep (issue 6): it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies; fountain, goblet, fires and clouds act on it.
+// The jobs of the sheep: it lives, plans, walks and acts; the player handles it; it grows, is shorn and dies; fountain, goblet, fires and clouds act on it.
 public class SheepTests : IDisposable
 {
 	public SheepTests()
@@ -187,6 +187,26 @@ public class SheepTests : IDisposable
 
 		Assert.True(states.IndexOf(typeof(StateSleeping)) < states.IndexOf(typeof(StateWakeUp)));
 		Assert.True(sheep.energy.value > 0f);
+	}
+
+	// A freezing sheep with no fire to go to tumbles: the clip (1 s, 30 frames) plays twice, then the state ends.
+	[Fact]
+	public void FreezingSheepWithNoFireTumblesTwice()
+	{
+		BuildPasture();
+		FlockSheep sheep = Spawn(0f, 5f);
+		sheep.heat.value = -70f;
+
+		for (int i = 0; i < 900 && !(State(sheep) is StateTumble); i++)
+		{
+			Engine.Step();
+		}
+		ISheepState tumble = State(sheep);
+		Assert.IsType<StateTumble>(tumble);
+		Engine.Run(45);
+		Assert.Same(tumble, State(sheep));
+		Engine.Run(45);
+		Assert.IsNotType<StateTumble>(State(sheep));
 	}
 
 	[Fact]

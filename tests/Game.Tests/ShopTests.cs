@@ -6,7 +6,7 @@ using InControl;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the shop and the HUD (issue 14) in the started game: each item class bought in the shop and used on a sheep
+// The jobs of the shop and the HUD in the started game: each item class bought in the shop and used on a sheep
 // or placed, the highlight while an item is dragged, the pad's cursor, the debug windows and their cheats, the full
 // storage's popup, the gift tile and the gift icon.
 public class ShopTests : IDisposable
@@ -231,6 +231,10 @@ public class ShopTests : IDisposable
 		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(lamb));
 		Engine.Run(30);
 		Assert.DoesNotContain(GlobalGameObjects.FlockManager.mSheeps, sheep => sheep.IsBaby());
+		// On an adult the puberty pill does nothing, and so it costs nothing.
+		int woolLeft = Amount(Resource.Wool);
+		Drag(ShopItem.ShopItemCategory.kCheat, ItemEnum.ItemPuberty, On(Sheep(false)));
+		Assert.Equal(woolLeft, Amount(Resource.Wool));
 	}
 
 	// The hats' and the colours' tabs list what the levels unlocked: a hat dropped on a sheep is paid and worn, a colour

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 10): splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
+// The start: splash, loading, a new game with its default flock, the menu, play, the pasture, the save; then a second start from that save,
 // at the level at which the winter comes, leading through its offer to the gem shop, and a third to the menu's worlds.
 public class StartTests : IDisposable
 {
@@ -130,6 +130,9 @@ public class StartTests : IDisposable
 		// Every text that the offer and the menu show is English, no key of the text table.
 		Assert.DoesNotContain(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<CCText>(), text => text.Text), text => text.StartsWith("T_"));
 		Assert.Equal(EnvironmentsManager.GetHighlightedEnvironment() == Environments.kWinter, Array.IndexOf(texts, "-50%") >= 0);
+
+		// The player answers the offer only once the menu has faded in (about 3 s): the taps still reach what follows.
+		Engine.Run(100);
 
 		// Too few happy stars: the missing ones cost gems, which the player has not, so the gem shop opens. The billing
 		// answers the purchase unpaid, and a message says that it failed.
