@@ -99,8 +99,8 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 
 	public static Popup Create(PopupQueue.PopupAdventureParameters param)
 	{
-		GameObject gameObject = new GameObject("Popup_Adventure");
-		PopupAdventure popupAdventure = gameObject.AddComponent<PopupAdventure>();
+		GameObject popupObject = new GameObject("Popup_Adventure");
+		PopupAdventure popupAdventure = popupObject.AddComponent<PopupAdventure>();
 		popupAdventure.parameters = param;
 		// Any start index outside 0..picturesFound falls back to picturesFound, the slot just
 		// after the last collected picture.
@@ -139,11 +139,11 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 		mHeadLineHeight = mPopupSize.y * 0.1375f;
 		mOffset = mPopupSize.y * 0.075f;
 		base.gameObject.layer = mLayer;
-		PopupAdventure component = GetComponent<PopupAdventure>();
-		component.mPauseGame = parameters.ShouldPause;
-		component.mSoundAppear = "sfx_popup_challenge_appears";
-		component.mSoundDisappear = "sfx_popup_challenge_disappears";
-		component.backbuttonCallback += parameters.CallbackConfirm;
+		PopupAdventure popupAdventure = GetComponent<PopupAdventure>();
+		popupAdventure.mPauseGame = parameters.ShouldPause;
+		popupAdventure.mSoundAppear = "sfx_popup_challenge_appears";
+		popupAdventure.mSoundDisappear = "sfx_popup_challenge_disappears";
+		popupAdventure.backbuttonCallback += parameters.CallbackConfirm;
 		mBackground = CreateBackgroundWithEyes(mPopupSize, mPopupBorder);
 		AddButtons(mBackground);
 		SetUILayerForChildren(mBackground);
@@ -160,53 +160,53 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 
 	private void CreatePageCount(int index, GameObject carrier)
 	{
-		GameObject gameObject = new GameObject("NumberCarrier");
-		CCText cCText = gameObject.AddComponent<CCText>();
-		cCText.transform.parent = carrier.transform;
-		cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Left;
-		cCText.VerticalAnchor = CCText.VerticalAnchorMode.Bottom;
-		Popup.SetUpTextBox(cCText, (index + 1).ToString(), PopupConfiguration.AdventurePageNumberMaterial());
-		cCText.Font = BitmapManager.smallNumberFont;
-		Popup.FitTextBoxInSpace(cCText, FONT_SIZE_TEXT, 0.2f, FONT_SIZE_TEXT);
-		cCText.gameObject.transform.localPosition = new Vector3(0.15f, 0.125f, -0.05f);
+		GameObject numberCarrier = new GameObject("NumberCarrier");
+		CCText numberText = numberCarrier.AddComponent<CCText>();
+		numberText.transform.parent = carrier.transform;
+		numberText.HorizontalAnchor = CCText.HorizontalAnchorMode.Left;
+		numberText.VerticalAnchor = CCText.VerticalAnchorMode.Bottom;
+		Popup.SetUpTextBox(numberText, (index + 1).ToString(), PopupConfiguration.AdventurePageNumberMaterial());
+		numberText.Font = BitmapManager.smallNumberFont;
+		Popup.FitTextBoxInSpace(numberText, FONT_SIZE_TEXT, 0.2f, FONT_SIZE_TEXT);
+		numberText.gameObject.transform.localPosition = new Vector3(0.15f, 0.125f, -0.05f);
 	}
 
 	private void CreateEyes(GameObject carrier)
 	{
 		Vector3 position = new Vector3(mPopupSize.x * 0.5f, mPopupSize.y - 0.0365f, -0.05f);
-		GameObject gameObject = (GameObject)Object.Instantiate(PopupConfiguration.AdventureBookEyesPrefab(), position, Quaternion.identity);
-		gameObject.transform.parent = carrier.transform;
+		GameObject eyes = Object.Instantiate(PopupConfiguration.AdventureBookEyesPrefab(), position, Quaternion.identity);
+		eyes.transform.parent = carrier.transform;
 	}
 
 	protected GameObject CreateBackgroundWithEyes(Vector2 size, float border)
 	{
-		GameObject gameObject = new GameObject("Background");
-		GameObject gameObject2 = CreateBackground(size, border);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject.transform.parent = base.transform;
-		CreateEyes(gameObject);
+		GameObject background = new GameObject("Background");
+		GameObject box = CreateBackground(size, border);
+		box.transform.parent = background.transform;
+		background.transform.parent = base.transform;
+		CreateEyes(background);
 		// Centres on the screen area above the ad, slightly above middle (0.525), then shifts by
 		// half the popup size because the background is anchored at its lower-left corner.
-		Vector3 vector = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, (float)(Screen.height - Config.GetAdHeight(true)) * 0.525f, 1f));
-		vector.x -= mPopupSize.x * 0.5f;
-		vector.y -= mPopupSize.y * 0.5f;
-		gameObject.transform.position = vector;
-		return gameObject;
+		Vector3 position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, (float)(Screen.height - Config.GetAdHeight(true)) * 0.525f, 1f));
+		position.x -= mPopupSize.x * 0.5f;
+		position.y -= mPopupSize.y * 0.5f;
+		background.transform.position = position;
+		return background;
 	}
 
 	protected GameObject CreateBackgroundWithPageCount(Vector2 size, int index, float border)
 	{
-		GameObject gameObject = new GameObject("Background");
-		GameObject gameObject2 = CreateBackground(size, border);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject.transform.parent = base.transform;
-		CreatePageCount(index, gameObject);
+		GameObject background = new GameObject("Background");
+		GameObject box = CreateBackground(size, border);
+		box.transform.parent = background.transform;
+		background.transform.parent = base.transform;
+		CreatePageCount(index, background);
 		// Same placement as the eyes background but vertically centred (0.5).
-		Vector3 vector = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, (float)(Screen.height - Config.GetAdHeight(true)) * 0.5f, 1f));
-		vector.x -= mPopupSize.x * 0.5f;
-		vector.y -= mPopupSize.y * 0.5f;
-		gameObject.transform.position = vector;
-		return gameObject;
+		Vector3 position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, (float)(Screen.height - Config.GetAdHeight(true)) * 0.5f, 1f));
+		position.x -= mPopupSize.x * 0.5f;
+		position.y -= mPopupSize.y * 0.5f;
+		background.transform.position = position;
+		return background;
 	}
 
 	/// <summary>
@@ -215,107 +215,107 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 	/// </summary>
 	protected GameObject CreateFreeItemBox(Vector2 size, Transform parentTransform, Sprite rewardIcon, Sprite rewardOverlayIcon, Color rewardOverlayColor, int resourceAmount, float border)
 	{
-		GameObject gameObject = new GameObject("Rewards");
+		GameObject rewards = new GameObject("Rewards");
 		if (resourceAmount > 0)
 		{
 			StretchBox stretchBox = new StretchBox(size.x, size.y, border, PopupConfiguration.PopupBackgroundOverlaySprite(), PopupConfiguration.PopupBackgroundMaterial(), true);
-			stretchBox.gameObject.transform.parent = gameObject.transform;
-			Vector2 vector = new Vector2(size.x * 0.25f, size.y * 0.925f);
-			float num = 0.02f;
-			GameObject gameObject2 = null;
-			gameObject2 = new GameObject("ResourceRoot");
-			gameObject2.transform.parent = gameObject.transform;
-			SpriteRenderer spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
-			spriteRenderer.sprite = rewardIcon;
+			stretchBox.gameObject.transform.parent = rewards.transform;
+			Vector2 amountSpace = new Vector2(size.x * 0.25f, size.y * 0.925f);
+			float iconGap = 0.02f;
+			GameObject resourceRoot = null;
+			resourceRoot = new GameObject("ResourceRoot");
+			resourceRoot.transform.parent = rewards.transform;
+			SpriteRenderer iconRenderer = resourceRoot.AddComponent<SpriteRenderer>();
+			iconRenderer.sprite = rewardIcon;
 			// Scales the icon to 1.4 times the box height; bounds are read before scaling, so the
 			// following position uses the unscaled width.
-			gameObject2.transform.localScale = Vector3.one * (size.y / spriteRenderer.bounds.size.y) * 1.4f;
-			gameObject2.transform.localPosition = new Vector3(size.x * 0.5f - spriteRenderer.bounds.size.x * 0.5f - num, size.y * 0.5f, -0.05f);
+			resourceRoot.transform.localScale = Vector3.one * (size.y / iconRenderer.bounds.size.y) * 1.4f;
+			resourceRoot.transform.localPosition = new Vector3(size.x * 0.5f - iconRenderer.bounds.size.x * 0.5f - iconGap, size.y * 0.5f, -0.05f);
 			if (rewardOverlayIcon != null)
 			{
-				GameObject gameObject3 = new GameObject("Overlay");
-				gameObject3.transform.parent = gameObject2.transform;
-				gameObject3.transform.localScale = Vector3.one;
-				gameObject3.transform.localPosition = new Vector3(0f, 0f, -0.001f);
-				SpriteRenderer spriteRenderer2 = gameObject3.AddComponent<SpriteRenderer>();
-				spriteRenderer2.sprite = rewardOverlayIcon;
-				spriteRenderer2.color = rewardOverlayColor;
+				GameObject overlay = new GameObject("Overlay");
+				overlay.transform.parent = resourceRoot.transform;
+				overlay.transform.localScale = Vector3.one;
+				overlay.transform.localPosition = new Vector3(0f, 0f, -0.001f);
+				SpriteRenderer overlayRenderer = overlay.AddComponent<SpriteRenderer>();
+				overlayRenderer.sprite = rewardOverlayIcon;
+				overlayRenderer.color = rewardOverlayColor;
 			}
-			GameObject gameObject4 = new GameObject("ResourceAmount");
-			CCText cCText = gameObject4.AddComponent<CCText>();
-			cCText.transform.parent = gameObject.transform;
-			cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Left;
-			cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
-			Popup.SetUpTextBox(cCText, resourceAmount.ToString(), PopupConfiguration.AdventureRewardNumberMaterial());
-			cCText.Alignment = CCText.AlignmentMode.Left;
-			Popup.FitTextBoxInSpace(cCText, vector.x, vector.y, 0.15f);
-			cCText.gameObject.transform.localPosition = new Vector3(size.x * 0.5f + 0.05f, gameObject2.transform.localPosition.y + 0.01f, gameObject2.transform.localPosition.z);
+			GameObject amountObject = new GameObject("ResourceAmount");
+			CCText amountText = amountObject.AddComponent<CCText>();
+			amountText.transform.parent = rewards.transform;
+			amountText.HorizontalAnchor = CCText.HorizontalAnchorMode.Left;
+			amountText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
+			Popup.SetUpTextBox(amountText, resourceAmount.ToString(), PopupConfiguration.AdventureRewardNumberMaterial());
+			amountText.Alignment = CCText.AlignmentMode.Left;
+			Popup.FitTextBoxInSpace(amountText, amountSpace.x, amountSpace.y, 0.15f);
+			amountText.gameObject.transform.localPosition = new Vector3(size.x * 0.5f + 0.05f, resourceRoot.transform.localPosition.y + 0.01f, resourceRoot.transform.localPosition.z);
 		}
-		gameObject.transform.parent = parentTransform;
-		return gameObject;
+		rewards.transform.parent = parentTransform;
+		return rewards;
 	}
 
 	protected GameObject CreateAdventureDescriptionBox(Vector2 size, float border)
 	{
-		GameObject gameObject = new GameObject("Description");
-		gameObject.layer = mLayer;
+		GameObject descriptionBox = new GameObject("Description");
+		descriptionBox.layer = mLayer;
 		StretchBox stretchBox = new StretchBox(size.x, size.y, border, PopupConfiguration.ChallengeDescriptionBackgroundOverlay(), PopupConfiguration.PopupBackgroundMaterial());
 		stretchBox.SetColor(new Color32(228, 216, 175, byte.MaxValue));
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = descriptionBox.transform;
 		stretchBox.gameObject.layer = mLayer;
-		GameObject gameObject2 = (GameObject)Object.Instantiate(PopupConfiguration.AdventureBookBlobs(), Vector3.zero, Quaternion.identity);
-		gameObject2.transform.SetParent(stretchBox.gameObject.transform, false);
-		GameObject gameObject3 = new GameObject("Icon");
-		gameObject3.layer = mLayer;
-		gameObject3.transform.parent = gameObject.transform;
-		gameObject3.transform.localPosition = new Vector3(size.y * 0.5f, size.y * 0.5f, -0.05f);
-		SpriteRenderer spriteRenderer = gameObject3.AddComponent<SpriteRenderer>();
-		spriteRenderer.sprite = parameters.TargetIcon;
+		GameObject blobs = Object.Instantiate(PopupConfiguration.AdventureBookBlobs(), Vector3.zero, Quaternion.identity);
+		blobs.transform.SetParent(stretchBox.gameObject.transform, false);
+		GameObject icon = new GameObject("Icon");
+		icon.layer = mLayer;
+		icon.transform.parent = descriptionBox.transform;
+		icon.transform.localPosition = new Vector3(size.y * 0.5f, size.y * 0.5f, -0.05f);
+		SpriteRenderer iconRenderer = icon.AddComponent<SpriteRenderer>();
+		iconRenderer.sprite = parameters.TargetIcon;
 		// Fits the icon's larger side into 80% of the box height, keeping the aspect ratio.
-		gameObject3.transform.localScale = Vector3.one * (size.y * 0.8f / Mathf.Max(spriteRenderer.bounds.size.x, spriteRenderer.bounds.size.y));
+		icon.transform.localScale = Vector3.one * (size.y * 0.8f / Mathf.Max(iconRenderer.bounds.size.x, iconRenderer.bounds.size.y));
 		if (parameters.OverlayIcon != null)
 		{
-			GameObject gameObject4 = new GameObject("overlay");
-			gameObject4.transform.parent = gameObject3.transform;
-			gameObject4.layer = LayerID.UI;
-			gameObject4.transform.localPosition = Vector3.back * FONT_SIZE_TEXT;
-			gameObject4.transform.localScale = Vector3.one;
-			SpriteRenderer spriteRenderer2 = gameObject4.AddComponent<SpriteRenderer>();
-			spriteRenderer2.sprite = parameters.OverlayIcon;
-			spriteRenderer2.color = parameters.OverlayColor;
+			GameObject overlay = new GameObject("overlay");
+			overlay.transform.parent = icon.transform;
+			overlay.layer = LayerID.UI;
+			overlay.transform.localPosition = Vector3.back * FONT_SIZE_TEXT;
+			overlay.transform.localScale = Vector3.one;
+			SpriteRenderer overlayRenderer = overlay.AddComponent<SpriteRenderer>();
+			overlayRenderer.sprite = parameters.OverlayIcon;
+			overlayRenderer.color = parameters.OverlayColor;
 		}
 		if (parameters.TargetAmount > 0)
 		{
 			GameObject amountObject = new GameObject("TextAmount");
 			amountObject.layer = mLayer;
-			CCText cCText = amountObject.AddComponent<CCText>();
-			cCText.transform.parent = gameObject.transform;
-			cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
-			cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
-			Popup.SetUpTextBox(cCText, $"x {parameters.TargetAmount}", GlobalGameObjects.PopupProvider.materialChallengeAmount);
-			Vector2 vector = new Vector2(size.x * 0.25f, size.y * 0.35f);
-			Popup.FitTextBoxInSpace(cCText, vector.x, vector.y, 0.15f);
-			cCText.gameObject.transform.localPosition = new Vector3(vector.x * 0.25f, size.y, -0.075f);
-			cCText.gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 8f);
+			CCText amountText = amountObject.AddComponent<CCText>();
+			amountText.transform.parent = descriptionBox.transform;
+			amountText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
+			amountText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
+			Popup.SetUpTextBox(amountText, $"x {parameters.TargetAmount}", GlobalGameObjects.PopupProvider.materialChallengeAmount);
+			Vector2 amountSpace = new Vector2(size.x * 0.25f, size.y * 0.35f);
+			Popup.FitTextBoxInSpace(amountText, amountSpace.x, amountSpace.y, 0.15f);
+			amountText.gameObject.transform.localPosition = new Vector3(amountSpace.x * 0.25f, size.y, -0.075f);
+			amountText.gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 8f);
 		}
 		GameObject descriptionObject = new GameObject("TextDescription");
 		descriptionObject.layer = mLayer;
-		CCText cCText2 = descriptionObject.AddComponent<CCText>();
-		cCText2.transform.parent = gameObject.transform;
-		cCText2.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
-		cCText2.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
-		Popup.SetUpTextBox(cCText2, parameters.Description, PopupConfiguration.AdventureDescriptionMaterial());
+		CCText descriptionText = descriptionObject.AddComponent<CCText>();
+		descriptionText.transform.parent = descriptionBox.transform;
+		descriptionText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
+		descriptionText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
+		Popup.SetUpTextBox(descriptionText, parameters.Description, PopupConfiguration.AdventureDescriptionMaterial());
 		// The description is set first by SetUpTextBox and then replaced with the localized text,
 		// where {number} becomes TargetAmount.
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary.Add("number", parameters.TargetAmount.ToString());
-		cCText2.Text = Language.GetStringWithParams(parameters.Description, dictionary);
+		Dictionary<string, string> textParams = new Dictionary<string, string>();
+		textParams.Add("number", parameters.TargetAmount.ToString());
+		descriptionText.Text = Language.GetStringWithParams(parameters.Description, textParams);
 		// The text fills the area right of the square icon slot (width minus height), using 90% of
 		// it.
-		Vector2 vector2 = new Vector2((size.x - size.y) * 0.9f, size.y * 0.75f);
-		Popup.FitTextBoxInSpace(cCText2, vector2.x, vector2.y, FONT_SIZE_TEXT);
-		cCText2.gameObject.transform.localPosition = new Vector3(size.y + (size.x - size.y) * 0.5f, size.y * 0.55f, -0.075f);
-		return gameObject;
+		Vector2 descriptionSpace = new Vector2((size.x - size.y) * 0.9f, size.y * 0.75f);
+		Popup.FitTextBoxInSpace(descriptionText, descriptionSpace.x, descriptionSpace.y, FONT_SIZE_TEXT);
+		descriptionText.gameObject.transform.localPosition = new Vector3(size.y + (size.x - size.y) * 0.5f, size.y * 0.55f, -0.075f);
+		return descriptionBox;
 	}
 
 	private Page CreateAdventurePage()
@@ -323,59 +323,58 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 		Page page = new Page();
 		// The adventure page always sits at index picturesFound, matching the check in CreatePage.
 		page.index = GlobalGameObjects.AdventureDisplay.adventurePicturesFound;
-		GameObject gameObject = new GameObject("AdventurePage");
-		page.content = gameObject;
+		GameObject pageContent = new GameObject("AdventurePage");
+		page.content = pageContent;
 		float border = FONT_SIZE_TEXT;
-		Vector2 vector = new Vector2(mPopupSize.x * 0.75f, mPopupSize.y * 0.4f);
-		float num = mPopupSize.y * 0.175f;
-		GameObject gameObject2 = CreateAdventureDescriptionBox(vector, border);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3((mPopupSize.x - vector.x) * 0.5f, mPopupSize.y - vector.y - num, -0.01f);
-		CreatePageCount(page.index, gameObject);
+		Vector2 descriptionSize = new Vector2(mPopupSize.x * 0.75f, mPopupSize.y * 0.4f);
+		float topMargin = mPopupSize.y * 0.175f;
+		GameObject descriptionBox = CreateAdventureDescriptionBox(descriptionSize, border);
+		descriptionBox.transform.parent = pageContent.transform;
+		descriptionBox.transform.localPosition = new Vector3((mPopupSize.x - descriptionSize.x) * 0.5f, mPopupSize.y - descriptionSize.y - topMargin, -0.01f);
+		CreatePageCount(page.index, pageContent);
 		Vector2 size = new Vector2(mPopupSize.x * 0.35f, 0.15f);
-		GameObject gameObject3 = CreateFreeItemBox(size, gameObject.transform, parameters.rewardIcon, parameters.rewardOverlayIcon, parameters.rewardOverlayColor, parameters.SolvedResourceAmount, FONT_SIZE_TEXT);
+		GameObject rewards = CreateFreeItemBox(size, pageContent.transform, parameters.rewardIcon, parameters.rewardOverlayIcon, parameters.rewardOverlayColor, parameters.SolvedResourceAmount, FONT_SIZE_TEXT);
 		// Aligns the reward box with the first child of the OK button, so mOkButton must already
 		// exist.
-		gameObject3.transform.localPosition = new Vector3(mPopupSize.x * 0.5f - size.x * 0.667f, mOkButton.transform.GetChild(0).localPosition.y - size.y * 0.5f, -0.075f);
-		SetUILayerForChildren(gameObject);
+		rewards.transform.localPosition = new Vector3(mPopupSize.x * 0.5f - size.x * 0.667f, mOkButton.transform.GetChild(0).localPosition.y - size.y * 0.5f, -0.075f);
+		SetUILayerForChildren(pageContent);
 		return page;
 	}
 
 	private void AddButtons(GameObject root)
 	{
-		float num = 0.275f;
-		mOkButton = GetButtons(mPopupSize, num, parameters.CallbackConfirm, parameters.ShouldPause, mPopupBorder);
+		float buttonScale = 0.275f;
+		mOkButton = GetButtons(mPopupSize, buttonScale, parameters.CallbackConfirm, parameters.ShouldPause, mPopupBorder);
 		mOkButton.transform.SetParent(root.transform, false);
 	}
 
 	private Page CreateGalleryPage(int index)
 	{
 		Page page = new Page();
-		GameObject gameObject = new GameObject("GalleryPage");
-		page.content = gameObject;
+		GameObject pageContent = new GameObject("GalleryPage");
+		page.content = pageContent;
 		page.index = index;
 		page.description = GlobalGameObjects.AdventureDisplay.GetAdventurePictureDescription(index);
 		page.pictureName = GlobalGameObjects.AdventureDisplay.GetAdventurePictureSpriteName(index);
-		GameObject gameObject2 = new GameObject("Picture");
-		gameObject2.transform.parent = gameObject.transform;
-		page.spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
-		gameObject2.transform.localPosition = new Vector3(mPopupSize.x * 0.5f, mPopupSize.y * 0.5f, -0.01f);
-		gameObject2.transform.localScale = Vector3.one * 0.18f;
-		CreatePageCount(index, gameObject);
+		GameObject picture = new GameObject("Picture");
+		picture.transform.parent = pageContent.transform;
+		page.spriteRenderer = picture.AddComponent<SpriteRenderer>();
+		picture.transform.localPosition = new Vector3(mPopupSize.x * 0.5f, mPopupSize.y * 0.5f, -0.01f);
+		picture.transform.localScale = Vector3.one * 0.18f;
+		CreatePageCount(index, pageContent);
 		if (parameters.showType != ShowType.kShowOnlyLatestPicture)
 		{
 			Vector2 size = new Vector2(mPopupSize.x * 1.5f, mPopupSize.y * 0.5f);
 			GameObject txtCarrier;
 			GameObject _;
-			string txtBoxContent = page.description;
-			GameObject gameObject3 = PopupSpeechbubble.CreateBackgroundWithText(ref size, txtBoxContent, size.x * 0.025f, false, out txtCarrier, out _);
-			gameObject3.transform.parent = gameObject.transform;
+			GameObject bubble = PopupSpeechbubble.CreateBackgroundWithText(ref size, page.description, size.x * 0.025f, false, out txtCarrier, out _);
+			bubble.transform.parent = pageContent.transform;
 			// The bubble aims at a point 20% up the page, centred horizontally, converted to
 			// screen space.
-			Vector3 screenTarget = GlobalGameObjects.UICamera.WorldToScreenPoint(gameObject.transform.position + new Vector3(mPopupSize.x * 0.5f, mPopupSize.y * 0.2f, 0f));
-			PopupSpeechbubble.PlaceOnTarget(gameObject3, size, screenTarget, 0.0f, true, true);
+			Vector3 screenTarget = GlobalGameObjects.UICamera.WorldToScreenPoint(pageContent.transform.position + new Vector3(mPopupSize.x * 0.5f, mPopupSize.y * 0.2f, 0f));
+			PopupSpeechbubble.PlaceOnTarget(bubble, size, screenTarget, 0.0f, true, true);
 		}
-		SetUILayerForChildren(gameObject);
+		SetUILayerForChildren(pageContent);
 		return page;
 	}
 
@@ -385,10 +384,10 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 	/// </summary>
 	private void SetUILayerForChildren(GameObject root)
 	{
-		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transform[] transforms = root.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < transforms.Length; i++)
 		{
-			componentsInChildren[i].gameObject.layer = mLayer;
+			transforms[i].gameObject.layer = mLayer;
 		}
 	}
 
@@ -422,17 +421,17 @@ public class PopupAdventure : PopupChallengeBase, IGamepadTriggerHandler
 	{
 		if (HasArrows())
 		{
-			GameObject gameObject = new GameObject("ArrowCarrier");
-			gameObject.transform.SetParent(root.transform, false);
-			GameObject gameObject2 = BasicButton.CreateButton("ButtonLeftArrow", PopupConfiguration.AdventureArrowLeft(), ArrowLeft, gameObject.transform, 13000f);
-			gameObject2.transform.localPosition = new Vector3(-0.99f + mPopupSize.x * 0.5f, mPopupSize.y * 0.525f, -1.7f);
-			gameObject2.transform.localScale = Vector3.one * 0.3f;
+			GameObject arrowCarrier = new GameObject("ArrowCarrier");
+			arrowCarrier.transform.SetParent(root.transform, false);
+			GameObject leftArrow = BasicButton.CreateButton("ButtonLeftArrow", PopupConfiguration.AdventureArrowLeft(), ArrowLeft, arrowCarrier.transform, 13000f);
+			leftArrow.transform.localPosition = new Vector3(-0.99f + mPopupSize.x * 0.5f, mPopupSize.y * 0.525f, -1.7f);
+			leftArrow.transform.localScale = Vector3.one * 0.3f;
 			// The left arrow sprite is reused and turned 180 degrees about Y to point right.
-			GameObject gameObject3 = BasicButton.CreateButton("ButtonRightArrow", PopupConfiguration.AdventureArrowLeft(), ArrowRight, gameObject.transform, 13000f);
-			gameObject3.transform.localPosition = new Vector3(0.99f + mPopupSize.x * 0.5f, mPopupSize.y * 0.525f, -1.7f);
-			gameObject3.transform.eulerAngles = new Vector3(0f, 180f, 0f);
-			gameObject3.transform.localScale = Vector3.one * 0.3f;
-			SetUILayerForChildren(gameObject);
+			GameObject rightArrow = BasicButton.CreateButton("ButtonRightArrow", PopupConfiguration.AdventureArrowLeft(), ArrowRight, arrowCarrier.transform, 13000f);
+			rightArrow.transform.localPosition = new Vector3(0.99f + mPopupSize.x * 0.5f, mPopupSize.y * 0.525f, -1.7f);
+			rightArrow.transform.eulerAngles = new Vector3(0f, 180f, 0f);
+			rightArrow.transform.localScale = Vector3.one * 0.3f;
+			SetUILayerForChildren(arrowCarrier);
 		}
 	}
 
