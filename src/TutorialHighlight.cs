@@ -39,37 +39,37 @@ public class TutorialHighlight
 	public TutorialHighlight(TutorialDisplay tutorialDisplay)
 	{
 		mTutorialDisplay = tutorialDisplay;
-		int uI = LayerID.UI;
+		int uiLayer = LayerID.UI;
 		mHighlight = new GameObject("TutorialHighlight");
-		mHighlight.layer = uI;
+		mHighlight.layer = uiLayer;
 		mHighlight.transform.parent = mTutorialDisplay.transform;
 		mArrowRoot = new GameObject("ArrowRoot");
-		mArrowRoot.layer = uI;
+		mArrowRoot.layer = uiLayer;
 		mArrowRoot.transform.parent = mHighlight.transform;
 		mArrowRoot.transform.localPosition = new Vector3(0.04f, 0f, 0f);
 		mArrow = new GameObject("Arrow");
-		mArrow.layer = uI;
-		SpriteRenderer component = mArrow.AddComponent<SpriteRenderer>();
-		component.sprite = mTutorialDisplay.arrowDown;
+		mArrow.layer = uiLayer;
+		SpriteRenderer arrowRenderer = mArrow.AddComponent<SpriteRenderer>();
+		arrowRenderer.sprite = mTutorialDisplay.arrowDown;
 		mArrow.transform.parent = mArrowRoot.transform;
-		mArrow.transform.localPosition = new Vector3(0f, component.bounds.extents.y, 0f);
-		Vector2 vector = new Vector2(1.5f, 0.35f);
-		mBackground = new StretchBox(vector.x, vector.y, 0.1f, mTutorialDisplay.highlightBackground, mTutorialDisplay.defaultMaterial, false);
-		mBackground.gameObject.layer = uI;
+		mArrow.transform.localPosition = new Vector3(0f, arrowRenderer.bounds.extents.y, 0f);
+		Vector2 backgroundSize = new Vector2(1.5f, 0.35f);
+		mBackground = new StretchBox(backgroundSize.x, backgroundSize.y, 0.1f, mTutorialDisplay.highlightBackground, mTutorialDisplay.defaultMaterial, false);
+		mBackground.gameObject.layer = uiLayer;
 		mBackground.gameObject.transform.parent = mHighlight.transform;
 		// Initial layout only; ShowHighlight recomputes size and position from the text each time.
-		mBackground.gameObject.transform.localPosition = new Vector3((0f - vector.x) * 0.5f, component.bounds.size.y + 0.5f - vector.y * 0.5f, 0f);
-		GameObject gameObject = new GameObject("TutorialDisplay_Text");
-		gameObject.layer = uI;
-		gameObject.transform.parent = mBackground.gameObject.transform;
-		gameObject.transform.localScale = Constant.Vector3.one * 0.415f;
-		gameObject.transform.localPosition = new Vector3(vector.x * 0.5f, vector.y * 0.5f, -0.005f);
-		mText = Helper.CreateText(gameObject, mTutorialDisplay.highlightTextMaterial, string.Empty);
+		mBackground.gameObject.transform.localPosition = new Vector3((0f - backgroundSize.x) * 0.5f, arrowRenderer.bounds.size.y + 0.5f - backgroundSize.y * 0.5f, 0f);
+		GameObject textObject = new GameObject("TutorialDisplay_Text");
+		textObject.layer = uiLayer;
+		textObject.transform.parent = mBackground.gameObject.transform;
+		textObject.transform.localScale = Constant.Vector3.one * 0.415f;
+		textObject.transform.localPosition = new Vector3(backgroundSize.x * 0.5f, backgroundSize.y * 0.5f, -0.005f);
+		mText = Helper.CreateText(textObject, mTutorialDisplay.highlightTextMaterial, string.Empty);
 		mArrow.AddComponent<BoxCollider>();
 		mInputHandler = mArrow.AddComponent<ModularInputHandler>();
 		mRedirectModule = mArrow.AddComponent<RedirectInputModule>();
 		// 0.25 is the fully shown scale; fades animate between 0 and this.
-		mHighlight.transform.localScale = Constant.Vector3.one * 0.25f;
+		mHighlight.transform.localScale = Constant.Vector3.one * HIGHLIGHT_SCALE;
 	}
 
 	public void ShowHighlight(GameObject target, string description, TutorialElementArrow.Direction direction = TutorialElementArrow.Direction.kDown, Vector3 objectOffset = default(Vector3), float height = 0.35f, bool hideIfOutOfScreen = false)
@@ -77,65 +77,65 @@ public class TutorialHighlight
 		mText.Text = galrerel.Language.Get(description);
 		mText.mesh.RecalculateBounds();
 		mBackground.gameObject.SetActive(!string.IsNullOrEmpty(description));
-		SpriteRenderer component = mArrow.GetComponent<SpriteRenderer>();
+		SpriteRenderer arrowRenderer = mArrow.GetComponent<SpriteRenderer>();
 		// Background is padded to 1.4x text width and 1.6x text height, scaled by the text's local
 		// scale.
-		Vector2 vector = new Vector2((mText.mesh.bounds.max.x - mText.mesh.bounds.min.x) * 1.4f * mText.transform.localScale.x, (mText.mesh.bounds.max.y - mText.mesh.bounds.min.y) * 1.6f * mText.transform.localScale.y);
-		mBackground.SetSize(vector.x, vector.y);
-		float num = 0f;
-		Vector3 vector2 = Constant.Vector3.zero;
+		Vector2 backgroundSize = new Vector2((mText.mesh.bounds.max.x - mText.mesh.bounds.min.x) * 1.4f * mText.transform.localScale.x, (mText.mesh.bounds.max.y - mText.mesh.bounds.min.y) * 1.6f * mText.transform.localScale.y);
+		mBackground.SetSize(backgroundSize.x, backgroundSize.y);
+		float angle = 0f;
+		Vector3 backgroundOffset = Constant.Vector3.zero;
 		mRedirectModule.SetTarget(target);
 		// Scale reset to one so sprite bounds below are measured unscaled.
 		mHighlight.transform.localScale = Constant.Vector3.one;
 		switch (direction)
 		{
 		case TutorialElementArrow.Direction.kDown:
-			num = 0f;
-			vector2 = new Vector3((0f - vector.x) * 0.5f, 0f, 0f);
-			component.sprite = mTutorialDisplay.arrowDown;
+			angle = 0f;
+			backgroundOffset = new Vector3((0f - backgroundSize.x) * 0.5f, 0f, 0f);
+			arrowRenderer.sprite = mTutorialDisplay.arrowDown;
 			break;
 		case TutorialElementArrow.Direction.kUp:
-			num = 0f;
-			component.sprite = mTutorialDisplay.arrowUp;
-			vector2 = new Vector3((0f - vector.x) * 0.5f, (0f - component.bounds.size.y) - vector.y - 0.4f, 0f);
+			angle = 0f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowUp;
+			backgroundOffset = new Vector3((0f - backgroundSize.x) * 0.5f, (0f - arrowRenderer.bounds.size.y) - backgroundSize.y - 0.4f, 0f);
 			// Upward arrows sit below the target, so the follow distance is shortened by the
 			// arrow's length.
-			height -= component.bounds.size.y;
+			height -= arrowRenderer.bounds.size.y;
 			break;
 		case TutorialElementArrow.Direction.kDownLeft:
-			num = 5.67232f;
-			component.sprite = mTutorialDisplay.arrowDown;
+			angle = 5.67232f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowDown;
 			break;
 		case TutorialElementArrow.Direction.kDownRight:
-			num = 0.61086524f;
-			component.sprite = mTutorialDisplay.arrowDown;
-			vector2 = new Vector3(0f - vector.x, 0f, 0f);
+			angle = 0.61086524f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowDown;
+			backgroundOffset = new Vector3(0f - backgroundSize.x, 0f, 0f);
 			break;
 		case TutorialElementArrow.Direction.kUpRight:
-			num = 5.67232f;
-			component.sprite = mTutorialDisplay.arrowUp;
-			vector2 = new Vector3((0f - vector.x) * 0.5f, (0f - component.bounds.size.y) - vector.y - 0.4f, 0f);
-			height -= component.bounds.size.y;
+			angle = 5.67232f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowUp;
+			backgroundOffset = new Vector3((0f - backgroundSize.x) * 0.5f, (0f - arrowRenderer.bounds.size.y) - backgroundSize.y - 0.4f, 0f);
+			height -= arrowRenderer.bounds.size.y;
 			break;
 		case TutorialElementArrow.Direction.kUpLeft:
-			num = 0.7853982f;
-			component.sprite = mTutorialDisplay.arrowUp;
-			vector2 = new Vector3(vector.x * 0.5f, (0f - component.bounds.size.y) - vector.y - 0.4f, 0f);
-			height -= component.bounds.size.y;
+			angle = 0.7853982f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowUp;
+			backgroundOffset = new Vector3(backgroundSize.x * 0.5f, (0f - arrowRenderer.bounds.size.y) - backgroundSize.y - 0.4f, 0f);
+			height -= arrowRenderer.bounds.size.y;
 			break;
 		case TutorialElementArrow.Direction.kRight:
-			num = 1.5707964f;
-			component.sprite = mTutorialDisplay.arrowDown;
+			angle = 1.5707964f;
+			arrowRenderer.sprite = mTutorialDisplay.arrowDown;
 			break;
 		}
-		// num is in radians; e.g. 1.5708 gives a 90 degree rotation for kRight.
-		mArrowRoot.transform.localRotation = Quaternion.Euler(0f, 0f, num * 57.29578f);
+		// angle is in radians; e.g. 1.5708 gives a 90 degree rotation for kRight.
+		mArrowRoot.transform.localRotation = Quaternion.Euler(0f, 0f, angle * Mathf.Rad2Deg);
 		// The direction is rotated a quarter turn so that angle 0 points straight up from the
 		// target.
-		Vector3 vector3 = new Vector3(Mathf.Cos(num + (float)Math.PI / 2f), Mathf.Sin(num + (float)Math.PI / 2f), 0f);
-		mBackground.gameObject.transform.localPosition = vector3.normalized * (component.sprite.bounds.size.y + 0.2f) + vector2 + objectOffset;
-		mHighlight.transform.localScale = Constant.Vector3.one * 0.25f;
-		mText.transform.localPosition = new Vector3(vector.x * 0.5f, vector.y * 0.5f, -0.005f);
+		Vector3 arrowDirection = new Vector3(Mathf.Cos(angle + (float)Math.PI / 2f), Mathf.Sin(angle + (float)Math.PI / 2f), 0f);
+		mBackground.gameObject.transform.localPosition = arrowDirection.normalized * (arrowRenderer.sprite.bounds.size.y + 0.2f) + backgroundOffset + objectOffset;
+		mHighlight.transform.localScale = Constant.Vector3.one * HIGHLIGHT_SCALE;
+		mText.transform.localPosition = new Vector3(backgroundSize.x * 0.5f, backgroundSize.y * 0.5f, -0.005f);
 		mHideIfOutOfScreen = hideIfOutOfScreen;
 		mWillBeRemoved = false;
 		Camera camera = (target.layer != LayerID.UI) ? Camera.main : GlobalGameObjects.UICamera;
@@ -158,7 +158,7 @@ public class TutorialHighlight
 		DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtVector3AndForget("ArrowAppear", target.transform.position);
 		// The follow coroutine is started without stopping any previous one; reuse relies on
 		// IsAvailable having confirmed it ended.
-		mFollowAction = HighlightFollowTarget(target.transform, vector3.normalized * height + objectOffset);
+		mFollowAction = HighlightFollowTarget(target.transform, arrowDirection.normalized * height + objectOffset);
 		mTutorialDisplay.StartCoroutine(mFollowAction);
 	}
 
@@ -222,7 +222,7 @@ public class TutorialHighlight
 				// full fade takes 0.35 s.
 				mFadeProgress = Mathf.Clamp01((!fadeIn) ? (mFadeProgress - RealTimesystem.RealDeltaTime / duration) : (mFadeProgress + RealTimesystem.RealDeltaTime / duration));
 				// Sine ease from 0 to 1: progress 0.5 gives half of the 0.25 scale.
-				mHighlight.transform.localScale = Constant.Vector3.one * 0.25f * (Mathf.Sin(4.712389f + (float)Math.PI * mFadeProgress) * 0.5f + 0.5f);
+				mHighlight.transform.localScale = Constant.Vector3.one * HIGHLIGHT_SCALE * (Mathf.Sin(4.712389f + (float)Math.PI * mFadeProgress) * 0.5f + 0.5f);
 				yield return null;
 			}
 			while (mFadeProgress > 0f && mFadeProgress < 1f);
@@ -269,9 +269,9 @@ public class TutorialHighlight
 			mArrow.transform.localPosition = position;
 			yield return null;
 		}
-		Vector3 position2 = mArrow.transform.localPosition;
-		position2.y = posY;
-		mArrow.transform.localPosition = position2;
+		Vector3 restPosition = mArrow.transform.localPosition;
+		restPosition.y = posY;
+		mArrow.transform.localPosition = restPosition;
 		mFollowAction = null;
 	}
 
