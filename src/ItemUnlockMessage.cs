@@ -24,49 +24,49 @@ public class ItemUnlockMessage : ItemMessage
   {
     get
     {
-      float num = Config.GetAvailableScreenHeight();
-      float num2 = (float) Screen.width;
-      float num3 = (float) Screen.height * num;
-      return new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (num2 / num3) / ScreenData.densityScale / num, 0.2f);
+      float availableHeight = Config.GetAvailableScreenHeight();
+      float screenWidth = (float) Screen.width;
+      float scaledScreenHeight = (float) Screen.height * availableHeight;
+      return new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (screenWidth / scaledScreenHeight) / ScreenData.densityScale / availableHeight, 0.2f);
     }
   }
 
   public override void Initialize()
   {
-    int UI = LayerID.UI;
+    int uiLayer = LayerID.UI;
     float borderDistance = 0.2f;
     this.mRoot = new GameObject("MessageRoot");
     this.mRoot.transform.parent = this.transform;
-    GameObject gameObject = this.CreateBackground(new Vector2(ItemUnlockMessage.SIZE.x, ItemUnlockMessage.SIZE.y), borderDistance);
-    gameObject.transform.parent = this.mRoot.transform;
-    gameObject.transform.localPosition = Constant.Vector3.zero;
+    GameObject background = this.CreateBackground(new Vector2(ItemUnlockMessage.SIZE.x, ItemUnlockMessage.SIZE.y), borderDistance);
+    background.transform.parent = this.mRoot.transform;
+    background.transform.localPosition = Constant.Vector3.zero;
     Vector3 textSize;
     GameObject text = this.CreateText(ItemUnlockMessage.SIZE.y * 0.55f, out textSize);
-    text.transform.parent = gameObject.transform;
+    text.transform.parent = background.transform;
     Vector3 glowSize;
     GameObject glow = this.CreateGlow(ItemUnlockMessage.SIZE.y * this.GetGlowScaleFactor(), out glowSize);
-    glow.transform.parent = gameObject.transform;
+    glow.transform.parent = background.transform;
     // The first icon is parented to the background here only so PlaceElements can position it. The
     // loop below moves every icon, this one included, under mBackground at zero scale.
-    GameObject mIcon = this.mIcons[0];
-    mIcon.transform.parent = gameObject.transform;
-    mIcon.SetActive(false);
+    GameObject firstIcon = this.mIcons[0];
+    firstIcon.transform.parent = background.transform;
+    firstIcon.SetActive(false);
     for (int index = 0; index < this.mIcons.Count; ++index)
     {
       this.mIcons[index].transform.parent = this.mBackground.transform;
       this.mIcons[index].transform.localScale = Constant.Vector3.zero;
     }
     float padding = 0.05f;
-    this.PlaceElements(text, glow, mIcon, padding);
+    this.PlaceElements(text, glow, firstIcon, padding);
     // PlaceElements reads the glow's renderer bounds, so the glow is hidden only after placement.
     glow.transform.localScale = Constant.Vector3.zero;
-    float num = ScreenData.densityScale * Config.GetAvailableScreenHeight();
-    this.mRoot.transform.localScale = Constant.Vector3.one * num;
+    float rootScale = ScreenData.densityScale * Config.GetAvailableScreenHeight();
+    this.mRoot.transform.localScale = Constant.Vector3.one * rootScale;
     this.SetMessagePosition();
     // The layer is set after every child exists, including the inactive icon, so the UI camera
     // renders the whole tree.
-    foreach (Transform componentsInChild in this.mRoot.GetComponentsInChildren<Transform>(true))
-      componentsInChild.gameObject.layer = UI;
+    foreach (Transform child in this.mRoot.GetComponentsInChildren<Transform>(true))
+      child.gameObject.layer = uiLayer;
     this.mRoot.AddComponent<ModularInputHandler>();
     ButtonInputHandler buttonInputHandler = this.mRoot.AddComponent<ButtonInputHandler>();
     buttonInputHandler.ShouldBounce(false);
@@ -75,8 +75,8 @@ public class ItemUnlockMessage : ItemMessage
     BoxCollider boxCollider = this.mRoot.AddComponent<BoxCollider>();
     // The collider spans the text, the glow and the padding. It is shifted right by one padding so
     // a tap on either element skips the message.
-    float num1 = padding * 2f;
-    boxCollider.size = new Vector3(textSize.x + glowSize.x + padding + num1, ItemUnlockMessage.SIZE.y * 1.25f, 0.1f);
+    float doublePadding = padding * 2f;
+    boxCollider.size = new Vector3(textSize.x + glowSize.x + padding + doublePadding, ItemUnlockMessage.SIZE.y * 1.25f, 0.1f);
     boxCollider.center = new Vector3(padding, 0.0f, 0.0f);
     this.StartCoroutine(this.UpdateGlow(this.mGlow.transform));
     this.StartCoroutine(this.UpdateMessage());
@@ -84,16 +84,16 @@ public class ItemUnlockMessage : ItemMessage
 
   protected virtual void PlaceElements(GameObject text, GameObject glow, GameObject icon, float padding)
   {
-    float x = text.transform.FindChild("Main").GetComponent<Renderer>().bounds.size.x;
-    float num1 = glow.GetComponent<Renderer>().bounds.size.x;
+    float textWidth = text.transform.FindChild("Main").GetComponent<Renderer>().bounds.size.x;
+    float glowWidth = glow.GetComponent<Renderer>().bounds.size.x;
     // Text and glow sit on either side of the centre, each pushed by half the other's width plus
     // half the padding. For example, a glow 0.5 wide and a padding of 0.05 put the text at x =
     // 0.275.
-    float num2 = num1 * 0.5f + padding * 0.5f;
-    float num3 = -x * 0.5f - padding * 0.5f;
-    text.transform.localPosition = new Vector3(num2, 0.0f, -0.1f);
-    glow.transform.localPosition = new Vector3(num3, 0.0f, -0.05f);
-    icon.transform.localPosition = new Vector3(num3, 0.0f, -0.1f);
+    float textX = glowWidth * 0.5f + padding * 0.5f;
+    float glowX = -textWidth * 0.5f - padding * 0.5f;
+    text.transform.localPosition = new Vector3(textX, 0.0f, -0.1f);
+    glow.transform.localPosition = new Vector3(glowX, 0.0f, -0.05f);
+    icon.transform.localPosition = new Vector3(glowX, 0.0f, -0.1f);
   }
 
   /// <summary>
@@ -107,11 +107,11 @@ public class ItemUnlockMessage : ItemMessage
 
   protected void SetMessagePosition()
   {
-    float x = (float) Screen.width * 0.5f;
+    float screenX = (float) Screen.width * 0.5f;
     // On a full available height the message sits at 75% of the screen above the ad. Each step
     // down in available height lowers it by up to 10%.
-    float num = ((float) Screen.height - Config.GetAdHeight()) * (0.75f - 0.1f * (1f - Config.GetAvailableScreenHeight()));
-    this.transform.position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(x, num, 0.75f));
+    float screenY = ((float) Screen.height - Config.GetAdHeight()) * (0.75f - 0.1f * (1f - Config.GetAvailableScreenHeight()));
+    this.transform.position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(screenX, screenY, 0.75f));
   }
 
   protected GameObject CreateBackground(Vector2 size, float borderDistance)
@@ -139,10 +139,10 @@ public class ItemUnlockMessage : ItemMessage
 
   protected GameObject CreateText(float height, out Vector3 textSize)
   {
-    float y = 0.02f;
+    float shadowOffset = 0.02f;
     this.mText = new GameObject("Text");
-    GameObject gameObject = new GameObject("Main");
-    CCText ccText = gameObject.AddComponent<CCText>();
+    GameObject mainObject = new GameObject("Main");
+    CCText ccText = mainObject.AddComponent<CCText>();
     ccText.transform.parent = this.mText.transform;
     ccText.Text = galrerel.Language.Get(this.mDescription);
     ccText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
@@ -154,12 +154,12 @@ public class ItemUnlockMessage : ItemMessage
     ccText.mesh.RecalculateBounds();
     // The text is capped at 1.65 units wide or the requested height, whichever gives the smaller
     // scale, so long translations shrink instead of overflowing.
-    float a = 1.65f / ccText.mesh.bounds.size.x;
-    float b = height / ccText.mesh.bounds.size.y;
-    ccText.transform.localScale = Constant.Vector3.one * Mathf.Min(a, b);
+    float widthScale = 1.65f / ccText.mesh.bounds.size.x;
+    float heightScale = height / ccText.mesh.bounds.size.y;
+    ccText.transform.localScale = Constant.Vector3.one * Mathf.Min(widthScale, heightScale);
     ccText.gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, -0.05f);
     textSize = ccText.GetComponent<Renderer>().bounds.size;
-    Helper.CreateTextShadow(ccText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0.0f, -y));
+    Helper.CreateTextShadow(ccText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0.0f, -shadowOffset));
     return this.mText;
   }
 
@@ -200,8 +200,8 @@ public class ItemUnlockMessage : ItemMessage
         }
         else
         {
-          Vector3 vector3 = new Vector3(-0.5f, 0.0f, 0.0f) * Mathf.Sin((time - 0.5f) * 6f * Mathf.PI) * ((1f - time) * 2f);
-          this.mText.transform.localPosition = textTargetPosition + vector3;
+          Vector3 wobble = new Vector3(-0.5f, 0.0f, 0.0f) * Mathf.Sin((time - 0.5f) * 6f * Mathf.PI) * ((1f - time) * 2f);
+          this.mText.transform.localPosition = textTargetPosition + wobble;
         }
         // The Max keeps the background from shrinking again once sin passes its peak at the
         // midpoint, so it only opens.
@@ -231,7 +231,7 @@ public class ItemUnlockMessage : ItemMessage
     Bounds bounds = this.mIcon.GetComponentInChildren<SpriteRenderer>().bounds;
     // The icon's longest side is fit to 1.25 × the banner height, which matches the collider
     // height.
-    return Constant.Vector3.one * (ItemUnlockMessage.SIZE.y * 1.25f * this.transform.localScale.x / Mathf.Max(bounds.size.x, bounds.size.y)) * Config.GetAvailableScreenHeight();
+    return Constant.Vector3.one * (ItemUnlockMessage.SIZE.y * ItemUnlockMessage.ICON_SCALE_FACTOR * this.transform.localScale.x / Mathf.Max(bounds.size.x, bounds.size.y)) * Config.GetAvailableScreenHeight();
   }
 
   protected virtual float GetIconEndScaleFactor()
@@ -241,9 +241,9 @@ public class ItemUnlockMessage : ItemMessage
 
   protected virtual Vector3 GetIconAnimationOffset(float progress)
   {
-    float num = -0.4f * Mathf.Sin(progress * Mathf.PI);
+    float offsetLength = -0.4f * Mathf.Sin(progress * Mathf.PI);
     // The angle is fixed at π, so the offset is only horizontal, peaking at +0.4 mid-flight.
-    return new Vector3(Mathf.Cos(Mathf.PI) * num, Mathf.Sin(Mathf.PI) * num, 0.0f);
+    return new Vector3(Mathf.Cos(Mathf.PI) * offsetLength, Mathf.Sin(Mathf.PI) * offsetLength, 0.0f);
   }
 
   protected virtual Vector3 UpdateScale(Vector3 defaultScale, float factor)
@@ -256,12 +256,11 @@ public class ItemUnlockMessage : ItemMessage
   protected IEnumerator FadeIcon()
   {
     this.mGlow.transform.localScale = Constant.Vector3.one;
-    Vector3 vector3_1 = Constant.Vector3.one;
     Vector2 size = ItemUnlockMessage.SIZE;
-    float num1 = size.y * this.GetGlowScaleFactor();
+    float glowHeight = size.y * this.GetGlowScaleFactor();
     Bounds bounds = this.mGlow.GetComponent<Renderer>().bounds;
-    Vector3 size1 = bounds.size;
-    Vector3 glowScale = vector3_1 * (num1 / size1.y) * Config.GetAvailableScreenHeight();
+    Vector3 glowBoundsSize = bounds.size;
+    Vector3 glowScale = Constant.Vector3.one * (glowHeight / glowBoundsSize.y) * Config.GetAvailableScreenHeight();
     Vector3 defaultPosition = this.mGlow.transform.position;
     // More icons give a shorter stay each. The stay is 3 s for none and 1.5 s at five or more,
     // because Mathf.Lerp clamps.
@@ -274,7 +273,7 @@ public class ItemUnlockMessage : ItemMessage
         DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtVector3("RewardItemAppears", UnityEngine.Camera.main.transform.position);
       else
         DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtVector3("RewardItemAppearsRepeat", UnityEngine.Camera.main.transform.position, 1f, new float?(1f * Mathf.Pow(1.05946f, (float) index)));
-      Vector3 mScale = this.GetIconStartScale();
+      Vector3 iconScale = this.GetIconStartScale();
       this.mIcon.transform.localScale = Constant.Vector3.zero;
       while (this.mTimer < duration)
       {
@@ -282,42 +281,42 @@ public class ItemUnlockMessage : ItemMessage
         {
           this.mTimer += RealTimesystem.RealDeltaTime;
           float factor = 1f;
-          float num2 = 0.25f;
-          float num3 = 0.66f;
-          if (this.mTimer < num2)
+          float popInDuration = 0.25f;
+          float flyDuration = 0.66f;
+          if (this.mTimer < popInDuration)
           {
-            factor = Mathf.Sin(this.mTimer / num2 * Mathf.PI * 0.5f);
+            factor = Mathf.Sin(this.mTimer / popInDuration * Mathf.PI * 0.5f);
             this.mGlow.transform.position = defaultPosition;
             this.mIcon.transform.position = defaultPosition + new Vector3(0.0f, 0.0f, -0.1f);
-            SpriteRenderer component = this.mGlow.GetComponent<SpriteRenderer>();
-            Color color = component.color;
+            SpriteRenderer glowRenderer = this.mGlow.GetComponent<SpriteRenderer>();
+            Color color = glowRenderer.color;
             color.a = 1f;
-            component.color = color;
+            glowRenderer.color = color;
           }
-          else if (this.mTimer > duration - num3)
+          else if (this.mTimer > duration - flyDuration)
           {
-            float num4 = this.mTimer - (duration - num3);
-            float num5 = num4 / num3;
+            float flyTime = this.mTimer - (duration - flyDuration);
+            float flyProgress = flyTime / flyDuration;
             Vector3 targetPosition = this.GetIconTargetPosition();
             // The start takes the target's z, so the lerp moves only in x and y.
             Vector3 startPosition = defaultPosition + new Vector3(0.0f, 0.0f, targetPosition.z - defaultPosition.z);
-            Vector3 iconAnimationOffset = this.GetIconAnimationOffset(num5);
-            float time = Mathf.Sin(num5 * Mathf.PI * 0.5f);
+            Vector3 iconAnimationOffset = this.GetIconAnimationOffset(flyProgress);
+            float time = Mathf.Sin(flyProgress * Mathf.PI * 0.5f);
             this.mGlow.transform.position = Vector3.Lerp(startPosition, targetPosition, time) + iconAnimationOffset;
-            SpriteRenderer component = this.mGlow.GetComponent<SpriteRenderer>();
-            Color color = component.color;
-            color.a = 1f - 1f * (num4 * 2f / num3);
-            component.color = color;
-            Vector3 vector3_2 = new Vector3(0.0f, 0.0f, -0.1f);
-            this.mIcon.transform.position = Vector3.Lerp(startPosition + vector3_2, targetPosition + vector3_2, time) + iconAnimationOffset;
+            SpriteRenderer glowRenderer = this.mGlow.GetComponent<SpriteRenderer>();
+            Color color = glowRenderer.color;
+            color.a = 1f - 1f * (flyTime * 2f / flyDuration);
+            glowRenderer.color = color;
+            Vector3 iconDepthOffset = new Vector3(0.0f, 0.0f, -0.1f);
+            this.mIcon.transform.position = Vector3.Lerp(startPosition + iconDepthOffset, targetPosition + iconDepthOffset, time) + iconAnimationOffset;
             factor = 1f - time;
           }
-          float x = 0.0f;
+          float textPulse = 0.0f;
           // From the second item on, the title text pulses 10% larger during the pop-in.
           if (index > 0 && this.mTimer > 0.0f && this.mTimer < 0.25f)
-            x = Mathf.Sin(this.mTimer / 0.25f * Mathf.PI);
-          this.mText.transform.localScale = Constant.Vector3.one + new Vector3(0.1f, 0.1f, 0.1f) * x;
-          this.mIcon.transform.localScale = this.UpdateScale(mScale, factor);
+            textPulse = Mathf.Sin(this.mTimer / 0.25f * Mathf.PI);
+          this.mText.transform.localScale = Constant.Vector3.one + new Vector3(0.1f, 0.1f, 0.1f) * textPulse;
+          this.mIcon.transform.localScale = this.UpdateScale(iconScale, factor);
           this.mGlow.transform.localScale = this.UpdateScale(glowScale, factor);
         }
         yield return null;
@@ -338,8 +337,8 @@ public class ItemUnlockMessage : ItemMessage
     Vector3 textTargetPosition = this.mText.transform.localPosition;
     // The start point is just past the banner's right edge. The text's world width is divided by
     // this object's scale to convert it to local units.
-    float x = ItemUnlockMessage.SIZE.x * 0.5f + this.mText.transform.FindChild("Main").GetComponent<Renderer>().bounds.size.x * 0.5f / this.transform.localScale.x;
-    Vector3 textStartPosition = new Vector3(x, textTargetPosition.y, textTargetPosition.z);
+    float startX = ItemUnlockMessage.SIZE.x * 0.5f + this.mText.transform.FindChild("Main").GetComponent<Renderer>().bounds.size.x * 0.5f / this.transform.localScale.x;
+    Vector3 textStartPosition = new Vector3(startX, textTargetPosition.y, textTargetPosition.z);
     this.mText.transform.localPosition = textStartPosition;
     this.mBackground.transform.localScale = Constant.Vector3.zero;
     // The phases run strictly in sequence because each one resets the shared mTimer.
@@ -355,8 +354,8 @@ public class ItemUnlockMessage : ItemMessage
     while (this.mTimer < duration)
     {
       this.mTimer = Mathf.Min(this.mTimer + RealTimesystem.RealDeltaTime, duration);
-      float num = this.mTimer / duration;
-      this.mBackground.transform.localScale = new Vector3(1f, Mathf.Cos(Mathf.PI * num) * 0.5f + 0.5f, 1f);
+      float progress = this.mTimer / duration;
+      this.mBackground.transform.localScale = new Vector3(1f, Mathf.Cos(Mathf.PI * progress) * 0.5f + 0.5f, 1f);
       yield return null;
     }
   }
