@@ -16,7 +16,7 @@ public class LevelUpMessage : ItemMessage
 
   public override void Initialize()
   {
-    int UI = LayerID.UI;
+    int uiLayer = LayerID.UI;
     this.mRoot = new GameObject("MessageRoot");
     this.mRoot.transform.parent = this.transform;
     this.mLevelText = this.CreateLevelText(0.425f);
@@ -27,8 +27,8 @@ public class LevelUpMessage : ItemMessage
     this.mRoot.transform.localScale = Constant.Vector3.one * ScreenData.densityScale;
     this.mRoot.transform.localScale *= Config.GetAvailableScreenHeight();
     this.SetMessagePosition();
-    foreach (Transform componentsInChild in this.mRoot.GetComponentsInChildren<Transform>(true))
-      componentsInChild.gameObject.layer = UI;
+    foreach (Transform child in this.mRoot.GetComponentsInChildren<Transform>(true))
+      child.gameObject.layer = uiLayer;
     this.mLevelText.AddComponent<ModularInputHandler>();
     ButtonInputHandler buttonInputHandler = this.mLevelText.AddComponent<ButtonInputHandler>();
     buttonInputHandler.ShouldBounce(false);
@@ -47,18 +47,18 @@ public class LevelUpMessage : ItemMessage
 
   protected void SetMessagePosition()
   {
-    float x = (float) Screen.width * 0.5f;
-    float num = ((float) Screen.height - Config.GetAdHeight()) * 0.5f;
-    this.transform.position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(x, num, 0.75f));
+    float screenX = (float) Screen.width * 0.5f;
+    float screenY = ((float) Screen.height - Config.GetAdHeight()) * 0.5f;
+    this.transform.position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(screenX, screenY, 0.75f));
   }
 
   protected GameObject CreateLevelText(float height)
   {
-    float num1 = 2.5f;
-    float y = 0.04f;
+    float maxWidth = 2.5f;
+    float shadowOffset = 0.04f;
     this.mLevelText = new GameObject("LevelText");
-    GameObject gameObject = new GameObject("Main");
-    CCText ccText = gameObject.AddComponent<CCText>();
+    GameObject mainObject = new GameObject("Main");
+    CCText ccText = mainObject.AddComponent<CCText>();
     ccText.transform.parent = this.mLevelText.transform;
     ccText.Text = galrerel.Language.Get("T_LEVELUP_TITLE");
     ccText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
@@ -68,13 +68,13 @@ public class LevelUpMessage : ItemMessage
     BitmapManager.SetupMaterial(ccText, PopupConfiguration.RewardTitleMaterial());
     ccText.Color = Constant.Color.white;
     ccText.mesh.RecalculateBounds();
-    float num2 = height / ccText.mesh.bounds.size.y;
-    float num3 = num1 / ccText.mesh.bounds.size.x;
-    ccText.transform.localScale = Constant.Vector3.one * Mathf.Min(num2, num3);
+    float heightScale = height / ccText.mesh.bounds.size.y;
+    float widthScale = maxWidth / ccText.mesh.bounds.size.x;
+    ccText.transform.localScale = Constant.Vector3.one * Mathf.Min(heightScale, widthScale);
     ccText.gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, -0.05f);
     Helper.CreateTextBackground(ccText.gameObject, GlobalGameObjects.PopupProvider.materialBackground);
-    GameObject backgroundGameObject = Helper.CreateTextShadow(ccText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0.0f, -y));
-    backgroundGameObject.transform.Translate(0.0f, 0.0f, 0.01f);
+    GameObject shadow = Helper.CreateTextShadow(ccText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0.0f, -shadowOffset));
+    shadow.transform.Translate(0.0f, 0.0f, 0.01f);
     return this.mLevelText;
   }
 
@@ -83,16 +83,16 @@ public class LevelUpMessage : ItemMessage
     List<GameObject> bubbles = new List<GameObject>();
     // The bubbles are spread over the middle 80% of the text width, each placed randomly inside
     // its own equal slot.
-    float num = size.x * 0.8f / (float) amount;
+    float slotWidth = size.x * 0.8f / (float) amount;
     for (int index = 0; index < amount; ++index)
     {
-      GameObject gameObject = new GameObject(string.Format("Bubble_{0:00}", index));
-      SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+      GameObject bubble = new GameObject(string.Format("Bubble_{0:00}", index));
+      SpriteRenderer spriteRenderer = bubble.AddComponent<SpriteRenderer>();
       spriteRenderer.sprite = PopupConfiguration.TransparentBubble();
       spriteRenderer.transform.localScale = Constant.Vector3.one * (UnityEngine.Random.Range(minHeight, maxHeight) / spriteRenderer.bounds.size.y);
-      gameObject.transform.parent = root.transform;
-      gameObject.transform.localPosition = new Vector3(UnityEngine.Random.Range(-size.x * 0.4f + (float) index * num, -size.x * 0.4f + (float) (index + 1) * num), UnityEngine.Random.Range(-size.y * 0.5f, size.y * 0.5f), -0.1f);
-      bubbles.Add(gameObject);
+      bubble.transform.parent = root.transform;
+      bubble.transform.localPosition = new Vector3(UnityEngine.Random.Range(-size.x * 0.4f + (float) index * slotWidth, -size.x * 0.4f + (float) (index + 1) * slotWidth), UnityEngine.Random.Range(-size.y * 0.5f, size.y * 0.5f), -0.1f);
+      bubbles.Add(bubble);
     }
     this.StartCoroutine(this.UpdateBubbles(bubbles));
   }
@@ -120,19 +120,19 @@ public class LevelUpMessage : ItemMessage
       timer += RealTimesystem.RealDeltaTime;
       for (int index = 0; index < bubbles.Count; ++index)
       {
-        float num1 = defaultPositions[index].y + 0.05f * Mathf.Sin(modifier[index] + timer * Mathf.PI);
-        bubbles[index].transform.localPosition = new Vector3(defaultPositions[index].x, num1, defaultPositions[index].z);
+        float bobbedY = defaultPositions[index].y + 0.05f * Mathf.Sin(modifier[index] + timer * Mathf.PI);
+        bubbles[index].transform.localPosition = new Vector3(defaultPositions[index].x, bobbedY, defaultPositions[index].z);
         // Bubbles grow from 0.25 s to 0.75 s, then each one shrinks away after its own random
         // 1.5–2 s lifetime.
         if (timer < 0.75f)
         {
-          float num2 = Mathf.Max((timer - 0.25f) / 0.5f, 0.0f);
-          bubbles[index].transform.localScale = defaultScale[index] * Mathf.Sin(num2 * Mathf.PI * 0.5f);
+          float growProgress = Mathf.Max((timer - 0.25f) / 0.5f, 0.0f);
+          bubbles[index].transform.localScale = defaultScale[index] * Mathf.Sin(growProgress * Mathf.PI * 0.5f);
         }
         else if (timer > duration[index])
         {
-          float num2 = Mathf.Min((timer - duration[index]) / 0.5f, 1f);
-          bubbles[index].transform.localScale = defaultScale[index] * Mathf.Cos(num2 * Mathf.PI * 0.5f);
+          float shrinkProgress = Mathf.Min((timer - duration[index]) / 0.5f, 1f);
+          bubbles[index].transform.localScale = defaultScale[index] * Mathf.Cos(shrinkProgress * Mathf.PI * 0.5f);
         }
         else
           bubbles[index].transform.localScale = defaultScale[index];
