@@ -60,34 +60,34 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 				return;
 			}
 		}
-		ActivateOnTap component = mTarget.GetComponent<ActivateOnTap>();
-		if (mTapToProceed && component != null)
+		ActivateOnTap activateOnTap = mTarget.GetComponent<ActivateOnTap>();
+		if (mTapToProceed && activateOnTap != null)
 		{
-			component.RegisterActivatable(this);
+			activateOnTap.RegisterActivatable(this);
 		}
 		GameObject displayOnTarget = mTarget;
 		// Sheep get the arrow on their head when exactly one head part exists, and sleeping sheep
 		// are woken so they can react.
 		if (mTarget.CompareTag("Sheep"))
 		{
-			SheepChallengeHandler component2 = mTarget.GetComponent<SheepChallengeHandler>();
-			component2.hasTutorial = true;
-			SheepPartHead[] componentsInChildren = mTarget.GetComponentsInChildren<SheepPartHead>(true);
-			if (componentsInChildren != null && componentsInChildren.Length == 1)
+			SheepChallengeHandler challengeHandler = mTarget.GetComponent<SheepChallengeHandler>();
+			challengeHandler.hasTutorial = true;
+			SheepPartHead[] heads = mTarget.GetComponentsInChildren<SheepPartHead>(true);
+			if (heads != null && heads.Length == 1)
 			{
-				displayOnTarget = componentsInChildren[0].gameObject;
+				displayOnTarget = heads[0].gameObject;
 			}
-			StateSleeping component3 = mTarget.GetComponent<StateSleeping>();
-			if (component3 != null)
+			StateSleeping sleepingState = mTarget.GetComponent<StateSleeping>();
+			if (sleepingState != null)
 			{
-				component3.WakeUpWhenReady(null);
+				sleepingState.WakeUpWhenReady(null);
 			}
 		}
 		mDisplayHighlightIndex = GlobalGameObjects.TutorialDisplay.ShowHighlight(displayOnTarget, mDescription, mDirection, mHeight, mHideIfOutOfScreen, mOffset);
-		InputHandler component4 = mTarget.GetComponent<InputHandler>();
+		InputHandler inputHandler = mTarget.GetComponent<InputHandler>();
 		// Raised input priority makes the target win taps over overlapping objects while
 		// highlighted.
-		component4.SetPriority(1000f);
+		inputHandler.SetPriority(1000f);
 		// Tap-to-proceed waits in highlight state; otherwise the tutorial is active and advances
 		// by other means.
 		if (mTapToProceed)
@@ -106,8 +106,8 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 		{
 			if (mTarget.CompareTag("Sheep"))
 			{
-				SheepChallengeHandler component = mTarget.GetComponent<SheepChallengeHandler>();
-				component.hasTutorial = false;
+				SheepChallengeHandler challengeHandler = mTarget.GetComponent<SheepChallengeHandler>();
+				challengeHandler.hasTutorial = false;
 				// Sheep keep the raised priority after the arrow goes; other targets drop back to
 				// 100.
 				mTarget.GetComponent<InputHandler>().SetPriority(1000f);
@@ -116,10 +116,10 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 			{
 				mTarget.GetComponent<InputHandler>().SetPriority(100f);
 			}
-			ActivateOnTap component2 = mTarget.GetComponent<ActivateOnTap>();
-			if (mTapToProceed && component2 != null)
+			ActivateOnTap activateOnTap = mTarget.GetComponent<ActivateOnTap>();
+			if (mTapToProceed && activateOnTap != null)
 			{
-				component2.UnregisterActivatable(this);
+				activateOnTap.UnregisterActivatable(this);
 			}
 		}
 		// The callback runs before the highlight fades, and even when no target was ever found.
