@@ -18,32 +18,32 @@ public class TutorialElementSpeechBubble : TutorialElement
 	public override void Show()
 	{
 		// Assumes the tutorial has a target; a null target throws here.
-		GameObject gameObject = mTutorial.GetTarget();
+		GameObject bubbleTarget = mTutorial.GetTarget();
 		bool faceLeft = true;
-		SpeechBubbleAnchor component = gameObject.GetComponent<SpeechBubbleAnchor>();
-		if (component != null && component.anchor != null)
+		SpeechBubbleAnchor bubbleAnchor = bubbleTarget.GetComponent<SpeechBubbleAnchor>();
+		if (bubbleAnchor != null && bubbleAnchor.anchor != null)
 		{
-			gameObject = component.anchor;
+			bubbleTarget = bubbleAnchor.anchor;
 		}
-		if (gameObject.CompareTag("Sheep"))
+		if (bubbleTarget.CompareTag("Sheep"))
 		{
 			// A positive x scale means the sheep faces left, so the bubble matches its facing.
-			faceLeft = gameObject.transform.localScale.x > 0f;
-			SheepStateMachine component2 = gameObject.GetComponent<SheepStateMachine>();
-			if (component2 != null)
+			faceLeft = bubbleTarget.transform.localScale.x > 0f;
+			SheepStateMachine stateMachine = bubbleTarget.GetComponent<SheepStateMachine>();
+			if (stateMachine != null)
 			{
 				// A fresh talk state is added and forced on each show.
-				StateTutorialTalk stateTutorialTalk = gameObject.AddComponent<StateTutorialTalk>();
+				StateTutorialTalk stateTutorialTalk = bubbleTarget.AddComponent<StateTutorialTalk>();
 				stateTutorialTalk.useSmileAnimation = mUseSmileAnimation;
-				component2.ForceState(stateTutorialTalk);
+				stateMachine.ForceState(stateTutorialTalk);
 			}
-			SheepPartHead[] componentsInChildren = gameObject.GetComponentsInChildren<SheepPartHead>(true);
-			if (componentsInChildren != null && componentsInChildren.Length == 1)
+			SheepPartHead[] heads = bubbleTarget.GetComponentsInChildren<SheepPartHead>(true);
+			if (heads != null && heads.Length == 1)
 			{
-				gameObject = componentsInChildren[0].gameObject;
+				bubbleTarget = heads[0].gameObject;
 			}
 		}
-		GlobalGameObjects.TutorialDisplay.ShowSpeechBubble(gameObject, mDescription, faceLeft, OnConfirm, OnConfirm);
+		GlobalGameObjects.TutorialDisplay.ShowSpeechBubble(bubbleTarget, mDescription, faceLeft, OnConfirm, OnConfirm);
 	}
 
 	public override void Hide()
@@ -61,11 +61,11 @@ public class TutorialElementSpeechBubble : TutorialElement
 			// to idle when the next step is something else.
 			if (nextElement == null || nextElement.GetType() != typeof(TutorialElementSpeechBubble))
 			{
-				SheepStateMachine component = target.GetComponent<SheepStateMachine>();
-				if (component != null)
+				SheepStateMachine stateMachine = target.GetComponent<SheepStateMachine>();
+				if (stateMachine != null)
 				{
 					StateIdle newState = target.AddComponent<StateIdle>();
-					component.ForceState(newState);
+					stateMachine.ForceState(newState);
 				}
 			}
 		}
