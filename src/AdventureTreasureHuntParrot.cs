@@ -13,23 +13,23 @@ public class AdventureTreasureHuntParrot : Adventure
 
 	private void SetLongPressRequired(bool required)
 	{
-		Dragable component = this.mTarget.GetComponent<Dragable>();
-		if (component != null)
+		Dragable dragable = this.mTarget.GetComponent<Dragable>();
+		if (dragable != null)
 		{
-			component.requiresLongpress = required;
+			dragable.requiresLongpress = required;
 		}
 	}
 
 	private void UpdateCompass(bool enable)
 	{
 		// Passing true also finds inactive compasses, so a hidden compass can be shown again.
-		Compass[] componentsInChildren = this.mTarget.GetComponentsInChildren<Compass>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Compass[] compasses = this.mTarget.GetComponentsInChildren<Compass>(true);
+		for (int i = 0; i < compasses.Length; i++)
 		{
-			componentsInChildren[i].gameObject.SetActive(enable);
+			compasses[i].gameObject.SetActive(enable);
 			if (enable)
 			{
-				componentsInChildren[i].UpdateAngle(AdventureTreasureHuntParrot.treasurePosition);
+				compasses[i].UpdateAngle(AdventureTreasureHuntParrot.treasurePosition);
 			}
 		}
 	}
@@ -37,13 +37,13 @@ public class AdventureTreasureHuntParrot : Adventure
 	private bool TreasureFound()
 	{
 		// The treasure is stored as (x, z) in a Vector2, so .y is compared with the target's z.
-		float num = AdventureTreasureHuntParrot.treasurePosition.x - this.mTarget.transform.localPosition.x;
-		float num2 = AdventureTreasureHuntParrot.treasurePosition.y - this.mTarget.transform.localPosition.z;
-		float num3 = num * num + num2 * num2;
-		float num4 = 0.75f;
+		float dx = AdventureTreasureHuntParrot.treasurePosition.x - this.mTarget.transform.localPosition.x;
+		float dz = AdventureTreasureHuntParrot.treasurePosition.y - this.mTarget.transform.localPosition.z;
+		float distanceSquared = dx * dx + dz * dz;
+		float foundRadius = 0.75f;
 		// Squared distances avoid a square root. For example, dx 0.5 and dz 0.5 give 0.5 < 0.5625,
 		// so the treasure counts as found.
-		return num3 < num4 * num4;
+		return distanceSquared < foundRadius * foundRadius;
 	}
 
 	protected override bool OnStart()
@@ -57,17 +57,17 @@ public class AdventureTreasureHuntParrot : Adventure
 		if (AdventureTreasureHuntParrot.treasurePosition.Equals(Constant.Vector2.zero))
 		{
 			WorldConstraints worldConstraints = GlobalGameObjects.WorldConstraints;
-			float num = 5f;
-			float num2 = num * num;
-			float num3 = 0f;
+			float minDistance = 5f;
+			float minDistanceSquared = minDistance * minDistance;
+			float distanceSquared = 0f;
 			// Re-rolls until the spot is at least 5 units from the parrot (squared 25), kept 1
 			// unit inside the world bounds. This never ends if the world has no such spot.
-			while (num3 < num2)
+			while (distanceSquared < minDistanceSquared)
 			{
 				AdventureTreasureHuntParrot.treasurePosition = new Vector2(UnityEngine.Random.Range(worldConstraints.worldMin.x + 1f, worldConstraints.worldMax.x - 1f), UnityEngine.Random.Range(worldConstraints.worldMin.y + 1f, worldConstraints.worldMax.y - 1f));
-				float num4 = AdventureTreasureHuntParrot.treasurePosition.x - this.mTarget.transform.localPosition.x;
-				float num5 = AdventureTreasureHuntParrot.treasurePosition.y - this.mTarget.transform.localPosition.z;
-				num3 = num4 * num4 + num5 * num5;
+				float dx = AdventureTreasureHuntParrot.treasurePosition.x - this.mTarget.transform.localPosition.x;
+				float dz = AdventureTreasureHuntParrot.treasurePosition.y - this.mTarget.transform.localPosition.z;
+				distanceSquared = dx * dx + dz * dz;
 			}
 		}
 		// Lets the parrot be dragged without a long press during the hunt. OnSolved restores the
