@@ -97,24 +97,23 @@ public class LongPressable : IInputModule
         MonoBehaviour[] components = base.GetComponents<MonoBehaviour>();
         for (int i = 0; i < components.Length; i++)
         {
-            MonoBehaviour monoBehaviour = components[i];
-            ILongPressFilter iLongPressFilter = monoBehaviour as ILongPressFilter;
-            if (iLongPressFilter != null)
+            ILongPressFilter filter = components[i] as ILongPressFilter;
+            if (filter != null)
             {
-                this.mLongPressFilters.Add(iLongPressFilter);
+                this.mLongPressFilters.Add(filter);
             }
         }
-        Dragable component = base.GetComponent<Dragable>();
-        if (component != null)
+        Dragable dragable = base.GetComponent<Dragable>();
+        if (dragable != null)
         {
             // A drag on the same object cancels the press and blocks further updates until the
             // input ends.
-            component.startedDraggingCallback = (Dragable.Dragged)Delegate.Combine(component.startedDraggingCallback, new Dragable.Dragged(this.OnDrag));
+            dragable.startedDraggingCallback = (Dragable.Dragged)Delegate.Combine(dragable.startedDraggingCallback, new Dragable.Dragged(this.OnDrag));
         }
         GameObject assetFromBundle = AssetBundleManager.instance.GetAssetFromBundle<GameObject>("prefabs", "prefabLongPress");
         // One indicator carrier per instance, created hidden and shown only while a press is
         // filling.
-        this.mCarrier = (UnityEngine.Object.Instantiate(assetFromBundle, Constant.Vector3.zero, Constant.Quaternion.identity) as GameObject);
+        this.mCarrier = UnityEngine.Object.Instantiate(assetFromBundle, Constant.Vector3.zero, Constant.Quaternion.identity);
         this.mCarrier.layer = LayerID.UI;
         this.mIndicator = this.mCarrier.GetComponent<CooldownMeshGenerator>();
         this.mIndicator.Init(null);
@@ -151,10 +150,10 @@ public class LongPressable : IInputModule
         if (this.mTouchId == -1)
         {
             this.mTouchId = fingerId;
-            Touch t;
-            if (Helper.GetTouchByFingerId(fingerId, out t))
+            Touch touch;
+            if (Helper.GetTouchByFingerId(fingerId, out touch))
             {
-                this.mLongPressFailed = (!this.CheckFilters(t.position.x, t.position.y) || !LongPressable.mLongPressActive);
+                this.mLongPressFailed = (!this.CheckFilters(touch.position.x, touch.position.y) || !LongPressable.mLongPressActive);
             }
             else
             {
@@ -272,10 +271,10 @@ public class LongPressable : IInputModule
 
     private void OnDisable()
     {
-        IInputModuleDispatcher iInputModuleDispatcher = base.GetComponent<InputHandler>() as IInputModuleDispatcher;
-        if (iInputModuleDispatcher != null)
+        IInputModuleDispatcher dispatcher = base.GetComponent<InputHandler>() as IInputModuleDispatcher;
+        if (dispatcher != null)
         {
-            iInputModuleDispatcher.RemoveInputModule(this);
+            dispatcher.RemoveInputModule(this);
             // Ending the input here fires cancel or input-end, so listeners are not left waiting
             // when the component is disabled mid-press.
             this.OnInputEnded();
@@ -294,10 +293,10 @@ public class LongPressable : IInputModule
 
     private void OnEnable()
     {
-        IInputModuleDispatcher iInputModuleDispatcher = base.GetComponent<InputHandler>() as IInputModuleDispatcher;
-        if (iInputModuleDispatcher != null)
+        IInputModuleDispatcher dispatcher = base.GetComponent<InputHandler>() as IInputModuleDispatcher;
+        if (dispatcher != null)
         {
-            iInputModuleDispatcher.AddInputModule(this);
+            dispatcher.AddInputModule(this);
         }
     }
 
@@ -359,8 +358,8 @@ public class LongPressable : IInputModule
     {
         // Tolerance is 10% of screen height, scaled by density and the per-press factor; e.g. 1080
         // px, density 1, factor 1 gives 108 px, compared squared against the summed movement.
-        float num = LongPressable.maxMovementDelta * this.dragToleranceFactorForNextLongPress;
-        return this.mDelta.sqrMagnitude < num * num;
+        float tolerance = LongPressable.maxMovementDelta * this.dragToleranceFactorForNextLongPress;
+        return this.mDelta.sqrMagnitude < tolerance * tolerance;
     }
 
     public static float maxMovementDelta
@@ -395,15 +394,15 @@ public class LongPressable : IInputModule
         {
             // Pixels per centimetre, so the ring is sized to about 2 cm on screen whatever the
             // display.
-            float num = ScreenData.dpi / 2.54f;
-            float num2 = 2f;
-            float num3 = (float)this.mCamera.pixelHeight;
+            float pixelsPerCm = ScreenData.dpi / 2.54f;
+            float ringSizeCm = 2f;
+            float cameraPixelHeight = (float)this.mCamera.pixelHeight;
             // World height of 2 cm: pixels for 2 cm over camera pixel height times the camera's
             // full ortho height.
-            float num4 = num * num2 / num3 * this.mCamera.orthographicSize * 2f;
+            float ringWorldHeight = pixelsPerCm * ringSizeCm / cameraPixelHeight * this.mCamera.orthographicSize * 2f;
             // Rescales from the current renderer bounds, so it only works while the carrier is
             // active and its bounds are valid.
-            this.mScaleFactor = this.mCarrier.transform.localScale.y * (num4 / this.mCarrier.GetComponent<Renderer>().bounds.size.y);
+            this.mScaleFactor = this.mCarrier.transform.localScale.y * (ringWorldHeight / this.mCarrier.GetComponent<Renderer>().bounds.size.y);
             this.mCarrier.transform.localScale = new Vector3(this.mScaleFactor, this.mScaleFactor, this.mScaleFactor);
         }
     }
@@ -418,11 +417,11 @@ public class LongPressable : IInputModule
 
     private void IndicateLongPress(float percentage)
     {
-        float num = 0.25f;
+        float hiddenDuration = 0.25f;
         // The first 0.25 s shows nothing; e.g. with a 1 s duration the ring appears at 25% and is
         // remapped so 0.25..1 fills 0..1.
-        float num2 = num / Config.LongPressDuration;
-        if (percentage < num2)
+        float hiddenFraction = hiddenDuration / Config.LongPressDuration;
+        if (percentage < hiddenFraction)
         {
             return;
         }
@@ -430,27 +429,27 @@ public class LongPressable : IInputModule
         {
             this.mCarrier.SetActive(true);
         }
-        percentage = (percentage - num2) / (1f - num2);
+        percentage = (percentage - hiddenFraction) / (1f - hiddenFraction);
         // The second value reaches 1 after the first fifth of the visible fill.
         this.mIndicator.UpdateMesh(1f - percentage, Mathf.Clamp01(percentage * 5f));
         // Mirrors the ring to match the object's horizontal flip, so it turns the same way on
         // flipped objects.
         if (Mathf.Sign(base.transform.localScale.x) == -1f)
         {
-            Vector3 localScale = this.mCarrier.transform.localScale;
-            if (localScale.x > 0f)
+            Vector3 carrierScale = this.mCarrier.transform.localScale;
+            if (carrierScale.x > 0f)
             {
-                localScale.x *= -1f;
-                this.mCarrier.transform.localScale = localScale;
+                carrierScale.x *= -1f;
+                this.mCarrier.transform.localScale = carrierScale;
             }
         }
         else if (Mathf.Sign(base.transform.localScale.x) == 1f)
         {
-            Vector3 localScale2 = this.mCarrier.transform.localScale;
-            if (localScale2.x < 0f)
+            Vector3 carrierScale = this.mCarrier.transform.localScale;
+            if (carrierScale.x < 0f)
             {
-                localScale2.x *= -1f;
-                this.mCarrier.transform.localScale = localScale2;
+                carrierScale.x *= -1f;
+                this.mCarrier.transform.localScale = carrierScale;
             }
         }
     }
