@@ -14,18 +14,18 @@ public class SaveGameSerializer
 
 	public SaveGameSerializer()
 	{
-		SaveGameObject[] array = (from x in UnityEngine.Object.FindObjectsOfType<SaveGameObject>()
+		SaveGameObject[] safeObjects = (from x in UnityEngine.Object.FindObjectsOfType<SaveGameObject>()
 		where x.SafeObject()
 		select x).ToArray();
 		saveGameObjects = new Dictionary<Type, List<SaveGameObject>>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < safeObjects.Length; i++)
 		{
-			Type type = array[i].GetType();
+			Type type = safeObjects[i].GetType();
 			if (!saveGameObjects.ContainsKey(type))
 			{
 				saveGameObjects.Add(type, new List<SaveGameObject>());
 			}
-			saveGameObjects[type].Add(array[i]);
+			saveGameObjects[type].Add(safeObjects[i]);
 		}
 	}
 
@@ -35,8 +35,8 @@ public class SaveGameSerializer
 	/// </summary>
 	public string SaveGame(Type[] saveTypes, Type[] attributes)
 	{
-		XMLBuilder xMLBuilder = new XMLBuilder();
-		using (new XMLBuilderNode(xMLBuilder, "cloudsandsheep2"))
+		XMLBuilder builder = new XMLBuilder();
+		using (new XMLBuilderNode(builder, "cloudsandsheep2"))
 		{
 			for (int i = 0; i < saveTypes.Length; i++)
 			{
@@ -44,18 +44,18 @@ public class SaveGameSerializer
 				{
 					continue;
 				}
-				List<SaveGameObject> list = saveGameObjects[saveTypes[i]];
-				SaveGameObject.SaveType objectType = list[0].GetObjectType();
-				using (new XMLBuilderNode(xMLBuilder, objectType.ToString()))
+				List<SaveGameObject> objectsOfType = saveGameObjects[saveTypes[i]];
+				SaveGameObject.SaveType objectType = objectsOfType[0].GetObjectType();
+				using (new XMLBuilderNode(builder, objectType.ToString()))
 				{
-					for (int j = 0; j < list.Count; j++)
+					for (int j = 0; j < objectsOfType.Count; j++)
 					{
-						SaveGameObjectToXML(list[j], xMLBuilder, attributes);
+						SaveGameObjectToXML(objectsOfType[j], builder, attributes);
 					}
 				}
 			}
 		}
-        return xMLBuilder.stringBuilder.ToString();
+        return builder.stringBuilder.ToString();
 	}
 
 	/// <summary>
@@ -64,46 +64,46 @@ public class SaveGameSerializer
 	protected void SaveGameObjectToXML(SaveGameObject saveGameObject, XMLBuilder xb, Type[] attributes)
 	{
 		GameObject gameObject = saveGameObject.gameObject;
-		MonoBehaviour[] array = (from x in gameObject.GetComponents<MonoBehaviour>()
+		MonoBehaviour[] components = (from x in gameObject.GetComponents<MonoBehaviour>()
 		where x is ISavegameSerializeable
 		select x).ToArray();
-		if (array == null || array.Length == 0)
+		if (components == null || components.Length == 0)
 		{
 			return;
 		}
-		List<PropertyInfo>[] array2 = new List<PropertyInfo>[array.Length];
-		int num = 0;
-		for (int i = 0; i < array.Length; i++)
+		List<PropertyInfo>[] componentProperties = new List<PropertyInfo>[components.Length];
+		int propertyCount = 0;
+		for (int i = 0; i < components.Length; i++)
 		{
-			array2[i] = GetPropertiesWithAttributes(array[i].GetType(), attributes);
-			num += array2[i].Count;
+			componentProperties[i] = GetPropertiesWithAttributes(components[i].GetType(), attributes);
+			propertyCount += componentProperties[i].Count;
 		}
-		if (num == 0)
+		if (propertyCount == 0)
 		{
 			return;
 		}
 		// Spaces and "(Clone)" are stripped so the name is usable as an element tag, e.g. "Big
 		// Sheep(Clone)" becomes "BigSheep_GameObject".
-		string text = gameObject.name.Replace(" ", string.Empty);
-		text = text.Replace("(Clone)", string.Empty);
-		using (new XMLBuilderNode(xb, string.Format("{0}_GameObject", text)))
+		string objectName = gameObject.name.Replace(" ", string.Empty);
+		objectName = objectName.Replace("(Clone)", string.Empty);
+		using (new XMLBuilderNode(xb, string.Format("{0}_GameObject", objectName)))
 		{
 			XMLBuilderValue.Write(xb, "ObjectType", saveGameObject.GetObjectType().ToString());
 			XMLBuilderValue.Write(xb, "ObjectIdentifier", saveGameObject.GetObjectIdentifier());
 			XMLBuilderValue.Write(xb, "ObjectUniqueId", SaveGameValueSerializer.ToSaveGameValue<long>(saveGameObject.uniqueId));
-			for (int j = 0; j < array.Length; j++)
+			for (int j = 0; j < components.Length; j++)
 			{
-				MonoBehaviour monoBehaviour = array[j];
+				MonoBehaviour monoBehaviour = components[j];
 				Type type = monoBehaviour.GetType();
-				if (array2[j].Count <= 0)
+				if (componentProperties[j].Count <= 0)
 				{
 					continue;
 				}
 				using (new XMLBuilderNode(xb, string.Format("{0}_Component", type.Name)))
 				{
-					for (int k = 0; k < array2[j].Count; k++)
+					for (int k = 0; k < componentProperties[j].Count; k++)
 					{
-						PropertyInfo propertyInfo = array2[j][k];
+						PropertyInfo propertyInfo = componentProperties[j][k];
 						try
 						{
 							string valueValue = SaveGameValueSerializer.ToSaveGameValue<object>(propertyInfo.GetValue(monoBehaviour, null));
@@ -126,7 +126,7 @@ public class SaveGameSerializer
 	/// </summary>
 	private List<PropertyInfo> GetPropertiesWithAttributes(Type componentType, Type[] attributes)
 	{
-		List<PropertyInfo> list = new List<PropertyInfo>();
+		List<PropertyInfo> result = new List<PropertyInfo>();
 		for (int i = 0; i < attributes.Length; i++)
 		{
 			PropertyInfo[] properties = componentType.GetProperties();
@@ -134,10 +134,10 @@ public class SaveGameSerializer
 			{
 				if (propertyInfo.GetCustomAttributes(attributes[i], true).Length > 0)
 				{
-					list.Add(propertyInfo);
+					result.Add(propertyInfo);
 				}
 			}
 		}
-		return list;
+		return result;
 	}
 }
