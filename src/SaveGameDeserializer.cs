@@ -93,13 +93,13 @@ public class SaveGameDeserializer
 		}
 		try
 		{
-			using (FileStream stream = new FileStream(fileName, FileMode.Open))
+			using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
 			{
-                using (CryptoStream stream2 = new CryptoStream(stream, SaveGameManager.GetDecryptionKey(), CryptoStreamMode.Read))
+                using (CryptoStream cryptoStream = new CryptoStream(fileStream, SaveGameManager.GetDecryptionKey(), CryptoStreamMode.Read))
 				{
-					using (XmlReader obj = XmlReader.Create((Stream)stream2))
+					using (XmlReader reader = XmlReader.Create((Stream)cryptoStream))
 					{
-						action(obj);
+						action(reader);
 					}
 				}
 			}
@@ -108,12 +108,12 @@ public class SaveGameDeserializer
 		{
 			Debug.LogWarning("Couldn't load encrypted savegame at path: " + fileName + "\n" + ex.Message);
 			try {
-				using (XmlReader obj = XmlReader.Create(GetPath(fileName))) {
-					action(obj);
+				using (XmlReader reader = XmlReader.Create(GetPath(fileName))) {
+					action(reader);
 				}
 			}
-			catch (Exception ex2) {
-				Debug.LogError("Error loading game at path: " + fileName + "\n" + ex2.Message);
+			catch (Exception plainEx) {
+				Debug.LogError("Error loading game at path: " + fileName + "\n" + plainEx.Message);
             }
 		}
 	}
@@ -160,10 +160,10 @@ public class SaveGameDeserializer
 				}
 			}
             // Check conditions to add to pasture
-			PastureLimitCheck component = gameObject.GetComponent<PastureLimitCheck>();
-			if (component != null)
+			PastureLimitCheck limitCheck = gameObject.GetComponent<PastureLimitCheck>();
+			if (limitCheck != null)
 			{
-				component.CheckInsideLimits();
+				limitCheck.CheckInsideLimits();
 			}
             else
             {
@@ -185,7 +185,7 @@ public class SaveGameDeserializer
 	{
 		string name = xr.Name;
 		Component component = gameObject.GetComponent(name.Replace("_Component", string.Empty));
-		List<Type> list = new List<Type>();
+		List<Type> attributeTypes = new List<Type>();
 		while (xr.Read())
 		{
 			if (xr.NodeType == XmlNodeType.EndElement && xr.Name.Equals(name))
@@ -198,8 +198,8 @@ public class SaveGameDeserializer
 			{
 				continue;
 			}
-			string text = string.Empty;
-			string text2 = string.Empty;
+			string propertyName = string.Empty;
+			string propertyValue = string.Empty;
 			try
 			{
 				Type type = component.GetType();
@@ -207,10 +207,10 @@ public class SaveGameDeserializer
 				{
 					continue;
 				}
-				text = xr.Name;
+				propertyName = xr.Name;
 				xr.Read();
-				text2 = xr.Value;
-				PropertyInfo property = type.GetProperty(text);
+				propertyValue = xr.Value;
+				PropertyInfo property = type.GetProperty(propertyName);
 				if (property == null)
 				{
 					continue;
@@ -220,22 +220,22 @@ public class SaveGameDeserializer
 				object[] customAttributes = property.GetCustomAttributes(typeof(SaveGameValueBase), true);
 				for (int i = 0; i < customAttributes.Length; i++)
 				{
-					if (!list.Contains(customAttributes[i].GetType()))
+					if (!attributeTypes.Contains(customAttributes[i].GetType()))
 					{
-						list.Add(customAttributes[i].GetType());
+						attributeTypes.Add(customAttributes[i].GetType());
 					}
 				}
-				property.SetValue(component, SaveGameValueSerializer.FromSaveGameValue(text2, property.PropertyType), null);
+				property.SetValue(component, SaveGameValueSerializer.FromSaveGameValue(propertyValue, property.PropertyType), null);
 			}
 			catch (Exception ex)
 			{
 				// A bad property is logged and skipped so the rest of the component still loads.
-				Debug.LogWarning(ex.GetType() + " propertyName: " + text + " " + ex.Message + " propertyValue: " + text2);
+				Debug.LogWarning(ex.GetType() + " propertyName: " + propertyName + " " + ex.Message + " propertyValue: " + propertyValue);
 			}
 		}
 		if (component != null)
 		{
-			(component as ISavegameSerializeable).OnLoad(list);
+			(component as ISavegameSerializeable).OnLoad(attributeTypes);
 		}
 	}
 
@@ -250,17 +250,17 @@ public class SaveGameDeserializer
 		SaveGameObject.SaveType saveType = (SaveGameObject.SaveType)(int)SaveGameValueSerializer.FromSaveGameValue(xr.Value, typeof(SaveGameObject.SaveType));
 		xr.ReadToFollowing("ObjectIdentifier");
 		xr.Read();
-		string value = xr.Value;
+		string identifier = xr.Value;
 		xr.ReadToFollowing("ObjectUniqueId");
 		xr.Read();
 		long uniqueid = (long)SaveGameValueSerializer.FromSaveGameValue(xr.Value, typeof(long));
 		switch (saveType)
 		{
 		case SaveGameObject.SaveType.kManagerObject:
-			return mGlobalManager.transform.Find(value).gameObject;
+			return mGlobalManager.transform.Find(identifier).gameObject;
 		case SaveGameObject.SaveType.kItemObject:
 		{
-			Transform transform = mShopItemHolder.transform.Find(value);
+			Transform transform = mShopItemHolder.transform.Find(identifier);
 			if (transform != null)
 			{
 				return transform.gameObject;
@@ -271,12 +271,12 @@ public class SaveGameDeserializer
 		{
 			// Pool identifiers have the form "Type;id", e.g. "Sheep;3" gives type Sheep and pool
 			// ID 3.
-			string[] array = value.Split(new string[1]
+			string[] parts = identifier.Split(new string[1]
 			{
 				";"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			ObjectPool.ObjectType type = (ObjectPool.ObjectType)Enum.Parse(typeof(ObjectPool.ObjectType), array[0]);
-			int poolID = int.Parse(array[1]);
+			ObjectPool.ObjectType type = (ObjectPool.ObjectType)Enum.Parse(typeof(ObjectPool.ObjectType), parts[0]);
+			int poolID = int.Parse(parts[1]);
 			GameObject gameObject = ObjectPool.GetInstance().GetObject(type, poolID, false, false, null, null);
 			// Restores the saved id on the pooled instance so it keeps the same identity as before
 			// saving.
@@ -284,7 +284,7 @@ public class SaveGameDeserializer
 			return gameObject;
 		}
 		case SaveGameObject.SaveType.kOther:
-			return GameObject.Find(value);
+			return GameObject.Find(identifier);
 		default:
 			return null;
 		}
