@@ -72,21 +72,20 @@ public class PlaceableConsumableInputHandler : PlaceableObjectInputHandler
 		// The icon is drawn by the UI camera but the targets live in the main camera's world, so
 		// the ray goes from UI to screen to world.
 		Ray ray = Camera.main.ScreenPointToRay(position);
-		RaycastHit[] array = Physics.RaycastAll(ray, 100f, LayerMask.GetMask("CollideWithSheep", "Items"));
+		RaycastHit[] hits = Physics.RaycastAll(ray, 100f, LayerMask.GetMask("CollideWithSheep", "Items"));
 		// Starts at 0, so only handlers with a positive priority can receive the item.
-		float num = 0f;
+		float highestPriority = 0f;
 		InputHandler inputHandler = null;
-		RaycastHit[] array2 = array;
-		foreach (RaycastHit raycastHit in array2)
+		foreach (RaycastHit raycastHit in hits)
 		{
-			InputHandler component = raycastHit.collider.gameObject.GetComponent<InputHandler>();
-			if (component != null)
+			InputHandler hitHandler = raycastHit.collider.gameObject.GetComponent<InputHandler>();
+			if (hitHandler != null)
 			{
-				float prioritizedInputValue = component.GetPrioritizedInputValue(position);
-				if (prioritizedInputValue > num)
+				float prioritizedInputValue = hitHandler.GetPrioritizedInputValue(position);
+				if (prioritizedInputValue > highestPriority)
 				{
-					num = prioritizedInputValue;
-					inputHandler = component;
+					highestPriority = prioritizedInputValue;
+					inputHandler = hitHandler;
 				}
 			}
 		}
