@@ -236,48 +236,48 @@ public class CachedMesh
             this.mVertexCount = numVertices;
 
             // Vertices
-            Vector3[] newVertexArray = this.mVertices[this.mVertexIndex];
+            Vector3[] oldVertices = this.mVertices[this.mVertexIndex];
 
             this.mVertices[0] = new Vector3[numVertices];
-            System.Array.Copy(newVertexArray, this.mVertices[0], newVertexArray.Length);
+            System.Array.Copy(oldVertices, this.mVertices[0], oldVertices.Length);
 
             this.mVertices[1] = new Vector3[numVertices];
-            System.Array.Copy(newVertexArray, this.mVertices[1], newVertexArray.Length);
+            System.Array.Copy(oldVertices, this.mVertices[1], oldVertices.Length);
 
             // Vertices are reassigned at the new length. The longer uv, uv2 and color arrays below
             // keep matching them in size.
             this.mesh.vertices = this.mVertices[this.mVertexIndex];
             
             // Uvs
-            Vector2[] newUvArray = this.mUvs[this.mUvIndex];
+            Vector2[] oldUvs = this.mUvs[this.mUvIndex];
 
             this.mUvs[0] = new Vector2[numVertices];
-            System.Array.Copy(newUvArray, this.mUvs[0], newUvArray.Length);
+            System.Array.Copy(oldUvs, this.mUvs[0], oldUvs.Length);
 
             this.mUvs[1] = new Vector2[numVertices];
-            System.Array.Copy(newUvArray, this.mUvs[1], newUvArray.Length);
+            System.Array.Copy(oldUvs, this.mUvs[1], oldUvs.Length);
 
             this.mesh.uv = this.mUvs[this.mUvIndex];
             
             // Secondary Uvs
-            Vector2[] newSecondUvArray = this.mSecondUvs[this.mSecondUvIndex];
+            Vector2[] oldSecondUvs = this.mSecondUvs[this.mSecondUvIndex];
 
             this.mSecondUvs[0] = new Vector2[numVertices];
-            System.Array.Copy(newSecondUvArray, this.mSecondUvs[0], newSecondUvArray.Length);
+            System.Array.Copy(oldSecondUvs, this.mSecondUvs[0], oldSecondUvs.Length);
 
             this.mSecondUvs[1] = new Vector2[numVertices];
-            System.Array.Copy(newSecondUvArray, this.mSecondUvs[1], newSecondUvArray.Length);
+            System.Array.Copy(oldSecondUvs, this.mSecondUvs[1], oldSecondUvs.Length);
 
             this.mesh.uv2 = this.mSecondUvs[this.mSecondUvIndex];
             
             // Color
-            Color[] newColorArray = this.mColors[this.mColorIndex];
+            Color[] oldColors = this.mColors[this.mColorIndex];
 
             this.mColors[0] = new Color[numVertices];
-            System.Array.Copy(newColorArray, this.mColors[0], newColorArray.Length);
+            System.Array.Copy(oldColors, this.mColors[0], oldColors.Length);
 
             this.mColors[1] = new Color[numVertices];
-            System.Array.Copy(newColorArray, this.mColors[1], newColorArray.Length);
+            System.Array.Copy(oldColors, this.mColors[1], oldColors.Length);
 
             this.mesh.colors = this.mColors[this.mColorIndex];
         }
@@ -296,13 +296,13 @@ public class CachedMesh
             this.mTriangleCount = numTriangles;
 
             // Triangles
-            int[] newTriangleArray = this.mTriangles[this.mTriangleIndex];
+            int[] oldTriangles = this.mTriangles[this.mTriangleIndex];
 
             this.mTriangles[0] = new int[numTriangles];
-            System.Array.Copy(newTriangleArray, this.mTriangles[0], newTriangleArray.Length);
+            System.Array.Copy(oldTriangles, this.mTriangles[0], oldTriangles.Length);
 
             this.mTriangles[1] = new int[numTriangles];
-            System.Array.Copy(newTriangleArray, this.mTriangles[1], newTriangleArray.Length);
+            System.Array.Copy(oldTriangles, this.mTriangles[1], oldTriangles.Length);
         }
     }
 }
