@@ -165,9 +165,9 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 			else
 			{
 				overlayFade = 0f;
-				Color color2 = overlayBox.GetColor();
-				color2.a = (enable ? 1 : 0);
-				overlayBox.SetColor(color2);
+				Color overlayColor = overlayBox.GetColor();
+				overlayColor.a = (enable ? 1 : 0);
+				overlayBox.SetColor(overlayColor);
 			}
 		}
 	}
@@ -220,9 +220,9 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		else
 		{
 			Vector2 size = new Vector2(popupSize.x, 0.5f);
-			float h = 0f;
+			float headlineHeight = 0f;
 			string text = ((param.conflictType != CloudStorageManager.ConflictType.Local) ? Language.Get("T_CLOUD_CONFLICT_IN_CLOUD") : Language.Get("T_CLOUD_CONFLICT_HEADLINE"));
-			GameObject headline = Popup.CreateHeadline(size, text, out h);
+			GameObject headline = Popup.CreateHeadline(size, text, out headlineHeight);
 			headline.transform.parent = root.transform;
 			headline.transform.localPosition = new Vector3(popupSize.x * 0.5f, 1.47f, -0.075f);
 			headline.layer = root.gameObject.layer;
@@ -522,54 +522,52 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 	/// </summary>
 	public void UpdateSnapshotBox(PopupQueue.PopupCloudStorageExtendedParameters param)
 	{
-		string empty = string.Empty;
-		string defaultDate;
-		string defaultTime;
-		string defaultSheep;
-		string defaultGems;
-		string defaultDevice = (defaultDate = (defaultTime = (defaultSheep = (defaultGems = empty))));
+		string localDate;
+		string localTime;
+		string localSheep;
+		string localGems;
+		string localDevice = (localDate = (localTime = (localSheep = (localGems = string.Empty))));
 		if (param.local != null)
 		{
-			param.local.GetString(out defaultDate, out defaultTime, out defaultSheep, out defaultGems, out defaultDevice);
+			param.local.GetString(out localDate, out localTime, out localSheep, out localGems, out localDevice);
 		}
-		mSnapshotBoxLocal.dateLabel.Text = defaultDate;
-		mSnapshotBoxLocal.timeLabel.Text = defaultTime;
-		mSnapshotBoxLocal.sheepLabel.Text = defaultSheep;
-		mSnapshotBoxLocal.gemLabel.Text = defaultGems;
-		string empty2 = string.Empty;
-		string defaultDate2;
-		string defaultTime2;
-		string defaultSheep2;
-		string defaultGems2;
-		string defaultDevice2 = (defaultDate2 = (defaultTime2 = (defaultSheep2 = (defaultGems2 = empty2))));
+		mSnapshotBoxLocal.dateLabel.Text = localDate;
+		mSnapshotBoxLocal.timeLabel.Text = localTime;
+		mSnapshotBoxLocal.sheepLabel.Text = localSheep;
+		mSnapshotBoxLocal.gemLabel.Text = localGems;
+		string cloudDate;
+		string cloudTime;
+		string cloudSheep;
+		string cloudGems;
+		string cloudDevice = (cloudDate = (cloudTime = (cloudSheep = (cloudGems = string.Empty))));
 		if (param.remote != null)
 		{
-			param.remote.GetString(out defaultDate2, out defaultTime2, out defaultSheep2, out defaultGems2, out defaultDevice2);
+			param.remote.GetString(out cloudDate, out cloudTime, out cloudSheep, out cloudGems, out cloudDevice);
 		}
-		mSnapshotBoxCloud.dateLabel.Text = defaultDate2;
-		mSnapshotBoxCloud.timeLabel.Text = defaultTime2;
-		mSnapshotBoxCloud.sheepLabel.Text = defaultSheep2;
-		mSnapshotBoxCloud.gemLabel.Text = defaultGems2;
+		mSnapshotBoxCloud.dateLabel.Text = cloudDate;
+		mSnapshotBoxCloud.timeLabel.Text = cloudTime;
+		mSnapshotBoxCloud.sheepLabel.Text = cloudSheep;
+		mSnapshotBoxCloud.gemLabel.Text = cloudGems;
 		// Names longer than 15 characters become their first 12 plus "...", which is 15 in total.
 		// A 20-character name shows as 12 characters and "...". Names of exactly 15 characters are
 		// kept as they are.
-		if (defaultDevice.Length > 15)
+		if (localDevice.Length > 15)
 		{
-			defaultDevice = defaultDevice.Substring(0, 12);
-			defaultDevice += "...";
+			localDevice = localDevice.Substring(0, 12);
+			localDevice += "...";
 		}
-		if (defaultDevice2.Length > 15)
+		if (cloudDevice.Length > 15)
 		{
-			defaultDevice2 = defaultDevice2.Substring(0, 12);
-			defaultDevice2 += "...";
+			cloudDevice = cloudDevice.Substring(0, 12);
+			cloudDevice += "...";
 		}
-		mSnapshotBoxLocal.deviceLabel.text = defaultDevice;
-		mSnapshotBoxCloud.deviceLabel.text = defaultDevice2;
+		mSnapshotBoxLocal.deviceLabel.text = localDevice;
+		mSnapshotBoxCloud.deviceLabel.text = cloudDevice;
 		mSnapshotBoxLocal.ToggleSpinner(enable: false, affectOverlay: false);
 		mSnapshotBoxCloud.ToggleSpinner(enable: false, affectOverlay: false);
 		// A cloud save counts only when all five fields are non-empty. Any missing field is
 		// treated as no save.
-		bool hasCloudSave = !string.IsNullOrEmpty(defaultDate2) && !string.IsNullOrEmpty(defaultTime2) && !string.IsNullOrEmpty(defaultSheep2) && !string.IsNullOrEmpty(defaultGems2) && !string.IsNullOrEmpty(defaultDevice2);
+		bool hasCloudSave = !string.IsNullOrEmpty(cloudDate) && !string.IsNullOrEmpty(cloudTime) && !string.IsNullOrEmpty(cloudSheep) && !string.IsNullOrEmpty(cloudGems) && !string.IsNullOrEmpty(cloudDevice);
 		if (hasCloudSave)
 		{
 			// When a message was showing, both overlays are set to alpha 0 first. The fade calls
@@ -655,12 +653,11 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 		spinner.transform.localScale = Constant.Vector3.one * 0.2f;
 		spinner.layer = LayerID.UI;
 		spinner.SetActive(value: false);
-		string empty = string.Empty;
 		string defaultDate;
 		string defaultTime;
 		string defaultSheep;
 		string defaultGems;
-		string defaultDevice = (defaultDate = (defaultTime = (defaultSheep = (defaultGems = empty))));
+		string defaultDevice = (defaultDate = (defaultTime = (defaultSheep = (defaultGems = string.Empty))));
 		if (snapshotData != null)
 		{
 			snapshotData.GetString(out defaultDate, out defaultTime, out defaultSheep, out defaultGems, out defaultDevice);
@@ -922,8 +919,8 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 	{
 		GameObject root = new GameObject("Popup_CloudStorageResolve");
 		float border = PopupConfiguration.StretchBoxBorderSize() * size.x;
-		Sprite sp = PopupConfiguration.SpeechbubbleStretchbox();
-		StretchBox background = new StretchBox(size.x, size.y, border, sp, PopupConfiguration.EnvironmentTitleMaterial(), createNewMaterialInstance: true);
+		Sprite sprite = PopupConfiguration.SpeechbubbleStretchbox();
+		StretchBox background = new StretchBox(size.x, size.y, border, sprite, PopupConfiguration.EnvironmentTitleMaterial(), createNewMaterialInstance: true);
 		background.gameObject.transform.parent = root.transform;
 		GameObject textCarrier = new GameObject("TextboxCarrier");
 		CCText textBox = textCarrier.AddComponent<CCText>();
