@@ -69,13 +69,13 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 			RemoveAllHighlights();
 			return;
 		}
-		bool flag = false;
+		bool anyGamePadActive = false;
 		for (int i = 0; i < 1; i++)
 		{
-			flag |= GamePadController.GetGamePad(i).IsActive();
+			anyGamePadActive |= GamePadController.GetGamePad(i).IsActive();
 		}
 		// Highlights are shown only while a gamepad is active, so mouse or touch users see none.
-		if (!flag)
+		if (!anyGamePadActive)
 		{
 			return;
 		}
@@ -119,15 +119,15 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 			GamePadDevice gamePad = GamePadController.GetGamePad(i);
 			if (mShopHud.cursorScreenPositionBeforeOpeningShop.ContainsKey(gamePad.GetIndex()))
 			{
-				Vector3 vector = mShopHud.cursorScreenPositionBeforeOpeningShop[gamePad.GetIndex()];
+				Vector3 cursorPosition = mShopHud.cursorScreenPositionBeforeOpeningShop[gamePad.GetIndex()];
 				// A saved position off screen, e.g. after a resolution change, falls back to the
 				// screen centre.
-				if (vector.x < 0f || vector.x > (float)Screen.width || vector.y < 0f || vector.y > (float)Screen.height)
+				if (cursorPosition.x < 0f || cursorPosition.x > (float)Screen.width || cursorPosition.y < 0f || cursorPosition.y > (float)Screen.height)
 				{
-					vector.x = Screen.width / 2;
-					vector.y = Screen.height / 2;
+					cursorPosition.x = Screen.width / 2;
+					cursorPosition.y = Screen.height / 2;
 				}
-				gamePad.SetCursorScreenPosition(vector, true);
+				gamePad.SetCursorScreenPosition(cursorPosition, true);
 			}
 		}
 	}
@@ -194,13 +194,13 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 		// shop navigation.
 		if (mShopHud.GetCurrentItemSelectionInputHandler().GetIsPlacingProp() && HasGamePadInput() && mIgnoredFrame != Time.frameCount)
 		{
-			InputHandler component = mShopHud.GetCurrentItemSelectionInputHandler().GetPlacedProp().GetComponent<InputHandler>();
-			if (component != null)
+			InputHandler placedPropHandler = mShopHud.GetCurrentItemSelectionInputHandler().GetPlacedProp().GetComponent<InputHandler>();
+			if (placedPropHandler != null)
 			{
 				// X or B cancels the placement and brings the shop back on screen.
 				if (gamePad.GetButtonDown(GamePadButton.kButtonX) || gamePad.GetButtonDown(GamePadButton.kButtonB))
 				{
-					(component as IBackButtonReceiver).OnBackButtonPressed();
+					(placedPropHandler as IBackButtonReceiver).OnBackButtonPressed();
 					mShopHud.MoveShopIntoScreen(true);
 					return;
 				}
@@ -214,7 +214,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 				}
 				else
 				{
-					GiveInputsToHandler(component);
+					GiveInputsToHandler(placedPropHandler);
 					if (mShopHud.IsShopOnScreen())
 					{
 						mShopHud.MoveShopIntoScreen(false);
@@ -261,16 +261,16 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	private bool HasGamePadInput()
 	{
-		bool flag = false;
+		bool hasInput = false;
 		for (int i = 0; i < 1; i++)
 		{
 			GamePadDevice gamePad = GamePadController.GetGamePad(i);
 			if (gamePad.IsActive())
 			{
-				flag |= gamePad.GetAnyAxisMoved() || gamePad.GetAnyButtonPressed();
+				hasInput |= gamePad.GetAnyAxisMoved() || gamePad.GetAnyButtonPressed();
 			}
 		}
-		return flag;
+		return hasInput;
 	}
 
 	public Vector2 GetHighlightedScreenPosition()
@@ -379,31 +379,31 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	private void NavigateInShop(GamePadDevice gamePad)
 	{
-		Vector2 vector = new Vector2(gamePad.GetAxis(GamePadAxis.kAxisLeftAnalogX) + gamePad.GetAxis(GamePadAxis.kAxisDPadX), gamePad.GetAxis(GamePadAxis.kAxisLeftAnalogY) + gamePad.GetAxis(GamePadAxis.kAxisDPadY));
+		Vector2 stickInput = new Vector2(gamePad.GetAxis(GamePadAxis.kAxisLeftAnalogX) + gamePad.GetAxis(GamePadAxis.kAxisDPadX), gamePad.GetAxis(GamePadAxis.kAxisLeftAnalogY) + gamePad.GetAxis(GamePadAxis.kAxisDPadY));
 		// Stick plus D-pad under 0.5 magnitude counts as released and resets the repeat timing.
-		if (vector.sqrMagnitude < 0.25f)
+		if (stickInput.sqrMagnitude < 0.25f)
 		{
 			mFirstInput = true;
 			mLastInputTime = 0f;
 			return;
 		}
-		Vector2 vector2 = Constant.Vector2.zero;
+		Vector2 switchDirection = Constant.Vector2.zero;
 		if (itemSelection)
 		{
 			// Pushing right leaves the category tabs for the items; pushing left goes back.
-			vector2 = new Vector2(1f, 0f);
+			switchDirection = new Vector2(1f, 0f);
 		}
 		else
 		{
-			vector2 = new Vector2(-1f, 0f);
+			switchDirection = new Vector2(-1f, 0f);
 		}
 		// Screen up is positive Y but a lower list index, so the vertical sign is flipped.
-		int num = Mathf.RoundToInt(Math.Sign(vector.y));
-		num *= -1;
-		float num2 = Vector2.Dot(vector.normalized, vector2);
+		int verticalDirection = Mathf.RoundToInt(Math.Sign(stickInput.y));
+		verticalDirection *= -1;
+		float switchAlignment = Vector2.Dot(stickInput.normalized, switchDirection);
 		// Within about 41 degrees of the switch direction, the side toggles instead of moving
 		// vertically.
-		if (num2 > 0.75f)
+		if (switchAlignment > 0.75f)
 		{
 			if (itemSelection)
 			{
@@ -412,7 +412,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 			itemSelection = !itemSelection;
 			RemoveAllHighlights();
 			// Switching sides does not also step vertically this frame.
-			num = 0;
+			verticalDirection = 0;
 			mLastInputTime = 0f;
 			if (itemSelection)
 			{
@@ -430,11 +430,11 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 		}
 		if (itemSelection)
 		{
-			HandleItemSelection(num);
+			HandleItemSelection(verticalDirection);
 		}
 		else
 		{
-			HandleCategorySelection(num);
+			HandleCategorySelection(verticalDirection);
 		}
 		// The first step waits the full 0.4 s; later steps are backdated 0.3 s, so a held stick
 		// repeats every 0.1 s.
@@ -555,7 +555,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	private void HandleItemSelection(int verticalDirection)
 	{
-		int currentlySelectedShopItemIndex = _mCurrentlySelectedShopItemIndex;
+		int previousIndex = _mCurrentlySelectedShopItemIndex;
 		ItemSelectionInputHandler currentItemSelectionInputHandler = mShopHud.GetCurrentItemSelectionInputHandler();
 		_mCurrentlySelectedShopItemIndex += verticalDirection;
 		// Clamped to the range from the first sub-category to the last item.
@@ -569,17 +569,17 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 		}
 		// The highlight is removed from the old position, found by the same negative or
 		// non-negative rule.
-		if (currentlySelectedShopItemIndex < 0)
+		if (previousIndex < 0)
 		{
-			HighlightableShopObject subCategory = currentItemSelectionInputHandler.GetSubCategory(currentlySelectedShopItemIndex + currentItemSelectionInputHandler.GetSubCategoryAmount());
+			HighlightableShopObject subCategory = currentItemSelectionInputHandler.GetSubCategory(previousIndex + currentItemSelectionInputHandler.GetSubCategoryAmount());
 			if (subCategory != null)
 			{
 				subCategory.RemoveHighlight();
 			}
 		}
-		else if (currentlySelectedShopItemIndex < currentItemSelectionInputHandler.CategoryShopItems.Length)
+		else if (previousIndex < currentItemSelectionInputHandler.CategoryShopItems.Length)
 		{
-			currentItemSelectionInputHandler.GetShopHudItemForShopItem(currentItemSelectionInputHandler.CategoryShopItems[currentlySelectedShopItemIndex]).RemoveHighlight();
+			currentItemSelectionInputHandler.GetShopHudItemForShopItem(currentItemSelectionInputHandler.CategoryShopItems[previousIndex]).RemoveHighlight();
 		}
 		// With no items the cursor stays on a sub-category, even at index 0.
 		if (_mCurrentlySelectedShopItemIndex < 0 || currentItemSelectionInputHandler.CategoryShopItems.Length == 0)
@@ -599,14 +599,14 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	private bool ShouldUseGamePad(GamePadDevice gamePad)
 	{
-		bool flag = gamePad.IsClaimed();
-		if (!flag)
+		bool inUse = gamePad.IsClaimed();
+		if (!inUse)
 		{
 			InputHandler claimee = gamePad.GetClaimee();
 			// A gamepad held by a prop placement counts as in use for the shop.
-			flag = claimee != null && claimee is PlaceablePropInputHandler;
+			inUse = claimee != null && claimee is PlaceablePropInputHandler;
 		}
-		return flag;
+		return inUse;
 	}
 
 	public override Camera GetReferenceCamera()
@@ -630,10 +630,10 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	public void ActivateWithGamepad(GamePadDevice gamePad)
 	{
-		ActivateOnTap component = mShopHud.GetChest().GetComponent<ActivateOnTap>();
-		if (component != null)
+		ActivateOnTap activateOnTap = mShopHud.GetChest().GetComponent<ActivateOnTap>();
+		if (activateOnTap != null)
 		{
-			component.InvokeActivation(Constant.Vector3.zero, ActivateOnTap.ActivatedByInputMethod.kGamePad);
+			activateOnTap.InvokeActivation(Constant.Vector3.zero, ActivateOnTap.ActivatedByInputMethod.kGamePad);
 		}
 	}
 
@@ -712,41 +712,41 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
 	private bool isCursorOnSheepItem()
 	{
-		bool flag = itemSelection;
-		if (flag)
+		bool onSheepItem = itemSelection;
+		if (onSheepItem)
 		{
-			flag &= _mCurrentlySelectedShopItemIndex >= 0;
+			onSheepItem &= _mCurrentlySelectedShopItemIndex >= 0;
 		}
-		if (flag)
+		if (onSheepItem)
 		{
-			flag &= mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems.Length > _mCurrentlySelectedShopItemIndex && mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems[_mCurrentlySelectedShopItemIndex].itemType == ShopItem.ShopItemType.kTypeConsumableItem;
+			onSheepItem &= mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems.Length > _mCurrentlySelectedShopItemIndex && mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems[_mCurrentlySelectedShopItemIndex].itemType == ShopItem.ShopItemType.kTypeConsumableItem;
 		}
-		return flag;
+		return onSheepItem;
 	}
 
 	private bool isCursorOnProp()
 	{
-		bool flag = itemSelection;
-		if (flag)
+		bool onProp = itemSelection;
+		if (onProp)
 		{
-			flag &= _mCurrentlySelectedShopItemIndex >= 0;
+			onProp &= _mCurrentlySelectedShopItemIndex >= 0;
 		}
-		if (flag)
+		if (onProp)
 		{
-			flag &= mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems.Length > _mCurrentlySelectedShopItemIndex && mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems[_mCurrentlySelectedShopItemIndex].itemType == ShopItem.ShopItemType.kTypePlaceableItem;
+			onProp &= mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems.Length > _mCurrentlySelectedShopItemIndex && mShopHud.GetCurrentItemSelectionInputHandler().CategoryShopItems[_mCurrentlySelectedShopItemIndex].itemType == ShopItem.ShopItemType.kTypePlaceableItem;
 		}
-		return flag;
+		return onProp;
 	}
 
 	private bool isCursorOnBackButton()
 	{
-		bool flag = !itemSelection;
-		if (flag)
+		bool onBackButton = !itemSelection;
+		if (onBackButton)
 		{
 			// kNone as the last category means the cursor is on the back button, not a tab.
-			flag &= mPreviousCategory == ShopItem.ShopItemCategory.kNone;
+			onBackButton &= mPreviousCategory == ShopItem.ShopItemCategory.kNone;
 		}
-		return flag;
+		return onBackButton;
 	}
 
 	protected override void OnDestroy()
