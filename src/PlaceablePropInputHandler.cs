@@ -108,18 +108,17 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         if(item != null && item.itemType == ShopItem.ShopItemType.kCustomization)
             return null;
 
-        GameObject prop = go;
         // Tutorial targets never get a dust bin button.
         if(TutorialSystem.GetInstance().IsTutorialTarget(go))
             addDustBinButton = false;
 
-        PlaceablePropInputHandler inputHandler = prop.AddComponent<PlaceablePropInputHandler>();
+        PlaceablePropInputHandler inputHandler = go.AddComponent<PlaceablePropInputHandler>();
 
-        PlaceableObjectData placeable = prop.GetComponent<PlaceableObjectData>();
+        PlaceableObjectData placeable = go.GetComponent<PlaceableObjectData>();
         inputHandler.Init(confirmCallback, cancelCallback, dustBinCallback, placeable, item, addDustBinButton);
 
         if (screenPosition.HasValue)
-            prop.transform.position = inputHandler.GetTargetPosition(screenPosition.Value);
+            go.transform.position = inputHandler.GetTargetPosition(screenPosition.Value);
 
         // This must come after any initial move, so that cancelling returns to the position the
         // drag started from.
@@ -153,8 +152,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             int uiLayer = LayerID.UI;
 			components.Clear();
-            MonoBehaviour[] list = GetComponentsInChildren<MonoBehaviour>();
-            foreach (MonoBehaviour component in list)
+            MonoBehaviour[] behaviours = GetComponentsInChildren<MonoBehaviour>();
+            foreach (MonoBehaviour component in behaviours)
             {
                 if (!PERMITED_TYPES.Contains(component.GetType()))
                 {
@@ -200,7 +199,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         GlobalGameObjects.InputMaster.SetExclusiveHandler(this);
 
         mUiCamera = GlobalGameObjects.UICamera;
-        Vector3 tmpScale = transform.localScale;
+        Vector3 ownScale = transform.localScale;
 
         bool startAtFront = true;
         mHasButtons = true;
@@ -243,8 +242,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             }
         }
 
-        Material mat = new Material(GlobalGameObjects.ShopItemHolder.desaturatedMaterial);
-        mat.SetFloat(ShaderID.Saturation, 1f);
+        Material buttonMaterial = new Material(GlobalGameObjects.ShopItemHolder.desaturatedMaterial);
+        buttonMaterial.SetFloat(ShaderID.Saturation, 1f);
 
         // data is dereferenced here without a check, although the block above allows it to be
         // null.
@@ -266,51 +265,51 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         float maxComponent = Mathf.Max(iconSize.x, iconSize.y);
         // The scale cancels the parent scale and normalises the largest icon side to 0.35 units.
         // For example, a parent scale of 2 and a largest side of 0.5 give a local scale of 0.35.
-        mIcon.transform.localScale = new Vector3(1f / tmpScale.x, 1f / tmpScale.y, 1f / tmpScale.z) * 0.35f * (1f / maxComponent);
+        mIcon.transform.localScale = new Vector3(1f / ownScale.x, 1f / ownScale.y, 1f / ownScale.z) * 0.35f * (1f / maxComponent);
         mIconDefaultScale = mIcon.transform.localScale;
         mIconScaleTimer = 1f;
 
         mIcon.AddComponent<BoxCollider>();
-        InputCollider col = mIcon.AddComponent<InputCollider>();
-        col.handler = this;
+        InputCollider iconInputCollider = mIcon.AddComponent<InputCollider>();
+        iconInputCollider.handler = this;
 
         mIcon.SetActive(false);
         if (mHasButtons)
         {
-            Vector3 tmpSize = new Vector3(1f / tmpScale.x, 1f / tmpScale.y, 1f / tmpScale.z) * 0.25f;
+            Vector3 buttonScale = new Vector3(1f / ownScale.x, 1f / ownScale.y, 1f / ownScale.z) * 0.25f;
 
             mBtnAccept = BasicButton.CreateButton("Button_Accept", GlobalGameObjects.ShopItemHolder.btnAccept, OnAcceptClicked, transform, PRIORITY_INGAME_UI, true, DECAY_BAR_OFFSET_Y);
-            mBtnAccept.transform.localScale = tmpSize;
-            mBtnAccept.GetComponent<Renderer>().sharedMaterial = mat;
+            mBtnAccept.transform.localScale = buttonScale;
+            mBtnAccept.GetComponent<Renderer>().sharedMaterial = buttonMaterial;
 			mBtnAccept.GetComponent<InputHandler>().SetPriority(PRIORITY_INGAME_UI);
 			mDefaultButtonSize = mBtnAccept.GetComponent<Renderer>().bounds.size;
 
             mBtnCancel = BasicButton.CreateButton("Button_Cancel", GlobalGameObjects.ShopItemHolder.btnCancel, OnCancelClicked, transform, PRIORITY_INGAME_UI, true, DECAY_BAR_OFFSET_Y);
-            mBtnCancel.transform.localScale = tmpSize;
-            mBtnCancel.GetComponent<Renderer>().sharedMaterial = mat;
+            mBtnCancel.transform.localScale = buttonScale;
+            mBtnCancel.GetComponent<Renderer>().sharedMaterial = buttonMaterial;
 			mBtnCancel.GetComponent<InputHandler>().SetPriority(PRIORITY_INGAME_UI);
 
             if (addDustBinButton)
             {
                 mBtnCenter = BasicButton.CreateButton("Button_DustBin", GlobalGameObjects.ShopItemHolder.btnDustBin, OnDustBinClicked, transform, PRIORITY_INGAME_UI, true, DECAY_BAR_OFFSET_Y);
-                mBtnCenter.transform.localScale = tmpSize;
-                mBtnCenter.GetComponent<Renderer>().sharedMaterial = mat;
+                mBtnCenter.transform.localScale = buttonScale;
+                mBtnCenter.GetComponent<Renderer>().sharedMaterial = buttonMaterial;
 				mBtnCenter.GetComponent<InputHandler>().SetPriority(PRIORITY_INGAME_UI);
             }
             else if(GetComponent<RandomizableObject>() != null)
             {
                 mRandomizableObject = GetComponent<RandomizableObject>();
                 mBtnCenter = BasicButton.CreateButton("Button_Randomize", GlobalGameObjects.ShopItemHolder.btnRandomize, OnRandomizeClicked, transform, PRIORITY_INGAME_UI, true, DECAY_BAR_OFFSET_Y);
-                mBtnCenter.transform.localScale = tmpSize;
-                mBtnCenter.GetComponent<Renderer>().sharedMaterial = mat;
+                mBtnCenter.transform.localScale = buttonScale;
+                mBtnCenter.GetComponent<Renderer>().sharedMaterial = buttonMaterial;
                 mBtnCenter.GetComponent<InputHandler>().SetPriority(PRIORITY_INGAME_UI);
             }
 
-            Vector3 tmpButtonCenter = GlobalGameObjects.UICamera.WorldToScreenPoint(Constant.Vector3.zero);
+            Vector3 originOnScreen = GlobalGameObjects.UICamera.WorldToScreenPoint(Constant.Vector3.zero);
             // The width is the screen distance between the world origin and a point one button
             // size away, measured on the UI camera.
-            Vector3 tmpButtonLeft = GlobalGameObjects.UICamera.WorldToScreenPoint(mBtnAccept.GetComponent<Renderer>().bounds.size);
-            mButtonWidth = tmpButtonLeft.x - tmpButtonCenter.x;
+            Vector3 buttonSizeOnScreen = GlobalGameObjects.UICamera.WorldToScreenPoint(mBtnAccept.GetComponent<Renderer>().bounds.size);
+            mButtonWidth = buttonSizeOnScreen.x - originOnScreen.x;
             UpdateButtonPositions();
         }
 
@@ -335,9 +334,9 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         }
         else
         {
-            PlaceableObject po = GetComponent<PlaceableObject>();
-            if(po != null)
-                po.StoreCurrentPosition();
+            PlaceableObject placeableObject = GetComponent<PlaceableObject>();
+            if(placeableObject != null)
+                placeableObject.StoreCurrentPosition();
         }
         // Grass is shown at the end of the frame, after the initial positioning.
         StartCoroutine(ShowDekoGrassAtFinalPosition());
@@ -424,10 +423,10 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         // in advance.
         if(mGetOffset)
         {
-            mInputOffset = (Vector3)Input.mousePosition - Camera.main.WorldToScreenPoint(transform.position);
+            mInputOffset = Input.mousePosition - Camera.main.WorldToScreenPoint(transform.position);
         }
         mGetOffset = true;
-        mInputStart = (Vector3)Input.mousePosition;
+        mInputStart = Input.mousePosition;
         mDelta = Constant.Vector3.zero;
         base.MouseBegin(button);
     }
@@ -435,7 +434,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
     protected override void MouseUpdate(int button, Vector3 delta)
     {
         mDelta = delta;
-        InputUpdate((Vector3)Input.mousePosition - mInputOffset);
+        InputUpdate(Input.mousePosition - mInputOffset);
     }
 
     protected override void TouchBegin(int fingerId)
@@ -444,10 +443,10 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             // Input.touches[0] is only a default for the out parameter, and it throws when there
             // are no touches.
-            Touch t = Input.touches[0];
-            Helper.GetTouchByFingerId(fingerId, out t);
-            mInputOffset = new Vector3(t.position.x, t.position.y, 0f) - Camera.main.WorldToScreenPoint(transform.position);
-            mInputStart = (Vector3)t.position;
+            Touch touch = Input.touches[0];
+            Helper.GetTouchByFingerId(fingerId, out touch);
+            mInputOffset = new Vector3(touch.position.x, touch.position.y, 0f) - Camera.main.WorldToScreenPoint(transform.position);
+            mInputStart = (Vector3)touch.position;
         }
         mGetOffset = true;
         mDelta = Constant.Vector3.zero;
@@ -527,9 +526,9 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         }
         else
         {
-            Collider mCollider = GetComponent<Collider>();
-            if (mCollider != null)
-                sizeMax = Mathf.Max(mCollider.bounds.extents.x, mCollider.bounds.extents.z);
+            Collider ownCollider = GetComponent<Collider>();
+            if (ownCollider != null)
+                sizeMax = Mathf.Max(ownCollider.bounds.extents.x, ownCollider.bounds.extents.z);
         }
 
         mHandledConsumables.Clear();
@@ -548,8 +547,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             if (coll.CompareTag("Sheep"))
                 continue;
 
-            int index = coll.GetInstanceID();
-            if (mOmittedColliderIds.Contains(index))
+            int colliderId = coll.GetInstanceID();
+            if (mOmittedColliderIds.Contains(colliderId))
                 continue;
 
             // The footprint test uses twice the data size on x and z (size acts as a half extent)
@@ -564,36 +563,36 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
                     collision = true;
                 }
 
-                Consumable consum = coll.GetComponent<Consumable>();
-                if (consum == null)
+                Consumable consumable = coll.GetComponent<Consumable>();
+                if (consumable == null)
                 {
-                    ItemCollider itemColl = coll.GetComponent<ItemCollider>();
-                    if (itemColl != null)
+                    ItemCollider itemCollider = coll.GetComponent<ItemCollider>();
+                    if (itemCollider != null)
                     {
                         // Item colliders can wrap a consumable. The double cast through object is
                         // needed because item's static type is not known to convert to Consumable
                         // directly.
-                        if(itemColl.item != null && itemColl.item.GetType().IsSubclassOf(typeof(Consumable)))
-                            consum = (Consumable)(object)itemColl.item;
+                        if(itemCollider.item != null && itemCollider.item.GetType().IsSubclassOf(typeof(Consumable)))
+                            consumable = (Consumable)(object)itemCollider.item;
                     }
                 }
-                if (consum != null)
+                if (consumable != null)
                 {
                     if (mCheckCollisions)
                     {
                         // Each consumable is shaded once, when it enters range; it stays in
                         // mConsumablesInRange until a later update no longer sees it.
-                        if (!mConsumablesInRange.Contains(consum))
+                        if (!mConsumablesInRange.Contains(consumable))
                         {
-                            mConsumablesInRange.Add(consum);
-                            ColorizableObject[] colorials = coll.GetComponentsInChildren<ColorizableObject>();
-                            for (int i = 0; i < colorials.Length; i++)
+                            mConsumablesInRange.Add(consumable);
+                            ColorizableObject[] colorizables = coll.GetComponentsInChildren<ColorizableObject>();
+                            for (int i = 0; i < colorizables.Length; i++)
                             {
-                                colorials[i].SetShadow(gameObject, Constant.Color.white * 0.5f, 1.0f);
-                                colorials[i].UpdateColor(true);
+                                colorizables[i].SetShadow(gameObject, Constant.Color.white * 0.5f, 1.0f);
+                                colorizables[i].UpdateColor(true);
                             }
                         }
-                        mHandledConsumables.Add(consum);
+                        mHandledConsumables.Add(consumable);
                     }
                 }
                 else
@@ -618,11 +617,11 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             {
                 if (mConsumablesInRange[i] != null)
                 {
-                    ColorizableObject[] colorials = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
-                    for (int j = 0; j < colorials.Length; j++)
+                    ColorizableObject[] colorizables = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
+                    for (int j = 0; j < colorizables.Length; j++)
                     {
-                        colorials[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
-                        colorials[j].UpdateColor(true);
+                        colorizables[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
+                        colorizables[j].UpdateColor(true);
                     }
                 }
                 mConsumablesInRange.RemoveAt(i);
@@ -633,11 +632,11 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             if (HasRandomizeButton())
             {
-                float sat = mBtnCenter.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
+                float saturation = mBtnCenter.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
                 // DECAY_BAR_OFFSET_Y is reused as a fade duration: saturation changes by deltaTime
                 // / 0.1 per frame, so a full fade between 0 and 1 takes about 0.1 seconds.
-                sat = Mathf.Max(0, sat - Time.deltaTime / DECAY_BAR_OFFSET_Y);
-                mBtnCenter.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, sat);
+                saturation = Mathf.Max(0, saturation - Time.deltaTime / DECAY_BAR_OFFSET_Y);
+                mBtnCenter.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, saturation);
             }
             // The switch to the icon is done once per blocked period. Visible non-UI children are
             // hidden and remembered so that only those are shown again later.
@@ -645,11 +644,11 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             {
                 for (int i = 0; i < transform.childCount; i++)
                 {
-                    GameObject obj = transform.GetChild(i).gameObject;
-                    if (obj.layer != LayerID.UI && obj.activeSelf)
+                    GameObject child = transform.GetChild(i).gameObject;
+                    if (child.layer != LayerID.UI && child.activeSelf)
                     {
-                        obj.SetActive(false);
-                        mDisabledChildren.Add(obj);
+                        child.SetActive(false);
+                        mDisabledChildren.Add(child);
                     }
                 }
 
@@ -664,9 +663,9 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             if (HasRandomizeButton())
             {
-                float sat = mBtnCenter.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
-                sat = Mathf.Min(1, sat + Time.deltaTime / DECAY_BAR_OFFSET_Y);
-                mBtnCenter.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, sat);
+                float saturation = mBtnCenter.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
+                saturation = Mathf.Min(1, saturation + Time.deltaTime / DECAY_BAR_OFFSET_Y);
+                mBtnCenter.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, saturation);
             }
             if (mIcon.activeSelf)
             {
@@ -690,22 +689,22 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             // The lerp parameter is fixed at 0.8 and the sine is used as the start value, so the
             // green and blue channels swing between 0.24 and 0.44.
-            float time = Mathf.Lerp(Mathf.Abs(Mathf.Sin(Time.timeSinceLevelLoad * Mathf.PI)), 0.3f, 0.8f);
-            Color col = new Color(1f, time, time, 1f);
+            float tint = Mathf.Lerp(Mathf.Abs(Mathf.Sin(Time.timeSinceLevelLoad * Mathf.PI)), 0.3f, 0.8f);
+            Color iconColor = new Color(1f, tint, tint, 1f);
             for (int i = 0; i < mIconRenderer.Length; i++)
             {
-                mIconRenderer[i].color = col;
+                mIconRenderer[i].color = iconColor;
             }
         }
 
         if (mHasButtons)
         {
-            float sat = mBtnAccept.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
+            float saturation = mBtnAccept.GetComponent<Renderer>().material.GetFloat(ShaderID.Saturation);
             if (mCanBeUsed)
-                sat = Mathf.Min(1, sat + Time.deltaTime / DECAY_BAR_OFFSET_Y);
+                saturation = Mathf.Min(1, saturation + Time.deltaTime / DECAY_BAR_OFFSET_Y);
             else
-                sat = Mathf.Max(0, sat - Time.deltaTime / DECAY_BAR_OFFSET_Y);
-            mBtnAccept.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, sat);
+                saturation = Mathf.Max(0, saturation - Time.deltaTime / DECAY_BAR_OFFSET_Y);
+            mBtnAccept.GetComponent<Renderer>().material.SetFloat(ShaderID.Saturation, saturation);
         }
 
         if (mScrollCamera)
@@ -721,15 +720,15 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             mShadows[i].SetEnabled(enable);
     }
 
-    private bool CheckBoundCollision(Vector3 p1, Vector3 s1, Vector3 p2, Vector3 s2)
+    private bool CheckBoundCollision(Vector3 positionA, Vector3 sizeA, Vector3 positionB, Vector3 sizeB)
     {
-		if (p1.x + (s1.x * 0.5f) < p2.x - (s2.x * 0.5f))
+		if (positionA.x + (sizeA.x * 0.5f) < positionB.x - (sizeB.x * 0.5f))
 			return false;
-		if (p1.x - (s1.x * 0.5f) > p2.x + (s2.x * 0.5f))
+		if (positionA.x - (sizeA.x * 0.5f) > positionB.x + (sizeB.x * 0.5f))
 			return false;
-		if (p1.z + (s1.z * 0.5f) < p2.z - (s2.z * 0.5f))
+		if (positionA.z + (sizeA.z * 0.5f) < positionB.z - (sizeB.z * 0.5f))
 			return false;
-		if (p1.z - (s1.z * 0.5f) > p2.z + (s2.z * 0.5f))
+		if (positionA.z - (sizeA.z * 0.5f) > positionB.z + (sizeB.z * 0.5f))
 			return false;
 
         return true;
@@ -756,10 +755,10 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
 			}
 			else if (leftScreen.x < shopWidth)
 			{
-				float dif = rightScreen.x - screenPosition.x;
+				float halfWidth = rightScreen.x - screenPosition.x;
 				// Pushes the object right so that its left extent lines up with the shop width;
-				// dif is its half width on screen.
-				mLastScreenPosition.x = shopWidth + dif;
+				// halfWidth is its half width on screen.
+				mLastScreenPosition.x = shopWidth + halfWidth;
 				InputUpdate(mLastScreenPosition);
 			}
 			else if (rightScreen.x > Screen.width && movement.x > 0)
@@ -874,12 +873,12 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         screenPosition.y = Mathf.Clamp(screenPosition.y, 5f, Screen.height);
 
         Vector3 pos = Constant.Vector3.zero;
-        Ray mRay = Camera.main.ScreenPointToRay(screenPosition);
+        Ray ray = Camera.main.ScreenPointToRay(screenPosition);
         RaycastHit hit;
 		Vector2 boundMin = GlobalGameObjects.WorldConstraints.worldMin;
 		Vector2 boundMax = GlobalGameObjects.WorldConstraints.worldMax;
 
-        bool terrainRaycast = Physics.Raycast(mRay, out hit, 100f, LayerMask.GetMask("Terrain"));
+        bool terrainRaycast = Physics.Raycast(ray, out hit, 100f, LayerMask.GetMask("Terrain"));
 
         // Terrain hits are used only in front of the back edge minus one unit; anything further
         // back falls through to the plane intersection below.
@@ -894,8 +893,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
             // example, an origin z of -10, a target z of 9 and a direction z of 0.5 give a scale
             // of 38 units along the ray. A ray parallel to that plane has a direction z of zero,
             // which makes the scale infinite.
-            float scale = (z - mRay.origin.z) / mRay.direction.z;
-            pos = mRay.origin + scale * mRay.direction;
+            float scale = (z - ray.origin.z) / ray.direction.z;
+            pos = ray.origin + scale * ray.direction;
         }
 
         float size = 1f;
@@ -958,8 +957,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         }
         else if (mHasButtons)
         {
-            Vector3 thirdPos = Camera.main.WorldToScreenPoint(transform.position + Vector3.up * mButtonPositionY);
-            thirdPos.z = 0f;
+            Vector3 buttonScreenPos = Camera.main.WorldToScreenPoint(transform.position + Vector3.up * mButtonPositionY);
+            buttonScreenPos.z = 0f;
             // The offset is in UI world units and is added after the screen-to-world conversion.
             Vector3 bias = new Vector3(0f, mDefaultButtonSize.y * 0.6f + mObjectData.buttonOffset + 0.05f, 0f);
 
@@ -968,14 +967,14 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
 
             if (mBtnCenter != null)
             {
-                mBtnAccept.transform.position = mUiCamera.ScreenToWorldPoint(thirdPos + new Vector3(mButtonWidth * 1.1f, 0f, z)) + bias;
-                mBtnCenter.transform.position = mUiCamera.ScreenToWorldPoint(thirdPos + new Vector3(0f, 0f, z)) + bias;
-                mBtnCancel.transform.position = mUiCamera.ScreenToWorldPoint(thirdPos + new Vector3(-mButtonWidth * 1.1f, 0f, z)) + bias;
+                mBtnAccept.transform.position = mUiCamera.ScreenToWorldPoint(buttonScreenPos + new Vector3(mButtonWidth * 1.1f, 0f, z)) + bias;
+                mBtnCenter.transform.position = mUiCamera.ScreenToWorldPoint(buttonScreenPos + new Vector3(0f, 0f, z)) + bias;
+                mBtnCancel.transform.position = mUiCamera.ScreenToWorldPoint(buttonScreenPos + new Vector3(-mButtonWidth * 1.1f, 0f, z)) + bias;
             }
             else
             {
-                mBtnAccept.transform.position = mUiCamera.ScreenToWorldPoint(thirdPos + new Vector3(mButtonWidth * 0.55f, 0f, z)) + bias;
-                mBtnCancel.transform.position = mUiCamera.ScreenToWorldPoint(thirdPos + new Vector3(-mButtonWidth * 0.55f, 0f, z)) + bias;
+                mBtnAccept.transform.position = mUiCamera.ScreenToWorldPoint(buttonScreenPos + new Vector3(mButtonWidth * 0.55f, 0f, z)) + bias;
+                mBtnCancel.transform.position = mUiCamera.ScreenToWorldPoint(buttonScreenPos + new Vector3(-mButtonWidth * 0.55f, 0f, z)) + bias;
 
             }
         }
@@ -1063,10 +1062,10 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
 	        TutorialSystem.GetInstance().FinishTutorial<TutorialMoveObjects>(0, false, transform.position + Checkmark.OFFSET_SHEEP, null);
         
-            var p = GetComponentInChildren<Prop>();
-            if(p != null)
+            var prop = GetComponentInChildren<Prop>();
+            if(prop != null)
             {
-                switch(p.poolType)
+                switch(prop.poolType)
                 {
                     case ObjectPool.ObjectType.kPropScarecrow:
                         TutorialSystem.GetInstance().FinishTutorial<AdventureTreasureHuntScarecrow>(0, false, transform.position + Checkmark.OFFSET_SHEEP * 2f, gameObject);
@@ -1179,8 +1178,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             // The icon sits at the object's screen point, so no collider centre offset is added
             // then.
-            Vector3 point = mIcon.activeSelf ? Constant.Vector3.zero : averageColliderCenter;
-			GamePadController.GetGamePad(playerIndex).SetCursorScreenPosition( Camera.main.WorldToScreenPoint(transform.position + point), true);
+            Vector3 colliderOffset = mIcon.activeSelf ? Constant.Vector3.zero : averageColliderCenter;
+			GamePadController.GetGamePad(playerIndex).SetCursorScreenPosition( Camera.main.WorldToScreenPoint(transform.position + colliderOffset), true);
         }
     }
 
@@ -1200,11 +1199,11 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         {
             for (int i = mConsumablesInRange.Count - 1; i >= 0; i--)
             {
-                ColorizableObject[] colorials = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
-                for (int j = 0; j < colorials.Length; j++)
+                ColorizableObject[] colorizables = mConsumablesInRange[i].GetComponentsInChildren<ColorizableObject>();
+                for (int j = 0; j < colorizables.Length; j++)
                 {
-                    colorials[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
-                    colorials[j].UpdateColor(true);
+                    colorizables[j].SetShadow(gameObject, Constant.Color.white, 0.0f);
+                    colorizables[j].UpdateColor(true);
                 }
                 mConsumablesInRange.RemoveAt(i);
             }
@@ -1248,9 +1247,9 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         if (save != null && ObjectPool.GetInstance().GetObjectsInPasture(save.type).Contains(gameObject))
             save.save = true;
 
-        PlaceableObject po = GetComponent<PlaceableObject>();
-        if(po != null)
-            po.ReleaseStoredPosition();
+        PlaceableObject placeableObject = GetComponent<PlaceableObject>();
+        if(placeableObject != null)
+            placeableObject.ReleaseStoredPosition();
 
         GlobalGameObjects.ScreenshotDisplay.EnableButton();
 
@@ -1364,25 +1363,25 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
 
 	protected override bool CalculateColliderBounds()
 	{
-		bool ret = false;
+		bool calculated = false;
 
 		//Colliders are recalculated when shown, hidden or moved
 		//Their parent colliders should be used when showing the icon
 		if( mIcon.activeSelf )
 		{
-			ret = Helper.CalculateCombinedBoundsForColliders(new Collider[]{ mIcon.GetComponent<Collider>() }, transform.position, ref _minColliderDimensions, ref _maxColliderDimensions, ref _averageColliderCenter);
+			calculated = Helper.CalculateCombinedBoundsForColliders(new Collider[]{ mIcon.GetComponent<Collider>() }, transform.position, ref _minColliderDimensions, ref _maxColliderDimensions, ref _averageColliderCenter);
 		}
 		else
 		{
-			ret = Helper.CalculateCombinedBoundsForColliders(GetComponentsInChildren<Collider>(false), transform.position, ref _minColliderDimensions, ref _maxColliderDimensions, ref _averageColliderCenter);
+			calculated = Helper.CalculateCombinedBoundsForColliders(GetComponentsInChildren<Collider>(false), transform.position, ref _minColliderDimensions, ref _maxColliderDimensions, ref _averageColliderCenter);
 		}
 
-		if(ret)
+		if(calculated)
 		{
 			mScaleWhenCalculatedColliderBounds = transform.localScale;
 		}
 
-		return ret;
+		return calculated;
 	}
 
     #region Delegates
