@@ -320,14 +320,14 @@ public class AdventureDisplay : MonoBehaviour, ISavegameSerializeable
         }
         ChallengeController challengeController = GlobalGameObjects.ChallengeController;
         Challenge currentAdventure = challengeController.currentAdventure;
-        int num = this.adventurePicturesFound;
+        int pageCount = this.adventurePicturesFound;
         if (currentAdventure != null)
         {
             // An active quest counts as a page, so the popup opens even with no pictures found.
-            num++;
+            pageCount++;
         }
         // With no pictures and no quest there is nothing to show.
-        if (num > 0)
+        if (pageCount > 0)
         {
             PopupQueue.PopupAdventureParameters popupAdventureParameters = new PopupQueue.PopupAdventureParameters();
             popupAdventureParameters.Headline = string.Empty;

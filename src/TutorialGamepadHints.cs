@@ -10,10 +10,10 @@ public class TutorialGamepadHints : MonoBehaviour
 		{
 			// Hints are shown only while at least one gamepad is active; SetActive is called only
 			// on change.
-			bool flag = GamePadController.GetActiveGamePads().Count > 0;
-			if (flag != target.activeSelf)
+			bool anyGamePadActive = GamePadController.GetActiveGamePads().Count > 0;
+			if (anyGamePadActive != target.activeSelf)
 			{
-				target.SetActive(flag);
+				target.SetActive(anyGamePadActive);
 			}
 		}
 	}
