@@ -613,7 +613,7 @@ public class Config : MonoBehaviour, ISavegameSerializeable
                 this.configData = configData;
             }
         }
-        StartCoroutine(LoadConfigFileFromServer("http://play.studio.example/cs2/android/Config.xml", curStoragePath));
+        StartCoroutine(LoadConfigFileFromServer("https://play.studio.example/cs2/android/Config.xml", curStoragePath));
     }
     #endregion
 	
