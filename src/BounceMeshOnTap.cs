@@ -107,9 +107,9 @@ public class BounceMeshOnTap : InputHandler
 		}
 		else
 		{
-			// The current shadow size becomes the base, so a bounce that restarts mid-tween scales
-			// from wherever it was left.
-			mShadowsize = mMeshGenerator.shadowSize;
+			// The default shadow size is the base, so a bounce that restarts mid-tween does not
+			// grow the shadow.
+			mShadowsize = mMeshGenerator.GetDefaultSize();
 
 			StartCoroutine(mTweenComponent.Run(new Tween[]{ new TweenValueCustom(UpdateScale, 0.25f, Tween.TweenType.kTweenLinear) }));
 		}
