@@ -779,7 +779,10 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
             challenge.StartChallenge();
             if (challenge.GetChallengeType() == Challenge.ChallengeType.GemQuest)
             {
+                // The requested quest is the current gem quest, so StartGemQuest chooses no other.
+                currentGemQuest = challenge;
                 StartGemQuest();
+                StartCoroutine(CheckTimedQuest());
                 ShowGemPopup(target);
             }
             else if (challenge.GetChallengeType() == Challenge.ChallengeType.Adventure)
