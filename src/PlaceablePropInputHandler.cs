@@ -245,9 +245,8 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
         Material buttonMaterial = new Material(GlobalGameObjects.ShopItemHolder.desaturatedMaterial);
         buttonMaterial.SetFloat(ShaderID.Saturation, 1f);
 
-        // data is dereferenced here without a check, although the block above allows it to be
-        // null.
-        mIcon = data.GetShopItem().SupplyIcon(LayerID.UI);
+        // Without placement data, the icon comes from the shop item that the handler was given.
+        mIcon = (data != null ? data.GetShopItem() : mItem).SupplyIcon(LayerID.UI);
 
         //Find largest dimension of the icon and normalize it to 1
         Vector2 iconSize = Constant.Vector2.zero;
