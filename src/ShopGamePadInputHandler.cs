@@ -82,7 +82,10 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 		if (itemSelection)
 		{
 			HighlightableShopObject highlightableShopObjectByIndex = GetHighlightableShopObjectByIndex(_mCurrentlySelectedShopItemIndex);
-			highlightableShopObjectByIndex.AddHighlight();
+			if (highlightableShopObjectByIndex != null)
+			{
+				highlightableShopObjectByIndex.AddHighlight();
+			}
 		}
 		else
 		{
