@@ -324,9 +324,10 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 					}
 				}
 			}
-			else if (GetClaimedGamepadIndex() >= 0)
+			else if (GetClaimedGamepadIndex() >= 0 && currentItemSelectionInputHandler.CategoryShopItems.Length > 0)
 			{
-				// The new category may have fewer items; clamp so the old index stays valid.
+				// The new category may have fewer items; clamp so the old index stays valid. A
+				// category without items has nothing to highlight here.
 				_mCurrentlySelectedShopItemIndex = Mathf.Clamp(_mCurrentlySelectedShopItemIndex, 0, currentItemSelectionInputHandler.CategoryShopItems.Length - 1);
 				if (!mShopHud.NonGamePadInputsPresent())
 				{
