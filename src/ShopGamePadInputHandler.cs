@@ -394,7 +394,8 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 		Vector2 switchDirection = Constant.Vector2.zero;
 		if (itemSelection)
 		{
-			// Pushing right leaves the category tabs for the items; pushing left goes back.
+			// The category tabs stand right of the items: pushing right goes from the items to the
+			// tabs; pushing left goes back.
 			switchDirection = new Vector2(1f, 0f);
 		}
 		else
@@ -670,8 +671,8 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 			RemoveAllHighlights();
 			currentItemSelectionInputHandler = mShopHud.GetCurrentItemSelectionInputHandler();
 			itemSelection = true;
-			// The index still refers to the child category's layout and is used on the parent
-			// unclamped.
+			// ChangeCategory has loaded the index stored for the parent, so it fits the parent's
+			// layout.
 			if (currentItemSelectionInputHandler.GetSubCategoryAmount() > 0 && _mCurrentlySelectedShopItemIndex < 0)
 			{
 				currentItemSelectionInputHandler.GetSubCategory(_mCurrentlySelectedShopItemIndex + currentItemSelectionInputHandler.GetSubCategoryAmount()).AddHighlight();
