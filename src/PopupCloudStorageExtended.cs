@@ -1037,7 +1037,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: conflictType == CloudStorageManager.ConflictType.Local);
 				}
 			});
-			Popup.RemovePopup(base.gameObject);
+			RemovePopup();
 		}
 	}
 
@@ -1071,7 +1071,7 @@ public class PopupCloudStorageExtended : Popup, ICloudStorageObserver
 					GlobalGameObjects.CloudStorageManager.OpenPopup(fromSettingsPopup: true, reopenWithLocalConflict: conflictType == CloudStorageManager.ConflictType.Local);
 				}
 			});
-			Popup.RemovePopup(base.gameObject);
+			RemovePopup();
 		}
 	}
 
